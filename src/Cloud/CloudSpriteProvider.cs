@@ -1,0 +1,58 @@
+using UnityEngine;
+using System.Linq;
+
+namespace Cloud
+{
+    [System.Serializable]
+    public class CloudType
+    {
+        // Variations of sprites of a specific size
+        public SizeCategory Category;
+        public Sprite[] Variations;
+        public SizeCategory AdditionalCloudFor;
+    };
+
+    // Handles access to cloud sprites
+    public class CloudSpriteProvider : MonoBehaviour
+    {
+        public enum FrameType
+        {
+            kNone = 0,
+            kNormal, // Frame for cloud without attachments
+            kCloudAdditionSmall,
+            kCloudAdditionMedium,
+        }
+
+        [SerializeField]
+        public CloudType[] cloudTypes;
+
+        public Sprite[] GetSpritesForCloud(SizeCategory size, FrameType frameType)
+        {
+            // Added-cloud frames ignore the parent size: rain looks up the special categories -99
+            // or -98, any other size uses category 1 or 2.
+            if (frameType == FrameType.kCloudAdditionSmall)
+            {
+                size = size == SizeCategory.kRain ? (SizeCategory)(-99) : (SizeCategory)(1); //small
+            }
+            else if (frameType == FrameType.kCloudAdditionMedium)
+            {
+                size = size == SizeCategory.kRain ? (SizeCategory)(-98) : (SizeCategory)(2); //medium
+            }
+
+            // Returns the first matching entry's sprites, or null when no cloud type has that
+            // category.
+            var foo = cloudTypes.Where(x => x.Category == size);
+            if (foo.Count() > 0)
+                return foo.First().Variations;
+
+            return null;
+        }
+        public void OnCloudSpawnedWithFrame(SizeCategory cc, FrameType ft, int index)
+        {
+        }
+        public void OnCloudRemovedWithFrame(SizeCategory cc, FrameType ft, int index)
+        {
+        }
+
+    }
+}

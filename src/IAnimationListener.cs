@@ -1,0 +1,4 @@
+public interface IAnimationListener
+{
+	void OnAnimationChanged(string animation);
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks objects as objects that may request a hightlight state.
+/// </summary>
+public interface IHighlightRequester {
+	HighlightProperties GetHighlightProperties();
+} // end of public interface IHighlightRequester

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ILongPressFilter
+{
+	bool IsValidLongpressLocation(Vector3 screenPosition);
+}

@@ -1,0 +1,8 @@
+public interface IMenuBackgroundObject
+{
+	void CreatedBackgroundObject();
+
+	void ActivateBackgroundObject();
+
+	void DeactivateBackgroundObject();
+}

@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+public interface INotificationProvider
+{
+	List<NotificationController.Notification> CreateNotifications();
+}

@@ -1,0 +1,10 @@
+public interface IPoolable
+{
+	void OnActivated();
+
+	void OnDeactivated();
+
+	void OnCreated();
+
+	int GetPoolPriority();
+}

@@ -1,0 +1,8 @@
+public interface IPurchaseObserver
+{
+	void OnPurchaseSuccess();
+
+	void OnPurchaseFailure();
+
+	void OnItemInformationUpdated();
+}

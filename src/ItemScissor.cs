@@ -1,0 +1,46 @@
+using DarkTonic.MasterAudio;
+using UnityEngine;
+
+/// <summary>
+/// Shears an adult sheep that still has wool.
+/// </summary>
+public class ItemScissor : ShopItemSheep
+{
+	public override int GetHighlightBitMask()
+	{
+		return HighlightProperties.HIGHLIGHT_SHEEP_WITH_HAIR;
+	}
+
+	public override void ActivateItem(InputHandler target, bool isForFree = false)
+	{
+		SheepInputHandler component = target.GetComponent<SheepInputHandler>();
+		if (component != null && !target.GetComponent<BaseAnimationController>().isBaby)
+		{
+			WoolSizeController component2 = target.GetComponent<WoolSizeController>();
+			// Sheep without wool are rejected before paying, so shearing bare sheep costs nothing.
+			if (component2.GetWoolSize() != WoolSizeController.Size.kNone)
+			{
+				if (isForFree)
+				{
+					HandleSleepingSheep(target, UseItem);
+				}
+				else
+				{
+					BuyItem(() =>
+					{
+						HandleSleepingSheep(target, UseItem);
+						return 1;
+					}, null, isForFree, target.gameObject);
+				}
+			}
+		}
+	}
+
+	private void UseItem(InputHandler target)
+	{
+		// Shearing completes the wool tutorial as a side effect.
+		TutorialSystem.GetInstance().FinishTutorial<TutorialWool>(0, false, null);
+		target.GetComponent<SheepStateMachine>().ForceState(target.gameObject.AddComponent<StateShearWool>());
+		MasterAudio.PlaySound3DAtVector3AndForget("ShopItemScissors", target.transform.position);
+	}
+}

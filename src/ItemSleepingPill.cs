@@ -1,0 +1,56 @@
+using UnityEngine;
+
+/// <summary>
+/// Puts a sheep to sleep by setting its energy to sleepValue and starting a sleep plan.
+/// </summary>
+public class ItemSleepingPill : ShopItemSheep
+{
+	public float sleepValue = -40f;
+
+	public override void ActivateItem(InputHandler target, bool isForFree = false)
+	{
+		SheepInputHandler component = target.GetComponent<SheepInputHandler>();
+		if (component != null)
+		{
+			FlockSheep fs = target.GetComponent<FlockSheep>();
+			PlanController pc = target.GetComponent<PlanController>();
+			SheepStateMachine component2 = target.GetComponent<SheepStateMachine>();
+			if (component2 != null)
+			{
+				ISheepState currentState = component2.GetCurrentState();
+				if (currentState != null)
+				{
+					// Sheep already sleeping or waking are rejected before paying.
+					if (currentState is StateSleeping || currentState is StateWakeUp)
+					{
+						return;
+					}
+				}
+			}
+			// All three components are required; a missing one makes the item do nothing and cost
+			// nothing.
+			if (pc != null && fs != null && component2 != null)
+			{
+				if (isForFree)
+				{
+					UseItem(fs, pc);
+				}
+				else
+				{
+					BuyItem(() =>
+					{
+						UseItem(fs, pc);
+						return 1;
+					}, null, isForFree, target.gameObject);
+				}
+			}
+		}
+	}
+
+	private void UseItem(FlockSheep fs, PlanController pc)
+	{
+		// Energy is set, not added, so the result is the same from any starting energy.
+		fs.energy.value = sleepValue;
+		pc.StartNewPlan<PlanSleep>(false);
+	}
+}

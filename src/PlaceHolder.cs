@@ -1,0 +1,19 @@
+using UnityEngine;
+using DarkTonic.MasterAudio;
+using CloudsAndSheep.Backend.Inventar;
+using InApps;
+
+/// <summary>
+/// Item with no effect and no highlight; activating it does nothing.
+/// </summary>
+public class PlaceHolder : ShopItem
+{
+	public override void ActivateItem(InputHandler target, bool isForFree = false)
+	{
+	}
+
+	public override int GetHighlightBitMask()
+	{
+		return 0;
+	}
+}

@@ -1,0 +1,4 @@
+public class SaveGameObjectPoolSpecific : SaveGameObjectPool
+{
+
+}

@@ -1,0 +1,5 @@
+using System;
+
+public class DebugSaveGameValue : Attribute { }
+
+public class DefaultSaveGameValue : Attribute { }

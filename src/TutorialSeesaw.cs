@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class TutorialSeesaw : Tutorial
+{
+    protected override bool OnStart()
+    {
+        if (base.OnStart())
+        {
+            enqueueOnTargetRemoved = false;
+            // Three steps are required, and the arrow sits on the seesaw.
+            mStepCount = 3;
+            mTutorialElements.Enqueue(new TutorialElementArrow(this, string.Empty, TutorialElementArrow.Direction.kDown, mTarget, true, 0.35f));
+            mTutorialElements.Enqueue(new TutorialElementBoard(this, "T_TUTORIAL_SEESAW_01", "tut_seesaw", 3));
+            return true;
+        }
+        return false;
+    }
+}

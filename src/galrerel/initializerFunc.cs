@@ -1,0 +1,4 @@
+namespace galrerel
+{
+	public delegate void initializerFunc();
+}
