@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using DarkTonic.MasterAudio;
-using Shared;
-using Shared.Unity;
-using Shared.PlayerStats;
 using HudItemSelectionModuleNames = System.String;
 
 

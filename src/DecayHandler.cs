@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using calrivan.OrbitsLayout;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

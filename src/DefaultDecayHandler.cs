@@ -1,6 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using calrivan.OrbitsLayout;
 
 /// <summary>
 /// Simple decayment handler with fixed values for all states

@@ -1,5 +1,4 @@
 using UnityEngine;
-using hg.ApiWrapper;
 
 /// <summary>
 /// Ties decay to the campfire. The fire decays only while lit and is put out when fully decayed.

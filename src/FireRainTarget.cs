@@ -1,5 +1,4 @@
 using UnityEngine;
-using hg.ApiWrapper;
 
 /// <summary>
 /// Rain collector on a campfire child. Drenching puts out the parent fire.

@@ -1,6 +1,5 @@
 using galrerel;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Social-page reward tile. Whether the dialog still offers itself decides if the tile is drawn in

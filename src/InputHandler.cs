@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using CloudsAndSheep.Tutorials.API;
-using CloudsAndSheep.Tutorials;
 
 /// <summary>
 /// All input mechanics used in-game should be inherited from this class.

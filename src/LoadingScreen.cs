@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using calrivan.CoreFramework;
 using galrerel;
 
 /// <summary>

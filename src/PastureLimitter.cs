@@ -4,7 +4,6 @@ using galrerel;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using CoreUtilities;
 
 public class PastureLimitter : MonoBehaviour, ISavegameSerializeable 
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using CloudsAndSheep.Backend.Inventar;
-using InApps;
 
 /// <summary>
 /// Item with no effect and no highlight; activating it does nothing.

@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CCMath;
 using DarkTonic.MasterAudio;
-using calrivan.CommonRewards;
-using calrivan.Player;
 using galrerel;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using UnityEngine;
-using CCMath;
-using calrivan.CommonRewards;
 using DarkTonic.MasterAudio;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using hg;
 using galrerel;
 using System.Collections.Generic;
 

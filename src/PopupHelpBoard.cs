@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using CoreFramework;
 
 /// <summary>
 /// Help popup that pages through tutorial topics by recycling three slide objects in a ring. Most

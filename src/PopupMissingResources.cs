@@ -1,4 +1,3 @@
-using CCS;
 using UnityEngine;
 using Language = galrerel.Language;
 

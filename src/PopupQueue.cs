@@ -1,4 +1,3 @@
-using galrerel.controller;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 using galrerel;
-using galrerel.controller;
 
 /// <summary>
 /// Shop popup for a single resource. For gems it can add a drop-down extension with remove-ads and,

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using CoreFramework;
 using DarkTonic.MasterAudio;
 using UnityEngine;
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Linq;
-using hg.ApiWebKit;
 using galrerel;
 using System.Collections.Generic;
 using System;
-using galrerel.collections;
 using DarkTonic.MasterAudio;
 
 /// <summary>

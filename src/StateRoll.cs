@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Linq;
 using System.Collections.Generic;
 #pragma warning disable

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using galrerel;
-using hgextern;
 using miberen;
 
 /// <summary>

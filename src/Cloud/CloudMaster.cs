@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CloudsAndSheep.Scripts.Save;
 using UnityEngine;
 
 namespace Cloud

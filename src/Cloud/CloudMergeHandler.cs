@@ -1,7 +1,6 @@
 using DarkTonic.MasterAudio;
 using UnityEngine;
 using System.Collections.Generic;
-using CloudsAndSheep.Scripts.GameObjects;
 
 namespace Cloud
 {

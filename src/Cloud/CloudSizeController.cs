@@ -1,4 +1,3 @@
-using nl.rentalio.cloudsandsheep.input;
 using UnityEngine;
 using System.Collections;
 using DarkTonic.MasterAudio;
