@@ -51,6 +51,9 @@ namespace UnityEngine
 		public Shader shader;
 		public int renderQueue = 2000;
 
+		// The renderer whose own copy this material is (see Renderer.material).
+		internal Renderer mInstanceOwner;
+
 		// For the asset loader.
 		private Material()
 		{

@@ -9,6 +9,12 @@ namespace UnityEngine
 		private Vector2 mPivot;
 		private float mPixelsPerUnit;
 
+		// For the asset loader.
+		private Sprite()
+		{
+			mPixelsPerUnit = 100f;
+		}
+
 		private Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
 			mTexture = texture;
@@ -69,13 +75,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// In the sprite's own space: the rect in units, placed so the pivot is at the origin.
+		/// In the sprite's own space: the rect in units, placed so the pivot is at the origin, 0.2
+		/// units deep as in the engine.
 		/// </summary>
 		public Bounds bounds
 		{
 			get
 			{
-				Vector3 size = new Vector3(mRect.width / mPixelsPerUnit, mRect.height / mPixelsPerUnit, 0f);
+				Vector3 size = new Vector3(mRect.width / mPixelsPerUnit, mRect.height / mPixelsPerUnit, 0.2f);
 				Vector3 center = new Vector3((mRect.width * 0.5f - mPivot.x) / mPixelsPerUnit, (mRect.height * 0.5f - mPivot.y) / mPixelsPerUnit, 0f);
 				return new Bounds(center, size);
 			}
