@@ -1,0 +1,240 @@
+// Stand-in for the Unity engine's Animator (with AnimatorStateInfo, AnimatorClipInfo, AnimationClip
+// and RuntimeAnimatorController). Nothing is animated on screen and there is no state machine: the
+// animator keeps its parameters and layer weights, and on each layer the state last played, whose
+// time runs on with the game time times the animator's speed. A state's length is that of the
+// controller's clip of the same name (1 second when there is none).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class AnimationClip : Object
+	{
+		public float length = 1f;
+	}
+
+	public class RuntimeAnimatorController : Object
+	{
+		public AnimationClip[] animationClips = new AnimationClip[0];
+	}
+
+	public struct AnimatorClipInfo
+	{
+		private AnimationClip mClip;
+		private float mWeight;
+
+		internal AnimatorClipInfo(AnimationClip clip, float weight)
+		{
+			mClip = clip;
+			mWeight = weight;
+		}
+
+		public AnimationClip clip
+		{
+			get { return mClip; }
+		}
+
+		public float weight
+		{
+			get { return mWeight; }
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		private string mName;
+		private float mLength;
+		private float mNormalizedTime;
+
+		internal AnimatorStateInfo(string name, float length, float normalizedTime)
+		{
+			mName = name;
+			mLength = length;
+			mNormalizedTime = normalizedTime;
+		}
+
+		/// <summary>
+		/// The state's name, alone or after its layer's name ("Base Layer.Idle").
+		/// </summary>
+		public bool IsName(string name)
+		{
+			return !string.IsNullOrEmpty(mName) && (name == mName || name.EndsWith("." + mName));
+		}
+
+		public float length
+		{
+			get { return mLength; }
+		}
+
+		/// <summary>
+		/// Times through the state so far: 1 at the end of the first pass, and on from there.
+		/// </summary>
+		public float normalizedTime
+		{
+			get { return mNormalizedTime; }
+		}
+	}
+
+	public class Animator : Behaviour
+	{
+		private class LayerState
+		{
+			public string mStateName = string.Empty;
+			public float mTime = 0f;
+		}
+
+		private Dictionary<string, float> mFloats = new Dictionary<string, float>();
+		private Dictionary<string, bool> mBools = new Dictionary<string, bool>();
+		private HashSet<string> mTriggers = new HashSet<string>();
+		private Dictionary<int, float> mLayerWeights = new Dictionary<int, float>();
+		private Dictionary<int, LayerState> mLayers = new Dictionary<int, LayerState>();
+		private float mLastTime = -1f;
+
+		public RuntimeAnimatorController runtimeAnimatorController = null;
+		public float speed = 1f;
+
+		/// <summary>
+		/// Plays the state on the layer (the first for -1) from normalizedTime; left out, a state
+		/// already playing goes on and another starts from its beginning.
+		/// </summary>
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Advance();
+			LayerState state = Layer(layer);
+			if (float.IsNegativeInfinity(normalizedTime))
+			{
+				if (state.mStateName != stateName)
+				{
+					state.mStateName = stateName;
+					state.mTime = 0f;
+				}
+			}
+			else
+			{
+				state.mStateName = stateName;
+				state.mTime = normalizedTime * StateLength(stateName);
+			}
+		}
+
+		/// <summary>
+		/// As Play: with nothing drawn, the blend takes no time.
+		/// </summary>
+		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			Play(stateName, layer, normalizedTime);
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			Advance();
+			LayerState state = Layer(layerIndex);
+			float length = StateLength(state.mStateName);
+			return new AnimatorStateInfo(state.mStateName, length, state.mTime / length);
+		}
+
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+		{
+			AnimationClip clip = Clip(Layer(layerIndex).mStateName);
+			return (clip != null) ? new AnimatorClipInfo[] { new AnimatorClipInfo(clip, 1f) } : new AnimatorClipInfo[0];
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			mFloats[name] = value;
+		}
+
+		public float GetFloat(string name)
+		{
+			float value;
+			return mFloats.TryGetValue(name, out value) ? value : 0f;
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			mBools[name] = value;
+		}
+
+		public bool GetBool(string name)
+		{
+			bool value;
+			return mBools.TryGetValue(name, out value) && value;
+		}
+
+		/// <summary>
+		/// A trigger stays set, as no transition consumes it.
+		/// </summary>
+		public void SetTrigger(string name)
+		{
+			mTriggers.Add(name);
+		}
+
+		/// <summary>
+		/// The first layer always weighs 1; the others start at 0.
+		/// </summary>
+		public float GetLayerWeight(int layerIndex)
+		{
+			if (layerIndex == 0)
+			{
+				return 1f;
+			}
+			float weight;
+			return mLayerWeights.TryGetValue(layerIndex, out weight) ? weight : 0f;
+		}
+
+		public void SetLayerWeight(int layerIndex, float weight)
+		{
+			mLayerWeights[layerIndex] = weight;
+		}
+
+		private LayerState Layer(int layer)
+		{
+			if (layer < 0)
+			{
+				layer = 0;
+			}
+			LayerState state;
+			if (!mLayers.TryGetValue(layer, out state))
+			{
+				state = new LayerState();
+				mLayers[layer] = state;
+			}
+			return state;
+		}
+
+		private AnimationClip Clip(string stateName)
+		{
+			if (runtimeAnimatorController == null || string.IsNullOrEmpty(stateName))
+			{
+				return null;
+			}
+			AnimationClip[] clips = runtimeAnimatorController.animationClips;
+			for (int i = 0; i < clips.Length; i++)
+			{
+				if (clips[i] != null && clips[i].name == stateName)
+				{
+					return clips[i];
+				}
+			}
+			return null;
+		}
+
+		private float StateLength(string stateName)
+		{
+			AnimationClip clip = Clip(stateName);
+			return (clip != null && clip.length > 0f) ? clip.length : 1f;
+		}
+
+		// The states' time runs on with the game time while the animator is enabled.
+		private void Advance()
+		{
+			float now = Time.time;
+			if (mLastTime >= 0f && isActiveAndEnabled)
+			{
+				foreach (LayerState state in mLayers.Values)
+				{
+					state.mTime += (now - mLastTime) * speed;
+				}
+			}
+			mLastTime = now;
+		}
+	}
+}
