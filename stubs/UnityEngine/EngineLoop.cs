@@ -9,8 +9,8 @@
 // Messages are methods found by name (public or not) on the scripts. A script added to an active
 // object gets Awake and OnEnable at once, also outside a frame (objects the host creates). A frame
 // runs: level loads, Start for new scripts, FixedUpdate steps, Update, Invokes and coroutines,
-// LateUpdate, then the end of the frame (WaitForEndOfFrame, then the pending Destroys). An exception
-// in one callback is logged and the frame goes on.
+// LateUpdate, then the end of the frame (WaitForEndOfFrame, then the pending Destroys, then Input
+// moves on to the next frame). An exception in one callback is logged and the frame goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -99,6 +99,7 @@ namespace UnityEngine
 			SendToStarted("LateUpdate");
 			RunCoroutines(true);
 			RunDestroys();
+			Input.NextFrame();
 			sObjects.RemoveAll(go => go.mDestroyed);
 			sBehaviours.RemoveAll(mb => mb.mDestroyed);
 			sCoroutines.RemoveAll(c => c.mDone);
@@ -153,6 +154,12 @@ namespace UnityEngine
 
 		internal static void ComponentAdded(Component component)
 		{
+			// A box collider added to an object takes the size of its mesh or sprite.
+			BoxCollider box = component as BoxCollider;
+			if (box != null)
+			{
+				box.FitToRenderer();
+			}
 			MonoBehaviour mb = component as MonoBehaviour;
 			if (mb != null && component.mGameObject.IsLive)
 			{
