@@ -280,5 +280,24 @@ namespace UnityEngine
 		{
 			return FindWithTag(tag);
 		}
+
+		// An object with the primitive's mesh, the default material and a collider: a box for the
+		// cube, the mesh itself for the quad.
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			Mesh mesh = Mesh.Primitive(type);
+			go.AddComponent<MeshFilter>().sharedMesh = mesh;
+			go.AddComponent<MeshRenderer>().sharedMaterial = Material.DefaultMaterial();
+			if (type == PrimitiveType.Cube)
+			{
+				go.AddComponent<BoxCollider>();
+			}
+			else
+			{
+				go.AddComponent<MeshCollider>().sharedMesh = mesh;
+			}
+			return go;
+		}
 	}
 }

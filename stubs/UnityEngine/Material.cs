@@ -51,6 +51,8 @@ namespace UnityEngine
 		public Shader shader;
 		public int renderQueue = 2000;
 
+		private static Material mDefault = null;
+
 		// The renderer whose own copy this material is (see Renderer.material).
 		internal Renderer mInstanceOwner;
 
@@ -78,6 +80,19 @@ namespace UnityEngine
 			mFloats = new Dictionary<string, float>(source.mFloats);
 			mTextures = new Dictionary<string, Texture>(source.mTextures);
 			mMatrices = new Dictionary<string, Matrix4x4>(source.mMatrices);
+		}
+
+		/// <summary>
+		/// The engine's default material, which the primitives are made with; one for all.
+		/// </summary>
+		internal static Material DefaultMaterial()
+		{
+			if (mDefault == null)
+			{
+				mDefault = new Material(Shader.Find("Standard"));
+				mDefault.name = "Default-Material";
+			}
+			return mDefault;
 		}
 
 		/// <summary>

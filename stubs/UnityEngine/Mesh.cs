@@ -12,6 +12,12 @@ namespace UnityEngine
 		public Matrix4x4 transform { get; set; }
 	}
 
+	public enum PrimitiveType
+	{
+		Cube = 3,
+		Quad = 5
+	}
+
 	public class Mesh : Object
 	{
 		private Vector3[] mVertices = new Vector3[0];
@@ -224,6 +230,53 @@ namespace UnityEngine
 			mNormals = normals;
 			mColors = colors;
 			RecalculateBounds();
+		}
+
+		/// <summary>
+		/// The engine's primitive meshes, one unit across around the origin: the quad in the x-y
+		/// plane facing -z, the cube with four corners of its own on each face.
+		/// </summary>
+		internal static Mesh Primitive(PrimitiveType type)
+		{
+			Mesh mesh = new Mesh();
+			mesh.name = type.ToString();
+			if (type == PrimitiveType.Quad)
+			{
+				mesh.mVertices = new Vector3[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) };
+				mesh.mUv = new Vector2[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
+				mesh.mTriangles = new int[] { 0, 3, 1, 3, 0, 2 };
+			}
+			else
+			{
+				Vector3[] faceNormals = { Vector3.forward, Vector3.back, Vector3.up, Vector3.down, Vector3.right, Vector3.left };
+				mesh.mVertices = new Vector3[24];
+				mesh.mUv = new Vector2[24];
+				mesh.mTriangles = new int[36];
+				for (int face = 0; face < 6; face++)
+				{
+					Vector3 normal = faceNormals[face];
+					Vector3 u = (face < 4) ? Vector3.right : Vector3.up;
+					// v is chosen so that u x v is the normal: the triangles below then face out.
+					Vector3 v = Vector3.Cross(normal, u);
+					int first = face * 4;
+					mesh.mVertices[first] = (normal - u - v) * 0.5f;
+					mesh.mVertices[first + 1] = (normal + u - v) * 0.5f;
+					mesh.mVertices[first + 2] = (normal + u + v) * 0.5f;
+					mesh.mVertices[first + 3] = (normal - u + v) * 0.5f;
+					mesh.mUv[first] = new Vector2(0f, 0f);
+					mesh.mUv[first + 1] = new Vector2(1f, 0f);
+					mesh.mUv[first + 2] = new Vector2(1f, 1f);
+					mesh.mUv[first + 3] = new Vector2(0f, 1f);
+					int[] corners = { 0, 1, 2, 0, 2, 3 };
+					for (int i = 0; i < 6; i++)
+					{
+						mesh.mTriangles[face * 6 + i] = first + corners[i];
+					}
+				}
+			}
+			mesh.RecalculateNormals();
+			mesh.RecalculateBounds();
+			return mesh;
 		}
 
 		/// <summary>

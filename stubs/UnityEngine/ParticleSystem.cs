@@ -128,7 +128,7 @@ namespace UnityEngine
 		public void Emit(int count)
 		{
 			Advance();
-			AddParticles(count);
+			AddParticles(count, 0f);
 			mPlaying = mPlaying || mParticles.Count > 0;
 		}
 
@@ -209,7 +209,11 @@ namespace UnityEngine
 				mEmissionLeft += emissionRate * emitTime;
 				int count = (int)mEmissionLeft;
 				mEmissionLeft -= count;
-				AddParticles(count);
+				// Spread over the emitting part of the step, each aged by the time since it left.
+				for (int i = 0; i < count; i++)
+				{
+					AddParticles(1, deltaTime - emitTime * (i + 1) / count);
+				}
 				if (!loop && mPlayTime >= duration)
 				{
 					mEmitting = false;
@@ -221,20 +225,26 @@ namespace UnityEngine
 			}
 		}
 
-		private void AddParticles(int count)
+		// New particles, age seconds old (none if that is past their lifetime).
+		private void AddParticles(int count, float age)
 		{
+			if (age >= startLifetime)
+			{
+				return;
+			}
 			bool world = simulationSpace == ParticleSystemSimulationSpace.World;
 			Vector3 position = world ? transform.position : Vector3.zero;
 			Vector3 velocity = (world ? transform.rotation * Vector3.forward : Vector3.forward) * startSpeed;
+			Vector3 gravity = Physics.gravity * gravityModifier;
 			for (int i = 0; i < count && mParticles.Count < maxParticles; i++)
 			{
 				Particle particle = new Particle();
-				particle.position = position;
-				particle.velocity = velocity;
+				particle.position = position + velocity * age + gravity * (0.5f * age * age);
+				particle.velocity = velocity + gravity * age;
 				particle.color = startColor;
 				particle.size = startSize;
 				particle.startLifetime = startLifetime;
-				particle.remainingLifetime = startLifetime;
+				particle.remainingLifetime = startLifetime - age;
 				mParticles.Add(particle);
 			}
 		}
