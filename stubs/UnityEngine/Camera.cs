@@ -24,8 +24,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		private Rect mRect = new Rect(0f, 0f, 1f, 1f);
-		private float mAspect = 0f;
-		private bool mAspectSet = false;
 
 		public bool orthographic = false;
 		public float orthographicSize = 5f;
@@ -96,29 +94,15 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Width over height of the viewport, unless set.
+		/// Width over height of the viewport.
 		/// </summary>
 		public float aspect
 		{
 			get
 			{
-				if (mAspectSet)
-				{
-					return mAspect;
-				}
 				Rect pixels = pixelRect;
 				return (pixels.height > 0f) ? pixels.width / pixels.height : 1f;
 			}
-			set
-			{
-				mAspect = value;
-				mAspectSet = true;
-			}
-		}
-
-		public void ResetAspect()
-		{
-			mAspectSet = false;
 		}
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		private Material[] mMaterials = new Material[0];
+		private Material mMaterial = null;
 
 		public bool enabled = true;
 		public string sortingLayerName = "Default";
@@ -60,69 +60,28 @@ namespace UnityEngine
 
 		public Material sharedMaterial
 		{
-			get { return (mMaterials.Length > 0) ? mMaterials[0] : null; }
-			set
-			{
-				if (mMaterials.Length == 0)
-				{
-					mMaterials = new Material[1];
-				}
-				mMaterials[0] = value;
-			}
-		}
-
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])mMaterials.Clone(); }
-			set { mMaterials = (value == null) ? new Material[0] : (Material[])value.Clone(); }
+			get { return mMaterial; }
+			set { mMaterial = value; }
 		}
 
 		/// <summary>
-		/// This renderer's own material: on the first read a shared material is copied, so changing
-		/// it changes no other object, as in the engine.
+		/// This renderer's own material: a material not yet copied for it (also one just set) is
+		/// copied on the first read, so changing it changes no other object, as in the engine.
 		/// </summary>
 		public Material material
 		{
 			get
 			{
-				if (mMaterials.Length == 0)
+				if (mMaterial != null && (object)mMaterial.mInstanceOwner != this)
 				{
-					return null;
+					Material instance = new Material(mMaterial);
+					instance.name = mMaterial.name + " (Instance)";
+					instance.mInstanceOwner = this;
+					mMaterial = instance;
 				}
-				mMaterials[0] = Instance(mMaterials[0]);
-				return mMaterials[0];
+				return mMaterial;
 			}
-			set
-			{
-				sharedMaterial = value;
-				if (value != null)
-				{
-					value.mInstanceOwner = this;
-				}
-			}
-		}
-
-		public Material[] materials
-		{
-			get
-			{
-				for (int i = 0; i < mMaterials.Length; i++)
-				{
-					mMaterials[i] = Instance(mMaterials[i]);
-				}
-				return (Material[])mMaterials.Clone();
-			}
-			set
-			{
-				sharedMaterials = value;
-				for (int i = 0; i < mMaterials.Length; i++)
-				{
-					if (mMaterials[i] != null)
-					{
-						mMaterials[i].mInstanceOwner = this;
-					}
-				}
-			}
+			set { mMaterial = value; }
 		}
 
 		/// <summary>
@@ -132,18 +91,6 @@ namespace UnityEngine
 		{
 			local = new Bounds(Vector3.zero, Vector3.zero);
 			return false;
-		}
-
-		private Material Instance(Material shared)
-		{
-			if (shared == null || (object)shared.mInstanceOwner == this)
-			{
-				return shared;
-			}
-			Material instance = new Material(shared);
-			instance.name = shared.name + " (Instance)";
-			instance.mInstanceOwner = this;
-			return instance;
 		}
 	}
 
