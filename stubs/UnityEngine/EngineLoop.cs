@@ -370,7 +370,7 @@ namespace UnityEngine
 
 		// Calls the message if the script has it; a message returning IEnumerator (IEnumerator Start)
 		// runs as a coroutine. An exception is logged.
-		static void Send(MonoBehaviour mb, string message, params object[] arguments)
+		internal static void Send(MonoBehaviour mb, string message, params object[] arguments)
 		{
 			MethodInfo method = FindMethod(mb.GetType(), message, arguments.Length);
 			if (method == null)

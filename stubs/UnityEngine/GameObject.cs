@@ -5,6 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public enum PrimitiveType
+	{
+		Cube = 3,
+		Quad = 5
+	}
+
 	public sealed class GameObject : Object
 	{
 		internal bool mActiveSelf = true;
@@ -279,6 +285,46 @@ namespace UnityEngine
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			return FindWithTag(tag);
+		}
+
+		// A unit cube or quad (facing -z) around the origin, with a MeshFilter, a MeshRenderer with
+		// the default material, and a BoxCollider (cube) or MeshCollider (quad), as the engine makes
+		// them.
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			Mesh mesh = new Mesh();
+			mesh.name = type.ToString();
+			List<Vector3> vertices = new List<Vector3>();
+			List<Vector2> uv = new List<Vector2>();
+			List<int> triangles = new List<int>();
+			Vector3[] normals = type == PrimitiveType.Quad ? new Vector3[] { Vector3.back } : new Vector3[] { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back };
+			foreach (Vector3 normal in normals)
+			{
+				// Two triangles wound clockwise seen from the side the normal points to.
+				Vector3 u = normal.y != 0f ? Vector3.right : Vector3.Cross(Vector3.up, normal);
+				Vector3 v = Vector3.Cross(normal, u);
+				Vector3 center = type == PrimitiveType.Quad ? Vector3.zero : normal * 0.5f;
+				int first = vertices.Count;
+				vertices.AddRange(new Vector3[] { center - (u + v) * 0.5f, center + (u - v) * 0.5f, center + (v - u) * 0.5f, center + (u + v) * 0.5f });
+				uv.AddRange(new Vector2[] { Vector2.zero, new Vector2(1f, 0f), new Vector2(0f, 1f), Vector2.one });
+				triangles.AddRange(new int[] { first, first + 1, first + 3, first, first + 3, first + 2 });
+			}
+			mesh.vertices = vertices.ToArray();
+			mesh.uv = uv.ToArray();
+			mesh.triangles = triangles.ToArray();
+			mesh.RecalculateNormals();
+			go.AddComponent<MeshFilter>().sharedMesh = mesh;
+			go.AddComponent<MeshRenderer>().sharedMaterial = Material.Placeholder("Default-Material");
+			if (type == PrimitiveType.Quad)
+			{
+				go.AddComponent<MeshCollider>().sharedMesh = mesh;
+			}
+			else
+			{
+				go.AddComponent<BoxCollider>();
+			}
+			return go;
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			return this == other as Object;
+			return (other == null || other is Object) && this == other as Object;
 		}
 
 		public override int GetHashCode()
