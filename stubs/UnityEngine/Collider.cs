@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's colliders (Collider, BoxCollider, SphereCollider, CapsuleCollider,
 // MeshCollider), Rigidbody, RigidbodyConstraints and Collision. A collider is a shape placed by its
-// transform, which the physics queries test as the engine does; a rigidbody keeps its settings, as
-// nothing is simulated.
+// transform, which the physics queries and the trigger and collision messages (PhysicsMessages) test
+// as the engine does; a rigidbody keeps its settings, as nothing is simulated.
 using System;
 
 namespace UnityEngine
@@ -218,7 +218,7 @@ namespace UnityEngine
 			return Shape().ClosestPoint(position);
 		}
 
-		private Box Shape()
+		internal Box Shape()
 		{
 			return new Box(transform, center, size);
 		}
@@ -262,7 +262,7 @@ namespace UnityEngine
 		}
 
 		// The radius grows with the largest scale of the transform.
-		private float WorldRadius()
+		internal float WorldRadius()
 		{
 			Vector3 scale = transform.lossyScale;
 			return radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
@@ -357,7 +357,7 @@ namespace UnityEngine
 
 		// The world-space line between the centres of the end caps; returns the world radius, which
 		// grows with the larger scale across the axis, as the length grows with the scale along it.
-		private float Segment(out Vector3 start, out Vector3 end)
+		internal float Segment(out Vector3 start, out Vector3 end)
 		{
 			Vector3 scale = transform.lossyScale;
 			Vector3 absScale = new Vector3(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z));
@@ -487,7 +487,7 @@ namespace UnityEngine
 			return Shape().ClosestPoint(position);
 		}
 
-		private Box Shape()
+		internal Box Shape()
 		{
 			return new Box(transform, sharedMesh.bounds.center, sharedMesh.bounds.size);
 		}
@@ -551,11 +551,16 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// What a collision message tells; no such message is sent, as nothing is simulated.
+	/// What a collision message tells: the other collider of the pair.
 	/// </summary>
 	public class Collision
 	{
 		private Collider mCollider;
+
+		internal Collision(Collider collider)
+		{
+			mCollider = collider;
+		}
 
 		public Collider collider
 		{

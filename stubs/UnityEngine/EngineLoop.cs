@@ -8,9 +8,10 @@
 //   EngineLoop.hasQuit                    true once the game has quit (Application.Quit or the host)
 // Messages are methods found by name (public or not) on the scripts. A script added to an active
 // object gets Awake and OnEnable at once, also outside a frame (objects the host creates). A frame
-// runs: level loads, Start for new scripts, FixedUpdate steps, Update, Invokes and coroutines,
-// LateUpdate, then the end of the frame (WaitForEndOfFrame, then the pending Destroys, then Input
-// moves on to the next frame). An exception in one callback is logged and the frame goes on.
+// runs: level loads, Start for new scripts, FixedUpdate steps (each followed by the trigger and
+// collision messages, see PhysicsMessages), Update, Invokes and coroutines, LateUpdate, then the end
+// of the frame (WaitForEndOfFrame, then the pending Destroys, then Input moves on to the next frame).
+// An exception in one callback is logged and the frame goes on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,6 +92,7 @@ namespace UnityEngine
 			{
 				Time.sInFixedStep = true;
 				SendToStarted("FixedUpdate");
+				PhysicsMessages.Step();
 				Time.sInFixedStep = false;
 			}
 			SendToStarted("Update");

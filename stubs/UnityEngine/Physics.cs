@@ -2,7 +2,8 @@
 // OverlapSphere, CheckSphere, gravity), RaycastHit and LayerMask. The queries test the shapes of the
 // enabled colliders of the active objects in the scene, as the engine does: a ray finds the nearest
 // hit first and does not find a collider it starts inside; triggers are found too. The physics
-// engine itself is not rebuilt: nothing moves by it and no collision or trigger messages are sent.
+// engine itself is not rebuilt: nothing moves by it (the trigger and collision messages are in
+// PhysicsMessages).
 using System.Collections.Generic;
 
 namespace UnityEngine
