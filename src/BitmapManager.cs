@@ -157,7 +157,7 @@ public static class BitmapManager
 		{
 			var information = informations[i];
 			var size = information.Size;
-			if (size == DistanceMapSize.Small)
+			if (size == DistanceMapSize.T_SMALL)
 			{
 				information.Material.mainTexture = smallDistanceMap;
 			}

@@ -1,12 +1,6 @@
 using UnityEngine;
 using System;
 
-public enum DistanceMapSize
-{
-	Small,
-	Big
-}
-
 /// <summary>
 /// Links a material to a distance map size. Sorting is by material name.
 /// </summary>
