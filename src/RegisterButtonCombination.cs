@@ -2,10 +2,10 @@ using System;
 using System.Reflection;
 
 /// <summary>
-/// Attribute that ties a button combination to a method; AllowMultiple lets one method carry
-/// several combinations.
+/// Attribute that ties a button combination to an input handler or module class; AllowMultiple
+/// lets one class carry several combinations.
 /// </summary>
-[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public class RegisterButtonCombination : Attribute
 {
     public int[] ButtonCombis;
