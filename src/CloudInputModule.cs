@@ -2,7 +2,7 @@ using UnityEngine;
 using Cloud;
 using DarkTonic.MasterAudio;
 
-[RegisterButtonCombination("T_GAMEPAD_HINT_CLOUD_LIGHTNING", "IsThunderCloud", (int)GamePadButton.kButtonLeftShoulderLower)]
+[RegisterButtonCombination("T_GAMEPAD_HINT_CLOUD_LIGHTNING", "IsThunderCloud", (int)GamePadButton.kButtonA)]
 [RegisterButtonCombination("T_GAMEPAD_HINT_CLOUD_SPLIT", (int)GamePadButton.kButtonLeftShoulderUpper)]
 public class CloudInputModule : FlyingObjectModule
 {
