@@ -810,7 +810,7 @@ public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IP
 
 		// Only a white male in the pirate or wild west environment wearing that theme's hat gains
 		// progress.
-		if (mFlockSheep.gender == FlockSheep.Gender.kMale)
+		if (mFlockSheep.gender == FlockSheep.SheepGender.Male)
 		{
 			Environments currentEnv = GlobalGameObjects.EnvironmentsManager.CurrentEnvironment;
 			if (currentEnv == Environments.kPirate && mCurrentHat == HatSpriteProvider.Hat.kHatPirate && mWoolColor == SheepColor.kWhite)

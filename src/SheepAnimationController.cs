@@ -67,7 +67,7 @@ public class SheepAnimationController : BaseAnimationController, IResetable
 			if (mMaleEyes == null) mMaleEyes = GetComponentInChildren<SheepPartEyesMale>().gameObject;
 			if (mFemaleEyes == null) mFemaleEyes = GetComponentInChildren<SheepPartEyesFemale>().gameObject;
 
-			if (mFlockSheep.gender == FlockSheep.SheepGender.kMale)
+			if (mFlockSheep.gender == FlockSheep.SheepGender.Male)
 			{
 				mMaleEyes.SetActive(true);
 				mFemaleEyes.SetActive(false);

@@ -79,7 +79,7 @@ public class SheepNameDisplay : MonoBehaviour, IPoolable {
 
 		SetDisplayPosition();
 
-		Material mat = mFlockSheep.gender == FlockSheep.Gender.Male ? male : female;
+		Material mat = mFlockSheep.gender == FlockSheep.SheepGender.Male ? male : female;
 
 		nameTextBox = Helper.CreateText( nameGameObject, mat, galrerel.Language.Get(Name) );
 		nameGameObject.transform.localScale = Vector3.one * .33f;
@@ -105,7 +105,7 @@ public class SheepNameDisplay : MonoBehaviour, IPoolable {
 	private void OnGenderChanged()
 	{
 		if (nameTextBox != null) {
-			if (mFlockSheep.gender == FlockSheep.Gender.Male) {
+			if (mFlockSheep.gender == FlockSheep.SheepGender.Male) {
 				nameGameObject.GetComponent<Renderer> ().material = male;
 			} else {
 				nameGameObject.GetComponent<Renderer> ().material = female;

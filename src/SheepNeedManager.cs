@@ -144,7 +144,7 @@ public class SheepNeedManager : MonoBehaviour
 		}
 		else
 		{
-			if (flockSheep.gender == FlockSheep.Gender.kMale)
+			if (flockSheep.gender == FlockSheep.SheepGender.Male)
 			{
 				solutions = loveSolutionsForMale;
 			}

@@ -45,7 +45,7 @@ public class SheepTrampolineAnimationController : SheepAnimationController
 			if (mFemaleEyes == null)
 				mFemaleEyes = GetComponentInChildren<SheepPartEyesFemale>().gameObject;
 			
-			if (gender == FlockSheep.SheepGender.kMale)
+			if (gender == FlockSheep.SheepGender.Male)
 			{
 				mMaleEyes.SetActive(true);
 				mFemaleEyes.SetActive(false);
