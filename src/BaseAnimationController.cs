@@ -765,7 +765,7 @@ public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IP
 		{
 			highlightMask = isBaby ? HighlightProperties.HIGHLIGHT_SHEEP_BABY : HighlightProperties.HIGHLIGHT_SHEEP_ADULT;
 			
-			if (!isBaby && mFlockSheep.GetWoolSize() != FlockSheep.WoolSize.kNaked)
+			if (!isBaby && mFlockSheep.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone)
 			{
 				highlightMask |= HighlightProperties.HIGHLIGHT_SHEEP_WITH_HAIR;
 			}

@@ -431,7 +431,7 @@ public class ScreenshotManager : MonoBehaviour, ISavegameSerializeable {
                     // Pose challenges need the sheep more than half visible.
                     if (percentVisible > 0.5f)
                     {
-                        if (!flockSheep.IsBaby() && flockSheep.GetWoolSize() == WoolSize.kNoWool)
+                        if (!flockSheep.IsBaby() && flockSheep.GetWoolSize() == WoolSizeController.WoolSize.kSizeNone)
                             ++countSpecificPoseNaked;
 
                         if (flockSheep.GetComponent<StateRoll>() != null)

@@ -47,14 +47,14 @@ public class SheepThunderTarget : ThunderTarget
 				WoolSizeController wool = GetComponent<WoolSizeController>();
 				// A sheep that already has no wool skips the shearing and the wool drop but is
 				// still flashed and damaged below.
-				if ( wool != null && wool.GetWoolSize() > WoolSizeController.WoolSize.kNoWool )
+				if ( wool != null && wool.GetWoolSize() > WoolSizeController.WoolSize.kSizeNone )
 				{
 					TutorialSystem.GetInstance().FinishTutorial<TutorialWool>(0, false, transform.position + Checkmark.OFFSET_SHEEP);
 					wool.DecreaseWoolsize(false);
 					
 					// Checked after the decrease, so the shear challenge counts only the strike
 					// that takes the last wool off.
-					if (wool.GetWoolSize() == WoolSizeController.WoolSize.kNoWool)
+					if (wool.GetWoolSize() == WoolSizeController.WoolSize.kSizeNone)
 					{
 						GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeShearAllSheep>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
 					}

@@ -94,13 +94,13 @@ using System.Collections.Generic;
 				SheepPartBody sheepPartBody = this.mRollSheep.GetComponentInChildren<SheepPartBody>();
 				SpriteRenderer renderer = sheepPartBody.GetComponent<SpriteRenderer>() as SpriteRenderer;
 				renderer.sprite = woolSpriteProvider.GetRollSpriteForWoolSize(currentWoolSize);
-				if (currentWoolSize == WoolSizeController.WoolSize.kNaked) {
+				if (currentWoolSize == WoolSizeController.WoolSize.kSizeNone) {
 					sheepPartBody.GetComponent<SheepSprite>().spriteType = SheepSprite.SheepSpriteType.kDefault;
 				} else {
 					sheepPartBody.GetComponent<SheepSprite>().spriteType = SheepSprite.SheepSpriteType.kWool;
 				}
 				
-				if (currentWoolSize != WoolSizeController.WoolSize.kNaked) {
+				if (currentWoolSize != WoolSizeController.WoolSize.kSizeNone) {
 					animator.Play("man_roll_wooled");
 					renderer.transform.Translate(0f, 0f, -0.0001f);
 				} else {

@@ -88,7 +88,7 @@ public class StateShearWool : ISheepState
 		{
 			mTimer += Time.deltaTime;
 			
-			if (mTimer >= mNextStep && mWoolSizeController.GetWoolSize() > WoolSizeController.WoolSize.kNoWool)
+			if (mTimer >= mNextStep && mWoolSizeController.GetWoolSize() > WoolSizeController.WoolSize.kSizeNone)
 			{
 				ShearWool(false);
 			}

@@ -66,7 +66,7 @@ public class StateSleeping : ISheepState
 		mWoolSpriteProvider = GlobalGameObjects.WoolSpriteProvider;
 		mCurrentWoolSize = mWoolSizeController.GetWoolSize();
 		
-		if (mWoolSizeController.GetWoolSize() == WoolSizeController.WoolSize.kNoWool)
+		if (mWoolSizeController.GetWoolSize() == WoolSizeController.WoolSize.kSizeNone)
 		{
 			mSheepAnimationController.PlayAnimation(Animations.FullGotoSleepNaked);
 			mDuration = mSheepAnimationController.GetAnimationDuration(Animations.FullGotoSleepNaked);
@@ -176,11 +176,11 @@ public class StateSleeping : ISheepState
 			// About a third of loops use the idle variant, the rest the default one.
 			if(rnd < 0.33f)
 			{
-				anim = mCurrentWoolSize == WoolSizeController.WoolSize.kNoWool ? Animations.FullSleepingNakedIdle : Animations.FullSleepingWoolIdle;
+				anim = mCurrentWoolSize == WoolSizeController.WoolSize.kSizeNone ? Animations.FullSleepingNakedIdle : Animations.FullSleepingWoolIdle;
 			}
 			else
 			{
-				anim = mCurrentWoolSize == WoolSizeController.WoolSize.kNoWool ? Animations.FullSleepingNakedDefault : Animations.FullSleepingWoolDefault;
+				anim = mCurrentWoolSize == WoolSizeController.WoolSize.kSizeNone ? Animations.FullSleepingNakedDefault : Animations.FullSleepingWoolDefault;
 			}
 			mSheepAnimationController.PlayAnimation(anim);
 			
@@ -222,7 +222,7 @@ public class StateSleeping : ISheepState
 		if (HasEnded())
 			return;
 		
-		if (!mSheepAnimationController.isBaby && mCurrentWoolSize != WoolSizeController.WoolSize.kNoWool)
+		if (!mSheepAnimationController.isBaby && mCurrentWoolSize != WoolSizeController.WoolSize.kSizeNone)
 		{
 			// The sleeping wool sprite swaps in once the go-to-sleep clip has run past about 12%
 			// of its length; after that the overlays stay hidden every frame.

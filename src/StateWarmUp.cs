@@ -54,7 +54,7 @@ public class StateWarmUp : ISheepState
 		mCurrentWoolSize = mWoolSizeController.GetWoolSize();
 
 		AnimationData gotoWarmAnimation = null;
-		if (mWoolSizeController.GetWoolSize() == WoolSizeController.WoolSize.kWoolSizeNone)
+		if (mWoolSizeController.GetWoolSize() == WoolSizeController.WoolSize.kSizeNone)
 		{
 			gotoWarmAnimation = Animations.FullGotoWarmNaked;
 		}
@@ -149,11 +149,11 @@ public class StateWarmUp : ISheepState
             // There is a 75% chance of the idle clip and 25% of the default clip.
             if (value < 0.75f) 
             {
-                anim = (mCurrentWoolSize == WoolSizeController.WoolSize.kWoolSizeNone) ? Animations.FullWarmNakedIdle : Animations.FullWarmWoolIdle;
+                anim = (mCurrentWoolSize == WoolSizeController.WoolSize.kSizeNone) ? Animations.FullWarmNakedIdle : Animations.FullWarmWoolIdle;
             }
             else 
             {
-                anim = (mCurrentWoolSize == WoolSizeController.WoolSize.kWoolSizeNone) ? Animations.FullWarmNakedDefault : Animations.FullWarmWoolDefault;
+                anim = (mCurrentWoolSize == WoolSizeController.WoolSize.kSizeNone) ? Animations.FullWarmNakedDefault : Animations.FullWarmWoolDefault;
             }
             
             mSheepAnimationController.PlayAnimation(anim);
@@ -192,7 +192,7 @@ public class StateWarmUp : ISheepState
 			return;
 		}
 
-		if (!mSheepAnimationController.isBaby && mCurrentWoolSize != WoolSizeController.WoolSize.kWoolSizeNone) 
+		if (!mSheepAnimationController.isBaby && mCurrentWoolSize != WoolSizeController.WoolSize.kSizeNone) 
 		{
 			// Parts are hidden once the lie-down clip is past about 12% of its length, and stay
 			// hidden after that.
