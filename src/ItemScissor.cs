@@ -18,7 +18,7 @@ public class ItemScissor : ShopItemSheep
 		{
 			WoolSizeController component2 = target.GetComponent<WoolSizeController>();
 			// Sheep without wool are rejected before paying, so shearing bare sheep costs nothing.
-			if (component2.GetWoolSize() != WoolSizeController.Size.kNone)
+			if (component2.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone)
 			{
 				if (isForFree)
 				{

@@ -143,7 +143,7 @@ public class TutorialHint : Tutorial
 					var sheeps = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kSheepAdult);
 					for (int i = 0; i < sheeps.Count; i++) {
 						var controller = sheeps[i].GetComponent<WoolSizeController>();
-						if (controller != null && controller.GetWoolSize() != WoolSizeController.WoolLayers.kNone) {
+						if (controller != null && controller.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone) {
 							hintText = "T_CHALLENGE_DESC_COLLECT_WOOL";
 							hintTextChosen = true;
 							break;
