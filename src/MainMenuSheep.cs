@@ -43,7 +43,7 @@ public class MainMenuSheep : MonoBehaviour, IMenuBackgroundObject
 			   sheepWoolParts[i].woolPart == WoolSizeController.WoolPart.kPartWool3)
 				sheepWoolParts[i].spriteRenderer.enabled = (woolSize == WoolSizeController.WoolSize.kSizeMaximum);
 			
-			if(sheepWoolParts[i].woolPart == WoolSizeController.WoolPart.kPartWoolNone ||
+			if(sheepWoolParts[i].woolPart == WoolSizeController.WoolPart.kPartNeck ||
 			   sheepWoolParts[i].woolPart == WoolSizeController.WoolPart.kPartShoulder ||
 			   sheepWoolParts[i].woolPart == WoolSizeController.WoolPart.kPartBody)
 				sheepWoolParts[i].spriteRenderer.enabled = (woolSize == WoolSizeController.WoolSize.kSizeNone);
