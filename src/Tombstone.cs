@@ -380,7 +380,7 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 		resurrectionBeam.GetComponent<ResurrectionBeam>().sheep = sheep;
 		yield return new WaitForSeconds(0.5f);
 		GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeNewSheep>(1, true);
-		if (_sheepColor == SheepColor.Black)
+		if (_sheepColor == SheepColor.kBlack)
 		{
 			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeBlackSheep>(1, true);
 		}
