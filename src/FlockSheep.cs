@@ -256,9 +256,9 @@ public class FlockSheep : MonoBehaviour, IResetable, IPoolable
     
     private bool IsSheepTroubled()
     {
-        // Troubled means any critical value in a state other than Good or Normal; such a sheep
+        // Troubled means any critical value in a state other than Satisfied or Normal; such a sheep
         // gains no mood from rolling or falling.
-        return mSheepValues.Any((x) => (x is CriticalSheepValue && ((CriticalSheepValue)x).state != CriticalSheepValue.State.Good && ((CriticalSheepValue)x).state != CriticalSheepValue.State.Normal));
+        return mSheepValues.Any((x) => (x is CriticalSheepValue && ((CriticalSheepValue)x).state != CriticalSheepValue.State.Satisfied && ((CriticalSheepValue)x).state != CriticalSheepValue.State.Normal));
     }
 
 	private void OnSheepRolling()
