@@ -72,7 +72,7 @@ public class Die : MonoBehaviour, IPoolable {
 		}
 
 		SaveGameObjectPool pool = GetComponent<SaveGameObjectPool>();
-		if (pool != null && pool.type != ObjectPool.PoolType.None) {
+		if (pool != null && pool.type != ObjectPool.ObjectType.kNone) {
 			// Pooled objects get their original scale back so they appear at full size when
 			// reused.
 			transform.localScale = mStartScale;

@@ -26,7 +26,7 @@ public class ParticleSystemHandler : MonoBehaviour
 		// is destroyed otherwise.
 		if (destroyOnFinish && GetComponent<ParticleSystem>().isStopped)
 		{
-			if (type != ObjectPool.ObjectType.kUnknown)
+			if (type != ObjectPool.ObjectType.kNone)
 			{
 				ObjectPool.GetInstance().PoolObject(gameObject, type);
 			}

@@ -124,7 +124,7 @@ public class TossableItem : DragAndTossable, IHighlightRequester, IResetable {
 
             SaveGameObjectPool saveType = GetComponent<SaveGameObjectPool>();
             // Objects with a save pool type go back to the pool instead of being destroyed.
-            if (saveType!=null && saveType.type != AbstractWorld.ObjectType.kNone) {
+            if (saveType!=null && saveType.type != ObjectPool.ObjectType.kNone) {
                 ObjectPool.GetInstance().PoolObject(gameObject, saveType.type, saveType.variation, true);
             } else {
                 Destroy(gameObject);
