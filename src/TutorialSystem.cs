@@ -375,7 +375,7 @@ public class TutorialSystem : MonoBehaviour, ISavegameSerializeable
 				{
 					tutorial.hintTimer = 0;
 					bool startHint = true;
-					if (tutorial.hintType != Tutorial.HintType.none)
+					if (tutorial.hintType != Tutorial.HintType.kHintNone)
 					{
 						Tutorial hintTutorial = null;
 						mAvailableTutorials.TryGetValue(typeof(TutorialHint), out hintTutorial);
