@@ -17,9 +17,9 @@ public class StateWaitForEndOfAnimation : ISheepState
 		
 	public override bool CanBeAborted (AbortType abortType)
 	{
-        // Non-abortable applies only to aborts by item, or by shop item when a source item is set.
+        // Non-abortable applies only to aborts by another state, or by shop item when a source item is set.
         // Every other abort is always allowed.
-        if (abortType == AbortType.kAbortByItem || (abortType == AbortType.kAbortByShopItem && sourceItem != ItemEnum.PlaceHolder))
+        if (abortType == AbortType.kAbortByState || (abortType == AbortType.kAbortByShopItem && sourceItem != ItemEnum.PlaceHolder))
         {
             if (!abortableByOtherState)
             {

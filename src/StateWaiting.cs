@@ -12,7 +12,7 @@ public class StateWaiting : ISheepState
 	
 	public override bool CanBeAborted (AbortType abortType)
 	{
-        if (abortType == AbortType.kAbortByItem)
+        if (abortType == AbortType.kAbortByState)
         {
             return false;
         }
