@@ -58,7 +58,10 @@ public abstract class ISheepState : MonoBehaviour
         kAbortForced,
 
         /** This type is selected when the user uses an item from the shop */
-        kAbortByShopItem
+        kAbortByShopItem,
+
+        /** No abort; no state can be ended with this type */
+        kAbortNone
     }
 
     /**
