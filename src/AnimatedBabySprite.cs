@@ -4,7 +4,7 @@ using UnityEngine;
 public class AnimatedBabySprite : AnimatedSprite
 {
 	/// <summary>
-	/// Side orientation fills the default renderers and front orientation fills the camera
+	/// Down orientation fills the default renderers and front orientation fills the camera
 	/// renderers.
 	/// </summary>
 	public HatSpriteAnimationData.HatOrientation orientation;

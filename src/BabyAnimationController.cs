@@ -42,7 +42,7 @@ public class BabyAnimationController : BaseAnimationController, IResetable
 		{
 			if(hat.type == AnimatedBabySprite.HatType.kHelmet)
 			{
-				if(hat.orientation == HatSpriteAnimationData.HatOrientation.kSide)
+				if(hat.orientation == HatSpriteAnimationData.HatOrientation.kDown)
 				{
 					if(hat.layout == AnimatedBabySprite.HatLayout.kFront)
 						helmetDefaultFront = hat.GetComponent< SpriteRenderer >();
@@ -59,7 +59,7 @@ public class BabyAnimationController : BaseAnimationController, IResetable
 			}
 			else if(hat.type == AnimatedBabySprite.HatType.kHat)
 			{
-				if(hat.orientation == HatSpriteAnimationData.HatOrientation.kSide)
+				if(hat.orientation == HatSpriteAnimationData.HatOrientation.kDown)
 				{
 					if(hat.layout == AnimatedBabySprite.HatLayout.kFront)
 						hatDefaultFront = hat.GetComponent< SpriteRenderer >();
