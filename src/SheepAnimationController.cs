@@ -148,7 +148,7 @@ public class SheepAnimationController : BaseAnimationController, IResetable
 			{
 				switch (sprite.usage)
 				{
-					case AnimatedSprite.HatUsage.kStandard:
+					case AnimatedSprite.HatUsage.kDefault:
 						switch (sprite.layout)
 						{
 							case AnimatedSprite.HatLayout.kBack: hatBack.Init(sprite.gameObject, sharedMaterial); break;
