@@ -41,7 +41,7 @@ public class ItemSetHat : ShopItemSheep
 	{
 		BaseAnimationController component = target.GetComponent<BaseAnimationController>();
 		// Taking a hat off never counts towards hat challenges or achievements.
-		if (hat != HatSpriteProvider.Hat.kNone)
+		if (hat != HatSpriteProvider.Hat.kHatNone)
 		{
 			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeHatRandom>(1, true, ItemEnum.PlaceHolder, component.transform.position + Checkmark.OFFSET_SHEEP);
 			GlobalGameObjects.AchievementManager.AddProgress("grp.com.hg.cloudsandsheep2.baadhatter", 1);
