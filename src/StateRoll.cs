@@ -250,7 +250,7 @@ using System.Collections.Generic;
 				// more than 0.15 units.
 				if (collisions[i].gameObject.layer == LayerMask.NameToLayer("CollisionObject3D") || this.mMovedDistance > 0.15f) {
 					bool shouldCrash = false;
-					if (collisions[i].collisionState == CollisionInformation.CollisionState.kEnter) {
+					if (collisions[i].collisionState == CollisionInformation.CollisionState.kBegin) {
 						shouldCrash = true;
 					}
 
