@@ -759,7 +759,7 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver {
             {
                 // A parent category of kNone means a top level category, so back closes the shop
                 // instead of changing category.
-                ShopItem.ShopItemCategory newCategory = mCategorySelectionInputHandler.GetCategoryInDirection(0).GetParentCategoryFor();
+                ShopItem.ShopItemCategory newCategory = ShopItemCategoryRelations.GetParentCategoryFor(mCategorySelectionInputHandler.GetCategoryInDirection(0));
                 if (newCategory == ShopItem.ShopItemCategory.kNone)
                 {
                     CloseShop();
