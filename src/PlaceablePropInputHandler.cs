@@ -91,7 +91,7 @@ public class PlaceablePropInputHandler  : PlaceableObjectInputHandler, IBackButt
 			return null;
 		}
 		// Consumable shop items never get a drag handler; callers receive null for them as well.
-		if ( item != null && item.itemType == ShopItem.ItemType.kTypeConsumable ) 
+		if ( item != null && item.itemType == ShopItem.ShopItemType.kTypeConsumableItem ) 
 		{
 			return null;
 		}
