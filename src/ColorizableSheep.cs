@@ -83,7 +83,7 @@ public class ColorizableSheep : ColorizableObject
                     continue;
                 }
 
-                if (sheepSprite.spriteType == SheepSprite.Type.kSheepSprite)
+                if (sheepSprite.spriteType == SheepSprite.SheepSpriteType.kDefault)
                 {
                     sheepSprite.spriteRenderer.color = defaultColor;
                 }
