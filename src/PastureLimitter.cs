@@ -621,12 +621,12 @@ public class PastureLimitter : MonoBehaviour, ISavegameSerializeable
 		Environments[] envs= (Environments[])Enum.GetValues(typeof(Environments));
 		for(int i = 0; i < envs.Length;i++)
 		{
-			// Missing environments get default limits. kOcean starts at (-1, -1). All other
+			// Missing environments get default limits. kFarm starts at (-1, -1). All other
 			// environments start at (-1, 0), so the first right entry counts as already applied
 			// when limits are restored.
 			if(envs[i]!=Environments.kUndefined&&!mCurrentLimitsPerEnvironment.ContainsKey(envs[i]))
 			{
-				if(envs[i]==Environments.kOcean)
+				if(envs[i]==Environments.kFarm)
 				{
 					mCurrentLimitsPerEnvironment.Add(envs[i],new ActiveLimit());
 				}else{
