@@ -190,9 +190,9 @@ public class SeeSawController : Toy, Highlightable, IResetable
 		{
 			mLongPressable.EnableLongpress(true);
 
-			if(mDecayHandler != null)
+			if(decayHandler != null)
 			{
-				mDecayHandler.OnObjectUse(mTimeUsed / MAX_DURATION);
+				decayHandler.OnObjectUse(mTimeUsed / MAX_DURATION);
 			}
 		}
 	}
@@ -551,7 +551,7 @@ public class SeeSawController : Toy, Highlightable, IResetable
 	public int GetHighlightMask()
 	{
 		// Not highlighted when disabled, full with two riders, or decayed.
-		if(!enabled || ((mUserLeft != null && mUserRight != null) || (mDecayHandler != null && mDecayHandler.isDecayed)))
+		if(!enabled || ((mUserLeft != null && mUserRight != null) || (decayHandler != null && decayHandler.isDecayed)))
 		{
 			return 0;
 		}

@@ -100,11 +100,11 @@ public class SwingController : Toy, Highlightable, IResetable
 		{
 			mLongPressable.EnableLongpress(true);
 			
-			if(mDecayHandler != null && wasUsed != null)
+			if(decayHandler != null && wasUsed != null)
 			{
 				// Wear is charged in proportion to how long the sheep used the swing, divided by
 				// 30.
-				mDecayHandler.OnObjectUse(wasUsed.GetCurrentDuration() /  30);
+				decayHandler.OnObjectUse(wasUsed.GetCurrentDuration() /  30);
 			}
 		}
 	}
@@ -408,7 +408,7 @@ public class SwingController : Toy, Highlightable, IResetable
 	
 	public int GetHighlightMask()
 	{
-		if(!enabled || mUser != null || (mDecayHandler != null && mDecayHandler.isDecayed))
+		if(!enabled || mUser != null || (decayHandler != null && decayHandler.isDecayed))
 		{
 			return 0;
 		}

@@ -330,10 +330,10 @@ public class TrampolineController : Toy, Highlightable, IActivatableOnTap
 		{
 			mLongPressable.EnableLongpress(true);
 			
-			if(mDecayHandler != null && wasUsed != null)
+			if(decayHandler != null && wasUsed != null)
 			{
 				// Wear is charged by use duration divided by 20.
-				mDecayHandler.OnObjectUse(wasUsed.GetCurrentDuration() /  20);
+				decayHandler.OnObjectUse(wasUsed.GetCurrentDuration() /  20);
 			}
 		}
 	}
@@ -453,7 +453,7 @@ public class TrampolineController : Toy, Highlightable, IActivatableOnTap
 	
 	public int GetHighlightMask()
 	{
-		if(!enabled || mUser != null || (mDecayHandler != null && mDecayHandler.isDecayed))
+		if(!enabled || mUser != null || (decayHandler != null && decayHandler.isDecayed))
 		{
 			return 0;
 		}
