@@ -317,7 +317,7 @@ public abstract class BalloonModule : FlyingObjectModule, IActivatableOnTap, IPo
         // and then blocked so it can no longer be tapped or dragged.
         this.mUpdatePosition = this.UpdatePositionOnDestroy();
         this.mInputHandler.ReleaseAllInputs();
-        this.mInputHandler.BlockInput();
+        this.mInputHandler.BlockInput(true);
     }
 
     protected virtual bool UpdatePositionOnDestroy()
@@ -370,7 +370,7 @@ public abstract class BalloonModule : FlyingObjectModule, IActivatableOnTap, IPo
     public void StopUpdate()
     {
         this.mUpdatePosition = false;
-        this.mInputHandler.BlockInput();
+        this.mInputHandler.BlockInput(true);
     }
 
 	public virtual void OnLoad()
