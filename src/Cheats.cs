@@ -71,9 +71,7 @@ public class Cheats : MonoBehaviour {
 
             var heart = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepHeart,
 
-                                                    parentTransform:     null,
-                                                    inPasture:           false,
-                                                    prefabInChildren:    true,
+                                                    intoPasture:         false,
                                                     position:            Vector3.zero );
             // The heart is only kept alive for the tutorial when that tutorial is still available;
             // otherwise it is spawned with its default auto-removal.

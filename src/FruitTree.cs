@@ -218,7 +218,7 @@ public class FruitTree : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 		}
 		
 		ObjectPool pool = ObjectPool.GetInstance();
-		GameObject fruitObj = pool.GetObject(poolType, spawnPosition:fruit.position);
+		GameObject fruitObj = pool.GetObject(poolType, position:fruit.position);
 		fruitObj.transform.localScale = Vector3.one;
 		PhysicObject physics = fruitObj.GetComponent<PhysicObject>();
 		

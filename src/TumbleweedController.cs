@@ -66,7 +66,7 @@ public class TumbleweedController : EnvironmentSpecificObject {
 				tumbleweeds[i] = objects[i];
 				tumbleweeds[i].GetComponent<Tumbleweed>().mController = this;
 			} else {
-				var tumble = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropTumbleweed, 0, loopIfNotEnough:false, worldPosition: Vector3.one*1000);
+				var tumble = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropTumbleweed, 0, position: Vector3.one*1000);
 				tumble.GetComponent<Tumbleweed>().mController = this;
 				tumble.SetActive(false);
 				tumbleweeds[i] = tumble;

@@ -142,7 +142,7 @@ namespace Cloud
 				return null;
 
 			ObjectPool objectPooling = ObjectPool.GetInstance();
-			GameObject gameObject  = objectPooling.GetObject(ObjectPool.ObjectType.kCloudCloud, pPosition:location);
+			GameObject gameObject  = objectPooling.GetObject(ObjectPool.ObjectType.kCloudCloud, position:location);
 			gameObject.GetComponent<CloudSizeController>().SetSize(size);
 			gameObject.GetComponent<CloudData>().cloudId = mCloudMaster.CreateCloudId();
 			return gameObject;
