@@ -241,7 +241,7 @@ namespace Cloud
             int gamepadIndex = mInputModule.GetHandler().GetClaimedGamepadIndex();
             if (gamepadIndex >= 0)
             {
-                Controller gamepad = GamePadController.GetGamePad(gamepadIndex);
+                GamePad gamepad = GamePadController.GetGamePad(gamepadIndex);
                 gamepad.ForceHintUpdate();
             }
         }
