@@ -166,7 +166,7 @@ public class CloudInputModule : FlyingObjectModule
 			else
 			{
 				// still had the same direction, keep adding the delta to the slot.
-				mSplitBuffer[mSplitIndex] += new TrackDelta(delta);
+				mSplitBuffer[mSplitIndex] += new TrackDelta(delta, 0f);
 			}
 		}
 	}
