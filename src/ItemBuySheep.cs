@@ -12,9 +12,9 @@ public class ItemBuySheep : ItemPlaceable
         base.OnRefresh();
         for (int i = 0; i < itemPrice.Count; i++)
         {
-            // Only the first PlaceHolder price entry is rewritten; the other price entries keep
+            // Only the first HappyStars price entry is rewritten; the other price entries keep
             // their set amounts.
-            if (itemPrice[i].resource == ItemEnum.PlaceHolder)
+            if (itemPrice[i].resource == Resource.HappyStars)
             {
                 int numSheep = GlobalGameObjects.FlockManager.mSheeps.Count;
                 // Price is five per sheep beyond the first, at least the flock size and at most
