@@ -720,7 +720,7 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
 			#region PlaceableItem
 			if (mCurrentlySelectedShopItem.itemType == ShopItem.ShopItemType.kTypePlaceableItem)
 			{
-				PlaceablePropInputHandler handler = PlaceablePropInputHandler.CreateObject(mCurrentlySelectedShopItem.poolType, mCurrentlySelectedShopItem.poolVariation, null, null, null, mCurrentlySelectedShopItem);
+				PlaceablePropInputHandler handler = PlaceablePropInputHandler.CreateObject(mCurrentlySelectedShopItem.poolType, mCurrentlySelectedShopItem.poolVariation, null, null, null, mCurrentlySelectedShopItem, false);
 				mPlacingGameObject = handler.gameObject;
 				handler.SaveOffset();
 
