@@ -59,7 +59,7 @@ public class PlanDrinkWater : Plan
                 }
                 else
                 {
-                    this.Log("PuddleWaterController not found!");
+                    this.Log(true, "PuddleWaterController not found!");
                 }
 
                 return;
