@@ -40,7 +40,7 @@ public class PopupEnvironmentSelection : Popup
 			Sprite priceTagBackgroundBoxSmallForeground = GlobalGameObjects.ShopHud.priceTagBackgroundBoxSmallForeground;
 			Material material = new Material(PopupConfiguration.UnlitColorMaterial());
 			Material material2 = GlobalGameObjects.PopupProvider.materialStretchbox;
-			gameObject = new GameObject(data.GetEnumIdentifier() + "_Root");
+			this.gameObject = new GameObject(data.GetEnumIdentifier() + "_Root");
 			GameObject gameObject = new GameObject("BackgroundRoot");
 			gameObject.transform.parent = this.gameObject.transform;
 			GameObject gameObject2 = new GameObject("StretchboxRoot");
