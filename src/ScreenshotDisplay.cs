@@ -17,7 +17,7 @@ public class ScreenshotDisplay : MonoBehaviour
 
     void Start()
     {
-        mButton = BasicButton.CreateButton("ScreenshotButton", buttonSprite, TakeScreenshot, transform, 5000.0f, true);
+        mButton = BasicButton.CreateButton("ScreenshotButton", this.buttonSprite, TakeScreenshot, transform, 5000.0f, true);
         mButton.transform.localScale = Vector3.one * 0.3f * ScreenData.densityScale;
 
         GamePadButtonHint hint = mButton.AddComponent<GamePadButtonHint>();
