@@ -209,7 +209,7 @@ public class StateEating : TargetState {
 				// always plays out.
 				headfall.abortableByOtherState = false;
 				headfall.isHeadAnimation = true;
-				mSheepStateMachine.ForceState<StateWaitForEndOfAnimation>(headfall);
+				mSheepStateMachine.ForceState(headfall);
 			} else {
 				mSheepStateMachine.EndState();
 			}
