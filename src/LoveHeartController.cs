@@ -231,7 +231,7 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 					var sizeController = other.gameObject.GetComponent<Cloud.CloudSizeController>();
 					sizeController.OnBirth(0.4f);
 
-					TutorialSystem.GetInstance().FinishTutorial<TutorialHeart>(snappingPosition: this.transform.position + Checkmark.OFFSET_SHEEP);
+					TutorialSystem.GetInstance().FinishTutorial<TutorialHeart>(position: this.transform.position + Checkmark.OFFSET_SHEEP);
 
 					var position = this.transform.position;
 					DarkTonic.MasterAudio.MasterAudio.PlaySound3DAtVector3("BirthBabyAppears", position);

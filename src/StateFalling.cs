@@ -126,7 +126,7 @@ public class StateFalling : ISheepState
 	{
 		GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeCollectHappystarSingle>(1, true, ItemEnum.PlaceHolder, (transform.position + Checkmark.OFFSET_SHEEP));
 
-		TutorialSystem.GetInstance().FinishTutorial<TutorialThrowSheep>(showThoughBubble:false, clickPosition:(transform.position + Checkmark.OFFSET_SHEEP));
+		TutorialSystem.GetInstance().FinishTutorial<TutorialThrowSheep>(position:(transform.position + Checkmark.OFFSET_SHEEP));
 
 		// Only a displacement over 3 units between throw and end counts as a throw; a short drop
 		// does not progress the challenge.

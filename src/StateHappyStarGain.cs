@@ -168,7 +168,7 @@ public class StateHappyStarGain : ISheepState
 
     // finish disrupt tutorial and show happy star tutorials
     TutorialSystem tutorial = TutorialSystem.GetInstance();
-    tutorial.FinishTutorial<TutorialDisrupt>(showThoughBubble:false, clickPosition:(transform.position + Checkmark.OFFSET_SHEEP));
+    tutorial.FinishTutorial<TutorialDisrupt>(position:(transform.position + Checkmark.OFFSET_SHEEP));
     tutorial.ShowTutorial<TutorialFirstHappyStar>(happyStar);
     tutorial.ShowTutorial<TutorialHappyStars>(happyStar);
   }
