@@ -541,7 +541,7 @@ public class PopupHelpBoard : Popup
 					StartCoroutine(tc.Run(new TweenValueMove(tc.gameObject.transform, 
                             					            new Vector3(4f, 0, 0),
                             					            new Vector3(0, 0, 0),
-                            					            time)));
+                            					            time, Tween.TweenType.kTweenSineInOut)));
 				}
                 // move slides 5,6 outside the board
 				else if( mSlides[i].gameobject.transform.localPosition.x == 8 ) 
@@ -549,7 +549,7 @@ public class PopupHelpBoard : Popup
 					StartCoroutine(tc.Run(new TweenValueMove(tc.gameObject.transform, 
                             					            new Vector3(8f, 0, 0),
                             					            new Vector3(4f, 0, 0),
-                            					            time)));
+                            					            time, Tween.TweenType.kTweenSineInOut)));
 				}
 				else
                 {
@@ -558,7 +558,7 @@ public class PopupHelpBoard : Popup
 					StartCoroutine(tc.Run(new TweenValueMove(tc.gameObject.transform, 
                             					            new Vector3(mSlides[i].gameobject.transform.localPosition.x, 0, 0),
                             					            new Vector3(-4f, 0, 0),
-                            					            time)));
+                            					            time, Tween.TweenType.kTweenSineInOut)));
 				}
             }
         }
@@ -573,7 +573,7 @@ public class PopupHelpBoard : Popup
 					StartCoroutine(tc.Run(new TweenValueMove(tc.gameObject.transform, 
                             					            new Vector3(-4f, 0, 0),
                             					            new Vector3(0, 0, 0),
-                            					            time)));
+                            					            time, Tween.TweenType.kTweenSineInOut)));
                 }
                 // move slides 1,2 outside the board
 				else if ( mSlides[i].gameobject.transform.localPosition.x == -8 )
@@ -581,14 +581,14 @@ public class PopupHelpBoard : Popup
 					StartCoroutine(tc.Run(new TweenValueMove(tc.gameObject.transform, 
                                                             new Vector3(-8f, 0, 0),
                             					            new Vector3(-4f, 0, 0),
-                            					            time)));
+                            					            time, Tween.TweenType.kTweenSineInOut)));
 				}
 				else 
 				{
 					StartCoroutine(tc.Run(new TweenValueMove(tc.gameObject.transform, 
                                                             new Vector3(mSlides[i].gameobject.transform.localPosition.x, 0, 0),
                             					            new Vector3(4f, 0, 0),
-                            					            time)));
+                            					            time, Tween.TweenType.kTweenSineInOut)));
 				}
             }
         }
@@ -698,7 +698,7 @@ public class PopupHelpBoard : Popup
         StartCoroutine(tc.Run(new TweenValueMove(tc.gameObject.transform, 
                                                             new Vector3(mLinkedCurrent.Value.gameobject.transform.localPosition.x, 0, 0),
                                                             Vector3.zero,
-                                                            time)));
+                                                            time, Tween.TweenType.kTweenSineInOut)));
     }
 
     /// <summary>
