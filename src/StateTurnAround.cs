@@ -44,7 +44,7 @@ public class StateTurnAround : ISheepState
 	{
 		// The turn is done once the current animation is no longer a "turn" clip; any other clip
 		// counts as finished.
-		if (!mSheepAnimationController.currentAnim.GetName().Contains("turn"))
+		if (!mSheepAnimationController.currentAnim.GetName(mFlockSheep.moodModified).Contains("turn"))
 		{
 			mFinishedTurn = true;
 			mSheepStateMachine.EndState();
