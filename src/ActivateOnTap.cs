@@ -176,7 +176,7 @@ public class ActivateOnTap : IInputModule
 
     public override bool TouchEnded(int fingerId, Touch t, bool justCleanUp)
     {
-        this.mDelta -= t.position;
+        this.mDelta -= (Vector3)t.position;
         return this.OnInputEnded(t.position, justCleanUp, ActivatedByInputMethod.kTouch, false);
     }
 
