@@ -179,7 +179,7 @@ public class UpgradeStorageSpaceLayout : FlexGridLayout
 		
         titleObject.transform.localPosition = new Vector3(0, mLayoutSize.y * 0.5f - padding.top * 0.95f + maxTextHeight * 0.5f + textOffset.y * HeightPercentage, -0.1f);
 
-        Popup.FitTextBoxInSpace(textMesh);
+        Popup.FitTextBoxInSpace(textMesh, mLayoutSize.x - padding.width, maxTextHeight, titleObject.transform.localScale.x);
 
 		Helper.CreateTextShadow(titleObject, TextBackgroundBig, new Vector2(-0.0f, -0.01f), 0.0f, new Color(34f / 255.0f, 80f / 255.0f, 116f / 255.0f));
 		GameObject shadow = Helper.CreateTextShadow(titleObject.gameObject, TextShadowBig, new Vector2(-0.0f, -0.02f), -0.1f);
