@@ -765,7 +765,7 @@ public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IP
 		{
 			highlightMask = isBaby ? HighlightProperties.HIGHLIGHT_SHEEP_BABY : HighlightProperties.HIGHLIGHT_SHEEP_ADULT;
 			
-			if (!isBaby && mFlockSheep.GetWoolSize() != FlockSheep.WoolSize.kNaked)
+			if (!isBaby && mFlockSheep.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone)
 			{
 				highlightMask |= HighlightProperties.HIGHLIGHT_SHEEP_WITH_HAIR;
 			}
@@ -810,7 +810,7 @@ public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IP
 
 		// Only a white male in the pirate or wild west environment wearing that theme's hat gains
 		// progress.
-		if (mFlockSheep.gender == FlockSheep.Gender.kMale)
+		if (mFlockSheep.gender == FlockSheep.SheepGender.Male)
 		{
 			Environments currentEnv = GlobalGameObjects.EnvironmentsManager.CurrentEnvironment;
 			if (currentEnv == Environments.kPirate && mCurrentHat == HatSpriteProvider.Hat.kHatPirate && mWoolColor == SheepColor.kWhite)

@@ -2,7 +2,7 @@ using UnityEngine;
 using Cloud;
 using DarkTonic.MasterAudio;
 
-[RegisterButtonCombination("T_GAMEPAD_HINT_CLOUD_LIGHTNING", "IsThunderCloud", (int)GamePadButton.kButtonLeftShoulderLower)]
+[RegisterButtonCombination("T_GAMEPAD_HINT_CLOUD_LIGHTNING", "IsThunderCloud", (int)GamePadButton.kButtonA)]
 [RegisterButtonCombination("T_GAMEPAD_HINT_CLOUD_SPLIT", (int)GamePadButton.kButtonLeftShoulderUpper)]
 public class CloudInputModule : FlyingObjectModule
 {
@@ -166,7 +166,7 @@ public class CloudInputModule : FlyingObjectModule
 			else
 			{
 				// still had the same direction, keep adding the delta to the slot.
-				mSplitBuffer[mSplitIndex] += new TrackDelta(delta);
+				mSplitBuffer[mSplitIndex] += new TrackDelta(delta, 0f);
 			}
 		}
 	}

@@ -94,13 +94,13 @@ using System.Collections.Generic;
 				SheepPartBody sheepPartBody = this.mRollSheep.GetComponentInChildren<SheepPartBody>();
 				SpriteRenderer renderer = sheepPartBody.GetComponent<SpriteRenderer>() as SpriteRenderer;
 				renderer.sprite = woolSpriteProvider.GetRollSpriteForWoolSize(currentWoolSize);
-				if (currentWoolSize == WoolSizeController.WoolSize.kNaked) {
+				if (currentWoolSize == WoolSizeController.WoolSize.kSizeNone) {
 					sheepPartBody.GetComponent<SheepSprite>().spriteType = SheepSprite.SheepSpriteType.kDefault;
 				} else {
 					sheepPartBody.GetComponent<SheepSprite>().spriteType = SheepSprite.SheepSpriteType.kWool;
 				}
 				
-				if (currentWoolSize != WoolSizeController.WoolSize.kNaked) {
+				if (currentWoolSize != WoolSizeController.WoolSize.kSizeNone) {
 					animator.Play("man_roll_wooled");
 					renderer.transform.Translate(0f, 0f, -0.0001f);
 				} else {
@@ -250,7 +250,7 @@ using System.Collections.Generic;
 				// more than 0.15 units.
 				if (collisions[i].gameObject.layer == LayerMask.NameToLayer("CollisionObject3D") || this.mMovedDistance > 0.15f) {
 					bool shouldCrash = false;
-					if (collisions[i].collisionState == CollisionInformation.CollisionState.kEnter) {
+					if (collisions[i].collisionState == CollisionInformation.CollisionState.kBegin) {
 						shouldCrash = true;
 					}
 
