@@ -1154,8 +1154,8 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 					.TotalSeconds;
 			if (startInSeconds > 0)
 			{
-				result.Add(new NotificationController.Notification(Language.Get("T_NOTIFICATION_BONUS_QUEST_START_TITLE"),
-					Language.GetStringWithParams("T_NOTIFICATION_BONUS_QUEST_START_DESC", "time", _gemQuestStartTimes[i].ToString("H:mm")),
+				result.Add(new NotificationController.Notification(galrerel.Language.Get("T_NOTIFICATION_BONUS_QUEST_START_TITLE"),
+					galrerel.Language.GetStringWithParams("T_NOTIFICATION_BONUS_QUEST_START_DESC", "time", _gemQuestStartTimes[i].ToString("H:mm")),
 					Convert.ToInt32(startInSeconds)));
 			}
 
@@ -1163,8 +1163,8 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 					.TotalSeconds - 3600;
 			if (endInSeconds > 0)
 			{
-				result.Add(new NotificationController.Notification(Language.Get("T_NOTIFICATION_BONUS_QUEST_END_TITLE"),
-					Language.GetStringWithParams("T_NOTIFICATION_BONUS_QUEST_END_DESC", "time", _gemQuestEndTimes[i].ToString("H:mm")),
+				result.Add(new NotificationController.Notification(galrerel.Language.Get("T_NOTIFICATION_BONUS_QUEST_END_TITLE"),
+					galrerel.Language.GetStringWithParams("T_NOTIFICATION_BONUS_QUEST_END_DESC", "time", _gemQuestEndTimes[i].ToString("H:mm")),
 					Convert.ToInt32(endInSeconds)));
 			}
 		}

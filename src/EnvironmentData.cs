@@ -188,9 +188,9 @@ public class EnvironmentData : IIconSupplier
 			sNameMap.Add(Environments.kPirate,"T_SCENARIO_PIRATE");
 			sNameMap.Add(Environments.kWildWest,"T_SCENARIO_COWBOY");
 		}
-		// An unmapped environment leaves result null, and that null is passed to Language.Get.
+		// An unmapped environment leaves result null, and that null is passed to galrerel.Language.Get.
 		sNameMap.TryGetValue(environment,out result);
-		return Language.Get(result);
+		return galrerel.Language.Get(result);
 	}
 
 	public string GetName()

@@ -63,7 +63,7 @@ public class GemsFreeModule : GemsModul {
 
     protected override string GetTitle()
     {
-        return Language.Get(title);
+        return galrerel.Language.Get(title);
     }
 
     /// <summary>

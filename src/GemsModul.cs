@@ -180,7 +180,7 @@ public abstract class GemsModul : FlexGridModule
         GameObject priceLabelHolder = new GameObject("Price");
         priceLabelHolder.transform.parent = mPriceBox.transform;
 
-        string buttonText = useLocaleForButton ? Language.Get(this.buttonText) : this.buttonText;
+        string buttonText = useLocaleForButton ? galrerel.Language.Get(this.buttonText) : this.buttonText;
         mPriceLabel = Helper.CreateText(priceLabelHolder, buttonMaterial, buttonText);
         // Label is fit inside the button with a 0.075 inset on every side.
         priceLabelHolder.transform.localScale = GetTextScale(mPriceLabel, buttonSize.x - spaceFactor * 2f, buttonSize.y - spaceFactor * 2f);

@@ -169,7 +169,7 @@ public class GiftModule: ResourceShopModule {
 		label.transform.parent = s.gameObject.transform;
 		label.transform.localPosition = new Vector3(buttonSize.x * 0.5f, buttonSize.y * 0.5f, -0.1f);
 		
-		string text = Language.Get(button.localeId);
+		string text = galrerel.Language.Get(button.localeId);
 		CCText textComponent = Helper.CreateText( label, button.material, text );
 		
 		Popup.FitTextBoxInSpace(textComponent, buttonSize.x * 0.75f, buttonSize.y * 0.75f, 1f);

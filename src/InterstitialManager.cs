@@ -240,7 +240,7 @@ public class InterstitialManager : MonoBehaviour
         // retry is scheduled either way.
         if (activeBalloon)
         {
-            MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(false, 0, Language.Get("T_REWARDED_VIDEO_TEXT_FAILED"), Language.Get("T_REWARDED_VIDEO_TITLE_FAILED"), null);
+            MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(false, 0, galrerel.Language.Get("T_REWARDED_VIDEO_TEXT_FAILED"), galrerel.Language.Get("T_REWARDED_VIDEO_TITLE_FAILED"), null);
             StartCoroutine(RemovePopupBalloon(false));
         }
         StartCoroutine(RequestRewardedInterstitial(FAILED_INTERSTITIAL_DELAY));
@@ -305,7 +305,7 @@ public class InterstitialManager : MonoBehaviour
         GoogleAnalyticsHandler.LogView("INGAME_SCREEN");
         GoogleAnalyticsHandler.LogEvent("REWARDED_VIDEO", "REWARDED_VIDEO_RECEIVED_GEMS", reward);
 
-        MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(true, reward, Language.Get("T_REWARDED_VIDEO_TEXT_SUCCESS"));
+        MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(true, reward, galrerel.Language.Get("T_REWARDED_VIDEO_TEXT_SUCCESS"));
         
         StartCoroutine(RemovePopupBalloon(true));
         // After a successful reward, the next rewarded request waits the full configured interval

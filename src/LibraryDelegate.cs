@@ -51,7 +51,7 @@ public class LibraryDelegate : MonoBehaviour
 
     private void InitBackendPreLoad()
     {
-        Language.Load("Localization");
+        galrerel.Language.Load("Localization");
         BitmapManager.Load();
 
         SetupAds();

@@ -100,7 +100,7 @@ public class LoadingScreen : MonoBehaviour
 
 		title.transform.localPosition = Vector3.zero;
 
-		var titleText = Helper.CreateText(title, loadingTextMaterial, Language.Get("T_LOADING"));
+		var titleText = Helper.CreateText(title, loadingTextMaterial, galrerel.Language.Get("T_LOADING"));
 		titleText.mesh.RecalculateBounds();
 		// Scales the mesh so its bounds are exactly the requested height; a mesh of height 0.5
 		// with height 0.225 gives a scale of 0.45.
@@ -154,7 +154,7 @@ public class LoadingScreen : MonoBehaviour
 		case 9: hintTextKey = "T_LOADING_HINT_10"; break;
 		}
 			
-		var hintText = Helper.CreateText(hint, hintTextMaterial, Language.Get(hintTextKey));
+		var hintText = Helper.CreateText(hint, hintTextMaterial, galrerel.Language.Get(hintTextKey));
 		Popup.FitTextBoxInSpace(hintText, screenWidth * 0.9f, maxTextHeight, 0.11f);
 
 		// The box is as wide as the screen and 0.1 taller than the fitted text, so the height of

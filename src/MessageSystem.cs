@@ -199,10 +199,10 @@ public class MessageSystem : MonoBehaviour {
 			// Singular text for exactly one gem; any other amount, including 0, uses the plural
 			// with the number.
 			if(amount == 1){
-				message.title = Language.Get("T_MESSAGE_GEM");
+				message.title = galrerel.Language.Get("T_MESSAGE_GEM");
 			}
 			else{
-				message.title = Language.GetStringWithParams("T_MESSAGE_GEMS", "number", amount.ToString());
+				message.title = galrerel.Language.GetStringWithParams("T_MESSAGE_GEMS", "number", amount.ToString());
 			}
 		}
 

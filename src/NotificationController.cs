@@ -162,7 +162,7 @@ public class NotificationController : MonoBehaviour, INotificationProvider, ISav
 				{
 					Notification notification = i.Value;
 
-					Framework.ScheduleNotification(Language.Get(notification.title), Language.Get(notification.message), "notification", "notification_icon", true, notification.time);
+					Framework.ScheduleNotification(galrerel.Language.Get(notification.title), galrerel.Language.Get(notification.message), "notification", "notification_icon", true, notification.time);
 				}
 			}
 		}

@@ -504,7 +504,7 @@ public class PastureLimitter : MonoBehaviour, ISavegameSerializeable
 	
 	public void OpenPastureIncreasePopup( PastureLimitter.PastureSide side, Transform follow = null ) {
 		ShopItem.CurrencyPrices[] prices = GetPriceForUpgrade( side );
-		string title = Language.Get("T_POPUP_INCREASE_PASTURE");
+		string title = galrerel.Language.Get("T_POPUP_INCREASE_PASTURE");
 		
 		int flockIncrease = GetFlockIncreaseOfNextUpgrade( side );
 		

@@ -511,7 +511,7 @@ public abstract class Popup : MonoBehaviour, IBackButtonReceiver
 	public static void SetUpTextBox(CCText textBox, string description, Material material)
 	{
 		textBox.Alignment = CCText.AlignmentMode.Center;
-		textBox.Text = Language.Get(description);
+		textBox.Text = galrerel.Language.Get(description);
 		textBox.GetComponent<Renderer>().material = material;
 		textBox.Font = BitmapManager.GetFont(material);
 		textBox.Color = Color.white;
@@ -652,7 +652,7 @@ public abstract class Popup : MonoBehaviour, IBackButtonReceiver
 		GameObject main = new GameObject("Main");
 		CCText title = main.AddComponent<CCText>();
 		title.transform.parent = storagePoint.transform;
-		title.Text = Language.Get(headline);
+		title.Text = galrerel.Language.Get(headline);
 		title.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
 		title.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
 		title.Alignment = CCText.AlignmentMode.Center;
@@ -704,7 +704,7 @@ public abstract class Popup : MonoBehaviour, IBackButtonReceiver
 		text.VerticalAnchor = CCText.VerticalAnchorMode.Bottom;
 		text.Width = 20;
 		text.WordWrap = false;
-		text.Text = Language.Get(title);
+		text.Text = galrerel.Language.Get(title);
 		text.GetComponent<Renderer>().material = GlobalGameObjects.PopupProvider.materialChallengeTitle;
 		text.Font = BitmapManager.GetFont(GlobalGameObjects.PopupProvider.materialChallengeTitle);
 		

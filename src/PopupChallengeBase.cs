@@ -252,7 +252,7 @@ public abstract class PopupChallengeBase : Popup
         keys.Add("number", amount.ToString());
         // This replaces the text set just above with the localised description, where the {number}
         // key is filled with the target amount.
-        textbox.Text = Language.GetStringWithParams(description, keys);
+        textbox.Text = galrerel.Language.GetStringWithParams(description, keys);
 
         // The description uses 90% of the width left of the icon square and 75% of the height.
         currentTBSize = new Vector2((size.x - size.y) * 0.9f, size.y * 0.75f);
@@ -301,7 +301,7 @@ public abstract class PopupChallengeBase : Popup
                     ClosePopup();
                     PopupQueue.PopupYesNoParameters param = new PopupQueue.PopupYesNoParameters();
                     param.ShouldPause = true;
-                    param.Title = Language.Get("T_SKIP_CHALLENGE");
+                    param.Title = galrerel.Language.Get("T_SKIP_CHALLENGE");
                     param.CallbackConfirm += () => { if (negativeCallback != null) { negativeCallback(); } };
 
                     GoogleAnalyticsHandler.LogView("SKIP_QUEST_POPUP");

@@ -251,7 +251,7 @@ public class PopupResourceShop : Popup
 		float margin = mRemoveAds.width - iconRenderer.bounds.size.x - padding * 0.3f;
 		titleObject.transform.localPosition = new Vector3(iconRenderer.bounds.size.x + 0.5f * margin, 0.675f*priceTagSize.y, -1.15f);
         
-		CCText boxTitle = Helper.CreateText(titleObject, PopupConfiguration.ShopExtensionMaterial(), Language.Get("T_REMOVE_ADS_HEADER"));
+		CCText boxTitle = Helper.CreateText(titleObject, PopupConfiguration.ShopExtensionMaterial(), galrerel.Language.Get("T_REMOVE_ADS_HEADER"));
 		gemShopExtension.boxTitle = boxTitle;
         
 		FitTextBoxInSpace(boxTitle, margin, mRemoveAds.height - (padding * 0.6f), 1f);
@@ -300,7 +300,7 @@ public class PopupResourceShop : Popup
 			float restoreMargin = mRestoreStretchBox.width - restoreIconRenderer.bounds.size.x - padding * 0.3f;
 			restoreTitleObject.transform.localPosition = new Vector3(restoreIconRenderer.bounds.size.x + 0.5f * restoreMargin, restoreIconObject.transform.localPosition.y, -1.15f);
 	        
-			CCText restoreBoxTitle = Helper.CreateText(restoreTitleObject, PopupConfiguration.ShopExtensionMaterial(), Language.Get("T_RESTORE_TRANSACTIONS"));
+			CCText restoreBoxTitle = Helper.CreateText(restoreTitleObject, PopupConfiguration.ShopExtensionMaterial(), galrerel.Language.Get("T_RESTORE_TRANSACTIONS"));
 			mRestoreTransactionsExtension.boxTitle = restoreBoxTitle;
 	        
 			FitTextBoxInSpace(restoreBoxTitle, restoreMargin, mRestoreStretchBox.height - (padding * 0.6f), 1f);

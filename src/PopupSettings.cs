@@ -637,7 +637,7 @@ public class PopupSettings : Popup
 	/// </summary>
 	private string CombineTexts(int linebreaks, params string[] texts) 
 	{
-		string textCombination 	= Language.Get(texts[0]);
+		string textCombination 	= galrerel.Language.Get(texts[0]);
 		string extraBreaks 		= string.Empty;
 		for(int i = 0 ; i < linebreaks ; ++i) 
 		{
@@ -645,7 +645,7 @@ public class PopupSettings : Popup
 		}
 		for(int i = 1 ; i < texts.Length ; ++i) 
 		{
-			textCombination = textCombination + extraBreaks + Language.Get(texts[i]);
+			textCombination = textCombination + extraBreaks + galrerel.Language.Get(texts[i]);
 		}
 
 		return textCombination;
@@ -677,7 +677,7 @@ public class PopupSettings : Popup
 		PopupQueue.CreatePopup<PopupInfo>(
 			new PopupQueue.PopupInfoParameters
 			{
-				Headline 						= Language.Get("T_INFO_TITLE"),
+				Headline 						= galrerel.Language.Get("T_INFO_TITLE"),
 				Text 							= _infoText,
 				Target 							= GlobalGameObjects.PauseButtonController.gameObject,
 				ShouldPause 					= true,
@@ -730,7 +730,7 @@ public class PopupSettings : Popup
 
 		PopupQueue.PopupNotificationsParameters param 
 								= new PopupQueue.PopupNotificationsParameters();
-		param.Headline 			= Language.Get("T_NOTIFICATION_TITLE");
+		param.Headline 			= galrerel.Language.Get("T_NOTIFICATION_TITLE");
 		param.Target 			= GlobalGameObjects.PauseButtonController.gameObject;
 		param.ShouldPause 		= true;
 		param.AddBackgroundPlane = true;
@@ -755,7 +755,7 @@ public class PopupSettings : Popup
 
 		PopupQueue.PopupStatisticsParameters param 
 							= new PopupQueue.PopupStatisticsParameters();
-		param.Headline 		= Language.Get("T_STATISTICS_TITLE");
+		param.Headline 		= galrerel.Language.Get("T_STATISTICS_TITLE");
 		param.Target 		= GlobalGameObjects.PauseButtonController.gameObject;
 		param.ShouldPause 	= true;
 		param.AddBackgroundPlane = true;
@@ -782,8 +782,8 @@ public class PopupSettings : Popup
 
 		PopupQueue.PopupOKTextParameters param 
 							= new PopupQueue.PopupOKTextParameters();
-		param.Title 		= Language.Get("T_GAMECENTER_TITLE");
-		param.Text 			= Language.Get("T_GAMECENTER_ERROR_CANCELLED");
+		param.Title 		= galrerel.Language.Get("T_GAMECENTER_TITLE");
+		param.Text 			= galrerel.Language.Get("T_GAMECENTER_ERROR_CANCELLED");
 		param.ShouldPause 	= true;
 		param.AddBackgroundPlane = true;
 		param.ResourceDisplayVisibility 

@@ -191,8 +191,8 @@ public class PopupStatistics : Popup
 			{
 				continue;
 			}
-			string number_Text_ = Language.Get(mPopup.mStatistics[i].text);
-			string text = Language.Get(mPopup.mStatistics[i].value);
+			string number_Text_ = galrerel.Language.Get(mPopup.mStatistics[i].text);
+			string text = galrerel.Language.Get(mPopup.mStatistics[i].value);
 			num2++;
 			if (mPopup.mStatistics[i].identifier == StatisticsManager.StatisticsTokenIdentifier.OldestSheep)
 			{
@@ -201,7 +201,7 @@ public class PopupStatistics : Popup
 				// and the plural "T_DAYS" text.
 				num3 /= GlobalGameObjects.DayController.dayDuration;
 				num3 = Mathf.Floor(num3);
-				string text2 = ((!(num3 == 1f)) ? Language.GetStringWithParams("T_DAYS", "number", num3.ToString()) : Language.GetStringWithParams("T_DAY", "number", num3.ToString()));
+				string text2 = ((!(num3 == 1f)) ? galrerel.Language.GetStringWithParams("T_DAYS", "number", num3.ToString()) : galrerel.Language.GetStringWithParams("T_DAY", "number", num3.ToString()));
 				text = text + " (" + text2 + ")";
 			}
 			else if (mPopup.mStatistics[i].identifier == StatisticsManager.StatisticsTokenIdentifier.OldestLivingSheep && text != "-")
@@ -209,7 +209,7 @@ public class PopupStatistics : Popup
 				float num4 = float.Parse(GlobalGameObjects.StatisticsManager.GetStatisticsTokenValue(StatisticsManager.StatisticsTokenIdentifier.OldestLivingSheepAge));
 				num4 /= GlobalGameObjects.DayController.dayDuration;
 				num4 = Mathf.Floor(num4);
-				string text3 = ((!(num4 == 1f)) ? Language.GetStringWithParams("T_DAYS", "number", num4.ToString()) : Language.GetStringWithParams("T_DAY", "number", num4.ToString()));
+				string text3 = ((!(num4 == 1f)) ? galrerel.Language.GetStringWithParams("T_DAYS", "number", num4.ToString()) : galrerel.Language.GetStringWithParams("T_DAY", "number", num4.ToString()));
 				text = text + " (" + text3 + ")";
 			}
 			float num5 = FONT_SIZE_TEXT;

@@ -102,7 +102,7 @@ public class PopupYesNoPriceText : PopupYesNoPrice {
 
 		gameObject.AddComponent<LocalizedCCText>();
 
-		ccText.Text = Language.Get(text);
+		ccText.Text = galrerel.Language.Get(text);
 		ccText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
 		ccText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
 		ccText.Alignment = CCText.AlignmentMode.Center;

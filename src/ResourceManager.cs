@@ -443,8 +443,8 @@ public class ResourceManager : MonoBehaviour, ISavegameSerializeable
 			}
 		};
 		
-		string titleMissingResources = Language.Get("T_POPUP_NOT_ENOUGH_RESOURCES_TITLE");
-		string msgMissingResources = Language.Get("T_POPUP_NOT_ENOUGH_RESOURCES_TEXT");
+		string titleMissingResources = galrerel.Language.Get("T_POPUP_NOT_ENOUGH_RESOURCES_TITLE");
+		string msgMissingResources = galrerel.Language.Get("T_POPUP_NOT_ENOUGH_RESOURCES_TEXT");
 
                 ShopItem.CurrencyPrices[] price = new[] { new ShopItem.CurrencyPrices(Resource.Gem, gemCosts) };
 		

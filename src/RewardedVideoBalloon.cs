@@ -51,12 +51,12 @@ public class RewardedVideoBalloon :  BalloonModule
     protected override void ShowPopup(Vector3 screenPosition) {
         var parameters = new PopupQueue.PopupVideoBalloonParameters();
         if(mAmount == 1) {
-            parameters.Title = Language.Get("T_REWARDED_VIDEO_TITLE_GEM");
-            parameters.Text = Language.Get("T_REWARDED_VIDEO_TEXT_GEM");
+            parameters.Title = galrerel.Language.Get("T_REWARDED_VIDEO_TITLE_GEM");
+            parameters.Text = galrerel.Language.Get("T_REWARDED_VIDEO_TEXT_GEM");
         }
         else{
-            parameters.Title = Language.Get("T_REWARDED_VIDEO_TITLE_GEMS");
-            parameters.Text = Language.GetStringWithParams("T_REWARDED_VIDEO_TEXT_GEMS",
+            parameters.Title = galrerel.Language.Get("T_REWARDED_VIDEO_TITLE_GEMS");
+            parameters.Text = galrerel.Language.GetStringWithParams("T_REWARDED_VIDEO_TEXT_GEMS",
                                                                 "number", mAmount.ToString());
         }
 

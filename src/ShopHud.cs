@@ -222,7 +222,7 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver {
         if (mSelectedShopHudItem != null) {
             mSelectedShopHudItem.AddHighlight();
             MoveShopIntoScreen(false);
-            MessageSystem.ShowMessage<SelectedShopItemMessage>(Language.Get(shopItem.GetShopItem().displayName), shopItem.GetShopItem().icon, true);
+            MessageSystem.ShowMessage<SelectedShopItemMessage>(galrerel.Language.Get(shopItem.GetShopItem().displayName), shopItem.GetShopItem().icon, true);
             // While an item is selected, input goes only to the main camera's handler; clearing
             // the selection restores shared input.
             GlobalGameObjects.InputMaster.SetExclusiveHandler(Camera.main.GetComponent<InputHandler>());

@@ -234,12 +234,12 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
 
     public string GetLocalizedDisplayName()
     {
-        return Language.Get(displayName);
+        return galrerel.Language.Get(displayName);
     }
 
     public string GetLocalizedDescription()
     {
-        return Language.Get(description);
+        return galrerel.Language.Get(description);
     }
 
     protected ShopItem()
@@ -636,13 +636,13 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
         // Wording switches to "buy instantly" when resources are also missing.
         if( missingResourcesAsGemCosts > 0 )
         {
-            title = Language.GetStringWithParams("T_POPUP_BUY_INSTANTLY_TITLE", "number", combinedGemCosts.ToString());
-            text = Language.GetStringWithParams("T_POPUP_BUY_INSTANTLY_TEXT", "number", formatedCooldownTime);
+            title = galrerel.Language.GetStringWithParams("T_POPUP_BUY_INSTANTLY_TITLE", "number", combinedGemCosts.ToString());
+            text = galrerel.Language.GetStringWithParams("T_POPUP_BUY_INSTANTLY_TEXT", "number", formatedCooldownTime);
         }
         else
         {
-            title = Language.GetStringWithParams("T_POPUP_SKIP_COOLDOWN", "number", combinedGemCosts.ToString());
-            text = Language.GetStringWithParams("T_POPUP_SKIP_COOLDOWN_MIN", "number", formatedCooldownTime);
+            title = galrerel.Language.GetStringWithParams("T_POPUP_SKIP_COOLDOWN", "number", combinedGemCosts.ToString());
+            text = galrerel.Language.GetStringWithParams("T_POPUP_SKIP_COOLDOWN_MIN", "number", formatedCooldownTime);
         }
 
         CurrencyPrices[] cooldownPrice = new CurrencyPrices[]

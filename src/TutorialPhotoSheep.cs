@@ -13,7 +13,7 @@ public class TutorialPhotoSheep : Tutorial
             mSolveOnQueueEnd = true;
 
             mTutorialElements.Enqueue(new TutorialElementArrow(this, string.Empty, TutorialElementArrow.Direction.kDown, null, true, 0.35f));
-            mTutorialElements.Enqueue(new TutorialElementSpeechBubble(this, Language.Get("T_TUTORIAL_PHOTO_01"), true));
+            mTutorialElements.Enqueue(new TutorialElementSpeechBubble(this, galrerel.Language.Get("T_TUTORIAL_PHOTO_01"), true));
 
             return true;
         }

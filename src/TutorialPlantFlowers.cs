@@ -20,8 +20,8 @@ public class TutorialPlantFlowers : Tutorial {
             hintType = HintType.kHintPlantFlowers;
 
             mTutorialElements.Enqueue(new TutorialElementArrow(this, string.Empty, TutorialElementArrow.Direction.kDown, null, true, 0.35f, true, false));
-            mTutorialElements.Enqueue(new TutorialElementSpeechBubble(this, Language.Get("T_TUTORIAL_PLANT_FLOWERS_01"), true));
-            mTutorialElements.Enqueue(new TutorialElementBoard(this, Language.Get("T_TUTORIAL_PLANT_FLOWERS_02"), "tut_plant_flowers", 3));
+            mTutorialElements.Enqueue(new TutorialElementSpeechBubble(this, galrerel.Language.Get("T_TUTORIAL_PLANT_FLOWERS_01"), true));
+            mTutorialElements.Enqueue(new TutorialElementBoard(this, galrerel.Language.Get("T_TUTORIAL_PLANT_FLOWERS_02"), "tut_plant_flowers", 3));
             return true;
         }
         return false;

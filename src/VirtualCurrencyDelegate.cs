@@ -30,7 +30,7 @@ class VirtualCurrencyDelegate : VirtualCurrencyManager.Delegate {
             return;
         }
         GlobalGameObjects.ResourceManager.AddResource(Resource.Gem, deltaCoins);
-        MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(true, deltaCoins, Language.Get("T_REWARDED_VIDEO_TEXT_SUCCESS"));
+        MessageSystem.ShowImportantMessageGems<ImportantMessageGems>(true, deltaCoins, galrerel.Language.Get("T_REWARDED_VIDEO_TEXT_SUCCESS"));
       }
    }
 
