@@ -14,7 +14,7 @@ public class LeaderboardManager : MonoBehaviour,  ISavegameSerializeable
 
     public void ShowLeaderboardPopup()
     {
-        SocialGamingManager.Instance.ShowLeaderboard(LEADERBOARD_IDENTIFIER);
+        SocialGamingManager.Instance.ShowLeaderboard(LEADERBOARD_IDENTIFIER, SocialGamingManager.LeaderboardContext.GLOBAL, SocialGamingManager.LeaderboardTimescope.COMPLETE);
     }
 
     public void UpdateLeaderboard()

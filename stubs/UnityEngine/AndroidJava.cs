@@ -1,9 +1,21 @@
 // Stand-in for the Unity engine's bridge to the device's Java side (AndroidJavaClass). There is no
-// Java side here: static calls do nothing and return the type's default value.
+// Java side here: calls do nothing and return the type's default value.
 namespace UnityEngine
 {
 	public class AndroidJavaObject
 	{
+		protected AndroidJavaObject()
+		{
+		}
+
+		public AndroidJavaObject(string className, params object[] args)
+		{
+		}
+
+		public ReturnType Call<ReturnType>(string methodName, params object[] args)
+		{
+			return default(ReturnType);
+		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
