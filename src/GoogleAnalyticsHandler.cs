@@ -16,7 +16,7 @@ public static class GoogleAnalyticsHandler
         return AnalyticsManager.Instance.IsInitialized;
     }
 
-    public static void LogEvent(string category, string action, long value)
+    public static void LogEvent(string category, string action, long value = 0)
     {
         if (Config.AllowGoogleAnalytics)
         {
