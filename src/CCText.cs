@@ -312,8 +312,8 @@ public class CCText : MonoBehaviour
 
 		if (mBounding == BoundingMode.Margin && mFont != null)
 		{
-			min = Vector2.Min(min, new Vector2(0f, -mLines.Count * GetLineDistance()));
-			max = Vector2.Max(max, new Vector2(mWidth, 0f));
+			min = new Vector2(Mathf.Min(min.x, 0f), Mathf.Min(min.y, -mLines.Count * GetLineDistance()));
+			max = new Vector2(Mathf.Max(max.x, mWidth), Mathf.Max(max.y, 0f));
 		}
 
 		Vector3 offset = Vector3.zero;
@@ -506,8 +506,8 @@ public class CCText : MonoBehaviour
 				mTriangles[t + 4] = v + 2;
 				mTriangles[t + 5] = v + 1;
 
-				min = Vector2.Min(min, new Vector2(left, lower));
-				max = Vector2.Max(max, new Vector2(right, upper));
+				min = new Vector2(Mathf.Min(min.x, left), Mathf.Min(min.y, lower));
+				max = new Vector2(Mathf.Max(max.x, right), Mathf.Max(max.y, upper));
 				quad++;
 			}
 			pen += glyph.advance;
