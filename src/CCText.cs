@@ -282,9 +282,9 @@ public class CCText : MonoBehaviour
 		}
 
 		int quadCount = 0;
-		for (int i = 0; i < mText.Length; i++)
+		for (int i = 0; i < mText.Length && mFont != null; i++)
 		{
-			if (mFont != null && mText[i] > ' ')
+			if (mText[i] > ' ')
 			{
 				quadCount++;
 			}
