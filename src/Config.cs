@@ -1,0 +1,310 @@
+using System;
+using UnityEngine;
+using DarkTonic.MasterAudio;
+
+/// <summary>
+/// The game's settings and the layout facts that follow from them. What the player chooses (sound
+/// and music volume, notifications, analytics consent, removed ads, cheats, the unlocked shop) is
+/// kept in the PlayerPrefs, so it comes back after a restart. The instance in the scene carries the
+/// tuning values of the ad and dialog backends in configData.
+/// </summary>
+public class Config : MonoBehaviour
+{
+	[Serializable]
+	public class ConfigData
+	{
+		public int rateMeTimeout0 = 1;
+		public int rateMeTimeout1 = 3;
+		public int rateMeTimeout2 = 7;
+		public int rateMeTimeout3 = 14;
+
+		public int interstitialWeightAdColony = 1;
+		public int interstitialWeightAdMob = 1;
+		public int interstitialWeightChartboost = 1;
+
+		public int offerWallWeightSponsorPay = 1;
+		public int offerWallWeightSuperSonic = 1;
+
+		/// <summary>
+		/// Seconds of play between two video interstitials, and before the first rewarded video.
+		/// </summary>
+		public float interstitialRequestInterval = 300f;
+		public float rewardedInterstitialRequestInterval = 180f;
+	}
+
+	public delegate void ConfigChanged();
+
+	/// <summary>
+	/// Raised when the ad banner is shown again after HideAds(true).
+	/// </summary>
+	public static event ConfigChanged OnAdsEnabled;
+	/// <summary>
+	/// Raised once when the ads are removed; HasAds is false from then on.
+	/// </summary>
+	public static event ConfigChanged OnAdsDisabled;
+	public static event ConfigChanged OnLayoutChanged;
+
+	public const float TapDuration = 0.3f;
+	public const float LongPressDuration = 1f;
+	public const float AxisPressedRatio = 0.5f;
+	public const int MaxResourceInstancesAtOnce = 20;
+
+	/// <summary>
+	/// Height of the ad banner and the padding at the screen edges, in density independent pixels
+	/// (one of them is one pixel at 160 dpi).
+	/// </summary>
+	private const float AD_BANNER_HEIGHT = 50f;
+	private const float SCREEN_PADDING = 8f;
+	private const float DEFAULT_DPI = 160f;
+
+	private const string KEY_SOUND_VOLUME = "SoundVolume";
+	private const string KEY_MUSIC_VOLUME = "MusicVolume";
+	private const string KEY_ALLOW_NOTIFICATIONS = "AllowNotifications";
+	private const string KEY_ALLOW_GOOGLE_ANALYTICS = "AllowGoogleAnalytics";
+	private const string KEY_ADS_REMOVED = "AdsRemoved";
+	private const string KEY_CHEATS_ENABLED = "CheatsEnabled";
+	private const string KEY_SHOW_SHOP = "ShowShop";
+	private const string KEY_HAS_STARTED = "HasStarted";
+
+	/// <summary>
+	/// Set when the application quits, so OnDestroy and OnDisable handlers can skip work on objects
+	/// that are being torn down with it.
+	/// </summary>
+	public static bool applicationHasQuit = false;
+
+	/// <summary>
+	/// Makes every shop item affordable; off unless a developer turns it on.
+	/// </summary>
+	public static bool ShopItemsForFree = false;
+
+	public ConfigData configData = new ConfigData();
+
+	private static bool mAdsHidden = false;
+	private static bool mTvLayout = false;
+	private static bool mFirstStartChecked = false;
+	private static bool mIsFirstStart = false;
+	private static long mLastUniqueId = 0;
+
+	private void Awake()
+	{
+		// The stored volumes are applied before the save game loads, so the music controller reads
+		// the player's master volume once loading has finished.
+		MasterAudio.MasterVolumeLevel = soundVolume;
+		MasterAudio.PlaylistMasterVolume = musicVolume;
+	}
+
+	private void OnApplicationQuit()
+	{
+		applicationHasQuit = true;
+	}
+
+	#region Settings
+
+	public static float soundVolume
+	{
+		get { return PlayerPrefs.GetFloat(KEY_SOUND_VOLUME, 1f); }
+		set
+		{
+			PlayerPrefs.SetFloat(KEY_SOUND_VOLUME, value);
+			PlayerPrefs.Save();
+			MasterAudio.MasterVolumeLevel = value;
+		}
+	}
+
+	public static float musicVolume
+	{
+		get { return PlayerPrefs.GetFloat(KEY_MUSIC_VOLUME, 1f); }
+		set
+		{
+			PlayerPrefs.SetFloat(KEY_MUSIC_VOLUME, value);
+			PlayerPrefs.Save();
+			MasterAudio.PlaylistMasterVolume = value;
+		}
+	}
+
+	public static bool AllowNotifications
+	{
+		get { return GetBool(KEY_ALLOW_NOTIFICATIONS, true); }
+		set { SetBool(KEY_ALLOW_NOTIFICATIONS, value); }
+	}
+
+	/// <summary>
+	/// The player's answer to the consent popup; no consent until it is answered.
+	/// </summary>
+	public static bool AllowGoogleAnalytics
+	{
+		get { return GetBool(KEY_ALLOW_GOOGLE_ANALYTICS, false); }
+		set { SetBool(KEY_ALLOW_GOOGLE_ANALYTICS, value); }
+	}
+
+	/// <summary>
+	/// Becomes true when the shop is enabled for the first time and stays so.
+	/// </summary>
+	public static bool ShowShop
+	{
+		get { return GetBool(KEY_SHOW_SHOP, false); }
+		set { SetBool(KEY_SHOW_SHOP, value); }
+	}
+
+	/// <summary>
+	/// True during the first run of the game on this device. Decided on the first read of a run,
+	/// which also marks the following runs as not first.
+	/// </summary>
+	public static bool IsFirstStart
+	{
+		get
+		{
+			if (!mFirstStartChecked)
+			{
+				mFirstStartChecked = true;
+				mIsFirstStart = !PlayerPrefs.HasKey(KEY_HAS_STARTED);
+				SetBool(KEY_HAS_STARTED, true);
+			}
+			return mIsFirstStart;
+		}
+	}
+
+	public static bool CheatsEnabled()
+	{
+		return GetBool(KEY_CHEATS_ENABLED, false);
+	}
+
+	public static void EnableCheats(bool enable)
+	{
+		SetBool(KEY_CHEATS_ENABLED, enable);
+	}
+
+	/// <summary>
+	/// Silences sound and music while paused, for example while another app or an overlay has the
+	/// screen; unpausing brings back the player's volumes.
+	/// </summary>
+	public static void PauseSoundAndMusic(bool pause)
+	{
+		MasterAudio.MasterVolumeLevel = pause ? 0f : soundVolume;
+		MasterAudio.PlaylistMasterVolume = pause ? 0f : musicVolume;
+	}
+
+	/// <summary>
+	/// A new id on every read. Ids are taken from the clock, so they stay unique across restarts
+	/// without being stored; two reads within one tick still get different ids.
+	/// </summary>
+	public static long uniqueId
+	{
+		get
+		{
+			long id = DateTime.UtcNow.Ticks;
+			if (id <= mLastUniqueId)
+			{
+				id = mLastUniqueId + 1;
+			}
+			mLastUniqueId = id;
+			return id;
+		}
+	}
+
+	private static bool GetBool(string key, bool defaultValue)
+	{
+		return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
+	}
+
+	private static void SetBool(string key, bool value)
+	{
+		PlayerPrefs.SetInt(key, value ? 1 : 0);
+		PlayerPrefs.Save();
+	}
+
+	#endregion
+
+	#region Ads
+
+	/// <summary>
+	/// True until the ads are removed.
+	/// </summary>
+	public static bool HasAds
+	{
+		get { return !GetBool(KEY_ADS_REMOVED, false); }
+	}
+
+	/// <summary>
+	/// Called when the purchase that removes the ads succeeded or was restored.
+	/// </summary>
+	public static void OnRemoveAdsSucceeded()
+	{
+		if (HasAds)
+		{
+			SetBool(KEY_ADS_REMOVED, true);
+			if (OnAdsDisabled != null)
+			{
+				OnAdsDisabled();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Hides the ad banner while the main menu is open. Only showing it again raises an event, so
+	/// the hud moves back below the banner; the camera resizes itself through its caller.
+	/// </summary>
+	public static void HideAds(bool hide)
+	{
+		bool wasHidden = mAdsHidden;
+		mAdsHidden = hide;
+		if (wasHidden && !hide && HasAds && OnAdsEnabled != null)
+		{
+			OnAdsEnabled();
+		}
+	}
+
+	/// <summary>
+	/// Height of the ad banner at the top of the screen in pixels; 0 once the ads are removed. With
+	/// checkAdVisibility a hidden banner counts as 0 too.
+	/// </summary>
+	public static float GetAdHeight(bool checkAdVisibility = true)
+	{
+		if (!HasAds || (checkAdVisibility && mAdsHidden))
+		{
+			return 0f;
+		}
+		return AD_BANNER_HEIGHT * ScreenData.dpi / DEFAULT_DPI;
+	}
+
+	/// <summary>
+	/// The part of the screen height left below the ad banner, from 0 to 1.
+	/// </summary>
+	public static float GetAvailableScreenHeight(bool checkAdVisibility = true)
+	{
+		return (Screen.height - GetAdHeight(checkAdVisibility)) / Screen.height;
+	}
+
+	#endregion
+
+	#region Layout
+
+	/// <summary>
+	/// The margin kept from the screen edges, in world units of the UI camera at depth z.
+	/// </summary>
+	public static float GetPaddingForZPosition(float z)
+	{
+		Camera camera = GlobalGameObjects.UICamera;
+		float padding = SCREEN_PADDING * ScreenData.dpi / DEFAULT_DPI;
+		return camera.ScreenToWorldPoint(new Vector3(padding, 0f, z)).x - camera.ScreenToWorldPoint(new Vector3(0f, 0f, z)).x;
+	}
+
+	public static bool IsTvLayout()
+	{
+		return mTvLayout;
+	}
+
+	/// <summary>
+	/// The TV layout keeps a border around the screen for televisions that cut off its edges.
+	/// </summary>
+	public static void UseTvLayout(bool useTvLayout)
+	{
+		mTvLayout = useTvLayout;
+		if (OnLayoutChanged != null)
+		{
+			OnLayoutChanged();
+		}
+	}
+
+	#endregion
+}
