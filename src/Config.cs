@@ -5,10 +5,11 @@ using DarkTonic.MasterAudio;
 /// <summary>
 /// The game's settings and the layout facts that follow from them. What the player chooses (sound
 /// and music volume, notifications, analytics consent, removed ads, cheats, the unlocked shop) is
-/// kept in the PlayerPrefs, so it comes back after a restart. The instance in the scene carries the
-/// tuning values of the ad and dialog backends in configData.
+/// kept in the save game through the Config object among the managers, so it comes back after a
+/// restart. The instance in the scene also carries the tuning values of the ad and dialog backends
+/// in configData.
 /// </summary>
-public class Config : MonoBehaviour
+public class Config : MonoBehaviour, ISavegameSerializeable
 {
 	[Serializable]
 	public class ConfigData
@@ -57,15 +58,6 @@ public class Config : MonoBehaviour
 	private const float SCREEN_PADDING = 8f;
 	private const float DEFAULT_DPI = 160f;
 
-	private const string KEY_SOUND_VOLUME = "SoundVolume";
-	private const string KEY_MUSIC_VOLUME = "MusicVolume";
-	private const string KEY_ALLOW_NOTIFICATIONS = "AllowNotifications";
-	private const string KEY_ALLOW_GOOGLE_ANALYTICS = "AllowGoogleAnalytics";
-	private const string KEY_ADS_REMOVED = "AdsRemoved";
-	private const string KEY_CHEATS_ENABLED = "CheatsEnabled";
-	private const string KEY_SHOW_SHOP = "ShowShop";
-	private const string KEY_HAS_STARTED = "HasStarted";
-
 	/// <summary>
 	/// Set when the application quits, so OnDestroy and OnDisable handlers can skip work on objects
 	/// that are being torn down with it.
@@ -79,103 +71,96 @@ public class Config : MonoBehaviour
 
 	public ConfigData configData = new ConfigData();
 
+	private static float mSoundVolume = 1f;
+	private static float mMusicVolume = 1f;
 	private static bool mAdsHidden = false;
 	private static bool mTvLayout = false;
-	private static bool mFirstStartChecked = false;
-	private static bool mIsFirstStart = false;
 	private static long mLastUniqueId = 0;
-
-	private void Awake()
-	{
-		// The stored volumes are applied before the save game loads, so the music controller reads
-		// the player's master volume once loading has finished.
-		MasterAudio.MasterVolumeLevel = soundVolume;
-		MasterAudio.PlaylistMasterVolume = musicVolume;
-	}
 
 	private void OnApplicationQuit()
 	{
 		applicationHasQuit = true;
 	}
 
-	#region Settings
+	#region ISavegameSerializeable implementation
 
+	[SaveGameValue]
 	public static float soundVolume
 	{
-		get { return PlayerPrefs.GetFloat(KEY_SOUND_VOLUME, 1f); }
+		get { return mSoundVolume; }
 		set
 		{
-			PlayerPrefs.SetFloat(KEY_SOUND_VOLUME, value);
-			PlayerPrefs.Save();
+			mSoundVolume = value;
 			MasterAudio.MasterVolumeLevel = value;
 		}
 	}
 
+	[SaveGameValue]
 	public static float musicVolume
 	{
-		get { return PlayerPrefs.GetFloat(KEY_MUSIC_VOLUME, 1f); }
+		get { return mMusicVolume; }
 		set
 		{
-			PlayerPrefs.SetFloat(KEY_MUSIC_VOLUME, value);
-			PlayerPrefs.Save();
+			mMusicVolume = value;
 			MasterAudio.PlaylistMasterVolume = value;
 		}
 	}
 
-	public static bool AllowNotifications
-	{
-		get { return GetBool(KEY_ALLOW_NOTIFICATIONS, true); }
-		set { SetBool(KEY_ALLOW_NOTIFICATIONS, value); }
-	}
+	[SaveGameValue]
+	public static bool AllowNotifications { get; set; } = true;
 
 	/// <summary>
 	/// The player's answer to the consent popup; no consent until it is answered.
 	/// </summary>
-	public static bool AllowGoogleAnalytics
-	{
-		get { return GetBool(KEY_ALLOW_GOOGLE_ANALYTICS, false); }
-		set { SetBool(KEY_ALLOW_GOOGLE_ANALYTICS, value); }
-	}
+	[SaveGameValue]
+	public static bool AllowGoogleAnalytics { get; set; }
 
 	/// <summary>
 	/// Becomes true when the shop is enabled for the first time and stays so.
 	/// </summary>
-	public static bool ShowShop
-	{
-		get { return GetBool(KEY_SHOW_SHOP, false); }
-		set { SetBool(KEY_SHOW_SHOP, value); }
-	}
+	[SaveGameValue]
+	public static bool ShowShop { get; set; }
+
+	[SaveGameValue]
+	public static bool SAVEGAME_ONLY_cheatsEnabled { get; set; }
+
+	[SaveGameValue]
+	public static bool SAVEGAME_ONLY_adsRemoved { get; set; }
 
 	/// <summary>
-	/// True during the first run of the game on this device. Decided on the first read of a run,
-	/// which also marks the following runs as not first.
+	/// Applies the loaded volumes, or the defaults when there was no save game, before the music
+	/// controller reads the master volume.
+	/// </summary>
+	public void OnLoad()
+	{
+		MasterAudio.MasterVolumeLevel = soundVolume;
+		MasterAudio.PlaylistMasterVolume = musicVolume;
+	}
+
+	#endregion
+
+	#region Settings
+
+	/// <summary>
+	/// True while no save game was there to load, that is in the first run of the game.
 	/// </summary>
 	public static bool IsFirstStart
 	{
-		get
-		{
-			if (!mFirstStartChecked)
-			{
-				mFirstStartChecked = true;
-				mIsFirstStart = !PlayerPrefs.HasKey(KEY_HAS_STARTED);
-				SetBool(KEY_HAS_STARTED, true);
-			}
-			return mIsFirstStart;
-		}
+		get { return !SaveGameManager.loadedFromSavegame; }
 	}
 
 	public static bool CheatsEnabled()
 	{
-		return GetBool(KEY_CHEATS_ENABLED, false);
+		return SAVEGAME_ONLY_cheatsEnabled;
 	}
 
 	public static void EnableCheats(bool enable)
 	{
-		SetBool(KEY_CHEATS_ENABLED, enable);
+		SAVEGAME_ONLY_cheatsEnabled = enable;
 	}
 
 	/// <summary>
-	/// Silences sound and music while paused, for example while another app or an overlay has the
+	/// Silences sound and music while paused, for example while an overlay of another app has the
 	/// screen; unpausing brings back the player's volumes.
 	/// </summary>
 	public static void PauseSoundAndMusic(bool pause)
@@ -202,17 +187,6 @@ public class Config : MonoBehaviour
 		}
 	}
 
-	private static bool GetBool(string key, bool defaultValue)
-	{
-		return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
-	}
-
-	private static void SetBool(string key, bool value)
-	{
-		PlayerPrefs.SetInt(key, value ? 1 : 0);
-		PlayerPrefs.Save();
-	}
-
 	#endregion
 
 	#region Ads
@@ -222,7 +196,7 @@ public class Config : MonoBehaviour
 	/// </summary>
 	public static bool HasAds
 	{
-		get { return !GetBool(KEY_ADS_REMOVED, false); }
+		get { return !SAVEGAME_ONLY_adsRemoved; }
 	}
 
 	/// <summary>
@@ -232,7 +206,7 @@ public class Config : MonoBehaviour
 	{
 		if (HasAds)
 		{
-			SetBool(KEY_ADS_REMOVED, true);
+			SAVEGAME_ONLY_adsRemoved = true;
 			if (OnAdsDisabled != null)
 			{
 				OnAdsDisabled();
