@@ -117,6 +117,11 @@ public static class Helper
 		owner.StartCoroutine(CallAtEndOfFrameCoroutine(action));
 	}
 
+	public static void CallAtEndOfFrame<T>(Action<T> action, T value, MonoBehaviour owner)
+	{
+		owner.StartCoroutine(CallAtEndOfFrameCoroutine(() => action(value)));
+	}
+
 	private static IEnumerator CallAtEndOfFrameCoroutine(Action action)
 	{
 		yield return new WaitForEndOfFrame();
