@@ -39,7 +39,7 @@ public class PlanDrinkWater : Plan
             }
 
             Vector3 targetPos = Vector3.zero;
-            if (target != null && target.GetTargetPosition(mPlanController, out targetPos))
+            if (target != null && target.GetTargetPosition(mPlanController, ref targetPos))
             {
                 StateMove state = gameObject.AddComponent<StateMove>();
                 state.SetWalkSpeed(SheepMover.MOVEMENT_SPEED_QUICK);

@@ -206,7 +206,7 @@ public class WorldGenerator : MonoBehaviour
         go.name = "prefConsumable";
 
         // Set consume value according to growth stage
-        ObjectConsumable consumable = go.GetComponent<ObjectConsumable>();
+        SpriteConsumable consumable = go.GetComponent<SpriteConsumable>();
 
         // Random.Range on ints excludes the upper bound, so the factor is 0.5, 0.75 or 1.0 of
         // maxConsumeValue.
@@ -235,7 +235,7 @@ public class WorldGenerator : MonoBehaviour
         go.name = "prefConsumable";
 
         // Set consume value according to growth stage
-        ObjectConsumable consumable = go.GetComponent<ObjectConsumable>();
+        SpriteConsumable consumable = go.GetComponent<SpriteConsumable>();
 
         consumable.consumeValue = consumable.maxConsumeValue * (0.25f + Random.Range(1, 4) * 0.25f);
 
@@ -259,7 +259,7 @@ public class WorldGenerator : MonoBehaviour
         GameObject go = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableHerb, 0, true, true, worldPos);
         go.name = "prefConsumable";
 
-        ObjectConsumable consumable = go.GetComponent<ObjectConsumable>();
+        SpriteConsumable consumable = go.GetComponent<SpriteConsumable>();
         consumable.consumeValue = consumable.maxConsumeValue;
 
         go.AddComponent<Grow>();
@@ -280,7 +280,7 @@ public class WorldGenerator : MonoBehaviour
         GameObject go = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableClover, 0, true, true, worldPos);
         go.name = "prefConsumable";
 
-        ObjectConsumable consumable = go.GetComponent<ObjectConsumable>();
+        SpriteConsumable consumable = go.GetComponent<SpriteConsumable>();
 
         consumable.consumeValue = consumable.maxConsumeValue * (0.25f + Random.Range(1, 4) * 0.25f);
 
@@ -301,7 +301,7 @@ public class WorldGenerator : MonoBehaviour
         GameObject go = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableFlower, 0, true, true, worldPos);
         go.name = "prefConsumable";
 
-        ObjectConsumable consumable = go.GetComponent<ObjectConsumable>();
+        SpriteConsumable consumable = go.GetComponent<SpriteConsumable>();
         // Random.Range(1, 2) always returns 1, so a flower always gets the full maxConsumeValue.
         consumable.consumeValue = consumable.maxConsumeValue * (0.50f + Random.Range(1, 2) * 0.5f);
         go.AddComponent<Grow>();
