@@ -730,7 +730,7 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 			{
 				ShowGemPopup(sheep);
 			}
-			else if (challenge.GetChallengeType() == Challenge.ChallengeType.Normal)
+			else if (challenge.GetChallengeType() == Challenge.ChallengeType.Challenge)
 			{
 				PopupQueue.CreatePopup<PopupChallenge>(new PopupQueue.PopupChallengeParameters
 				{

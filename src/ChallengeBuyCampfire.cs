@@ -1,0 +1,33 @@
+/// <summary>
+/// TutorialCampfire's challenge: buy a campfire. The shop item reports it with its identifier, so only
+/// this item counts.
+/// </summary>
+public class ChallengeBuyCampfire : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	protected override int GetAmountOfRepititions(float difficulty)
+	{
+		// A single time is enough.
+		return 1;
+	}
+
+	protected override void Initialize()
+	{
+		mItem = ItemEnum.ItemCampFire;
+	}
+
+	public override bool IsAvailable()
+	{
+		// Started only by its tutorial, never picked at random.
+		return false;
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_TUTORIAL_CAMPFIRE_02, "number", targetAmount.ToString());
+	}
+}

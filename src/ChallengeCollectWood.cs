@@ -1,0 +1,25 @@
+/// <summary>
+/// Collect wood.
+/// </summary>
+public class ChallengeCollectWood : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	protected override int GetAmountOfRepititions(float difficulty)
+	{
+		return 3 * (int)difficulty;
+	}
+
+	public override int GetPriority()
+	{
+		return GetPriorityToCreateResource(Resource.Wood);
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_CHALLENGE_DESC_COLLECT_WOOD, "number", targetAmount.ToString());
+	}
+}

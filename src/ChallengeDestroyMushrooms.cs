@@ -1,0 +1,15 @@
+/// <summary>
+/// Destroy mushrooms with lightning.
+/// </summary>
+public class ChallengeDestroyMushrooms : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_CHALLENGE_DESC_DESTROY_MUSHROOMS, "number", targetAmount.ToString());
+	}
+}

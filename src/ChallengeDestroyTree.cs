@@ -1,0 +1,15 @@
+/// <summary>
+/// Burn trees down with lightning.
+/// </summary>
+public class ChallengeDestroyTree : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_CHALLENGE_DESC_DESTROY_TREE, "number", targetAmount.ToString());
+	}
+}

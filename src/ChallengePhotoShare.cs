@@ -1,0 +1,26 @@
+/// <summary>
+/// Share a photo.
+/// </summary>
+public class ChallengePhotoShare : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	protected override int GetAmountOfRepititions(float difficulty)
+	{
+		// One photo is enough.
+		return 1;
+	}
+
+	public override bool IsAvailable()
+	{
+		return GlobalGameObjects.ScreenshotManager.showScreenshotButton;
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_CHALLENGE_DESC_PHOTO_SHARE, "number", targetAmount.ToString());
+	}
+}

@@ -1,0 +1,25 @@
+/// <summary>
+/// Light campfires again with lightning.
+/// </summary>
+public class ChallengeReigniteCampfire : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	public override bool IsAvailable()
+	{
+		return !ShopItemHolder.GetInstance().IsItemLocked(ItemEnum.ItemCampFire);
+	}
+
+	public override int GetPriority()
+	{
+		return GetPriorityToSpendResourceForItem(ItemEnum.ItemCampFire);
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_CHALLENGE_DESC_REIGNITE_CAMPFIRE, "number", targetAmount.ToString());
+	}
+}

@@ -1,0 +1,20 @@
+/// <summary>
+/// Throw sheep across the pasture.
+/// </summary>
+public class ChallengeThrowSheep : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	public override bool IsAvailable()
+	{
+		return GlobalGameObjects.FlockManager.mSheeps.Count > 0;
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_CHALLENGE_DESC_THROW_SHEEP, "number", targetAmount.ToString());
+	}
+}

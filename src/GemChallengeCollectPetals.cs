@@ -1,0 +1,25 @@
+/// <summary>
+/// Gem quest: collect petals, more than a challenge asks, within the quest's hours.
+/// </summary>
+public class GemChallengeCollectPetals : Challenge
+{
+	protected override int GetRewardAmount(float difficulty)
+	{
+		return (int)difficulty + 2;
+	}
+
+	protected override int GetAmountOfRepititions(float difficulty)
+	{
+		return 10 * (int)difficulty;
+	}
+
+	public override ChallengeType GetChallengeType()
+	{
+		return ChallengeType.GemQuest;
+	}
+
+	public override string GetChallengeDescription()
+	{
+		return galrerel.Language.GetStringWithParams(Strings.T_CHALLENGE_GEM_DESC_COLLECT_PETALS, "number", targetAmount.ToString());
+	}
+}
