@@ -165,8 +165,8 @@ public class ChallengeBalloon : BalloonModule
         }
 
         Resource resource = GlobalGameObjects.ChallengeController.GetRewardType(challenge);
-        Action accept = GlobalGameObjects.ChallengeController.GetChallengeAcceptedCallback(challenge);
-        Action refuse = GlobalGameObjects.ChallengeController.GetChallengeRefusedCallback(challenge);
+        Action accept = GlobalGameObjects.ChallengeController.GetChallengeAcceptedCallback(challenge, null, false);
+        Action refuse = GlobalGameObjects.ChallengeController.GetChallengeRefusedCallback(challenge, null);
 
         InitData(
             mIdentifier,

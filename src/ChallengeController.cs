@@ -1027,7 +1027,7 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 		if (!mBalloons.ContainsKey(identifier))
 		{
 			ObjectPool pool = ObjectPool.GetInstance();
-			GameObject obj = pool.GetObject(isGemChallenge ? ObjectPool.ObjectType.kBalloonGemChallenge : ObjectPool.ObjectType.kBalloonChallenge, position: position);
+			GameObject obj = pool.GetObject(isGemChallenge ? ObjectPool.ObjectType.kBalloonChallengeGem : ObjectPool.ObjectType.kBalloonChallenge, position: position);
 
 			if (isGemChallenge)
 			{

@@ -70,7 +70,7 @@ public class PuddleController : MonoBehaviour, IResetable
 		position.y = mWorldgen.GetGroundHeight(transform.position);
 		if (mWorldgen.SpawnGrass(position, false) != null)
 		{
-			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowGrass>(1f, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_PLANT);
+			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowGrass>(1, true, ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_PLANT);
 		}
 	}
 	
@@ -80,7 +80,7 @@ public class PuddleController : MonoBehaviour, IResetable
 		position.y = mWorldgen.GetGroundHeight(transform.position);
 		if (mWorldgen.SpawnFlower(position, false) != null)
 		{
-			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowFlowers> (1f, true, ItemEnum.PlaceHolder, transform.position + new Vector3 (0, 1, 0));
+			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeGrowFlowers> (1, true, ItemEnum.PlaceHolder, transform.position + new Vector3 (0, 1, 0));
 		}
 	}
 	

@@ -79,7 +79,7 @@ public class SheepNeedHandler : MonoBehaviour , IPoolable
         mFlockSheep.mood += MOOD_INCREASE_PER_SOLVED_NEED;
 
         var challengeController = GlobalGameObjects.ChallengeController;
-        challengeController.OnChallengeProgress<ChallengeSheepWish>(1, true, snappingPosition: this.transform.position + Checkmark.OFFSET_SHEEP);
+        challengeController.OnChallengeProgress<ChallengeSheepWish>(1, true, position: this.transform.position + Checkmark.OFFSET_SHEEP);
 
         var tutorialSystem = TutorialSystem.GetInstance();
         if (tutorialSystem.GetTutorialState<TutorialSheepWish>() == Tutorial.TutorialState.kStateHighlight)
@@ -121,7 +121,7 @@ public class SheepNeedHandler : MonoBehaviour , IPoolable
         
         StartCoroutine(AlignAndRemoveThoughtBubble(mThoughtBubble));
 
-        TutorialSystem.GetInstance().FinishTutorial<TutorialLongpressSheep>(snappingPosition: mThoughtBubble.transform.position);
+        TutorialSystem.GetInstance().FinishTutorial<TutorialLongpressSheep>(position: mThoughtBubble.transform.position);
     }
 
     /// <summary>
