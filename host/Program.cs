@@ -1,7 +1,129 @@
-// The start: does the engine's part of running the game (see README).
+// The start: does the engine's part of running the game (see README). It loads the game's scenes
+// (Scenes), runs frames, prints the game's log and turns the commands read from standard input,
+// one a line, into the device's input. Coordinates are screen pixels from the bottom-left corner.
+using System;
+using System.Globalization;
+using UnityEngine;
+
 public static class Program
 {
+	// The pad's buttons by the names the commands give them (stubs/InControl).
+	static readonly string[] kPadButtons = { "A", "B", "X", "Y", "LB", "RB", "", "", "LS", "RS" };
+	// The pad's sticks and their first axis: the second is the next one.
+	static readonly string[] kPadSticks = { "left", "", "", "right", "", "dpad", "", "", "triggers" };
+
 	public static void Main(string[] args)
 	{
+		Scenes.Start();
+		string line;
+		while (!EngineLoop.hasQuit && (line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			try
+			{
+				Run(words);
+			}
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+			{
+				Console.WriteLine("bad command: " + line);
+			}
+		}
+		if (!EngineLoop.hasQuit)
+		{
+			Scenes.Quit();
+		}
+	}
+
+	static void Run(string[] words)
+	{
+		switch (words.Length > 0 ? words[0] : string.Empty)
+		{
+		case "frames":
+			EngineLoop.RunFrames(Int(words, 1));
+			Console.WriteLine(Scenes.Status());
+			break;
+		case "tap":
+			Touch(Position(words, 1), Position(words, 1), 1);
+			break;
+		case "hold":
+			Touch(Position(words, 1), Position(words, 1), Int(words, 3));
+			break;
+		case "drag":
+			Touch(Position(words, 1), Position(words, 3), Int(words, 5));
+			break;
+		case "key":
+			Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+			EngineLoop.RunFrame();
+			break;
+		case "pad":
+			Pad(words);
+			break;
+		case "quit":
+			Scenes.Quit();
+			break;
+		case "":
+			break;
+		default:
+			Console.WriteLine("unknown command: " + words[0]);
+			break;
+		}
+	}
+
+	// A finger goes down at from, moves to to over the frames and lifts there.
+	static void Touch(Vector2 from, Vector2 to, int frames)
+	{
+		Input.BeginTouch(0, from);
+		EngineLoop.RunFrame();
+		for (int i = 1; i <= frames; i++)
+		{
+			Input.MoveTouch(0, Vector2.Lerp(from, to, (float)i / frames));
+			EngineLoop.RunFrame();
+		}
+		Input.EndTouch(0);
+		EngineLoop.RunFrame();
+	}
+
+	// pad plug | pad BUTTON | pad STICK X Y (the stick stays there until set back to 0 0).
+	static void Pad(string[] words)
+	{
+		int button = Array.FindIndex(kPadButtons, b => b.Equals(words[1], StringComparison.OrdinalIgnoreCase));
+		int axis = Array.IndexOf(kPadSticks, words[1].ToLowerInvariant());
+		if (words[1] == "plug")
+		{
+			Input.SetJoystick(1, "Xbox 360 Controller");
+			EngineLoop.RunFrame();
+		}
+		else if (button >= 0)
+		{
+			Input.SetJoystickButton(1, button, true);
+			EngineLoop.RunFrame();
+			Input.SetJoystickButton(1, button, false);
+			EngineLoop.RunFrame();
+		}
+		else if (axis >= 0)
+		{
+			Input.SetJoystickAxis(1, axis, Float(words, 2));
+			Input.SetJoystickAxis(1, axis + 1, Float(words, 3));
+			EngineLoop.RunFrame();
+		}
+		else
+		{
+			Console.WriteLine("unknown pad input: " + words[1]);
+		}
+	}
+
+	static Vector2 Position(string[] words, int index)
+	{
+		return new Vector2(Float(words, index), Float(words, index + 1));
+	}
+
+	static int Int(string[] words, int index)
+	{
+		return int.Parse(words[index], CultureInfo.InvariantCulture);
+	}
+
+	static float Float(string[] words, int index)
+	{
+		return float.Parse(words[index], CultureInfo.InvariantCulture);
 	}
 }

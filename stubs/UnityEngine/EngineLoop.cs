@@ -2,7 +2,9 @@
 // coroutines, Invoke, Destroy and level loading. The host drives it:
 //   EngineLoop.RunFrame() / RunFrames(n)  run frames of kFrameTime seconds, scaled by Time.timeScale
 //   EngineLoop.RegisterLevel(name, build) Application.LoadLevel... of that name calls build, which
-//                                         creates the level's objects
+//                                         creates the level's objects; their scripts wake (Awake,
+//                                         OnEnable) once build returns, as when the engine loads
+//                                         a scene, so each Awake finds all the level's objects
 //   EngineLoop.SendApplicationPause(paused), SendApplicationFocus(focused), SendApplicationQuit()
 //                                         the device's messages, sent to the active scripts
 //   EngineLoop.hasQuit                    true once the game has quit (Application.Quit or the host)
@@ -50,6 +52,8 @@ namespace UnityEngine
 		static Dictionary<Type, Dictionary<string, MethodInfo>> sMethods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		static float sFixedTimeLeft;
 		static int sPhase;
+		// While a level is built its scripts do not wake: they wake once all its objects exist.
+		static bool sBuildingLevel;
 		static bool sQuitRequested;
 		static bool sQuit;
 
@@ -163,7 +167,7 @@ namespace UnityEngine
 				box.FitToRenderer();
 			}
 			MonoBehaviour mb = component as MonoBehaviour;
-			if (mb != null && component.mGameObject.IsLive)
+			if (mb != null && component.mGameObject.IsLive && !sBuildingLevel)
 			{
 				WakeUp(mb);
 			}
@@ -213,6 +217,10 @@ namespace UnityEngine
 
 		internal static void ActivationChanged(GameObject go, bool live)
 		{
+			if (sBuildingLevel)
+			{
+				return;
+			}
 			if (live)
 			{
 				ActivateTree(go);
@@ -612,6 +620,8 @@ namespace UnityEngine
 				Action build;
 				if (sLevels.TryGetValue(load.mName, out build))
 				{
+					int first = sObjects.Count;
+					sBuildingLevel = true;
 					try
 					{
 						build();
@@ -619,6 +629,14 @@ namespace UnityEngine
 					catch (Exception e)
 					{
 						Debug.LogException(e);
+					}
+					sBuildingLevel = false;
+					foreach (GameObject go in sObjects.GetRange(first, sObjects.Count - first))
+					{
+						if (go.IsLive && go.mTransform.mParent == null)
+						{
+							ActivateTree(go);
+						}
 					}
 				}
 				else

@@ -1,0 +1,483 @@
+// The game's scenes, built in code as the engine would load them from its scene files: the loading
+// scene (SaveGameManager with its LoadingScreen) and the pasture level SaveGameManager loads, with
+// the objects GlobalGameObjects looks up. Art is a placeholder: Resources gives a blank sprite or
+// material for a path without a file.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public static class Scenes
+{
+	// Registers the levels and loads the loading scene: the game starts with the next frame.
+	public static void Start()
+	{
+		EngineLoop.RegisterLevel("LoadingScene", BuildLoadingScene);
+		EngineLoop.RegisterLevel("Pasture", BuildPasture);
+		Application.LoadLevel("LoadingScene");
+	}
+
+	// The device's way of ending the game: it goes to the background, then quits.
+	public static void Quit()
+	{
+		EngineLoop.SendApplicationPause(true);
+		EngineLoop.SendApplicationQuit();
+	}
+
+	// What a player would see: the frame, the game's state, the sheep and the resources.
+	public static string Status()
+	{
+		StateHandler state = GlobalGameObjects.StateHandler;
+		FlockManager flock = GlobalGameObjects.FlockManager;
+		ResourceManager resources = GlobalGameObjects.ResourceManager;
+		if (state == null || flock == null || flock.mSheeps == null || resources == null)
+		{
+			return "frame " + Time.frameCount + ": loading";
+		}
+		List<string> sheep = new List<string>();
+		foreach (FlockSheep one in flock.mSheeps)
+		{
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0})", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z));
+		}
+		List<string> amounts = new List<string>();
+		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)
+		{
+			amounts.Add(amount.Key + " " + amount.Value);
+		}
+		return string.Format("frame {0}: {1}; {2} sheep: {3}; {4}", Time.frameCount, state.GetState(), sheep.Count, string.Join(", ", sheep), string.Join(", ", amounts));
+	}
+
+	static void BuildLoadingScene()
+	{
+		Camera camera = Add<Camera>(new GameObject("LoadingCamera"));
+		camera.orthographic = true;
+		camera.transform.position = new Vector3(0f, 0f, -10f);
+
+		GameObject root = new GameObject("LoadingRoot");
+		GameObject clouds = Child("Clouds", root, typeof(Animator));
+		GameObject overlay = Quad("Overlay", root);
+		GameObject graphics = Child("LoadingGraphics", root, typeof(Animator));
+
+		GameObject manager = new GameObject("SaveGameManager");
+		LoadingScreen screen = Add<LoadingScreen>(manager);
+		screen.loadingCamera = camera;
+		screen.root = root;
+		screen.clouds = clouds;
+		screen.overlay = overlay;
+		screen.loadingGraphics = new GameObject[] { graphics };
+		Add<SaveGameManager>(manager).mLoadingScreen = screen;
+
+		Add<LibraryDelegate>(new GameObject("LibraryDelegate"));
+	}
+
+	static void BuildPasture()
+	{
+		// The prefabs the scene's objects name: templates under an inactive holder, so that they
+		// take no part in the scene; a clone of one is active.
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+
+		Add<WorldConstraints>(new GameObject("WorldConstraints"));
+		new GameObject("Props");
+		new GameObject("sheep");
+		new GameObject("ShadowRoot").tag = "ShadowRoot";
+		GameObject sun = new GameObject("SunAndMoon");
+		Sprite("Sun", sun);
+		Sprite("Moon", sun);
+
+		GameObject mainCamera = new GameObject("Main Camera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.transform.rotation = Quaternion.Euler(16f, 0f, 0f);
+		Add<Camera>(mainCamera);
+		Add<ModularInputHandler>(mainCamera);
+		Add<ScreenSizeController>(mainCamera);
+		CameraController cameraController = Add<CameraController>(mainCamera);
+		cameraController.minZ = -12.5f;
+		cameraController.maxZ = -7.5f;
+		cameraController.defaultMoveAccelerationX = 1f;
+		cameraController.defaultMoveAccelerationY = 1f;
+		cameraController.defaultMoveAccelerationZ = 1f;
+		Add<SaveGameObjectOther>(mainCamera);
+
+		// The UI camera looks at the HUD far from the pasture.
+		GameObject uiCamera = new GameObject("UI Camera");
+		uiCamera.tag = "UI_Camera";
+		uiCamera.layer = LayerMask.NameToLayer("UI");
+		uiCamera.transform.position = new Vector3(1000f, 1000f, 0f);
+		Camera ui = Add<Camera>(uiCamera);
+		ui.orthographic = true;
+		ui.orthographicSize = 1f;
+		ui.depth = 1f;
+		ui.clearFlags = CameraClearFlags.Depth;
+		Add<ScreenSizeController>(uiCamera);
+		Add<CameraEffect>(uiCamera);
+		Child("GamePadHintCarrier", uiCamera);
+
+		GameObject managers = new GameObject("GlobalManager");
+		Add<GlobalManager>(managers);
+		Add<InputMaster>(Manager("InputMaster", managers)).defaultGameObject = mainCamera;
+		Add<ObjectHighlightHandler>(Manager("ObjectHighlightHandler", managers));
+		Add<StateHandler>(Manager("StateHandler", managers));
+		Add<PauseHandler>(Manager("PauseHandler", managers));
+		Add<Config>(Manager("Config", managers));
+		Add<PlayerStats>(Manager("PlayerStats", managers));
+		Add<FlockManager>(Manager("FlockManager", managers));
+		Add<SheepSpawner>(Manager("SheepSpawner", managers));
+		Add<TutorialSystem>(Manager("TutorialSystem", managers));
+
+		GameObject world = Manager("WorldGenerator", managers);
+		WorldGenerator worldGenerator = Add<WorldGenerator>(world);
+		worldGenerator.maxHeight = 0.5f;
+		worldGenerator.floorNoise = new Vector2(0.15f, 0.15f);
+		PastureLimitter limitter = Add<PastureLimitter>(world);
+		limitter.prefabs = new GameObject[] { Resources.Load<GameObject>("Prefabs/Props/Fences/prefFenceComplete") };
+		limitter.increasePrefab = Template("IncreaseSign", prefabs, typeof(PastureIncreaseHandler));
+		limitter.maxFlockSizeOnStart = 5;
+		limitter.limitsLeft = new PastureLimitter.PastureLimit[] { Limit(0f, 0, 0), Limit(4f, 2, 50), Limit(4f, 3, 150) };
+		limitter.limitsRight = new PastureLimitter.PastureLimit[] { Limit(0f, 0, 0), Limit(4f, 2, 50), Limit(4f, 3, 150) };
+		// The floor the generator made in the editor and the scene keeps.
+		worldGenerator.GenerateFloor();
+
+		ConsumablesSpawnManager consumables = Add<ConsumablesSpawnManager>(Manager("ConsumablesSpawnManager", managers));
+		consumables.spawnAtStart = 3;
+		consumables.grass.objectType = ObjectPool.ObjectType.kConsumableGrass;
+		consumables.flowers.objectType = ObjectPool.ObjectType.kConsumableFlower;
+		consumables.mushrooms.objectType = ObjectPool.ObjectType.kConsumableMushroom;
+		consumables.herbs.objectType = ObjectPool.ObjectType.kConsumableHerb;
+		consumables.clovers.objectType = ObjectPool.ObjectType.kConsumableClover;
+		consumables.grass.maxObjects = 10;
+		consumables.flowers.maxObjects = 4;
+		consumables.mushrooms.maxObjects = 3;
+		consumables.herbs.maxObjects = 3;
+		consumables.clovers.maxObjects = 3;
+
+		Add<PlaceableObjectManager>(Manager("PlaceableObjectManager", managers));
+		TombstoneManager tombstones = Add<TombstoneManager>(Manager("TombstoneManager", managers));
+		tombstones.deathIcons = Sprites("deathIcon", 6);
+		tombstones.sheepIcons = Sprites("sheepIcon", 4);
+
+		EnvironmentsManager environments = Add<EnvironmentsManager>(Manager("EnvironmentsManager", managers));
+		environments.environments = new EnvironmentData[] { Environment(Environments.kFarm, "Farm", 0), Environment(Environments.kPirate, "Pirate", 100), Environment(Environments.kWildWest, "WildWest", 100) };
+		environments.environments[2].environmentSpecificObjects.Add("TumbleweedController");
+		Add<ColorizeManager>(Manager("ColorizeManager", managers));
+
+		DayController day = Add<DayController>(Manager("DayController", managers));
+		day.sunPosition = new AnimationCurve();
+		day.sunPosition.keys = new Keyframe[] { new Keyframe { time = 0f }, new Keyframe { time = 0.5f, value = 1f }, new Keyframe { time = 1f } };
+		day.skyGradientTop = Gradient(new Color(0.3f, 0.6f, 1f), new Color(0.02f, 0.03f, 0.15f));
+		day.skyGradientBottom = Gradient(new Color(0.75f, 0.9f, 1f), new Color(0.1f, 0.1f, 0.3f));
+		day.skyHeight = 40f;
+		day.skyHeightOffset = 10f;
+		day.skyFadePercentage = 0.2f;
+
+		WeatherController weather = Add<WeatherController>(Manager("WeatherController", managers));
+		weather.weatherSettings = new WeatherSettings[] { Weather(1f, 1f, 1f), Weather(1.5f, 3f, 0.2f), Weather(0.5f, 0.5f, 0.2f), Weather(1f, 1f, 0.2f), Weather(1f, 2f, 0.2f) };
+		GameObject clouds = Manager("CloudMaster", managers);
+		Add<Cloud.CloudMaster>(clouds);
+		Cloud.CloudSpriteProvider cloudSprites = Add<Cloud.CloudSpriteProvider>(clouds);
+		List<Cloud.CloudType> cloudTypes = new List<Cloud.CloudType>();
+		foreach (Cloud.SizeCategory size in Enum.GetValues(typeof(Cloud.SizeCategory)))
+		{
+			cloudTypes.Add(new Cloud.CloudType { Category = size, Variations = Sprites("cloud" + size, 3) });
+		}
+		cloudSprites.cloudTypes = cloudTypes.ToArray();
+		Add<LightningController>(Manager("LightningController", managers));
+
+		WoolSpriteProvider wool = Add<WoolSpriteProvider>(Manager("WoolSpriteProvider", managers));
+		List<WoolSpriteProvider.WoolSprite> woolSprites = new List<WoolSpriteProvider.WoolSprite>();
+		foreach (WoolSizeController.WoolSize size in Enum.GetValues(typeof(WoolSizeController.WoolSize)))
+		{
+			woolSprites.Add(new WoolSpriteProvider.WoolSprite(size, Resources.Load<Sprite>("Scene/wool" + size)));
+		}
+		wool.woolSprites = woolSprites.ToArray();
+		wool.woolSpritesRoll = woolSprites.ToArray();
+		wool.woolSpritesSleeping = woolSprites.ToArray();
+		List<HatSpriteProvider.HatSpriteData> hats = new List<HatSpriteProvider.HatSpriteData>();
+		foreach (HatSpriteProvider.Hat hat in Enum.GetValues(typeof(HatSpriteProvider.Hat)))
+		{
+			HatSpriteProvider.HatSpriteData data = (HatSpriteProvider.HatSpriteData)Default(typeof(HatSpriteProvider.HatSpriteData), string.Empty);
+			data.hat = hat;
+			hats.Add(data);
+		}
+		Add<HatSpriteProvider>(Manager("HatSpriteProvider", managers)).hatData = hats.ToArray();
+		Add<SheepNeedManager>(Manager("SheepNeedManager", managers));
+
+		GameObject resources = Manager("ResourceManager", managers);
+		ResourceManager resourceManager = Add<ResourceManager>(resources);
+		resourceManager.resourceIcons = Sprites("resourceIcon", 5);
+		resourceManager.resourceIconsShop = Sprites("resourceIconShop", 5);
+		ResourceDisplay resourceDisplay = Add<ResourceDisplay>(resources);
+		GameObject resourceIcon = Template("ResourceIcon", prefabs, typeof(Animator));
+		Sprite("Icon", resourceIcon);
+		string[] shopTitles = { "T_SHOP_HAPPYSTARS_TITLE", "T_SHOP_WOOL_TITLE", "T_SHOP_WOOD_TITLE", "T_SHOP_PETALS_TITLE", "T_SHOP_GEMS_TITLE" };
+		string[] storageTitles = { "T_STORAGE_STARS_TITLE", "T_STORAGE_WOOL_TITLE", "T_STORAGE_WOOD_TITLE", "T_STORAGE_PETAL_TITLE", "T_STORAGE_GEMS_TITLE" };
+		List<ResourceDisplay.ResourceGraphics> graphics = new List<ResourceDisplay.ResourceGraphics>();
+		foreach (Resource resource in Enum.GetValues(typeof(Resource)))
+		{
+			ResourceDisplay.ResourceGraphics entry = (ResourceDisplay.ResourceGraphics)Default(typeof(ResourceDisplay.ResourceGraphics), "ResourceGraphics/" + resource);
+			entry.type = resource;
+			entry.popupTitle = shopTitles[(int)resource];
+			entry.storageTitle = storageTitles[(int)resource];
+			entry.resourceDisplayPrefab = resourceIcon;
+			entry.textColor = Color.white;
+			graphics.Add(entry);
+		}
+		resourceDisplay.resourceGraphics = graphics.ToArray();
+
+		ChallengeController challenges = Add<ChallengeController>(Manager("ChallengeController", managers));
+		challenges.tutorialBalloonPrefab = Resources.Load<GameObject>("Prefabs/Balloons/Tutorial_Balloon");
+		challenges.challengeBalloonPrefab = Resources.Load<GameObject>("Prefabs/Balloons/Challenge_Balloon_01");
+		challenges.gemChallengeBalloon = Resources.Load<GameObject>("Prefabs/Balloons/Gem_Challenge_Balloon");
+		SetField(challenges, "MIN_TIME_BETWEEN_CHALLENGES", 60f);
+		SetField(challenges, "DEFAULT_TIME_BETWEEN_CHALLENGES", 120f);
+		SetField(challenges, "MAX_TIME_BETWEEN_CHALLENGES", 300f);
+		List<ChallengeController.ChallengeIcon> icons = new List<ChallengeController.ChallengeIcon>();
+		foreach (Type type in typeof(Challenge).Assembly.GetTypes())
+		{
+			if (type.IsSubclassOf(typeof(Challenge)) && !type.IsAbstract)
+			{
+				icons.Add(new ChallengeController.ChallengeIcon { TypeName = type.Name, Icon = Resources.Load<Sprite>("Scene/" + type.Name), OverlayIcon = Resources.Load<Sprite>("Scene/overlay" + type.Name), OverlayColor = Color.white });
+			}
+		}
+		challenges.ChallengeIcons = icons.ToArray();
+		Add<CheckmarkController>(Manager("CheckmarkController", managers));
+
+		// The shop's chest: its big body holds the bands the shop's items hang on.
+		GameObject chest = Template("Chest", prefabs, typeof(Animator));
+		GameObject chestBody = Sprite("chest_big_body", chest);
+		chestBody.AddComponent<BoxCollider>();
+		Sprite("band_front_sprite", Child("band_front", chestBody));
+		Sprite("band_back_sprite", Child("band_back", chestBody, typeof(ShopPartBandBack)));
+		Sprite("newitem_sprite", chest);
+		Add<ShopHud>(Manager("ShopHud", managers)).chestPrefab = chest;
+
+		Add<PopupProvider>(Manager("PopupProvider", managers));
+		SetField(Add<PopupConfiguration>(Manager("PopupConfiguration", managers)), "highlightFrames", Sprites("highlightFrame", 4));
+		Add<PopupManager>(Manager("PopupManager", managers));
+		Add<MessageSystem>(Manager("MessageSystem", managers));
+		Add<TutorialDisplay>(Manager("TutorialDisplay", managers));
+		GamePadHints hints = Add<GamePadHints>(Manager("GamePadHints", managers));
+		foreach (GamePadHints.deviceTypesGamePad device in Enum.GetValues(typeof(GamePadHints.deviceTypesGamePad)))
+		{
+			GamePadHints.DeviceTypesToInputSprites sprites = (GamePadHints.DeviceTypesToInputSprites)Default(typeof(GamePadHints.DeviceTypesToInputSprites), string.Empty);
+			sprites.deviceType = device;
+			foreach (GamePadHints.inputTypesGamePad input in Enum.GetValues(typeof(GamePadHints.inputTypesGamePad)))
+			{
+				sprites.inputSprites.Add(new GamePadHints.InputToSprite { inputType = input, sprite = Resources.Load<Sprite>("Scene/" + device + input) });
+			}
+			hints.spriteDatabase.Add(sprites);
+		}
+
+		// The level bubble at the end of the experience bar.
+		GameObject bubble = Template("ExpBubble", prefabs, typeof(Animator), typeof(ExperienceDisplayAnimation));
+		Sprite("ExpBubbleFront", bubble);
+		Helper.CreateText(Child("LevelText", bubble), Resources.Load<Material>("Scene/LevelText"), "1");
+		Add<ExperienceDisplay>(Manager("ExperienceDisplay", managers)).bubblePrefab = bubble;
+		Add<FlockSizeDisplay>(Manager("FlockSizeDisplay", managers));
+		GameObject pauseButton = Manager("PauseButtonController", managers);
+		Add<ModularInputHandler>(pauseButton);
+		Add<PauseButtonController>(pauseButton);
+		Add<ScreenshotDisplay>(Manager("ScreenshotDisplay", managers));
+		Add<ScreenshotManager>(Manager("ScreenshotManager", managers));
+
+		// The main menu: logo, menu sheep, ground and social buttons in front of the UI camera, and
+		// the sheep, grass and clouds on the pasture's menu side.
+		GameObject menu = Manager("MainMenuController", managers);
+		MainMenuController mainMenu = Add<MainMenuController>(menu);
+		mainMenu.Logo = Child("Logo", Child("LogoRoot", menu), typeof(Animator));
+		Sprite("sun_1_sprite", Child("sun_1_transform", mainMenu.Logo));
+		mainMenu.Ground = Child("Ground", Child("GroundMover", Child("GroundRoot", menu)));
+		mainMenu.Sheep = Child("MenuSheep", mainMenu.Ground, typeof(Animator));
+		SetField(mainMenu, "GroundSprites", new SpriteRenderer[] { Sprite("GroundSprite", mainMenu.Ground).GetComponent<SpriteRenderer>() });
+		SetField(mainMenu, "GroundQuads", new GameObject[] { Quad("GroundQuad", mainMenu.Ground) });
+		mainMenu.DecoObjects = new GameObject[] { Sprite("deco_farm", mainMenu.Ground), Sprite("deco_western", mainMenu.Ground), Sprite("deco_pirate", mainMenu.Ground) };
+		SetField(mainMenu, "ButtonBackground", Sprite("ButtonBackground", Child("Social", Child("SocialRoot", menu))));
+		SetField(mainMenu, "Overlay", Quad("Overlay", menu));
+		mainMenu.bounds = new ObjectBounds { minX = -45f, maxX = -37f, minZ = -22f, maxZ = -16f };
+		GameObject menuSheep = Template("MainMenuSheep", prefabs, typeof(Animator), typeof(ShadowMeshGenerator), typeof(MainMenuSheep));
+		Sprite("woolmain", menuSheep).AddComponent<SheepWoolPart>().woolPart = WoolSizeController.WoolPart.kPartWoolMain;
+		Sprite("eyes_male", menuSheep).AddComponent<SheepPartEyesMale>();
+		Sprite("eyes_female", menuSheep).AddComponent<SheepPartEyesFemale>();
+		mainMenu.menuSheepPrefab = menuSheep;
+		GameObject menuGrass = Template("MainMenuGrass", prefabs, typeof(MainMenuGrass));
+		menuGrass.GetComponent<MainMenuGrass>().sprites = Sprites("menuGrass", 3);
+		Sprite("Grass", menuGrass);
+		mainMenu.menuGrassPrefab = menuGrass;
+		GameObject menuCloud = Template("MainMenuCloud", prefabs, typeof(CloudShadowMeshGenerator), typeof(MainMenuCloud));
+		Sprite("Cloud", menuCloud);
+		mainMenu.menuCloudPrefab = menuCloud;
+
+		AmbientMusicController music = Add<AmbientMusicController>(Manager("AmbientMusicController", managers));
+		music.menuMusicGroup = "MusicMenu";
+		List<AmbientMusicController.SoundgroupsForEnvironment> sounds = new List<AmbientMusicController.SoundgroupsForEnvironment>();
+		foreach (EnvironmentData data in environments.environments)
+		{
+			string name = data.resourceName;
+			sounds.Add(new AmbientMusicController.SoundgroupsForEnvironment { environment = data.environmentType, musicDay = "Music" + name + "Day", musicNight = "Music" + name + "Night", ambientDay = "Ambience" + name + "Day", ambientNight = "Ambience" + name + "Night", ambientHighlightDay = "Highlight" + name + "Day", ambientHighlightNight = "Highlight" + name + "Night" });
+		}
+		music.soundgroupsForEnvironment = sounds.ToArray();
+		music.minMusicDelay = 10f;
+		music.maxMusicDelay = 30f;
+		music.minHighlightDelay = 20f;
+		music.maxHighlightDelay = 60f;
+
+		Add<NotificationController>(Manager("NotificationController", managers));
+		Add<DailyRewardManager>(Manager("DailyRewardManager", managers));
+		Add<InterstitialManager>(Manager("InterstitialManager", managers));
+		Add<InAppPurchaseManager>(Manager("InAppPurchaseManager", managers));
+		Add<AchievementManager>(Manager("AchievementManager", managers));
+		Add<LeaderboardManager>(Manager("LeaderboardManager", managers));
+		Add<StatisticsManager>(Manager("StatisticsManager", managers));
+		Add<VirtualCurrencySystem>(Manager("VirtualCurrencySystem", managers));
+		Add<DialogSystem>(Manager("DialogSystem", managers));
+		Add<PrefabPreloader>(Manager("PrefabPreloader", managers)).prefabPaths = new string[] { "Prefabs/GamepadCursor", "Prefabs/HighlightCursor", "Prefabs/prefab_thoughtBubble", "Prefabs/prefab_thoughtBubbleSheepNeed", "Prefabs/prefabLongPress" };
+		// The lookup textures of the puddle and shadow sprites the prefabs show.
+		LookupTextureManager.LookupObject puddles = new LookupTextureManager.LookupObject { name = "puddles", sprites = new Sprite[] { Resources.Load<Sprite>("Sprites/Puddles/puddle_normal"), Resources.Load<Sprite>("Sprites/Puddles/puddle_transparent") }, materials = new Material[] { Resources.Load<Material>("Materials/Puddle") } };
+		LookupTextureManager.LookupObject shadows = new LookupTextureManager.LookupObject { name = "shadows", sprites = new Sprite[0], materials = new Material[0] };
+		SetField(Add<LookupTextureManager>(Manager("LookupTextureManager", managers)), "lookupObjects", new LookupTextureManager.LookupObject[] { puddles, shadows });
+		Add<Cheats>(Manager("Cheats", managers));
+	}
+
+	// A field the scene sets that the script keeps private ([SerializeField]).
+	static void SetField(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	static PastureLimitter.PastureLimit Limit(float increase, int flock, int stars)
+	{
+		return new PastureLimitter.PastureLimit { pastureIncrease = increase, flockIncrease = flock, price = new ShopItem.CurrencyPrices[] { new ShopItem.CurrencyPrices(Resource.HappyStars, stars) } };
+	}
+
+	static EnvironmentData Environment(Environments type, string name, int price)
+	{
+		EnvironmentData data = (EnvironmentData)Default(typeof(EnvironmentData), "EnvironmentData/" + name);
+		data.environmentType = type;
+		data.materialName = name;
+		data.resourceName = name;
+		data.priceToBuy = price;
+		return data;
+	}
+
+	static WeatherSettings Weather(float clouds, float wind, float probability)
+	{
+		return new WeatherSettings { cloudFactor = clouds, maxWindSpeed = wind, canSpawnConsumables = true, mushroomSpawnRate = 1f, flowerSpawnRate = 1f, minDuration = 60f, maxDuration = 180f, probability = probability };
+	}
+
+	static Gradient Gradient(Color day, Color night)
+	{
+		Gradient gradient = new Gradient();
+		gradient.colorKeys = new GradientColorKey[] { new GradientColorKey(day, 0f), new GradientColorKey(night, 1f) };
+		return gradient;
+	}
+
+	static Sprite[] Sprites(string name, int count)
+	{
+		Sprite[] sprites = new Sprite[count];
+		for (int i = 0; i < count; i++)
+		{
+			sprites[i] = Resources.Load<Sprite>("Scene/" + name + i);
+		}
+		return sprites;
+	}
+
+	// A child object showing a placeholder sprite.
+	static GameObject Sprite(string name, GameObject parent)
+	{
+		GameObject go = Child(name, parent);
+		go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Scene/" + name);
+		return go;
+	}
+
+	// A child object showing the quad mesh in a placeholder material.
+	static GameObject Quad(string name, GameObject parent)
+	{
+		GameObject go = Child(name, parent);
+		go.AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>("Meshes/quad");
+		go.AddComponent<MeshRenderer>().sharedMaterial = Resources.Load<Material>("Scene/" + name);
+		return go;
+	}
+
+	static GameObject Template(string name, GameObject prefabs, params Type[] components)
+	{
+		GameObject go = Child(name, prefabs);
+		foreach (Type type in components)
+		{
+			Fill(go.AddComponent(type), type);
+		}
+		return go;
+	}
+
+	// A manager object: a child of the GlobalManager, under the name the save game finds it by.
+	static GameObject Manager(string name, GameObject managers)
+	{
+		GameObject go = Child(name, managers);
+		Add<SaveGameObjectManager>(go);
+		return go;
+	}
+
+	static GameObject Child(string name, GameObject parent, params Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// Adds the script with its serialized fields as the engine loads them from a scene: a list,
+	// array, string or serializable class is never null, and every sprite, material or font the
+	// scene does not set is a placeholder.
+	static T Add<T>(GameObject go) where T : Component
+	{
+		T component = go.AddComponent<T>();
+		Fill(component, typeof(T));
+		return component;
+	}
+
+	static void Fill(object target, Type type)
+	{
+		for (; type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && field.GetValue(target) == null)
+				{
+					field.SetValue(target, Default(field.FieldType, type.Name + "/" + field.Name));
+				}
+			}
+		}
+	}
+
+	static object Default(Type type, string path)
+	{
+		if (type == typeof(Sprite) || type == typeof(Material) || type == typeof(Texture2D) || type == typeof(Texture))
+		{
+			return Resources.Load(path, type);
+		}
+		if (type == typeof(CCFont))
+		{
+			return Resources.Load<CCFont>("Localization/CCFonts/latin_small");
+		}
+		if (type == typeof(string))
+		{
+			return string.Empty;
+		}
+		if (type.IsArray)
+		{
+			return Array.CreateInstance(type.GetElementType(), 0);
+		}
+		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+		{
+			return Activator.CreateInstance(type);
+		}
+		if (type.IsClass && type.IsSerializable && type.Assembly == typeof(GlobalGameObjects).Assembly && !typeof(Delegate).IsAssignableFrom(type))
+		{
+			object instance = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
+			Fill(instance, type);
+			return instance;
+		}
+		return null;
+	}
+}
