@@ -58,6 +58,9 @@ public static class Program
 		case "pad":
 			Pad(words);
 			break;
+		case "look":
+			Console.WriteLine(Scenes.Look());
+			break;
 		case "quit":
 			Scenes.Quit();
 			break;

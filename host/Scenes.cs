@@ -50,6 +50,23 @@ public static class Scenes
 		return string.Format("frame {0}: {1}; {2} sheep: {3}; {4}", Time.frameCount, state.GetState(), sheep.Count, string.Join(", ", sheep), string.Join(", ", amounts));
 	}
 
+	// What can be touched: each input handler on the screen, at the pixel the game's highlighting
+	// takes for it (ObjectHighlightHandler).
+	public static string Look()
+	{
+		List<string> lines = new List<string>();
+		foreach (InputHandler handler in GlobalGameObjects.InputMaster.CurrentlyActiveInputHandlers)
+		{
+			Camera camera = handler.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
+			Vector3 point = camera.WorldToScreenPoint(handler.transform.position + handler.averageColliderCenter);
+			if (handler.isActiveAndEnabled && point.z > camera.nearClipPlane && point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height)
+			{
+				lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y));
+			}
+		}
+		return string.Join("\n", lines);
+	}
+
 	static void BuildLoadingScene()
 	{
 		Camera camera = Add<Camera>(new GameObject("LoadingCamera"));
@@ -110,6 +127,9 @@ public static class Scenes
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
+		// The HUD lies on both sides of the camera's plane (the menu's play button, the resource
+		// displays).
+		ui.nearClipPlane = -10f;
 		ui.depth = 1f;
 		ui.clearFlags = CameraClearFlags.Depth;
 		Add<ScreenSizeController>(uiCamera);
