@@ -1,10 +1,11 @@
 using System.Security.Cryptography;
 using UnityEngine;
 using System.Security.Cryptography.X509Certificates;
-using galrerel;
 
 namespace miberen
 {
+    using galrerel;
+
     /// <summary>
     /// This holds the static setup methods, one for each service manager. Each method creates that
     /// manager's modules and fills in their key/value backend data.
