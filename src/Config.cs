@@ -160,8 +160,8 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 	}
 
 	/// <summary>
-	/// Silences sound and music while paused, for example while an overlay of another app has the
-	/// screen; unpausing brings back the player's volumes.
+	/// Silences sound and music while paused, for example while the offer wall is open; unpausing
+	/// brings back the player's volumes.
 	/// </summary>
 	public static void PauseSoundAndMusic(bool pause)
 	{
