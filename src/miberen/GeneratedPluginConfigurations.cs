@@ -5,7 +5,6 @@ using System.Security.Cryptography.X509Certificates;
 namespace miberen
 {
     using galrerel;
-
     /// <summary>
     /// This holds the static setup methods, one for each service manager. Each method creates that
     /// manager's modules and fills in their key/value backend data.
