@@ -4,17 +4,13 @@ using Xunit;
 public class ShopItemHolderTests
 {
 	[Fact]
-	public void HolderHoldsTheShopItemOfEveryItemTheShopSells()
+	public void HolderHoldsTheShopItemOfEveryItem()
 	{
 		ShopItemHolder holder = ShopItemHolder.GetInstance();
 
 		foreach (ItemEnum item in Enum.GetValues(typeof(ItemEnum)))
 		{
-			// A tombstone is no shop item: no ShopItem class sells it.
-			if (item != ItemEnum.Tombstone)
-			{
-				Assert.Equal(item, holder.GetItem(item).itemIdentifier);
-			}
+			Assert.Equal(item, holder.GetItem(item).itemIdentifier);
 		}
 	}
 }
