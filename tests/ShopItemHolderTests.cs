@@ -12,5 +12,6 @@ public class ShopItemHolderTests
 		{
 			Assert.Equal(item, holder.GetItem(item).itemIdentifier);
 		}
+		UnityEngine.Object.DestroyImmediate(holder.gameObject);
 	}
 }
