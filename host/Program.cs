@@ -43,7 +43,7 @@ public static class Program
 			Console.WriteLine(Scenes.Status());
 			break;
 		case "tap":
-			Touch(Position(words, 1), Position(words, 1), 1);
+			Touch(Position(words, 1), Position(words, 1), 0);
 			break;
 		case "hold":
 			Touch(Position(words, 1), Position(words, 1), Int(words, 3));
@@ -72,14 +72,17 @@ public static class Program
 		}
 	}
 
-	// A finger goes down at from, moves to to over the frames and lifts there.
+	// A finger goes down at from, stays for the frames (moving to to over them) and lifts.
 	static void Touch(Vector2 from, Vector2 to, int frames)
 	{
 		Input.BeginTouch(0, from);
 		EngineLoop.RunFrame();
 		for (int i = 1; i <= frames; i++)
 		{
-			Input.MoveTouch(0, Vector2.Lerp(from, to, (float)i / frames));
+			if (from != to)
+			{
+				Input.MoveTouch(0, Vector2.Lerp(from, to, (float)i / frames));
+			}
 			EngineLoop.RunFrame();
 		}
 		Input.EndTouch(0);

@@ -143,7 +143,7 @@ public static class Scenes
 		Add<StateHandler>(Manager("StateHandler", managers));
 		Add<PauseHandler>(Manager("PauseHandler", managers));
 		Add<Config>(Manager("Config", managers));
-		Add<PlayerStats>(Manager("PlayerStats", managers));
+		Add<PlayerStats>(Manager("PlayerStats", managers)).MaxLevel = 50;
 		Add<FlockManager>(Manager("FlockManager", managers));
 		Add<SheepSpawner>(Manager("SheepSpawner", managers));
 		Add<TutorialSystem>(Manager("TutorialSystem", managers));
@@ -223,7 +223,19 @@ public static class Scenes
 			hats.Add(data);
 		}
 		Add<HatSpriteProvider>(Manager("HatSpriteProvider", managers)).hatData = hats.ToArray();
-		Add<SheepNeedManager>(Manager("SheepNeedManager", managers));
+		// What a sheep's thought bubble offers for each need.
+		SheepNeedManager needs = Add<SheepNeedManager>(Manager("SheepNeedManager", managers));
+		needs.fallbackSprites.AddRange(Sprites("needFallback", 3));
+		needs.thirstSolutions = Solutions(FlockSheep.Needs.kDrink, SheepNeedSolution.Solution.kWaterBucket, SheepNeedSolution.Solution.kPuddle);
+		needs.hungerSolutions = Solutions(FlockSheep.Needs.kEat, SheepNeedSolution.Solution.kGrass, SheepNeedSolution.Solution.kClover, SheepNeedSolution.Solution.kApple, SheepNeedSolution.Solution.kBanana, SheepNeedSolution.Solution.kBlackberry, SheepNeedSolution.Solution.kMilk);
+		needs.playSolutions = Solutions(FlockSheep.Needs.kPlay, SheepNeedSolution.Solution.kThrow, SheepNeedSolution.Solution.kRoll, SheepNeedSolution.Solution.kSeesaw, SheepNeedSolution.Solution.kSwing, SheepNeedSolution.Solution.kTrampoline);
+		needs.healthSolutions = Solutions(FlockSheep.Needs.kHealth, SheepNeedSolution.Solution.kInjection, SheepNeedSolution.Solution.kHealingHerb);
+		needs.heatSolutions = Solutions(FlockSheep.Needs.kHeat, SheepNeedSolution.Solution.kFire, SheepNeedSolution.Solution.kHotWaterBottle);
+		needs.energySolutions = Solutions(FlockSheep.Needs.kEnergy, SheepNeedSolution.Solution.kCoffee);
+		needs.loveSolutionsForFemale = Solutions(FlockSheep.Needs.kLove, SheepNeedSolution.Solution.kCuddle, SheepNeedSolution.Solution.kFlower);
+		needs.loveSolutionsForMale = Solutions(FlockSheep.Needs.kLove, SheepNeedSolution.Solution.kCuddle, SheepNeedSolution.Solution.kFlower);
+		needs.poisonSolutions = Solutions(FlockSheep.Needs.kPoison, SheepNeedSolution.Solution.kHealingHerb, SheepNeedSolution.Solution.kInjection);
+		needs.woolSolutions = Solutions(FlockSheep.Needs.kWool, SheepNeedSolution.Solution.kScissors);
 
 		GameObject resources = Manager("ResourceManager", managers);
 		ResourceManager resourceManager = Add<ResourceManager>(resources);
@@ -275,9 +287,16 @@ public static class Scenes
 		Add<ShopHud>(Manager("ShopHud", managers)).chestPrefab = chest;
 
 		Add<PopupProvider>(Manager("PopupProvider", managers));
-		SetField(Add<PopupConfiguration>(Manager("PopupConfiguration", managers)), "highlightFrames", Sprites("highlightFrame", 4));
+		PopupConfiguration popups = Add<PopupConfiguration>(Manager("PopupConfiguration", managers));
+		SetField(popups, "highlightFrames", Sprites("highlightFrame", 4));
+		SetField(popups, "stretchBoxBorderSize", 0.1f);
+		SetField(popups, "headlineHeightPercentage", 0.2f);
+		SetField(popups, "headlineWidthPercentage", 0.8f);
+		SetField(popups, "popupBackgroundOverlayColor", new Color(0f, 0f, 0f, 0.5f));
 		Add<PopupManager>(Manager("PopupManager", managers));
-		Add<MessageSystem>(Manager("MessageSystem", managers));
+		MessageSystem messages = Add<MessageSystem>(Manager("MessageSystem", managers));
+		messages.displayDuration = 3f;
+		messages.fadeDuration = 0.5f;
 		Add<TutorialDisplay>(Manager("TutorialDisplay", managers));
 		GamePadHints hints = Add<GamePadHints>(Manager("GamePadHints", managers));
 		foreach (GamePadHints.deviceTypesGamePad device in Enum.GetValues(typeof(GamePadHints.deviceTypesGamePad)))
@@ -365,6 +384,16 @@ public static class Scenes
 	static void SetField(object target, string name, object value)
 	{
 		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	static List<SheepNeedSolution> Solutions(FlockSheep.Needs need, params SheepNeedSolution.Solution[] solutions)
+	{
+		List<SheepNeedSolution> list = new List<SheepNeedSolution>();
+		foreach (SheepNeedSolution.Solution solution in solutions)
+		{
+			list.Add(new SheepNeedSolution { solution = solution, name = solution.ToString(), sprite = Resources.Load<Sprite>("Scene/" + solution), need = need });
+		}
+		return list;
 	}
 
 	static PastureLimitter.PastureLimit Limit(float increase, int flock, int stars)
