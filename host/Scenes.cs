@@ -316,7 +316,10 @@ public static class Scenes
 		Helper.CreateText(Child("LevelText", bubble), Resources.Load<Material>("Scene/LevelText"), "1");
 		Add<ExperienceDisplay>(Manager("ExperienceDisplay", managers)).bubblePrefab = bubble;
 		Add<FlockSizeDisplay>(Manager("FlockSizeDisplay", managers));
+		// The pause button adds its sprite itself; its collider has the sprite's size.
 		GameObject pauseButton = Manager("PauseButtonController", managers);
+		pauseButton.layer = LayerMask.NameToLayer("UI");
+		pauseButton.AddComponent<BoxCollider>();
 		Add<ModularInputHandler>(pauseButton);
 		Add<PauseButtonController>(pauseButton);
 		Add<ScreenshotDisplay>(Manager("ScreenshotDisplay", managers));
