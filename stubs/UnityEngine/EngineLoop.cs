@@ -217,17 +217,13 @@ namespace UnityEngine
 
 		internal static void ActivationChanged(GameObject go, bool live)
 		{
-			if (sBuildingLevel)
-			{
-				return;
-			}
-			if (live)
-			{
-				ActivateTree(go);
-			}
-			else
+			if (!live)
 			{
 				DeactivateTree(go);
+			}
+			else if (!sBuildingLevel)
+			{
+				ActivateTree(go);
 			}
 		}
 
