@@ -243,6 +243,7 @@ public static class Scenes
 		resourceManager.resourceIconsShop = Sprites("resourceIconShop", 5);
 		ResourceDisplay resourceDisplay = Add<ResourceDisplay>(resources);
 		GameObject resourceIcon = Template("ResourceIcon", prefabs, typeof(Animator));
+		resourceIcon.layer = LayerMask.NameToLayer("UI");
 		Sprite("Icon", resourceIcon);
 		string[] shopTitles = { "T_SHOP_HAPPYSTARS_TITLE", "T_SHOP_WOOL_TITLE", "T_SHOP_WOOD_TITLE", "T_SHOP_PETALS_TITLE", "T_SHOP_GEMS_TITLE" };
 		string[] storageTitles = { "T_STORAGE_STARS_TITLE", "T_STORAGE_WOOL_TITLE", "T_STORAGE_WOOD_TITLE", "T_STORAGE_PETAL_TITLE", "T_STORAGE_GEMS_TITLE" };
@@ -279,12 +280,16 @@ public static class Scenes
 
 		// The shop's chest: its big body holds the bands the shop's items hang on.
 		GameObject chest = Template("Chest", prefabs, typeof(Animator));
+		chest.layer = LayerMask.NameToLayer("UI");
 		GameObject chestBody = Sprite("chest_big_body", chest);
 		chestBody.AddComponent<BoxCollider>();
 		Sprite("band_front_sprite", Child("band_front", chestBody));
 		Sprite("band_back_sprite", Child("band_back", chestBody, typeof(ShopPartBandBack)));
 		Sprite("newitem_sprite", chest);
-		Add<ShopHud>(Manager("ShopHud", managers)).chestPrefab = chest;
+		ShopHud shop = Add<ShopHud>(Manager("ShopHud", managers));
+		shop.chestPrefab = chest;
+		// Half a chest in from the corner: the whole chest is on the screen.
+		shop.shopPosition = new Vector3(0.5f, 0.5f, 0f);
 
 		Add<PopupProvider>(Manager("PopupProvider", managers));
 		PopupConfiguration popups = Add<PopupConfiguration>(Manager("PopupConfiguration", managers));
@@ -312,6 +317,7 @@ public static class Scenes
 
 		// The level bubble at the end of the experience bar.
 		GameObject bubble = Template("ExpBubble", prefabs, typeof(Animator), typeof(ExperienceDisplayAnimation));
+		bubble.layer = LayerMask.NameToLayer("UI");
 		Sprite("ExpBubbleFront", bubble);
 		Helper.CreateText(Child("LevelText", bubble), Resources.Load<Material>("Scene/LevelText"), "1");
 		Add<ExperienceDisplay>(Manager("ExperienceDisplay", managers)).bubblePrefab = bubble;
@@ -328,6 +334,7 @@ public static class Scenes
 		// The main menu: logo, menu sheep, ground and social buttons in front of the UI camera, and
 		// the sheep, grass and clouds on the pasture's menu side.
 		GameObject menu = Manager("MainMenuController", managers);
+		menu.layer = LayerMask.NameToLayer("UI");
 		MainMenuController mainMenu = Add<MainMenuController>(menu);
 		mainMenu.Logo = Child("Logo", Child("LogoRoot", menu), typeof(Animator));
 		Sprite("sun_1_sprite", Child("sun_1_transform", mainMenu.Logo));
@@ -471,10 +478,12 @@ public static class Scenes
 		return go;
 	}
 
+	// A child object on its parent's layer: the HUD's objects are all on the UI layer.
 	static GameObject Child(string name, GameObject parent, params Type[] components)
 	{
 		GameObject go = new GameObject(name, components);
 		go.transform.parent = parent.transform;
+		go.layer = parent.layer;
 		return go;
 	}
 
