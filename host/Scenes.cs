@@ -154,7 +154,11 @@ public static class Scenes
 		worldGenerator.floorNoise = new Vector2(0.15f, 0.15f);
 		PastureLimitter limitter = Add<PastureLimitter>(world);
 		limitter.prefabs = new GameObject[] { Resources.Load<GameObject>("Prefabs/Props/Fences/prefFenceComplete") };
-		limitter.increasePrefab = Template("IncreaseSign", prefabs, typeof(PastureIncreaseHandler));
+		// The sign at a pasture's edge that offers to widen it.
+		GameObject sign = Template("IncreaseSign", prefabs, typeof(SpriteRenderer));
+		sign.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Scene/IncreaseSign");
+		sign.AddComponent<BoxCollider>();
+		limitter.increasePrefab = Template(sign, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(BounceOnTap), typeof(PastureIncreaseHandler));
 		limitter.maxFlockSizeOnStart = 5;
 		limitter.limitsLeft = new PastureLimitter.PastureLimit[] { Limit(0f, 0, 0), Limit(4f, 2, 50), Limit(4f, 3, 150) };
 		limitter.limitsRight = new PastureLimitter.PastureLimit[] { Limit(0f, 0, 0), Limit(4f, 2, 50), Limit(4f, 3, 150) };
@@ -462,7 +466,11 @@ public static class Scenes
 
 	static GameObject Template(string name, GameObject prefabs, params Type[] components)
 	{
-		GameObject go = Child(name, prefabs);
+		return Template(Child(name, prefabs), components);
+	}
+
+	static GameObject Template(GameObject go, params Type[] components)
+	{
 		foreach (Type type in components)
 		{
 			Fill(go.AddComponent(type), type);
