@@ -3,7 +3,6 @@
 // the objects GlobalGameObjects looks up. Art is a placeholder: Resources gives a blank sprite or
 // material for a path without a file.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
