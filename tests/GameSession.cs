@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// The game started as the host starts it, with its own save folder; disposing it leaves an empty
+// scene and pool for the next test.
+public sealed class GameSession : IDisposable
+{
+	public readonly string folder = Path.Combine(Path.GetTempPath(), "GameSession-" + Guid.NewGuid().ToString("N"));
+
+	public GameSession()
+	{
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", folder);
+		Scenes.Start();
+		for (int i = 0; i < 1200 && (GlobalGameObjects.SaveGameManager == null || !GlobalGameObjects.SaveGameManager.FinishedLoading()); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+	}
+
+	// A finger taps the screen point, as the host's tap command does.
+	public void Tap(Vector2 point)
+	{
+		Input.BeginTouch(0, point);
+		EngineLoop.RunFrame();
+		Input.EndTouch(0);
+		EngineLoop.RunFrame();
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.SendApplicationPause(false);
+		EngineLoop.RegisterLevel("GameSessionEmpty", () => { });
+		Application.LoadLevel("GameSessionEmpty");
+		EngineLoop.RunFrame();
+		ObjectPool.GetInstance().Reset();
+		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", null);
+		Directory.Delete(folder, true);
+	}
+}
