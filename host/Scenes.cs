@@ -39,7 +39,9 @@ public static class Scenes
 		List<string> sheep = new List<string>();
 		foreach (FlockSheep one in flock.mSheeps)
 		{
-			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0})", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z));
+			Plan plan = one.GetComponent<PlanController>().GetCurrentPlan();
+			ISheepState doing = one.GetComponent<SheepStateMachine>().GetCurrentState();
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}) {3} {4}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, plan == null ? "-" : plan.GetType().Name, doing == null ? "-" : doing.GetType().Name));
 		}
 		List<string> amounts = new List<string>();
 		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)
