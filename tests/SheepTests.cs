@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The sheep of the pasture the game starts with, played as a player plays them: the first start
+/// is answered (analytics question, play button, the gift of gems), then the sheep live, are
+/// handled with the finger and pay their resources.
+/// </summary>
+public class SheepTests
+{
+	// What a player taps on the first start, in that order, with the frames the game takes.
+	static readonly string[] kFirstStart = { "ButtonYes", "PlayButton", "ButtonYes" };
+
+	// Starts playing on the pasture; the tutorials named are done, as in a game played that far.
+	static FlockSheep Play(GameSession game, params string[] doneTutorials)
+	{
+		string states = "TutorialFeedSheep,kStateDone;\n";
+		foreach (string tutorial in doneTutorials)
+		{
+			states += tutorial + ",kStateDone;\n";
+		}
+		TutorialSystem.GetInstance().tutorialStates = states;
+		EngineLoop.RunFrames(300);
+		foreach (string button in kFirstStart)
+		{
+			Tap(game, button);
+			EngineLoop.RunFrames(150);
+		}
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
+		sheep.ConstrainValues();
+		return sheep;
+	}
+
+	// Taps what the player sees under that name, where the host's look shows it.
+	static void Tap(GameSession game, string name)
+	{
+		foreach (string line in Scenes.Look().Split('\n'))
+		{
+			string[] words = line.Split(' ');
+			if (line.StartsWith(name + " at ", StringComparison.Ordinal))
+			{
+				game.Tap(new Vector2(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture)));
+				return;
+			}
+		}
+		Assert.Fail(name + " is not on the screen:\n" + Scenes.Look());
+	}
+
+	// The sheep stands in the middle of the screen, where no button lies over it.
+	static void ToTheMiddle(FlockSheep sheep)
+	{
+		Vector3 middle = new Vector3(Camera.main.transform.position.x, 0f, 3f);
+		middle.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(middle);
+		sheep.transform.position = middle;
+	}
+
+	// Where the finger touches a sheep: the middle of its body on the screen.
+	static Vector2 OnScreen(Vector3 world)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(world);
+		return new Vector2(point.x, point.y);
+	}
+
+	static Vector2 Body(FlockSheep sheep)
+	{
+		return OnScreen(sheep.transform.position + Vector3.up * 0.6f);
+	}
+
+	static ISheepState State(FlockSheep sheep)
+	{
+		return sheep.GetComponent<SheepStateMachine>().GetCurrentState();
+	}
+
+	// Runs frames until the sheep is in a state of that type.
+	static T RunUntil<T>(FlockSheep sheep, int frames) where T : ISheepState
+	{
+		for (int i = 0; i < frames && !(State(sheep) is T); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+		return Assert.IsType<T>(State(sheep));
+	}
+
+	[Fact]
+	public void TappedSheepTurnsAroundAndWalksOff()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			float facing = sheep.transform.localScale.x;
+
+			game.Tap(Body(sheep));
+
+			RunUntil<StateTurnAround>(sheep, 30);
+			RunUntil<StateMove>(sheep, 120);
+			Assert.Equal(-facing, sheep.transform.localScale.x);
+		}
+	}
+
+	[Fact]
+	public void LongPressedHungrySheepThinksOfFood()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			sheep.food.value = -40f;
+			ToTheMiddle(sheep);
+
+			Vector2 body = Body(sheep);
+			Input.BeginTouch(0, body);
+			EngineLoop.RunFrames(40);
+			Input.EndTouch(0);
+			EngineLoop.RunFrame();
+
+			ThoughtBubble bubble = Assert.Single(UnityEngine.Object.FindObjectsOfType<ThoughtBubble>());
+			Sprite shown = bubble.thoughtObject.GetComponent<SpriteRenderer>().sprite;
+			Assert.Contains(GlobalGameObjects.SheepNeedManager.hungerSolutions, solution => solution.sprite == shown);
+		}
+	}
+
+	[Fact]
+	public void SheepFlickedUpwardsFliesAndLandsFurtherOn()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			float x = sheep.transform.position.x;
+			Vector2 body = Body(sheep);
+
+			Input.BeginTouch(0, body);
+			EngineLoop.RunFrame();
+			Input.MoveTouch(0, body + new Vector2(100f, 150f));
+			EngineLoop.RunFrame();
+			Input.EndTouch(0);
+			EngineLoop.RunFrame();
+
+			RunUntil<StateFalling>(sheep, 1);
+			RunUntil<StateLanding>(sheep, 300);
+			Assert.True(sheep.transform.position.x > x + 1f);
+		}
+	}
+
+	[Fact]
+	public void TailPulledAndLetGoRollsTheSheep()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			float x = sheep.transform.position.x;
+			Vector2 tail = OnScreen(sheep.GetComponentInChildren<SheepPartTailCollider>().transform.position);
+			// Away from the head, which looks to the left unless the sheep is turned.
+			Vector2 away = new Vector2(120f * Mathf.Sign(sheep.transform.localScale.x), 0f);
+
+			Input.BeginTouch(0, tail);
+			EngineLoop.RunFrame();
+			RunUntil<StateUserInputRoll>(sheep, 1);
+			Input.MoveTouch(0, tail + away);
+			EngineLoop.RunFrames(5);
+			Input.EndTouch(0);
+			EngineLoop.RunFrame();
+
+			RunUntil<StateRoll>(sheep, 1);
+			RunUntil<StateIdle>(sheep, 600);
+			Assert.True(Mathf.Abs(sheep.transform.position.x - x) > 1f);
+		}
+	}
+
+	[Fact]
+	public void WoollySheepShornWithTheScissorsGivesItsWool()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, "TutorialSplitClouds");
+			WoolSizeController wool = sheep.GetComponent<WoolSizeController>();
+			int stored = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
+			// Grown wool makes the sheep's next plan growing it.
+			sheep.wool = 20f;
+			RunUntil<StateGrowWool>(sheep, 300);
+			RunUntil<StateIdle>(sheep, 300);
+			Assert.Equal(WoolSizeController.WoolSize.kSizeSmall, wool.GetWoolSize());
+
+			ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors).ActivateItem(sheep.GetInputHandler(), true);
+			RunUntil<StateShearWool>(sheep, 1);
+			EngineLoop.RunFrames(300);
+
+			Assert.Equal(WoolSizeController.WoolSize.kSizeNone, wool.GetWoolSize());
+			Assert.True(GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool] > stored);
+		}
+	}
+}
