@@ -50,19 +50,32 @@ public static class Scenes
 	}
 
 	// What can be touched: each input handler on the screen, at the pixel the game's highlighting
-	// takes for it (ObjectHighlightHandler).
+	// takes for it (ObjectHighlightHandler); a slider at its thumb, with its value. Then the texts
+	// shown.
 	public static string Look()
 	{
 		List<string> lines = new List<string>();
 		foreach (InputHandler handler in GlobalGameObjects.InputMaster.CurrentlyActiveInputHandlers)
 		{
 			Camera camera = handler.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
-			Vector3 point = camera.WorldToScreenPoint(handler.transform.position + handler.averageColliderCenter);
+			Slider slider = handler.GetComponent<Slider>();
+			Vector3 point = camera.WorldToScreenPoint(slider != null ? slider.GetThumbColliderBounds().center : handler.transform.position + handler.averageColliderCenter);
 			if (handler.isActiveAndEnabled && point.z > camera.nearClipPlane && point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height)
 			{
-				lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y));
+				lines.Add(string.Format(CultureInfo.InvariantCulture, slider != null ? "{0} at {1:0} {2:0} value {3:0.00}" : "{0} at {1:0} {2:0}", handler.name, point.x, point.y, slider != null ? slider.GetValue() : 0f));
 			}
 		}
+		// The texts shown, each once (a text's shadow repeats it).
+		List<string> texts = new List<string>();
+		foreach (CCText text in UnityEngine.Object.FindObjectsOfType<CCText>())
+		{
+			string shown = "\"" + text.Text.Replace("\n", " ") + "\"";
+			if (text.isActiveAndEnabled && text.GetComponent<Renderer>().enabled && text.Text.Length > 0 && !texts.Contains(shown))
+			{
+				texts.Add(shown);
+			}
+		}
+		lines.Add("texts: " + string.Join(" ", texts));
 		return string.Join("\n", lines);
 	}
 
@@ -118,11 +131,12 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationZ = 1f;
 		Add<SaveGameObjectOther>(mainCamera);
 
-		// The UI camera looks at the HUD far from the pasture.
+		// The UI camera looks at the HUD far from the pasture. The popups size their borders from
+		// the world height of the screen's top edge (a 15.75th of it), which is 5 here.
 		GameObject uiCamera = new GameObject("UI Camera");
 		uiCamera.tag = "UI_Camera";
 		uiCamera.layer = LayerMask.NameToLayer("UI");
-		uiCamera.transform.position = new Vector3(1000f, 1000f, 0f);
+		uiCamera.transform.position = new Vector3(1000f, 4f, 0f);
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
