@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class BasicButton
 {
-    public static GameObject CreateButton(string name, Sprite icon, ButtonInputHandler.InputEndDelegate callback, Transform transform, float priority = 5000.0f, bool shouldBounce = true)
+    public static GameObject CreateButton(string name, Sprite icon, ButtonInputHandler.InputEndDelegate callback, Transform transform, float priority = 12000.0f, bool shouldBounce = true)
     {
         GameObject rootGameObject = new GameObject();
         rootGameObject.name = name;
