@@ -49,9 +49,9 @@ public static class Scenes
 		return string.Format("frame {0}: {1}; {2} sheep: {3}; {4}", Time.frameCount, state.GetState(), sheep.Count, string.Join(", ", sheep), string.Join(", ", amounts));
 	}
 
-	// What can be touched: each input handler on the screen, at the pixel the game's highlighting
-	// takes for it (ObjectHighlightHandler); a slider at its thumb, with its value. Then the texts
-	// shown.
+	// What can be touched: each input handler on the screen, at the middle of its collider (or of
+	// its children's, as the game's highlighting takes it); a slider at its thumb, with its value,
+	// and a toggle with its state. Then the texts shown.
 	public static string Look()
 	{
 		List<string> lines = new List<string>();
@@ -59,10 +59,21 @@ public static class Scenes
 		{
 			Camera camera = handler.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
 			Slider slider = handler.GetComponent<Slider>();
-			Vector3 point = camera.WorldToScreenPoint(slider != null ? slider.GetThumbColliderBounds().center : handler.transform.position + handler.averageColliderCenter);
+			Collider collider = handler.GetComponent<Collider>();
+			Vector3 center = collider != null ? collider.bounds.center : handler.transform.position + handler.averageColliderCenter;
+			Vector3 point = camera.WorldToScreenPoint(slider != null ? slider.GetThumbColliderBounds().center : center);
 			if (handler.isActiveAndEnabled && point.z > camera.nearClipPlane && point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height)
 			{
-				lines.Add(string.Format(CultureInfo.InvariantCulture, slider != null ? "{0} at {1:0} {2:0} value {3:0.00}" : "{0} at {1:0} {2:0}", handler.name, point.x, point.y, slider != null ? slider.GetValue() : 0f));
+				string line = string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y);
+				if (slider != null)
+				{
+					line += string.Format(CultureInfo.InvariantCulture, " value {0:0.00}", slider.GetValue());
+				}
+				if (handler.GetComponent<Toggle>() != null)
+				{
+					line += handler.GetComponent<Toggle>().GetValue() ? " on" : " off";
+				}
+				lines.Add(line);
 			}
 		}
 		// The texts shown, each once (a text's shadow repeats it).
