@@ -76,12 +76,15 @@ public static class Scenes
 				lines.Add(line);
 			}
 		}
-		// The texts shown, each once (a text's shadow repeats it).
+		// The texts on the screen, each once (a text's shadow repeats it).
 		List<string> texts = new List<string>();
 		foreach (CCText text in UnityEngine.Object.FindObjectsOfType<CCText>())
 		{
 			string shown = "\"" + text.Text.Replace("\n", " ") + "\"";
-			if (text.isActiveAndEnabled && text.GetComponent<Renderer>().enabled && text.Text.Length > 0 && !texts.Contains(shown))
+			Camera camera = text.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
+			Vector3 point = camera.WorldToScreenPoint(text.GetComponent<Renderer>().bounds.center);
+			bool onScreen = point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height;
+			if (text.isActiveAndEnabled && text.GetComponent<Renderer>().enabled && onScreen && text.Text.Length > 0 && !texts.Contains(shown))
 			{
 				texts.Add(shown);
 			}
@@ -326,6 +329,8 @@ public static class Scenes
 		SetField(popups, "headlineHeightPercentage", 0.2f);
 		SetField(popups, "headlineWidthPercentage", 0.8f);
 		SetField(popups, "popupBackgroundOverlayColor", new Color(0f, 0f, 0f, 0.5f));
+		// The boards' tutorial animation: an animator playing the topic's state.
+		SetField(popups, "tutorialAnimationPrefab", Template("TutorialAnimation", prefabs, typeof(Animator)));
 		Add<PopupManager>(Manager("PopupManager", managers));
 		MessageSystem messages = Add<MessageSystem>(Manager("MessageSystem", managers));
 		messages.displayDuration = 3f;
