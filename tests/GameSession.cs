@@ -27,6 +27,14 @@ public sealed class GameSession : IDisposable
 		EngineLoop.RunFrame();
 	}
 
+	// A finger taps the middle of the named object's collider, where the player sees it.
+	public void Tap(string name)
+	{
+		Collider collider = GameObject.Find(name).GetComponent<Collider>();
+		Camera camera = collider.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
+		Tap(camera.WorldToScreenPoint(collider.bounds.center));
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.SendApplicationPause(false);

@@ -1,0 +1,87 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests
+{
+	[Fact]
+	public void FirstStartAsksForConsentAndTheSettingsSliderSetsAMusicVolumeThatComesBackAfterARestart()
+	{
+		using (GameSession game = new GameSession())
+		{
+			EngineLoop.RunFrames(100);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(100);
+			Assert.True(Config.AllowGoogleAnalytics);
+
+			game.Tap("SettingsButton");
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+			Slider music = GameObject.Find("MusicSlider").GetComponent<Slider>();
+			Drag(music.GetThumbColliderBounds().center, music.GetThumbColliderBounds().center + Vector3.left * 0.5f);
+			float volume = Config.musicVolume;
+			Assert.InRange(volume, 0.1f, 0.9f);
+			game.Tap("Back-Button");
+			EngineLoop.RunFrames(30);
+			Assert.False(GlobalGameObjects.MainMenuController.IsClosed());
+
+			// The device sends the game away; a new start reads the volume from the save game.
+			EngineLoop.SendApplicationPause(true);
+			Config.musicVolume = 1f;
+			Config.AllowGoogleAnalytics = false;
+			Restart();
+			Assert.Equal(volume, Config.musicVolume, 3);
+			Assert.True(Config.AllowGoogleAnalytics);
+		}
+	}
+
+	[Fact]
+	public void PauseButtonOpensTheSettingsInTheGameAndTheirHomeButtonReturnsToTheMainMenu()
+	{
+		using (GameSession game = new GameSession())
+		{
+			EngineLoop.RunFrames(100);
+			game.Tap("ButtonNo");
+			EngineLoop.RunFrames(100);
+			game.Tap("PlayButton");
+			EngineLoop.RunFrames(150);
+			Assert.Equal(StateHandler.State.Game, GlobalGameObjects.StateHandler.GetState());
+			PopupQueue.CloseCurrentPopup();
+			EngineLoop.RunFrames(30);
+
+			game.Tap("PauseButtonController");
+			EngineLoop.RunFrames(30);
+			Assert.True(TimeScaleHandler.IsPaused());
+			game.Tap("button_home");
+			EngineLoop.RunFrames(150);
+
+			Assert.Equal(StateHandler.State.Menu, GlobalGameObjects.StateHandler.GetState());
+			Assert.Null(PopupQueue.currentlyOpenPopupParameters);
+		}
+	}
+
+	// The game starts again from its loading scene, as SaveGameManager.LoadCustomSaveGame does.
+	private static void Restart()
+	{
+		Application.LoadLevel("LoadingScene");
+		EngineLoop.RunFrame();
+		for (int i = 0; i < 1200 && !GlobalGameObjects.SaveGameManager.FinishedLoading(); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+	}
+
+	private static void Drag(Vector3 from, Vector3 to)
+	{
+		Camera camera = GlobalGameObjects.UICamera;
+		Input.BeginTouch(0, camera.WorldToScreenPoint(from));
+		EngineLoop.RunFrame();
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.MoveTouch(0, camera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 10f)));
+			EngineLoop.RunFrame();
+		}
+		Input.EndTouch(0);
+		EngineLoop.RunFrame();
+	}
+}
