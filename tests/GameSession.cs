@@ -42,6 +42,11 @@ public sealed class GameSession : IDisposable
 		Application.LoadLevel("GameSessionEmpty");
 		EngineLoop.RunFrame();
 		ObjectPool.GetInstance().Reset();
+		// Time runs again, as in a new process: the menu or a popup left open had stopped it.
+		while (TimeScaleHandler.IsPaused())
+		{
+			TimeScaleHandler.RequestStart();
+		}
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", null);
 		Directory.Delete(folder, true);
 	}
