@@ -18,7 +18,7 @@ public class MenuTests
 			EngineLoop.RunFrames(30);
 			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
 			Slider music = GameObject.Find("MusicSlider").GetComponent<Slider>();
-			Drag(music.GetThumbColliderBounds().center, music.GetThumbColliderBounds().center + Vector3.left * 0.5f);
+			Drag(music.GetThumbColliderBounds().center, music.GetComponent<Collider>().bounds.center);
 			float volume = Config.musicVolume;
 			Assert.InRange(volume, 0.1f, 0.9f);
 			game.Tap("Back-Button");
