@@ -420,7 +420,7 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver {
         OpenShop(items);
     }
 
-    public void MoveShopIntoScreen(bool intoScreen = false) {
+    public void MoveShopIntoScreen(bool intoScreen = true) {
         // Requests are counted, so each call with false needs a matching call with true; the shop
         // only returns once the count drops to zero or below, e.g. two move-out requests need two
         // move-in calls.
