@@ -63,7 +63,30 @@ public static class Scenes
 				lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y));
 			}
 		}
+		// The open shop's tabs and items, which its two handlers tell apart by position.
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		if (shop != null && shop.IsShopOnScreen())
+		{
+			foreach (CategoryTab tab in shop.GetComponentsInChildren<CategoryTab>())
+			{
+				LookAt(lines, tab.isBackButton ? "back" : tab.category.ToString(), tab.transform.position);
+			}
+			foreach (ShopHudItem item in shop.GetComponentsInChildren<ShopHudItem>())
+			{
+				ShopItem shopItem = item.GetShopItem();
+				LookAt(lines, shopItem.itemIdentifier + (shopItem.IsLocked() ? " (locked)" : string.Empty), item.transform.position);
+			}
+		}
 		return string.Join("\n", lines);
+	}
+
+	static void LookAt(List<string> lines, string name, Vector3 position)
+	{
+		Vector3 point = GlobalGameObjects.UICamera.WorldToScreenPoint(position);
+		if (point.y >= 0f && point.y <= Screen.height)
+		{
+			lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", name, point.x, point.y));
+		}
 	}
 
 	static void BuildLoadingScene()
@@ -281,7 +304,9 @@ public static class Scenes
 		challenges.ChallengeIcons = icons.ToArray();
 		Add<CheckmarkController>(Manager("CheckmarkController", managers));
 
-		// The shop's chest: its big body holds the bands the shop's items hang on.
+		// The shop's chest: its big body holds the bands the shop's items hang on. Its scale sets
+		// the shop's width (ShopChestController): a chest a fifth of a unit wide gives items the
+		// size of the category tabs.
 		GameObject chest = Template("Chest", prefabs, typeof(Animator));
 		chest.layer = LayerMask.NameToLayer("UI");
 		GameObject chestBody = Sprite("chest_big_body", chest);
@@ -289,6 +314,7 @@ public static class Scenes
 		Sprite("band_front_sprite", Child("band_front", chestBody));
 		Sprite("band_back_sprite", Child("band_back", chestBody, typeof(ShopPartBandBack)));
 		Sprite("newitem_sprite", chest);
+		chest.transform.localScale = Vector3.one * 0.2f;
 		ShopHud shop = Add<ShopHud>(Manager("ShopHud", managers));
 		shop.chestPrefab = chest;
 		// Half a chest in from the corner: the whole chest is on the screen.
