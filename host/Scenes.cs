@@ -39,7 +39,11 @@ public static class Scenes
 		List<string> sheep = new List<string>();
 		foreach (FlockSheep one in flock.mSheeps)
 		{
-			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0})", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z));
+			// A colour or hat from the shop shows after the position.
+			BaseAnimationController look = one.GetComponent<BaseAnimationController>();
+			string colour = look.GetWoolColorType() != SheepColor.kWhite ? " " + look.GetWoolColorType() : string.Empty;
+			string hat = look.GetHatSprite() != HatSpriteProvider.Hat.kHatNone ? " " + look.GetHatSprite() : string.Empty;
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat));
 		}
 		List<string> amounts = new List<string>();
 		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)
@@ -63,8 +67,13 @@ public static class Scenes
 				lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y));
 			}
 		}
-		// The open shop's tabs and items, which its two handlers tell apart by position.
+		// The shop's chest (its handler's colliders span the whole shop), and the open shop's tabs
+		// and items, which its two handlers tell apart by position.
 		ShopHud shop = GlobalGameObjects.ShopHud;
+		if (shop != null && !shop.IsShopMovedOutOfScreen())
+		{
+			LookAt(lines, "chest", shop.GetChest().GetComponentInChildren<BoxCollider>().bounds.center);
+		}
 		if (shop != null && shop.IsShopOnScreen())
 		{
 			foreach (CategoryTab tab in shop.GetComponentsInChildren<CategoryTab>())
@@ -141,11 +150,13 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationZ = 1f;
 		Add<SaveGameObjectOther>(mainCamera);
 
-		// The UI camera looks at the HUD far from the pasture.
+		// The UI camera looks at the HUD far from the pasture, below it: a placed object's accept
+		// and cancel buttons are its children, and it counts their colliders into its height
+		// (PlaceablePropInputHandler), which only a HUD below the pasture leaves alone.
 		GameObject uiCamera = new GameObject("UI Camera");
 		uiCamera.tag = "UI_Camera";
 		uiCamera.layer = LayerMask.NameToLayer("UI");
-		uiCamera.transform.position = new Vector3(1000f, 1000f, 0f);
+		uiCamera.transform.position = new Vector3(1000f, -1000f, 0f);
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
