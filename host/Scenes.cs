@@ -150,13 +150,11 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationZ = 1f;
 		Add<SaveGameObjectOther>(mainCamera);
 
-		// The UI camera looks at the HUD far from the pasture, below it: a placed object's accept
-		// and cancel buttons are its children, and it counts their colliders into its height
-		// (PlaceablePropInputHandler), which only a HUD below the pasture leaves alone.
+		// The UI camera looks at the HUD far from the pasture.
 		GameObject uiCamera = new GameObject("UI Camera");
 		uiCamera.tag = "UI_Camera";
 		uiCamera.layer = LayerMask.NameToLayer("UI");
-		uiCamera.transform.position = new Vector3(1000f, -1000f, 0f);
+		uiCamera.transform.position = new Vector3(1000f, 1000f, 0f);
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
