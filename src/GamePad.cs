@@ -107,12 +107,12 @@ public class GamePad
 
         if (active)
 		{
+			GamePadController.AddActiveGamePad(this);
+
 			if (becomeActiveCallback != null)
 			{
 				becomeActiveCallback();
 			}
-
-			GamePadController.AddActiveGamePad(this);
 
 			//Add on an extra highlight requester if the cursor is the claimer
 			if (GetClaimee() == mCursorHandler)
