@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 
 public static class Scenes
@@ -364,11 +365,15 @@ public static class Scenes
 
 		AmbientMusicController music = Add<AmbientMusicController>(Manager("AmbientMusicController", managers));
 		music.menuMusicGroup = "MusicMenu";
+		// The menu music and the ambiences are looping clips: they play until they are stopped.
+		MasterAudio.AddVariation(music.menuMusicGroup, music.menuMusicGroup, 0f, true);
 		List<AmbientMusicController.SoundgroupsForEnvironment> sounds = new List<AmbientMusicController.SoundgroupsForEnvironment>();
 		foreach (EnvironmentData data in environments.environments)
 		{
 			string name = data.resourceName;
 			sounds.Add(new AmbientMusicController.SoundgroupsForEnvironment { environment = data.environmentType, musicDay = "Music" + name + "Day", musicNight = "Music" + name + "Night", ambientDay = "Ambience" + name + "Day", ambientNight = "Ambience" + name + "Night", ambientHighlightDay = "Highlight" + name + "Day", ambientHighlightNight = "Highlight" + name + "Night" });
+			MasterAudio.AddVariation("Ambience" + name + "Day", "Ambience" + name + "Day", 0f, true);
+			MasterAudio.AddVariation("Ambience" + name + "Night", "Ambience" + name + "Night", 0f, true);
 		}
 		music.soundgroupsForEnvironment = sounds.ToArray();
 		music.minMusicDelay = 10f;
