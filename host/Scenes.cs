@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 
 public static class Scenes
@@ -39,7 +40,11 @@ public static class Scenes
 		List<string> sheep = new List<string>();
 		foreach (FlockSheep one in flock.mSheeps)
 		{
-			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0})", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z));
+			// A colour or hat from the shop shows after the position.
+			BaseAnimationController look = one.GetComponent<BaseAnimationController>();
+			string colour = look.GetWoolColorType() != SheepColor.kWhite ? " " + look.GetWoolColorType() : string.Empty;
+			string hat = look.GetHatSprite() != HatSpriteProvider.Hat.kHatNone ? " " + look.GetHatSprite() : string.Empty;
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat));
 		}
 		List<string> amounts = new List<string>();
 		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)
@@ -76,6 +81,25 @@ public static class Scenes
 				lines.Add(line);
 			}
 		}
+		// The shop's chest (its handler's colliders span the whole shop), and the open shop's tabs
+		// and items, which its two handlers tell apart by position.
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		if (shop != null && !shop.IsShopMovedOutOfScreen())
+		{
+			LookAt(lines, "chest", shop.GetChest().GetComponentInChildren<BoxCollider>().bounds.center);
+		}
+		if (shop != null && shop.IsShopOnScreen())
+		{
+			foreach (CategoryTab tab in shop.GetComponentsInChildren<CategoryTab>())
+			{
+				LookAt(lines, tab.isBackButton ? "back" : tab.category.ToString(), tab.transform.position);
+			}
+			foreach (ShopHudItem item in shop.GetComponentsInChildren<ShopHudItem>())
+			{
+				ShopItem shopItem = item.GetShopItem();
+				LookAt(lines, shopItem.itemIdentifier + (shopItem.IsLocked() ? " (locked)" : string.Empty), item.transform.position);
+			}
+		}
 		// The texts on the screen, each once (a text's shadow repeats it).
 		List<string> texts = new List<string>();
 		foreach (CCText text in UnityEngine.Object.FindObjectsOfType<CCText>())
@@ -91,6 +115,15 @@ public static class Scenes
 		}
 		lines.Add("texts: " + string.Join(" ", texts));
 		return string.Join("\n", lines);
+	}
+
+	static void LookAt(List<string> lines, string name, Vector3 position)
+	{
+		Vector3 point = GlobalGameObjects.UICamera.WorldToScreenPoint(position);
+		if (point.y >= 0f && point.y <= Screen.height)
+		{
+			lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", name, point.x, point.y));
+		}
 	}
 
 	static void BuildLoadingScene()
@@ -309,7 +342,9 @@ public static class Scenes
 		challenges.ChallengeIcons = icons.ToArray();
 		Add<CheckmarkController>(Manager("CheckmarkController", managers));
 
-		// The shop's chest: its big body holds the bands the shop's items hang on.
+		// The shop's chest: its big body holds the bands the shop's items hang on. Its scale sets
+		// the shop's width (ShopChestController): a chest a fifth of a unit wide gives items the
+		// size of the category tabs.
 		GameObject chest = Template("Chest", prefabs, typeof(Animator));
 		chest.layer = LayerMask.NameToLayer("UI");
 		GameObject chestBody = Sprite("chest_big_body", chest);
@@ -317,6 +352,7 @@ public static class Scenes
 		Sprite("band_front_sprite", Child("band_front", chestBody));
 		Sprite("band_back_sprite", Child("band_back", chestBody, typeof(ShopPartBandBack)));
 		Sprite("newitem_sprite", chest);
+		chest.transform.localScale = Vector3.one * 0.2f;
 		ShopHud shop = Add<ShopHud>(Manager("ShopHud", managers));
 		shop.chestPrefab = chest;
 		// Half a chest in from the corner: the whole chest is on the screen.
@@ -394,11 +430,15 @@ public static class Scenes
 
 		AmbientMusicController music = Add<AmbientMusicController>(Manager("AmbientMusicController", managers));
 		music.menuMusicGroup = "MusicMenu";
+		// The menu music and the ambiences are looping clips: they play until they are stopped.
+		MasterAudio.AddVariation(music.menuMusicGroup, music.menuMusicGroup, 0f, true);
 		List<AmbientMusicController.SoundgroupsForEnvironment> sounds = new List<AmbientMusicController.SoundgroupsForEnvironment>();
 		foreach (EnvironmentData data in environments.environments)
 		{
 			string name = data.resourceName;
 			sounds.Add(new AmbientMusicController.SoundgroupsForEnvironment { environment = data.environmentType, musicDay = "Music" + name + "Day", musicNight = "Music" + name + "Night", ambientDay = "Ambience" + name + "Day", ambientNight = "Ambience" + name + "Night", ambientHighlightDay = "Highlight" + name + "Day", ambientHighlightNight = "Highlight" + name + "Night" });
+			MasterAudio.AddVariation("Ambience" + name + "Day", "Ambience" + name + "Day", 0f, true);
+			MasterAudio.AddVariation("Ambience" + name + "Night", "Ambience" + name + "Night", 0f, true);
 		}
 		music.soundgroupsForEnvironment = sounds.ToArray();
 		music.minMusicDelay = 10f;
