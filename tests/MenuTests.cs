@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,12 +8,10 @@ public class MenuTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			EngineLoop.RunFrames(100);
-			game.Tap("ButtonYes");
-			EngineLoop.RunFrames(100);
+			Play(game, "ButtonYes");
 			Assert.True(Config.AllowGoogleAnalytics);
 
-			game.Tap("SettingsButton");
+			Input.TapKey(KeyCode.Escape);
 			EngineLoop.RunFrames(30);
 			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
 			Slider music = GameObject.Find("MusicSlider").GetComponent<Slider>();
@@ -23,7 +20,7 @@ public class MenuTests
 			Assert.InRange(volume, 0.1f, 0.9f);
 			game.Tap("Back-Button");
 			EngineLoop.RunFrames(30);
-			Assert.False(GlobalGameObjects.MainMenuController.IsClosed());
+			Assert.False(TimeScaleHandler.IsPaused());
 
 			// The device sends the game away; a new start reads the volume from the save game.
 			EngineLoop.SendApplicationPause(true);
@@ -36,21 +33,16 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void PauseButtonOpensTheSettingsInTheGameAndTheirHomeButtonReturnsToTheMainMenu()
+	public void BackButtonPausesTheGameWithTheSettingsWhoseHomeButtonReturnsToTheMainMenu()
 	{
 		using (GameSession game = new GameSession())
 		{
-			EngineLoop.RunFrames(100);
-			game.Tap("ButtonNo");
-			EngineLoop.RunFrames(100);
-			game.Tap("PlayButton");
-			EngineLoop.RunFrames(150);
+			Play(game, "ButtonNo");
 			Assert.Equal(StateHandler.State.Game, GlobalGameObjects.StateHandler.GetState());
-			PopupQueue.CloseCurrentPopup();
-			EngineLoop.RunFrames(30);
 
-			game.Tap("PauseButtonController");
+			Input.TapKey(KeyCode.Escape);
 			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
 			Assert.True(TimeScaleHandler.IsPaused());
 			game.Tap("button_home");
 			EngineLoop.RunFrames(150);
@@ -58,6 +50,18 @@ public class MenuTests
 			Assert.Equal(StateHandler.State.Menu, GlobalGameObjects.StateHandler.GetState());
 			Assert.Null(PopupQueue.currentlyOpenPopupParameters);
 		}
+	}
+
+	// The first start's consent answered, the play button pressed and the daily reward put away.
+	private static void Play(GameSession game, string answer)
+	{
+		EngineLoop.RunFrames(100);
+		game.Tap(answer);
+		EngineLoop.RunFrames(100);
+		game.Tap("PlayButton");
+		EngineLoop.RunFrames(150);
+		PopupQueue.CloseCurrentPopup();
+		EngineLoop.RunFrames(30);
 	}
 
 	// The game starts again from its loading scene, as SaveGameManager.LoadCustomSaveGame does.
