@@ -18,6 +18,31 @@ public sealed class GameSession : IDisposable
 		}
 	}
 
+	// Into the game from the first start: the consent popup answered (ButtonYes or ButtonNo), the
+	// play button pressed and the day's reward put away.
+	public void Play(string answer)
+	{
+		EngineLoop.RunFrames(100);
+		Tap(answer);
+		EngineLoop.RunFrames(100);
+		Tap("PlayButton");
+		EngineLoop.RunFrames(150);
+		PopupQueue.CloseCurrentPopup();
+		EngineLoop.RunFrames(30);
+	}
+
+	// The game starts again from its loading scene, as SaveGameManager.LoadCustomSaveGame does,
+	// and loads what it saved.
+	public void Restart()
+	{
+		Application.LoadLevel("LoadingScene");
+		EngineLoop.RunFrame();
+		for (int i = 0; i < 1200 && !GlobalGameObjects.SaveGameManager.FinishedLoading(); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+	}
+
 	// A finger taps the screen point, as the host's tap command does.
 	public void Tap(Vector2 point)
 	{

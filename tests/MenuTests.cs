@@ -8,7 +8,7 @@ public class MenuTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			Play(game, "ButtonYes");
+			game.Play("ButtonYes");
 			Assert.True(Config.AllowGoogleAnalytics);
 
 			Input.TapKey(KeyCode.Escape);
@@ -26,7 +26,7 @@ public class MenuTests
 			EngineLoop.SendApplicationPause(true);
 			Config.musicVolume = 1f;
 			Config.AllowGoogleAnalytics = false;
-			Restart();
+			game.Restart();
 			Assert.Equal(volume, Config.musicVolume, 3);
 			Assert.True(Config.AllowGoogleAnalytics);
 		}
@@ -37,7 +37,7 @@ public class MenuTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			Play(game, "ButtonNo");
+			game.Play("ButtonNo");
 			Assert.Equal(StateHandler.State.Game, GlobalGameObjects.StateHandler.GetState());
 
 			Input.TapKey(KeyCode.Escape);
@@ -49,29 +49,6 @@ public class MenuTests
 
 			Assert.Equal(StateHandler.State.Menu, GlobalGameObjects.StateHandler.GetState());
 			Assert.Null(PopupQueue.currentlyOpenPopupParameters);
-		}
-	}
-
-	// The first start's consent answered, the play button pressed and the daily reward put away.
-	private static void Play(GameSession game, string answer)
-	{
-		EngineLoop.RunFrames(100);
-		game.Tap(answer);
-		EngineLoop.RunFrames(100);
-		game.Tap("PlayButton");
-		EngineLoop.RunFrames(150);
-		PopupQueue.CloseCurrentPopup();
-		EngineLoop.RunFrames(30);
-	}
-
-	// The game starts again from its loading scene, as SaveGameManager.LoadCustomSaveGame does.
-	private static void Restart()
-	{
-		Application.LoadLevel("LoadingScene");
-		EngineLoop.RunFrame();
-		for (int i = 0; i < 1200 && !GlobalGameObjects.SaveGameManager.FinishedLoading(); i++)
-		{
-			EngineLoop.RunFrame();
 		}
 	}
 
