@@ -20,10 +20,15 @@ public static class Scenes
 		Application.LoadLevel("LoadingScene");
 	}
 
-	// The device's way of ending the game: it goes to the background, then quits.
+	// The device's way of ending the game: it goes to the background, then quits. The local
+	// notifications the game leaves with the device are printed, as the device will show them.
 	public static void Quit()
 	{
 		EngineLoop.SendApplicationPause(true);
+		foreach (galrerel.Framework.Notification notification in galrerel.Framework.ScheduledNotifications)
+		{
+			Console.WriteLine("notification in {0} s: {1}: {2}", notification.SecondsFromNow, notification.Title, notification.Text);
+		}
 		EngineLoop.SendApplicationQuit();
 	}
 
