@@ -77,15 +77,6 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 	private static bool mTvLayout = false;
 	private static long mLastUniqueId = 0;
 
-	/// <summary>
-	/// The pasture's level opens with the main menu, where the ad banner is hidden until the menu
-	/// closes (CameraController.HideAdBanner).
-	/// </summary>
-	private void Awake()
-	{
-		mAdsHidden = true;
-	}
-
 	private void OnApplicationQuit()
 	{
 		applicationHasQuit = true;
