@@ -388,6 +388,9 @@ public static class Scenes
 		bubble.layer = LayerMask.NameToLayer("UI");
 		Sprite("ExpBubbleFront", bubble);
 		Helper.CreateText(Child("LevelText", bubble), Resources.Load<Material>("Scene/LevelText"), "1");
+		// A fifth of a unit high, as the chest: the popups that sit below it (the scenario
+		// selection) move down by its height.
+		bubble.transform.localScale = Vector3.one * 0.2f;
 		Add<ExperienceDisplay>(Manager("ExperienceDisplay", managers)).bubblePrefab = bubble;
 		Add<FlockSizeDisplay>(Manager("FlockSizeDisplay", managers));
 		// The pause button adds its sprite itself; its collider has the sprite's size.
