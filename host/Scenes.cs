@@ -177,12 +177,15 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationZ = 1f;
 		Add<SaveGameObjectOther>(mainCamera);
 
-		// The UI camera looks at the HUD far from the pasture. The popups size their borders from
-		// the world height of the screen's top edge (a 15.75th of it), which is 5 here.
+		// The UI camera looks at the HUD beside the pasture, level with its ground: a placed
+		// object's accept and cancel buttons are its children, and it counts their colliders into
+		// its height (PlaceablePropInputHandler), so a HUD higher up lifts them off the screen.
+		// The popups size their borders from the world height of the screen's top edge (a 15.75th
+		// of it), which is 1 here: a 32nd of the screen's height.
 		GameObject uiCamera = new GameObject("UI Camera");
 		uiCamera.tag = "UI_Camera";
 		uiCamera.layer = LayerMask.NameToLayer("UI");
-		uiCamera.transform.position = new Vector3(1000f, 4f, 0f);
+		uiCamera.transform.position = new Vector3(1000f, 0f, 0f);
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
