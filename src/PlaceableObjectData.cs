@@ -35,7 +35,8 @@ public class PlaceableObjectData : MonoBehaviour
 	public bool startAtPasutreFront = true;
 
 	/// <summary>
-	/// The shop item that places this object: the one with the object's pool type and variation.
+	/// The shop item that places this object: the one with the object's pool type and variation,
+	/// else the one of its pool type (one item stands for every look of a tombstone).
 	/// </summary>
 	public ShopItem GetShopItem()
 	{
@@ -45,6 +46,7 @@ public class PlaceableObjectData : MonoBehaviour
 			return null;
 		}
 
+		ShopItem ofType = null;
 		ShopItem[] items = ShopItemHolder.GetInstance().GetAllShopItems();
 		for (int i = 0; i < items.Length; ++i)
 		{
@@ -52,8 +54,12 @@ public class PlaceableObjectData : MonoBehaviour
 			{
 				return items[i];
 			}
+			if (items[i].poolType == poolObject.type && ofType == null)
+			{
+				ofType = items[i];
+			}
 		}
 
-		return null;
+		return ofType;
 	}
 }
