@@ -1,20 +1,44 @@
 // Stand-in for the Unity engine's Animator (with AnimatorStateInfo, AnimatorClipInfo, AnimationClip
-// and RuntimeAnimatorController). Nothing is animated on screen and there is no state machine: the
-// animator keeps its parameters and layer weights, and on each layer the state last played, whose
-// time runs on with the game time times the animator's speed. A state's length is that of the
-// controller's clip of the same name (1 second when there is none).
+// and RuntimeAnimatorController). Nothing is animated on screen: the animator keeps its parameters
+// and layer weights, and on each layer the state last played, whose time runs on with the game time
+// times the animator's speed. A state's length is that of the controller's clip of the same name
+// (1 second when there is none). Of the state machine there are the controller's transitions taken
+// by a trigger (it plays their state on the first layer and uses the trigger up), and of a clip's
+// curves those that show and hide the animator's children: the engine sets them every frame as the
+// clip's time passes their keys.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class AnimationClip : Object
 	{
+		// A key of an active-state curve: at time the child at path (from the animator's object)
+		// becomes active or inactive.
+		[Serializable]
+		public class ActiveKey
+		{
+			public string path = string.Empty;
+			public float time;
+			public bool active;
+		}
+
 		public float length = 1f;
+		public ActiveKey[] activeKeys = new ActiveKey[0];
 	}
 
 	public class RuntimeAnimatorController : Object
 	{
+		// From any state to state, when trigger is set.
+		[Serializable]
+		public class Transition
+		{
+			public string trigger = string.Empty;
+			public string state = string.Empty;
+		}
+
 		public AnimationClip[] animationClips = new AnimationClip[0];
+		public Transition[] transitions = new Transition[0];
 	}
 
 	public struct AnimatorClipInfo
@@ -160,11 +184,12 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A trigger stays set, as no transition consumes it.
+		/// A trigger stays set until a transition of the controller uses it.
 		/// </summary>
 		public void SetTrigger(string name)
 		{
 			mTriggers.Add(name);
+			Transition();
 		}
 
 		/// <summary>
@@ -221,6 +246,78 @@ namespace UnityEngine
 		{
 			AnimationClip clip = Clip(stateName);
 			return (clip != null && clip.length > 0f) ? clip.length : 1f;
+		}
+
+		// The engine's animation step of each frame, between Update and LateUpdate: the clips that
+		// show and hide children set them as their time passes the keys.
+		internal static void Animate()
+		{
+			for (int i = sAnimating.Count - 1; i >= 0; i--)
+			{
+				Animator animator = sAnimating[i];
+				if (animator == null || !animator.SetActiveKeys())
+				{
+					sAnimating.RemoveAt(i);
+				}
+			}
+		}
+
+		private static List<Animator> sAnimating = new List<Animator>();
+
+		private void Transition()
+		{
+			if (runtimeAnimatorController == null)
+			{
+				return;
+			}
+			foreach (RuntimeAnimatorController.Transition transition in runtimeAnimatorController.transitions)
+			{
+				if (mTriggers.Remove(transition.trigger))
+				{
+					Play(transition.state, 0, 0f);
+					if (!sAnimating.Contains(this))
+					{
+						sAnimating.Add(this);
+					}
+					return;
+				}
+			}
+		}
+
+		// Sets the children the first layer's clip has keys for as they stand at its time; false once
+		// the clip has passed its last key.
+		private bool SetActiveKeys()
+		{
+			if (!isActiveAndEnabled)
+			{
+				return true;
+			}
+			Advance();
+			LayerState state = Layer(0);
+			AnimationClip clip = Clip(state.mStateName);
+			bool keysLeft = false;
+			Dictionary<string, bool> active = new Dictionary<string, bool>();
+			if (clip != null)
+			{
+				// The keys are in the order of their times: the last one passed holds.
+				foreach (AnimationClip.ActiveKey key in clip.activeKeys)
+				{
+					if (key.time <= state.mTime)
+					{
+						active[key.path] = key.active;
+					}
+					keysLeft |= key.time > state.mTime;
+				}
+			}
+			foreach (KeyValuePair<string, bool> path in active)
+			{
+				Transform child = transform.Find(path.Key);
+				if (child != null)
+				{
+					child.gameObject.SetActive(path.Value);
+				}
+			}
+			return keysLeft;
 		}
 
 		// The states' time runs on with the game time while the animator is enabled.

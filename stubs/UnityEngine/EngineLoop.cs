@@ -102,6 +102,7 @@ namespace UnityEngine
 			SendToStarted("Update");
 			RunInvokes();
 			RunCoroutines(false);
+			Animator.Animate();
 			SendToStarted("LateUpdate");
 			RunCoroutines(true);
 			RunDestroys();
