@@ -207,6 +207,18 @@ public static class Scenes
 		{
 			cloudTypes.Add(new Cloud.CloudType { Category = size, Variations = Sprites("cloud" + size, 3) });
 		}
+		// A thunder cloud's sprites are the frames (_a, _b, _c) of each variant (01, 02), named as
+		// CloudSpriteController picks a variant's first frame and CloudDeformationController flashes
+		// through its frames.
+		List<Sprite> thunder = new List<Sprite>();
+		foreach (string variant in new string[] { "01", "02" })
+		{
+			foreach (string frame in new string[] { "a", "b", "c" })
+			{
+				thunder.Add(Resources.Load<Sprite>("Scene/cloud_thunder_" + variant + "_" + frame + ".png"));
+			}
+		}
+		cloudTypes.Find(type => type.Category == Cloud.SizeCategory.kThunder).Variations = thunder.ToArray();
 		cloudSprites.cloudTypes = cloudTypes.ToArray();
 		Add<LightningController>(Manager("LightningController", managers));
 
