@@ -40,7 +40,11 @@ public static class Scenes
 		List<string> sheep = new List<string>();
 		foreach (FlockSheep one in flock.mSheeps)
 		{
-			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0})", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z));
+			// A colour or hat from the shop shows after the position.
+			BaseAnimationController look = one.GetComponent<BaseAnimationController>();
+			string colour = look.GetWoolColorType() != SheepColor.kWhite ? " " + look.GetWoolColorType() : string.Empty;
+			string hat = look.GetHatSprite() != HatSpriteProvider.Hat.kHatNone ? " " + look.GetHatSprite() : string.Empty;
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat));
 		}
 		List<string> amounts = new List<string>();
 		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)
@@ -50,21 +54,76 @@ public static class Scenes
 		return string.Format("frame {0}: {1}; {2} sheep: {3}; {4}", Time.frameCount, state.GetState(), sheep.Count, string.Join(", ", sheep), string.Join(", ", amounts));
 	}
 
-	// What can be touched: each input handler on the screen, at the pixel the game's highlighting
-	// takes for it (ObjectHighlightHandler).
+	// What can be touched: each input handler on the screen, at the middle of its collider (or of
+	// its children's, as the game's highlighting takes it); a slider at its thumb, with its value,
+	// and a toggle with its state. Then the texts shown.
 	public static string Look()
 	{
 		List<string> lines = new List<string>();
 		foreach (InputHandler handler in GlobalGameObjects.InputMaster.CurrentlyActiveInputHandlers)
 		{
 			Camera camera = handler.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
-			Vector3 point = camera.WorldToScreenPoint(handler.transform.position + handler.averageColliderCenter);
+			Slider slider = handler.GetComponent<Slider>();
+			Collider collider = handler.GetComponent<Collider>();
+			Vector3 center = collider != null ? collider.bounds.center : handler.transform.position + handler.averageColliderCenter;
+			Vector3 point = camera.WorldToScreenPoint(slider != null ? slider.GetThumbColliderBounds().center : center);
 			if (handler.isActiveAndEnabled && point.z > camera.nearClipPlane && point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height)
 			{
-				lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y));
+				string line = string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y);
+				if (slider != null)
+				{
+					line += string.Format(CultureInfo.InvariantCulture, " value {0:0.00}", slider.GetValue());
+				}
+				if (handler.GetComponent<Toggle>() != null)
+				{
+					line += handler.GetComponent<Toggle>().GetValue() ? " on" : " off";
+				}
+				lines.Add(line);
 			}
 		}
+		// The shop's chest (its handler's colliders span the whole shop), and the open shop's tabs
+		// and items, which its two handlers tell apart by position.
+		ShopHud shop = GlobalGameObjects.ShopHud;
+		if (shop != null && !shop.IsShopMovedOutOfScreen())
+		{
+			LookAt(lines, "chest", shop.GetChest().GetComponentInChildren<BoxCollider>().bounds.center);
+		}
+		if (shop != null && shop.IsShopOnScreen())
+		{
+			foreach (CategoryTab tab in shop.GetComponentsInChildren<CategoryTab>())
+			{
+				LookAt(lines, tab.isBackButton ? "back" : tab.category.ToString(), tab.transform.position);
+			}
+			foreach (ShopHudItem item in shop.GetComponentsInChildren<ShopHudItem>())
+			{
+				ShopItem shopItem = item.GetShopItem();
+				LookAt(lines, shopItem.itemIdentifier + (shopItem.IsLocked() ? " (locked)" : string.Empty), item.transform.position);
+			}
+		}
+		// The texts on the screen, each once (a text's shadow repeats it).
+		List<string> texts = new List<string>();
+		foreach (CCText text in UnityEngine.Object.FindObjectsOfType<CCText>())
+		{
+			string shown = "\"" + text.Text.Replace("\n", " ") + "\"";
+			Camera camera = text.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
+			Vector3 point = camera.WorldToScreenPoint(text.GetComponent<Renderer>().bounds.center);
+			bool onScreen = point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height;
+			if (text.isActiveAndEnabled && text.GetComponent<Renderer>().enabled && onScreen && text.Text.Length > 0 && !texts.Contains(shown))
+			{
+				texts.Add(shown);
+			}
+		}
+		lines.Add("texts: " + string.Join(" ", texts));
 		return string.Join("\n", lines);
+	}
+
+	static void LookAt(List<string> lines, string name, Vector3 position)
+	{
+		Vector3 point = GlobalGameObjects.UICamera.WorldToScreenPoint(position);
+		if (point.y >= 0f && point.y <= Screen.height)
+		{
+			lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", name, point.x, point.y));
+		}
 	}
 
 	static void BuildLoadingScene()
@@ -119,11 +178,12 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationZ = 1f;
 		Add<SaveGameObjectOther>(mainCamera);
 
-		// The UI camera looks at the HUD far from the pasture.
+		// The UI camera looks at the HUD far from the pasture. The popups size their borders from
+		// the world height of the screen's top edge (a 15.75th of it), which is 5 here.
 		GameObject uiCamera = new GameObject("UI Camera");
 		uiCamera.tag = "UI_Camera";
 		uiCamera.layer = LayerMask.NameToLayer("UI");
-		uiCamera.transform.position = new Vector3(1000f, 1000f, 0f);
+		uiCamera.transform.position = new Vector3(1000f, 4f, 0f);
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
@@ -294,7 +354,9 @@ public static class Scenes
 		challenges.ChallengeIcons = icons.ToArray();
 		Add<CheckmarkController>(Manager("CheckmarkController", managers));
 
-		// The shop's chest: its big body holds the bands the shop's items hang on.
+		// The shop's chest: its big body holds the bands the shop's items hang on. Its scale sets
+		// the shop's width (ShopChestController): a chest a fifth of a unit wide gives items the
+		// size of the category tabs.
 		GameObject chest = Template("Chest", prefabs, typeof(Animator));
 		chest.layer = LayerMask.NameToLayer("UI");
 		GameObject chestBody = Sprite("chest_big_body", chest);
@@ -302,6 +364,7 @@ public static class Scenes
 		Sprite("band_front_sprite", Child("band_front", chestBody));
 		Sprite("band_back_sprite", Child("band_back", chestBody, typeof(ShopPartBandBack)));
 		Sprite("newitem_sprite", chest);
+		chest.transform.localScale = Vector3.one * 0.2f;
 		ShopHud shop = Add<ShopHud>(Manager("ShopHud", managers));
 		shop.chestPrefab = chest;
 		// Half a chest in from the corner: the whole chest is on the screen.
@@ -314,6 +377,8 @@ public static class Scenes
 		SetField(popups, "headlineHeightPercentage", 0.2f);
 		SetField(popups, "headlineWidthPercentage", 0.8f);
 		SetField(popups, "popupBackgroundOverlayColor", new Color(0f, 0f, 0f, 0.5f));
+		// The boards' tutorial animation: an animator playing the topic's state.
+		SetField(popups, "tutorialAnimationPrefab", Template("TutorialAnimation", prefabs, typeof(Animator)));
 		Add<PopupManager>(Manager("PopupManager", managers));
 		MessageSystem messages = Add<MessageSystem>(Manager("MessageSystem", managers));
 		messages.displayDuration = 3f;
