@@ -18,6 +18,31 @@ public sealed class GameSession : IDisposable
 		}
 	}
 
+	// Into the game from the first start: the consent popup answered (ButtonYes or ButtonNo), the
+	// play button pressed and the day's reward put away.
+	public void Play(string answer)
+	{
+		EngineLoop.RunFrames(100);
+		Tap(answer);
+		EngineLoop.RunFrames(100);
+		Tap("PlayButton");
+		EngineLoop.RunFrames(150);
+		PopupQueue.CloseCurrentPopup();
+		EngineLoop.RunFrames(30);
+	}
+
+	// The game starts again from its loading scene, as SaveGameManager.LoadCustomSaveGame does,
+	// and loads what it saved.
+	public void Restart()
+	{
+		Application.LoadLevel("LoadingScene");
+		EngineLoop.RunFrame();
+		for (int i = 0; i < 1200 && !GlobalGameObjects.SaveGameManager.FinishedLoading(); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+	}
+
 	// A finger taps the screen point, as the host's tap command does.
 	public void Tap(Vector2 point)
 	{
@@ -27,6 +52,14 @@ public sealed class GameSession : IDisposable
 		EngineLoop.RunFrame();
 	}
 
+	// A finger taps the middle of the named object's collider, where the player sees it.
+	public void Tap(string name)
+	{
+		Collider collider = GameObject.Find(name).GetComponent<Collider>();
+		Camera camera = collider.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
+		Tap(camera.WorldToScreenPoint(collider.bounds.center));
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.SendApplicationPause(false);
@@ -34,6 +67,11 @@ public sealed class GameSession : IDisposable
 		Application.LoadLevel("GameSessionEmpty");
 		EngineLoop.RunFrame();
 		ObjectPool.GetInstance().Reset();
+		// Time runs again, as in a new process: the menu or a popup left open had stopped it.
+		while (TimeScaleHandler.IsPaused())
+		{
+			TimeScaleHandler.RequestStart();
+		}
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", null);
 		Directory.Delete(folder, true);
 	}

@@ -1,0 +1,68 @@
+using UnityEngine;
+using Xunit;
+
+public class MenuTests
+{
+	[Fact]
+	public void FirstStartAsksForConsentAndTheSettingsSliderSetsAMusicVolumeThatComesBackAfterARestart()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			Assert.True(Config.AllowGoogleAnalytics);
+
+			Input.TapKey(KeyCode.Escape);
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+			Slider music = GameObject.Find("MusicSlider").GetComponent<Slider>();
+			Drag(music.GetThumbColliderBounds().center, music.GetComponent<Collider>().bounds.center);
+			float volume = Config.musicVolume;
+			Assert.InRange(volume, 0.1f, 0.9f);
+			game.Tap("Back-Button");
+			EngineLoop.RunFrames(30);
+			Assert.False(TimeScaleHandler.IsPaused());
+
+			// The device sends the game away; a new start reads the volume from the save game.
+			EngineLoop.SendApplicationPause(true);
+			Config.musicVolume = 1f;
+			Config.AllowGoogleAnalytics = false;
+			game.Restart();
+			Assert.Equal(volume, Config.musicVolume, 3);
+			Assert.True(Config.AllowGoogleAnalytics);
+		}
+	}
+
+	[Fact]
+	public void BackButtonPausesTheGameWithTheSettingsWhoseHomeButtonReturnsToTheMainMenu()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonNo");
+			Assert.Equal(StateHandler.State.Game, GlobalGameObjects.StateHandler.GetState());
+
+			Input.TapKey(KeyCode.Escape);
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+			Assert.True(TimeScaleHandler.IsPaused());
+			game.Tap("button_home");
+			EngineLoop.RunFrames(150);
+
+			Assert.Equal(StateHandler.State.Menu, GlobalGameObjects.StateHandler.GetState());
+			Assert.Null(PopupQueue.currentlyOpenPopupParameters);
+		}
+	}
+
+	private static void Drag(Vector3 from, Vector3 to)
+	{
+		Camera camera = GlobalGameObjects.UICamera;
+		Input.BeginTouch(0, camera.WorldToScreenPoint(from));
+		EngineLoop.RunFrame();
+		for (int i = 1; i <= 10; i++)
+		{
+			Input.MoveTouch(0, camera.WorldToScreenPoint(Vector3.Lerp(from, to, i / 10f)));
+			EngineLoop.RunFrame();
+		}
+		Input.EndTouch(0);
+		EngineLoop.RunFrame();
+	}
+}
