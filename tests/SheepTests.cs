@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -11,10 +9,8 @@ using Xunit;
 /// </summary>
 public class SheepTests
 {
-	// What a player taps on the first start, in that order, with the frames the game takes.
-	static readonly string[] kFirstStart = { "ButtonYes", "PlayButton", "ButtonYes" };
-
-	// Starts playing on the pasture; the tutorials named are done, as in a game played that far.
+	// Into the game from the first start; the tutorials named are done, as in a game played that
+	// far, and the first one (feeding) is, so that no tutorial holds the sheep.
 	static FlockSheep Play(GameSession game, params string[] doneTutorials)
 	{
 		string states = "TutorialFeedSheep,kStateDone;\n";
@@ -23,30 +19,10 @@ public class SheepTests
 			states += tutorial + ",kStateDone;\n";
 		}
 		TutorialSystem.GetInstance().tutorialStates = states;
-		EngineLoop.RunFrames(300);
-		foreach (string button in kFirstStart)
-		{
-			Tap(game, button);
-			EngineLoop.RunFrames(150);
-		}
+		game.Play("ButtonYes");
 		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
 		sheep.ConstrainValues();
 		return sheep;
-	}
-
-	// Taps what the player sees under that name, where the host's look shows it.
-	static void Tap(GameSession game, string name)
-	{
-		foreach (string line in Scenes.Look().Split('\n'))
-		{
-			string[] words = line.Split(' ');
-			if (line.StartsWith(name + " at ", StringComparison.Ordinal))
-			{
-				game.Tap(new Vector2(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture)));
-				return;
-			}
-		}
-		Assert.Fail(name + " is not on the screen:\n" + Scenes.Look());
 	}
 
 	// The sheep stands in the middle of the screen, where no button lies over it.
