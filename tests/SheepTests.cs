@@ -169,4 +169,108 @@ public class SheepTests
 			Assert.True(GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool] > stored);
 		}
 	}
+
+	// The tutorials after which a sheep's needs sink below -49 (TutorialSplitClouds, TutorialTree).
+	static readonly string[] kNeedsFree = { "TutorialSplitClouds", "TutorialTree" };
+
+	// Runs frames until the sheep follows a plan of that type.
+	static T RunUntilPlan<T>(FlockSheep sheep, int frames) where T : Plan
+	{
+		PlanController plans = sheep.GetComponent<PlanController>();
+		for (int i = 0; i < frames && !(plans.GetCurrentPlan() is T); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+		return Assert.IsType<T>(plans.GetCurrentPlan());
+	}
+
+	[Fact]
+	public void NeedsSinkOnlyToTheTutorialsFloorBeforeTheTutorialsAreDone()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			float food = sheep.food.value;
+			EngineLoop.RunFrames(300);
+			Assert.True(sheep.food.value < food);
+
+			sheep.water.value = -90f;
+
+			Assert.Equal(-49f, sheep.water.value);
+		}
+	}
+
+	[Theory]
+	[InlineData(FlockSheep.Needs.kEat, typeof(PlanEatFood))]
+	[InlineData(FlockSheep.Needs.kDrink, typeof(PlanDrinkWater))]
+	[InlineData(FlockSheep.Needs.kHeat, typeof(PlanFindHeat))]
+	[InlineData(FlockSheep.Needs.kEnergy, typeof(PlanSleep))]
+	[InlineData(FlockSheep.Needs.kPlay, typeof(PlanPlayWithToy))]
+	public void SheepWithALowNeedPicksItsPlan(FlockSheep.Needs need, Type planType)
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			Array.Find(sheep.GetSheepValues(), x => x.need == need).value = -90f;
+
+			sheep.GetComponent<PlanController>().DecideNewPlan();
+
+			Assert.IsType(planType, sheep.GetComponent<PlanController>().GetCurrentPlan());
+		}
+	}
+
+	[Fact]
+	public void HungrySheepWalksToTheGrassAndEatsIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableGrass, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
+			sheep.food.value = -70f;
+
+			RunUntilPlan<PlanEatFood>(sheep, 900);
+			StateEating eating = RunUntil<StateEating>(sheep, 600);
+			Consumable grass = (Consumable)eating.target;
+			float food = sheep.food.value;
+			RunUntil<StateIdle>(sheep, 300);
+
+			Assert.True(sheep.food.value > food + 10f);
+			Assert.True(grass.consumeValue < grass.maxConsumeValue);
+		}
+	}
+
+	[Fact]
+	public void ColdSheepWarmsUpAtTheCampfire()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
+			sheep.heat.value = -70f;
+
+			RunUntilPlan<PlanFindHeat>(sheep, 900);
+			RunUntil<StateWarmUp>(sheep, 600);
+			EngineLoop.RunFrames(150);
+
+			Assert.True(sheep.heat.value > -50f);
+		}
+	}
+
+	[Fact]
+	public void TiredSheepSleepsAndWakesUpRested()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			sheep.energy.value = -90f;
+
+			RunUntilPlan<PlanSleep>(sheep, 900);
+			RunUntil<StateSleeping>(sheep, 300);
+			RunUntil<StateWakeUp>(sheep, 9000);
+
+			Assert.True(sheep.energy.value > -60f);
+		}
+	}
 }
