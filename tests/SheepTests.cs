@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -271,6 +272,42 @@ public class SheepTests
 			RunUntil<StateWakeUp>(sheep, 9000);
 
 			Assert.True(sheep.energy.value > -60f);
+		}
+	}
+
+	// The tombstones on the pasture, plain and special.
+	static List<GameObject> Tombstones()
+	{
+		List<GameObject> tombstones = new List<GameObject>(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropTombstone));
+		tombstones.AddRange(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropTombstoneSpecial));
+		return tombstones;
+	}
+
+	[Fact]
+	public void SheepAtDeathsDoorDiesLeavesATombstoneAndIsRevivedForGems()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialHeart");
+			string name = sheep.Name;
+			int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+			sheep.health.value = -90f;
+
+			RunUntil<StateDying>(sheep, 30);
+			EngineLoop.RunFrames(150);
+			Assert.Empty(GlobalGameObjects.FlockManager.mSheeps);
+			Tombstone tombstone = Assert.Single(Tombstones()).GetComponent<Tombstone>();
+			Assert.Equal(name, tombstone.sheepName);
+
+			game.Tap(OnScreen(tombstone.GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(60);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(600);
+
+			FlockSheep revived = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+			Assert.Equal(name, revived.Name);
+			Assert.Equal(gems - 25, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+			Assert.Empty(Tombstones());
 		}
 	}
 }
