@@ -310,4 +310,47 @@ public class SheepTests
 			Assert.Empty(Tombstones());
 		}
 	}
+
+	[Fact]
+	public void SheepInLoveFlirtCuddleAndTheirHeartHeldToACloudBringsALamb()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep male = Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialPlantFlowers", "TutorialHeart");
+			ToTheMiddle(male);
+			male.gender = FlockSheep.SheepGender.Male;
+			FlockSheep female = GlobalGameObjects.SheepSpawner.SpawnSheep(male.transform.position + new Vector3(2f, 0f, 0f)).GetComponent<FlockSheep>();
+			female.gender = FlockSheep.SheepGender.Female;
+			EngineLoop.RunFrame();
+			male.love.value = -70f;
+			female.love.value = -70f;
+
+			RunUntilPlan<PlanMakeLove>(male, 900);
+			RunUntil<StateFlirting>(male, 900);
+			RunUntil<StateCuddling>(male, 900);
+			GameObject heart = null;
+			for (int i = 0; i < 300 && heart == null; i++)
+			{
+				EngineLoop.RunFrame();
+				heart = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kSheepHeart).Find(x => x != null);
+			}
+			Assert.NotNull(heart);
+			// The heart rises to the clouds.
+			LoveHeartController love = heart.GetComponent<LoveHeartController>();
+			EngineLoop.RunFrame();
+			for (int i = 0; i < 300 && heart.transform.position.y < love.destinationHeight; i++)
+			{
+				EngineLoop.RunFrame();
+			}
+			// A cloud drifts by, and the finger holds the heart until it comes.
+			GlobalGameObjects.CloudMaster.CreateCloud(heart.transform.position + new Vector3(2f, 0f, 0f), Cloud.CloudSizeController.MIN_SIZE);
+			Input.BeginTouch(0, OnScreen(heart.transform.position));
+			EngineLoop.RunFrames(300);
+			Input.EndTouch(0);
+			EngineLoop.RunFrames(300);
+
+			Assert.Equal(3, GlobalGameObjects.FlockManager.mSheeps.Count);
+			Assert.True(GlobalGameObjects.FlockManager.mSheeps[2].IsBaby());
+		}
+	}
 }
