@@ -174,6 +174,16 @@ public class SheepTests
 	// The tutorials after which a sheep's needs sink below -49 (TutorialSplitClouds, TutorialTree).
 	static readonly string[] kNeedsFree = { "TutorialSplitClouds", "TutorialTree" };
 
+	// The sheep thinks about what to do next now, as it does when its last plan is over.
+	static void DecideNow(FlockSheep sheep)
+	{
+		for (int i = 0; i < 60 && sheep.GetComponent<SheepMover>().IsTurning(); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+		sheep.GetComponent<PlanController>().DecideNewPlan();
+	}
+
 	// Runs frames until the sheep follows a plan of that type.
 	static T RunUntilPlan<T>(FlockSheep sheep, int frames) where T : Plan
 	{
@@ -191,9 +201,9 @@ public class SheepTests
 		using (GameSession game = new GameSession())
 		{
 			FlockSheep sheep = Play(game);
-			float food = sheep.food.value;
+			float water = sheep.water.value;
 			EngineLoop.RunFrames(300);
-			Assert.True(sheep.food.value < food);
+			Assert.True(sheep.water.value < water);
 
 			sheep.water.value = -90f;
 
@@ -229,6 +239,7 @@ public class SheepTests
 			ToTheMiddle(sheep);
 			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableGrass, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
 			sheep.food.value = -70f;
+			DecideNow(sheep);
 
 			RunUntilPlan<PlanEatFood>(sheep, 900);
 			StateEating eating = RunUntil<StateEating>(sheep, 600);
@@ -250,6 +261,7 @@ public class SheepTests
 			ToTheMiddle(sheep);
 			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
 			sheep.heat.value = -70f;
+			DecideNow(sheep);
 
 			RunUntilPlan<PlanFindHeat>(sheep, 900);
 			RunUntil<StateWarmUp>(sheep, 600);
@@ -351,6 +363,102 @@ public class SheepTests
 
 			Assert.Equal(3, GlobalGameObjects.FlockManager.mSheeps.Count);
 			Assert.True(GlobalGameObjects.FlockManager.mSheeps[2].IsBaby());
+		}
+	}
+
+	[Fact]
+	public void LambGrowsUpIntoASheepOfTheSameName()
+	{
+		using (GameSession game = new GameSession())
+		{
+			Play(game, kNeedsFree);
+			FlockSheep lamb = GlobalGameObjects.SheepSpawner.SpawnLanneRix(new Vector3(0f, 0f, 3f)).GetComponent<FlockSheep>();
+			EngineLoop.RunFrame();
+			string name = lamb.Name;
+			// Three times as fast, the game's own key for it.
+			Input.TapKey(KeyCode.Keypad3);
+			EngineLoop.RunFrame();
+
+			RunUntil<StateGrowUpBaby>(lamb, 3300);
+			EngineLoop.RunFrames(60);
+
+			Assert.Equal(2, GlobalGameObjects.FlockManager.mSheeps.Count);
+			FlockSheep grown = GlobalGameObjects.FlockManager.mSheeps.Find(x => x.Name == name);
+			Assert.False(grown.IsBaby());
+		}
+	}
+
+	[Fact]
+	public void SheepEatingAMushroomIsPoisonedAndShowsIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableMushroom, 0, false, true, sheep.transform.position + new Vector3(1.5f, 0f, 0f));
+			sheep.poison.value = -40f;
+			sheep.food.value = -70f;
+			DecideNow(sheep);
+
+			StateEating eating = RunUntil<StateEating>(sheep, 900);
+			RunUntil<StateIdle>(sheep, 300);
+
+			Assert.True(sheep.poison.isPoisoned);
+			Assert.True(sheep.GetComponentInChildren<SheepPartPoisonFX>(true).gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void SickSheepTumbles()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialHeart");
+			sheep.health.value = -60f;
+
+			RunUntil<StateTumble>(sheep, 900);
+		}
+	}
+
+	[Fact]
+	public void TwoSheepSideBySideTalk()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			FlockSheep other = GlobalGameObjects.SheepSpawner.SpawnSheep(sheep.transform.position + new Vector3(1.5f, 0f, 0f)).GetComponent<FlockSheep>();
+			EngineLoop.RunFrame();
+
+			// What the sheep's random plan picks in three of twenty cases: a talk with a sheep close by.
+			Assert.True(sheep.GetComponent<PlanController>().StartNewInteractionPlan<PlanTalkToSheep, TalkToSheepConnector>());
+
+			Assert.IsType<PlanTalkToSheep>(other.GetComponent<PlanController>().GetCurrentPlan());
+			for (int i = 0; i < 900 && !(State(sheep) is StateTalk) && !(State(other) is StateTalk); i++)
+			{
+				EngineLoop.RunFrame();
+			}
+			Assert.True(State(sheep) is StateTalk || State(other) is StateTalk);
+		}
+	}
+
+	[Fact]
+	public void BoredSheepPlaysOnTheTrampoline()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropTrampoline, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
+			float play = -90f;
+			sheep.playValue.value = play;
+			DecideNow(sheep);
+
+			RunUntilPlan<PlanPlayWithToy>(sheep, 900);
+			RunUntil<StateUseTrampoline>(sheep, 900);
+			RunUntil<StateIdle>(sheep, 900);
+
+			Assert.True(sheep.playValue.value > play);
 		}
 	}
 }
