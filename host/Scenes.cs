@@ -224,8 +224,9 @@ public static class Scenes
 		worldGenerator.floorNoise = new Vector2(0.15f, 0.15f);
 		PastureLimitter limitter = Add<PastureLimitter>(world);
 		limitter.prefabs = new GameObject[] { Resources.Load<GameObject>("Prefabs/Props/Fences/prefFenceComplete") };
-		// The sign at a pasture's edge that offers to widen it.
+		// The sign at a pasture's edge that offers to widen it, on the layer where taps look.
 		GameObject sign = Template("IncreaseSign", prefabs, typeof(SpriteRenderer));
+		sign.layer = LayerMask.NameToLayer("RaycastOnly");
 		sign.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Scene/IncreaseSign");
 		sign.AddComponent<BoxCollider>();
 		limitter.increasePrefab = Template(sign, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(BounceOnTap), typeof(PastureIncreaseHandler));
