@@ -231,8 +231,9 @@ public static class Scenes
 		sign.AddComponent<BoxCollider>();
 		limitter.increasePrefab = Template(sign, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(BounceOnTap), typeof(PastureIncreaseHandler));
 		limitter.maxFlockSizeOnStart = 5;
-		limitter.limitsLeft = new PastureLimitter.PastureLimit[] { Limit(0f, 0, 0), Limit(4f, 2, 50), Limit(4f, 3, 150) };
-		limitter.limitsRight = new PastureLimitter.PastureLimit[] { Limit(0f, 0, 0), Limit(4f, 2, 50), Limit(4f, 3, 150) };
+		// Each entry is an upgrade to buy: a side starts before its first one (-1).
+		limitter.limitsLeft = new PastureLimitter.PastureLimit[] { Limit(4f, 2, 50), Limit(4f, 3, 150) };
+		limitter.limitsRight = new PastureLimitter.PastureLimit[] { Limit(4f, 2, 50), Limit(4f, 3, 150) };
 		// The floor the generator made in the editor and the scene keeps.
 		worldGenerator.GenerateFloor();
 
