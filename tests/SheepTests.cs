@@ -12,7 +12,7 @@ public class SheepTests
 {
 	// Into the game from the first start; the tutorials named are done, as in a game played that
 	// far, and the first one (feeding) is, so that no tutorial holds the sheep.
-	static FlockSheep Play(GameSession game, params string[] doneTutorials)
+	internal static FlockSheep Play(GameSession game, params string[] doneTutorials)
 	{
 		string states = "TutorialFeedSheep,kStateDone;\n";
 		foreach (string tutorial in doneTutorials)
@@ -27,7 +27,7 @@ public class SheepTests
 	}
 
 	// The sheep stands in the middle of the screen, where no button lies over it.
-	static void ToTheMiddle(FlockSheep sheep)
+	internal static void ToTheMiddle(FlockSheep sheep)
 	{
 		Vector3 middle = new Vector3(Camera.main.transform.position.x, 0f, 3f);
 		middle.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(middle);
@@ -35,7 +35,7 @@ public class SheepTests
 	}
 
 	// Where the finger touches a sheep: the middle of its body on the screen.
-	static Vector2 OnScreen(Vector3 world)
+	internal static Vector2 OnScreen(Vector3 world)
 	{
 		Vector3 point = Camera.main.WorldToScreenPoint(world);
 		return new Vector2(point.x, point.y);
@@ -52,7 +52,7 @@ public class SheepTests
 	}
 
 	// Runs frames until the sheep is in a state of that type.
-	static T RunUntil<T>(FlockSheep sheep, int frames) where T : ISheepState
+	internal static T RunUntil<T>(FlockSheep sheep, int frames) where T : ISheepState
 	{
 		for (int i = 0; i < frames && !(State(sheep) is T); i++)
 		{
@@ -175,7 +175,7 @@ public class SheepTests
 	static readonly string[] kNeedsFree = { "TutorialSplitClouds", "TutorialTree" };
 
 	// The sheep thinks about what to do next now, as it does when its last plan is over.
-	static void DecideNow(FlockSheep sheep)
+	internal static void DecideNow(FlockSheep sheep)
 	{
 		for (int i = 0; i < 60 && sheep.GetComponent<SheepMover>().IsTurning(); i++)
 		{

@@ -1,0 +1,76 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The pasture's size: its signs widen it for happy stars (made up with gems), and the flock it
+/// holds is limited.
+/// </summary>
+public class PastureTests
+{
+	// A game played past the pasture tutorial, whose save game shows the signs.
+	static FlockSheep Play(GameSession game, params string[] doneTutorials)
+	{
+		FlockSheep sheep = SheepTests.Play(game, doneTutorials);
+		GlobalGameObjects.PastureLimitter.signsVisible = true;
+		EngineLoop.RunFrames(30);
+		return sheep;
+	}
+
+	static GameObject RightSign()
+	{
+		PastureIncreaseHandler[] signs = Object.FindObjectsOfType<PastureIncreaseHandler>();
+		return System.Array.Find(signs, x => x.side == PastureLimitter.PastureSide.kSideRight).gameObject;
+	}
+
+	[Fact]
+	public void SignTappedAndPaidWidensThePastureForTwoMoreSheep()
+	{
+		using (GameSession game = new GameSession())
+		{
+			Play(game, "TutorialIncreasePasture");
+			WorldConstraints world = GlobalGameObjects.WorldConstraints;
+			ResourceManager resources = GlobalGameObjects.ResourceManager;
+			float right = world.worldMax.x;
+			int maxSheep = GlobalGameObjects.FlockManager.maxSheep;
+			int gems = resources.ResourceAmounts[Resource.Gem];
+
+			game.Tap(SheepTests.OnScreen(RightSign().GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(30);
+			// 50 happy stars, of which 5 are there: the other 45 are paid in gems.
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(30);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(60);
+
+			Assert.Equal(right + 4f, world.worldMax.x);
+			Assert.Equal(maxSheep + 2, GlobalGameObjects.FlockManager.maxSheep);
+			Assert.Equal(0, resources.ResourceAmounts[Resource.HappyStars]);
+			Assert.Equal(gems - 45, resources.ResourceAmounts[Resource.Gem]);
+		}
+	}
+
+	[Fact]
+	public void FullPastureRevivesNoSheepButOffersToWidenIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialHeart", "TutorialIncreasePasture");
+			FlockManager flock = GlobalGameObjects.FlockManager;
+			while (flock.mSheeps.Count <= flock.maxSheep)
+			{
+				GlobalGameObjects.SheepSpawner.SpawnSheep(new Vector3(flock.mSheeps.Count - 3f, 0f, 6f));
+				EngineLoop.RunFrame();
+			}
+			sheep.health.value = -90f;
+			SheepTests.RunUntil<StateDying>(sheep, 30);
+			EngineLoop.RunFrames(150);
+			Tombstone tombstone = Object.FindObjectOfType<Tombstone>();
+
+			game.Tap(SheepTests.OnScreen(tombstone.GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(30);
+
+			Assert.IsType<PopupQueue.PopupIncreasePastureParameters>(PopupQueue.currentlyOpenPopupParameters);
+			Assert.Equal(flock.maxSheep, flock.mSheeps.Count);
+		}
+	}
+}

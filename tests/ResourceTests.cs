@@ -1,0 +1,84 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What the pasture pays: the happy stars the sheep drop, collected with a tap into a storage that
+/// can grow, and the experience that levels the player up.
+/// </summary>
+public class ResourceTests
+{
+	// A happy sheep jumps and drops its star; the star is returned once the star appears.
+	static GameObject HappyStar(FlockSheep sheep)
+	{
+		sheep.mood = 100f;
+		SheepTests.DecideNow(sheep);
+		SheepTests.RunUntil<StateHappyStarGain>(sheep, 300);
+		SheepTests.RunUntil<StateIdle>(sheep, 300);
+		return Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceStar));
+	}
+
+	static int Stars()
+	{
+		return GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars];
+	}
+
+	[Fact]
+	public void HappySheepDropsAStarThatATapCollects()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game, "TutorialHappyStars");
+			SheepTests.ToTheMiddle(sheep);
+			int stars = Stars();
+			GameObject star = HappyStar(sheep);
+			EngineLoop.RunFrames(30);
+
+			game.Tap(SheepTests.OnScreen(star.GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(150);
+
+			Assert.Equal(stars + 1, Stars());
+		}
+	}
+
+	[Fact]
+	public void StarTappedIntoFullStorageOffersMoreRoomForGems()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game, "TutorialHappyStars", "TutorialIncreaseStorage");
+			SheepTests.ToTheMiddle(sheep);
+			ResourceManager resources = GlobalGameObjects.ResourceManager;
+			resources.AddResource(Resource.HappyStars, 100);
+			Assert.Equal(15, Stars());
+			int gems = resources.ResourceAmounts[Resource.Gem];
+			GameObject star = HappyStar(sheep);
+			EngineLoop.RunFrames(30);
+
+			game.Tap(SheepTests.OnScreen(star.GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(60);
+			Assert.Equal(15, Stars());
+			game.Tap("Root");
+			EngineLoop.RunFrames(60);
+
+			Assert.Equal(20, resources.ResourceMax[Resource.HappyStars]);
+			Assert.Equal(gems - 12, resources.ResourceAmounts[Resource.Gem]);
+		}
+	}
+
+	[Fact]
+	public void ExperienceBubblesOneOverTheLevelBringTheNextLevel()
+	{
+		using (GameSession game = new GameSession())
+		{
+			SheepTests.Play(game);
+			PlayerStats player = GlobalGameObjects.PlayerStats;
+
+			// What a tutorial's level-up or a balloon pays out.
+			ExpBubbles.Spawn(player.GetExperienceLeftForLevelUp() + 1, Vector3.up);
+			EngineLoop.RunFrames(600);
+
+			Assert.Equal(2, player.Level);
+			Assert.Equal(1, player.Experience);
+		}
+	}
+}
