@@ -183,12 +183,15 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationZ = 1f;
 		Add<SaveGameObjectOther>(mainCamera);
 
-		// The UI camera looks at the HUD far from the pasture. The popups size their borders from
-		// the world height of the screen's top edge (a 15.75th of it), which is 5 here.
+		// The UI camera looks at the HUD beside the pasture, level with its ground: a placed
+		// object's accept and cancel buttons are its children, and it counts their colliders into
+		// its height (PlaceablePropInputHandler), so a HUD higher up lifts them off the screen.
+		// The popups size their borders from the world height of the screen's top edge (a 15.75th
+		// of it), which is 1 here: a 32nd of the screen's height.
 		GameObject uiCamera = new GameObject("UI Camera");
 		uiCamera.tag = "UI_Camera";
 		uiCamera.layer = LayerMask.NameToLayer("UI");
-		uiCamera.transform.position = new Vector3(1000f, 4f, 0f);
+		uiCamera.transform.position = new Vector3(1000f, 0f, 0f);
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
@@ -394,6 +397,9 @@ public static class Scenes
 		bubble.layer = LayerMask.NameToLayer("UI");
 		Sprite("ExpBubbleFront", bubble);
 		Helper.CreateText(Child("LevelText", bubble), Resources.Load<Material>("Scene/LevelText"), "1");
+		// A fifth of a unit high, as the chest: the popups that sit below it (the scenario
+		// selection) move down by its height.
+		bubble.transform.localScale = Vector3.one * 0.2f;
 		Add<ExperienceDisplay>(Manager("ExperienceDisplay", managers)).bubblePrefab = bubble;
 		Add<FlockSizeDisplay>(Manager("FlockSizeDisplay", managers));
 		// The pause button adds its sprite itself; its collider has the sprite's size.
