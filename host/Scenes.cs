@@ -45,11 +45,13 @@ public static class Scenes
 		List<string> sheep = new List<string>();
 		foreach (FlockSheep one in flock.mSheeps)
 		{
-			// A colour or hat from the shop shows after the position.
+			// A colour or hat from the shop shows after the position, then the sheep's plan and state.
 			BaseAnimationController look = one.GetComponent<BaseAnimationController>();
 			string colour = look.GetWoolColorType() != SheepColor.kWhite ? " " + look.GetWoolColorType() : string.Empty;
 			string hat = look.GetHatSprite() != HatSpriteProvider.Hat.kHatNone ? " " + look.GetHatSprite() : string.Empty;
-			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat));
+			Plan plan = one.GetComponent<PlanController>().GetCurrentPlan();
+			ISheepState doing = one.GetComponent<SheepStateMachine>().GetCurrentState();
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4} {5} {6}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat, plan == null ? "-" : plan.GetType().Name, doing == null ? "-" : doing.GetType().Name));
 		}
 		List<string> amounts = new List<string>();
 		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)

@@ -1,0 +1,356 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The sheep of the pasture the game starts with, played as a player plays them: the first start
+/// is answered (analytics question, play button, the gift of gems), then the sheep live, are
+/// handled with the finger and pay their resources.
+/// </summary>
+public class SheepTests
+{
+	// Into the game from the first start; the tutorials named are done, as in a game played that
+	// far, and the first one (feeding) is, so that no tutorial holds the sheep.
+	static FlockSheep Play(GameSession game, params string[] doneTutorials)
+	{
+		string states = "TutorialFeedSheep,kStateDone;\n";
+		foreach (string tutorial in doneTutorials)
+		{
+			states += tutorial + ",kStateDone;\n";
+		}
+		TutorialSystem.GetInstance().tutorialStates = states;
+		game.Play("ButtonYes");
+		FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
+		sheep.ConstrainValues();
+		return sheep;
+	}
+
+	// The sheep stands in the middle of the screen, where no button lies over it.
+	static void ToTheMiddle(FlockSheep sheep)
+	{
+		Vector3 middle = new Vector3(Camera.main.transform.position.x, 0f, 3f);
+		middle.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(middle);
+		sheep.transform.position = middle;
+	}
+
+	// Where the finger touches a sheep: the middle of its body on the screen.
+	static Vector2 OnScreen(Vector3 world)
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(world);
+		return new Vector2(point.x, point.y);
+	}
+
+	static Vector2 Body(FlockSheep sheep)
+	{
+		return OnScreen(sheep.transform.position + Vector3.up * 0.6f);
+	}
+
+	static ISheepState State(FlockSheep sheep)
+	{
+		return sheep.GetComponent<SheepStateMachine>().GetCurrentState();
+	}
+
+	// Runs frames until the sheep is in a state of that type.
+	static T RunUntil<T>(FlockSheep sheep, int frames) where T : ISheepState
+	{
+		for (int i = 0; i < frames && !(State(sheep) is T); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+		return Assert.IsType<T>(State(sheep));
+	}
+
+	[Fact]
+	public void TappedSheepTurnsAroundAndWalksOff()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			float facing = sheep.transform.localScale.x;
+
+			game.Tap(Body(sheep));
+
+			RunUntil<StateTurnAround>(sheep, 30);
+			RunUntil<StateMove>(sheep, 120);
+			Assert.Equal(-facing, sheep.transform.localScale.x);
+		}
+	}
+
+	[Fact]
+	public void LongPressedHungrySheepThinksOfFood()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			sheep.food.value = -40f;
+			ToTheMiddle(sheep);
+
+			Vector2 body = Body(sheep);
+			Input.BeginTouch(0, body);
+			EngineLoop.RunFrames(40);
+			Input.EndTouch(0);
+			EngineLoop.RunFrame();
+
+			ThoughtBubble bubble = Assert.Single(UnityEngine.Object.FindObjectsOfType<ThoughtBubble>());
+			Sprite shown = bubble.thoughtObject.GetComponent<SpriteRenderer>().sprite;
+			Assert.Contains(GlobalGameObjects.SheepNeedManager.hungerSolutions, solution => solution.sprite == shown);
+		}
+	}
+
+	[Fact]
+	public void SheepFlickedUpwardsFliesAndLandsFurtherOn()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			float x = sheep.transform.position.x;
+			Vector2 body = Body(sheep);
+
+			Input.BeginTouch(0, body);
+			EngineLoop.RunFrame();
+			Input.MoveTouch(0, body + new Vector2(100f, 150f));
+			EngineLoop.RunFrame();
+			Input.EndTouch(0);
+			EngineLoop.RunFrame();
+
+			RunUntil<StateFalling>(sheep, 1);
+			RunUntil<StateLanding>(sheep, 300);
+			Assert.True(sheep.transform.position.x > x + 1f);
+		}
+	}
+
+	[Fact]
+	public void TailPulledAndLetGoRollsTheSheep()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			float x = sheep.transform.position.x;
+			Vector2 tail = OnScreen(sheep.GetComponentInChildren<SheepPartTailCollider>().transform.position);
+			// Away from the head, which looks to the left unless the sheep is turned.
+			Vector2 away = new Vector2(120f * Mathf.Sign(sheep.transform.localScale.x), 0f);
+
+			Input.BeginTouch(0, tail);
+			EngineLoop.RunFrame();
+			RunUntil<StateUserInputRoll>(sheep, 1);
+			Input.MoveTouch(0, tail + away);
+			EngineLoop.RunFrames(5);
+			Input.EndTouch(0);
+			EngineLoop.RunFrame();
+
+			RunUntil<StateRoll>(sheep, 1);
+			RunUntil<StateIdle>(sheep, 600);
+			Assert.True(Mathf.Abs(sheep.transform.position.x - x) > 1f);
+		}
+	}
+
+	[Fact]
+	public void WoollySheepShornWithTheScissorsGivesItsWool()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, "TutorialSplitClouds");
+			WoolSizeController wool = sheep.GetComponent<WoolSizeController>();
+			int stored = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
+			// Grown wool makes the sheep's next plan growing it.
+			sheep.wool = 20f;
+			RunUntil<StateGrowWool>(sheep, 300);
+			RunUntil<StateIdle>(sheep, 300);
+			Assert.Equal(WoolSizeController.WoolSize.kSizeSmall, wool.GetWoolSize());
+
+			ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemScissors).ActivateItem(sheep.GetInputHandler(), true);
+			RunUntil<StateShearWool>(sheep, 1);
+			EngineLoop.RunFrames(300);
+
+			Assert.Equal(WoolSizeController.WoolSize.kSizeNone, wool.GetWoolSize());
+			Assert.True(GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool] > stored);
+		}
+	}
+
+	// The tutorials after which a sheep's needs sink below -49 (TutorialSplitClouds, TutorialTree).
+	static readonly string[] kNeedsFree = { "TutorialSplitClouds", "TutorialTree" };
+
+	// Runs frames until the sheep follows a plan of that type.
+	static T RunUntilPlan<T>(FlockSheep sheep, int frames) where T : Plan
+	{
+		PlanController plans = sheep.GetComponent<PlanController>();
+		for (int i = 0; i < frames && !(plans.GetCurrentPlan() is T); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+		return Assert.IsType<T>(plans.GetCurrentPlan());
+	}
+
+	[Fact]
+	public void NeedsSinkOnlyToTheTutorialsFloorBeforeTheTutorialsAreDone()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			float food = sheep.food.value;
+			EngineLoop.RunFrames(300);
+			Assert.True(sheep.food.value < food);
+
+			sheep.water.value = -90f;
+
+			Assert.Equal(-49f, sheep.water.value);
+		}
+	}
+
+	[Theory]
+	[InlineData(FlockSheep.Needs.kEat, typeof(PlanEatFood))]
+	[InlineData(FlockSheep.Needs.kDrink, typeof(PlanDrinkWater))]
+	[InlineData(FlockSheep.Needs.kHeat, typeof(PlanFindHeat))]
+	[InlineData(FlockSheep.Needs.kEnergy, typeof(PlanSleep))]
+	[InlineData(FlockSheep.Needs.kPlay, typeof(PlanPlayWithToy))]
+	public void SheepWithALowNeedPicksItsPlan(FlockSheep.Needs need, Type planType)
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			Array.Find(sheep.GetSheepValues(), x => x.need == need).value = -90f;
+
+			sheep.GetComponent<PlanController>().DecideNewPlan();
+
+			Assert.IsType(planType, sheep.GetComponent<PlanController>().GetCurrentPlan());
+		}
+	}
+
+	[Fact]
+	public void HungrySheepWalksToTheGrassAndEatsIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableGrass, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
+			sheep.food.value = -70f;
+
+			RunUntilPlan<PlanEatFood>(sheep, 900);
+			StateEating eating = RunUntil<StateEating>(sheep, 600);
+			Consumable grass = (Consumable)eating.target;
+			float food = sheep.food.value;
+			RunUntil<StateIdle>(sheep, 300);
+
+			Assert.True(sheep.food.value > food + 10f);
+			Assert.True(grass.consumeValue < grass.maxConsumeValue);
+		}
+	}
+
+	[Fact]
+	public void ColdSheepWarmsUpAtTheCampfire()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropCampfire, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
+			sheep.heat.value = -70f;
+
+			RunUntilPlan<PlanFindHeat>(sheep, 900);
+			RunUntil<StateWarmUp>(sheep, 600);
+			EngineLoop.RunFrames(150);
+
+			Assert.True(sheep.heat.value > -50f);
+		}
+	}
+
+	[Fact]
+	public void TiredSheepSleepsAndWakesUpRested()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			sheep.energy.value = -90f;
+
+			RunUntilPlan<PlanSleep>(sheep, 900);
+			RunUntil<StateSleeping>(sheep, 300);
+			RunUntil<StateWakeUp>(sheep, 9000);
+
+			Assert.True(sheep.energy.value > -60f);
+		}
+	}
+
+	// The tombstones on the pasture, plain and special.
+	static List<GameObject> Tombstones()
+	{
+		List<GameObject> tombstones = new List<GameObject>(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropTombstone));
+		tombstones.AddRange(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropTombstoneSpecial));
+		return tombstones;
+	}
+
+	[Fact]
+	public void SheepAtDeathsDoorDiesLeavesATombstoneAndIsRevivedForGems()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialHeart");
+			string name = sheep.Name;
+			int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+			sheep.health.value = -90f;
+
+			RunUntil<StateDying>(sheep, 30);
+			EngineLoop.RunFrames(150);
+			Assert.Empty(GlobalGameObjects.FlockManager.mSheeps);
+			Tombstone tombstone = Assert.Single(Tombstones()).GetComponent<Tombstone>();
+			Assert.Equal(name, tombstone.sheepName);
+
+			game.Tap(OnScreen(tombstone.GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(60);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(600);
+
+			FlockSheep revived = Assert.Single(GlobalGameObjects.FlockManager.mSheeps);
+			Assert.Equal(name, revived.Name);
+			Assert.Equal(gems - 25, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+			Assert.Empty(Tombstones());
+		}
+	}
+
+	[Fact]
+	public void SheepInLoveFlirtCuddleAndTheirHeartHeldToACloudBringsALamb()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep male = Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialPlantFlowers", "TutorialHeart");
+			ToTheMiddle(male);
+			male.gender = FlockSheep.SheepGender.Male;
+			FlockSheep female = GlobalGameObjects.SheepSpawner.SpawnSheep(male.transform.position + new Vector3(2f, 0f, 0f)).GetComponent<FlockSheep>();
+			female.gender = FlockSheep.SheepGender.Female;
+			EngineLoop.RunFrame();
+			male.love.value = -70f;
+			female.love.value = -70f;
+
+			RunUntilPlan<PlanMakeLove>(male, 900);
+			RunUntil<StateFlirting>(male, 900);
+			RunUntil<StateCuddling>(male, 900);
+			GameObject heart = null;
+			for (int i = 0; i < 300 && heart == null; i++)
+			{
+				EngineLoop.RunFrame();
+				heart = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kSheepHeart).Find(x => x != null);
+			}
+			Assert.NotNull(heart);
+			// The heart rises to the clouds.
+			LoveHeartController love = heart.GetComponent<LoveHeartController>();
+			EngineLoop.RunFrame();
+			for (int i = 0; i < 300 && heart.transform.position.y < love.destinationHeight; i++)
+			{
+				EngineLoop.RunFrame();
+			}
+			// A cloud drifts by, and the finger holds the heart until it comes.
+			GlobalGameObjects.CloudMaster.CreateCloud(heart.transform.position + new Vector3(2f, 0f, 0f), Cloud.CloudSizeController.MIN_SIZE);
+			Input.BeginTouch(0, OnScreen(heart.transform.position));
+			EngineLoop.RunFrames(300);
+			Input.EndTouch(0);
+			EngineLoop.RunFrames(300);
+
+			Assert.Equal(3, GlobalGameObjects.FlockManager.mSheeps.Count);
+			Assert.True(GlobalGameObjects.FlockManager.mSheeps[2].IsBaby());
+		}
+	}
+}
