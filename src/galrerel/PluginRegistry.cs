@@ -71,6 +71,7 @@ namespace galrerel
 			VirtualCurrencyManager.RegisterPlugin();
 			VirtualCurrencyBackendMetaConfig.RegisterPlugin();
 			DialogManager.RegisterPlugin();
+			DialogBackendRateMe.RegisterPlugin();
 			InterstitialManager.RegisterPlugin();
 
 			GeneratedPluginConfigurations.readCoreFrameworkConfiguration();
