@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shop, the items bought in it, the scenarios, gems and purchases and the cheats, played on a
+/// first start that has reached the pasture.
+/// </summary>
+public class ShopTests
+{
+	[Fact]
+	public void ChestOpensTheShopWhereAColourBoughtWithWoolPaintsTheSheep()
+	{
+		using (GameSession game = new GameSession())
+		{
+			Play();
+			Press("chest");
+			Assert.True(GlobalGameObjects.ShopHud.shopVisible);
+			Press("kBuilding");
+			Assert.Equal(ShopItem.ShopItemCategory.kBuilding, GlobalGameObjects.ShopHud.GetCurrentlyShownCategory());
+
+			DragToSheep(ItemEnum.ItemColorBlack);
+			// The sheep takes a moment to be painted.
+			EngineLoop.RunFrames(60);
+
+			Assert.Equal(SheepColor.kBlack, Sheep().GetComponent<BaseAnimationController>().GetWoolColorType());
+			Assert.Equal(4, Amount(Resource.Wool));
+		}
+	}
+
+	[Fact]
+	public void MissingWoolIsPaidWithGemsAfterThePopupAsks()
+	{
+		using (GameSession game = new GameSession())
+		{
+			Play();
+			GlobalGameObjects.ResourceManager.UseResource(Resource.Wool, Amount(Resource.Wool));
+			int gems = Amount(Resource.Gem);
+
+			DragToSheep(ItemEnum.ItemColorBlack);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupMissingResources>());
+			Press("ButtonYes");
+
+			Assert.Equal(gems - 1, Amount(Resource.Gem));
+			Assert.Equal(SheepColor.kBlack, Sheep().GetComponent<BaseAnimationController>().GetWoolColorType());
+		}
+	}
+
+	[Fact]
+	public void LockedItemIsNotSoldUntilTheLevelUnlocksIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			Play();
+			int stars = Amount(Resource.HappyStars);
+			DragToSheep(ItemEnum.ItemWater);
+			Assert.Equal(stars, Amount(Resource.HappyStars));
+
+			// Water unlocks at level 3.
+			LevelUp(47);
+			Assert.False(ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemWater).IsLocked());
+			float water = Sheep().water.value;
+			DragToSheep(ItemEnum.ItemWater);
+
+			Assert.Equal(stars - 1, Amount(Resource.HappyStars));
+			Assert.True(Sheep().water.value > water + 15f);
+		}
+	}
+
+	[Fact]
+	public void ItemStillCoolingDownAsksForGemsToSkipTheWait()
+	{
+		using (GameSession game = new GameSession())
+		{
+			Play();
+			// The injection unlocks at level 2.
+			LevelUp(20);
+			int gems = Amount(Resource.Gem);
+			int stars = Amount(Resource.HappyStars);
+			// The shop's items cool down for 10 seconds after each use; the sheep is done with the
+			// first injection after 2.
+			DragToSheep(ItemEnum.ItemInjection);
+			EngineLoop.RunFrames(60);
+			DragToSheep(ItemEnum.ItemInjection);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<PopupYesNoPriceText>());
+			Press("ButtonYes");
+
+			Assert.Equal(gems - 1, Amount(Resource.Gem));
+			Assert.Equal(stars - 2, Amount(Resource.HappyStars));
+		}
+	}
+
+	// The game's first start played onto the pasture: the analytics question answered, Play
+	// tapped and the daily reward taken.
+	private static void Play()
+	{
+		// The question comes before the menu's Play button when the analytics can be asked for.
+		while (LookAt("PlayButton") == null && LookAt("ButtonYes") == null)
+		{
+			EngineLoop.RunFrame();
+		}
+		if (LookAt("ButtonYes") != null)
+		{
+			Press("ButtonYes");
+		}
+		Press("PlayButton");
+		for (int frame = 0; frame < 300 && LookAt("ButtonYes") == null; frame++)
+		{
+			EngineLoop.RunFrame();
+		}
+		if (LookAt("ButtonYes") != null)
+		{
+			Press("ButtonYes");
+		}
+		EngineLoop.RunFrames(30);
+	}
+
+	// Experience as experience bubbles bring it, and the time the level-up messages take.
+	private static void LevelUp(int experience)
+	{
+		GlobalGameObjects.PlayerStats.Experience += experience;
+		EngineLoop.RunFrames(60);
+		for (int frame = 0; frame < 900 && LookAt("MessageRoot") != null; frame++)
+		{
+			EngineLoop.RunFrame();
+		}
+	}
+
+	// A finger taps the named thing where look lists it, once it has been on the screen for a
+	// second (a popup takes taps once it has opened).
+	private static void Press(string name)
+	{
+		for (int frame = 0; frame < 900 && LookAt(name) == null; frame++)
+		{
+			EngineLoop.RunFrame();
+		}
+		EngineLoop.RunFrames(30);
+		string[] words = LookAt(name).Split(' ');
+		Touch(Point(words[words.Length - 2], words[words.Length - 1]), null, 0);
+		EngineLoop.RunFrames(30);
+	}
+
+	private static string LookAt(string name)
+	{
+		return Scenes.Look().Split('\n').FirstOrDefault(l => l.StartsWith(name + " at "));
+	}
+
+	// The shop opened at the item (as a tutorial opens it), and, once the sheep is in view and
+	// free to take an item, a finger drags the item out onto it, following it.
+	private static void DragToSheep(ItemEnum item)
+	{
+		GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { item });
+		EngineLoop.RunFrames(5);
+		for (int frame = 0; frame < 900 && !SheepTakesItems(); frame++)
+		{
+			// A finger swipes the pasture towards a sheep out of view.
+			float x = Camera.main.WorldToScreenPoint(Sheep().transform.position).x;
+			if (x < 300f || x > 1100f)
+			{
+				Touch(new Vector2(700f, 150f), () => new Vector3(700f + Mathf.Clamp(640f - x, -400f, 400f), 150f), 10);
+			}
+			EngineLoop.RunFrame();
+		}
+		ShopHudItem hudItem = GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>().First(i => i.GetShopItem().itemIdentifier == item);
+		Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => Camera.main.WorldToScreenPoint(Sheep().transform.position + Sheep().GetComponent<InputHandler>().averageColliderCenter), 5);
+		// The shop slides back in a quarter second.
+		EngineLoop.RunFrames(10);
+	}
+
+	private static bool SheepTakesItems()
+	{
+		Vector3 point = Camera.main.WorldToScreenPoint(Sheep().transform.position);
+		return Sheep().GetComponent<InputHandler>().WantsToClaim() && point.x > 300f && point.x < 1100f;
+	}
+
+	// A finger touches from, moves to where to says over the frames and lifts.
+	private static void Touch(Vector2 from, Func<Vector3> to, int frames)
+	{
+		Input.BeginTouch(0, from);
+		EngineLoop.RunFrame();
+		for (int i = 1; i <= frames; i++)
+		{
+			Input.MoveTouch(0, Vector2.Lerp(from, to(), (float)i / frames));
+			EngineLoop.RunFrame();
+		}
+		Input.EndTouch(0);
+		EngineLoop.RunFrame();
+	}
+
+	private static Vector2 Point(string x, string y)
+	{
+		return new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture));
+	}
+
+	private static FlockSheep Sheep()
+	{
+		return GlobalGameObjects.FlockManager.mSheeps[0];
+	}
+
+	private static int Amount(Resource resource)
+	{
+		return GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
+	}
+}
