@@ -16,7 +16,7 @@ public class ShopTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			Play();
+			game.Play("ButtonYes");
 			Press("chest");
 			Assert.True(GlobalGameObjects.ShopHud.shopVisible);
 			Press("kBuilding");
@@ -36,7 +36,7 @@ public class ShopTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			Play();
+			game.Play("ButtonYes");
 			GlobalGameObjects.ResourceManager.UseResource(Resource.Wool, Amount(Resource.Wool));
 			int gems = Amount(Resource.Gem);
 
@@ -54,7 +54,7 @@ public class ShopTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			Play();
+			game.Play("ButtonYes");
 			int stars = Amount(Resource.HappyStars);
 			DragToSheep(ItemEnum.ItemWater);
 			Assert.Equal(stars, Amount(Resource.HappyStars));
@@ -75,7 +75,7 @@ public class ShopTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			Play();
+			game.Play("ButtonYes");
 			// The injection unlocks at level 2.
 			LevelUp(20);
 			int gems = Amount(Resource.Gem);
@@ -91,31 +91,6 @@ public class ShopTests
 			Assert.Equal(gems - 1, Amount(Resource.Gem));
 			Assert.Equal(stars - 2, Amount(Resource.HappyStars));
 		}
-	}
-
-	// The game's first start played onto the pasture: the analytics question answered, Play
-	// tapped and the daily reward taken.
-	private static void Play()
-	{
-		// The question comes before the menu's Play button when the analytics can be asked for.
-		while (LookAt("PlayButton") == null && LookAt("ButtonYes") == null)
-		{
-			EngineLoop.RunFrame();
-		}
-		if (LookAt("ButtonYes") != null)
-		{
-			Press("ButtonYes");
-		}
-		Press("PlayButton");
-		for (int frame = 0; frame < 300 && LookAt("ButtonYes") == null; frame++)
-		{
-			EngineLoop.RunFrame();
-		}
-		if (LookAt("ButtonYes") != null)
-		{
-			Press("ButtonYes");
-		}
-		EngineLoop.RunFrames(30);
 	}
 
 	// Experience as experience bubbles bring it, and the time the level-up messages take.
