@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -27,6 +28,49 @@ public sealed class GameSession : IDisposable
 		EngineLoop.RunFrame();
 	}
 
+	// A first start played onto the pasture: the analytics question answered, Play tapped on the
+	// main menu and the daily reward taken.
+	public void Play()
+	{
+		Press("ButtonYes");
+		EngineLoop.RunFrames(60);
+		Press("PlayButton");
+		EngineLoop.RunFrames(60);
+		Press("ButtonYes");
+		EngineLoop.RunFrames(60);
+	}
+
+	// A finger taps the named object where the host's look lists it, once it has been on the
+	// screen for a second (a popup slides in first), waiting up to 20 seconds for it.
+	public void Press(string name)
+	{
+		int shown = 0;
+		for (int frame = 0; frame < 600 && shown < 30; frame++)
+		{
+			shown = Find(name) != null ? shown + 1 : 0;
+			EngineLoop.RunFrame();
+		}
+		Vector2? point = Find(name);
+		if (point == null)
+		{
+			throw new InvalidOperationException(name + " is not on the screen");
+		}
+		Tap(point.Value);
+	}
+
+	static Vector2? Find(string name)
+	{
+		foreach (string line in Scenes.Look().Split('\n'))
+		{
+			if (line.StartsWith(name + " at "))
+			{
+				string[] point = line.Substring(name.Length + 4).Split(' ');
+				return new Vector2(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture));
+			}
+		}
+		return null;
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.SendApplicationPause(false);
@@ -34,6 +78,12 @@ public sealed class GameSession : IDisposable
 		Application.LoadLevel("GameSessionEmpty");
 		EngineLoop.RunFrame();
 		ObjectPool.GetInstance().Reset();
+		// Time runs again for the next game, as in a new process: the menu or a popup of this one
+		// may have stopped it.
+		while (TimeScaleHandler.IsPaused())
+		{
+			TimeScaleHandler.RequestStart();
+		}
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", null);
 		Directory.Delete(folder, true);
 	}
