@@ -377,8 +377,11 @@ public static class Scenes
 		SetField(popups, "headlineHeightPercentage", 0.2f);
 		SetField(popups, "headlineWidthPercentage", 0.8f);
 		SetField(popups, "popupBackgroundOverlayColor", new Color(0f, 0f, 0f, 0.5f));
-		// The boards' tutorial animation: an animator playing the topic's state.
-		SetField(popups, "tutorialAnimationPrefab", Template("TutorialAnimation", prefabs, typeof(Animator)));
+		// The boards' tutorial animation: an animator playing the topic's state, drawn by a sprite in
+		// the tutorial animation material, which the tutorial board clips to its frame.
+		GameObject tutorialAnimation = Template("TutorialAnimation", prefabs, typeof(Animator));
+		Sprite("AnimationFrame", tutorialAnimation).GetComponent<SpriteRenderer>().sharedMaterial = PopupConfiguration.TutorialAnimationMaterial();
+		SetField(popups, "tutorialAnimationPrefab", tutorialAnimation);
 		Add<PopupManager>(Manager("PopupManager", managers));
 		MessageSystem messages = Add<MessageSystem>(Manager("MessageSystem", managers));
 		messages.displayDuration = 3f;
