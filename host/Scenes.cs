@@ -206,7 +206,8 @@ public static class Scenes
 		Add<PlayerStats>(Manager("PlayerStats", managers)).MaxLevel = 50;
 		Add<FlockManager>(Manager("FlockManager", managers));
 		Add<SheepSpawner>(Manager("SheepSpawner", managers));
-		Add<TutorialSystem>(Manager("TutorialSystem", managers));
+		GameObject tutorials = Manager("TutorialSystem", managers);
+		Add<TutorialSystem>(tutorials);
 
 		GameObject world = Manager("WorldGenerator", managers);
 		WorldGenerator worldGenerator = Add<WorldGenerator>(world);
@@ -386,7 +387,8 @@ public static class Scenes
 		MessageSystem messages = Add<MessageSystem>(Manager("MessageSystem", managers));
 		messages.displayDuration = 3f;
 		messages.fadeDuration = 0.5f;
-		Add<TutorialDisplay>(Manager("TutorialDisplay", managers));
+		// The tutorials' display sits beside the TutorialSystem, which takes it from its own object.
+		Add<TutorialDisplay>(tutorials);
 		GamePadHints hints = Add<GamePadHints>(Manager("GamePadHints", managers));
 		foreach (GamePadHints.deviceTypesGamePad device in Enum.GetValues(typeof(GamePadHints.deviceTypesGamePad)))
 		{
