@@ -156,7 +156,9 @@ public static class Scenes
 		GameObject prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 
-		Add<WorldConstraints>(new GameObject("WorldConstraints"));
+		// The cloud layer, where clouds and balloons fly, rises to the back no higher than the
+		// camera's view reaches there.
+		Add<WorldConstraints>(new GameObject("WorldConstraints")).cloudBackHeight = 2.5f;
 		new GameObject("Props");
 		new GameObject("sheep");
 		new GameObject("ShadowRoot").tag = "ShadowRoot";
