@@ -20,10 +20,15 @@ public static class Scenes
 		Application.LoadLevel("LoadingScene");
 	}
 
-	// The device's way of ending the game: it goes to the background, then quits.
+	// The device's way of ending the game: it goes to the background, then quits. The local
+	// notifications the game leaves with the device are printed, as the device will show them.
 	public static void Quit()
 	{
 		EngineLoop.SendApplicationPause(true);
+		foreach (galrerel.Framework.Notification notification in galrerel.Framework.ScheduledNotifications)
+		{
+			Console.WriteLine("notification in {0} s: {1}: {2}", notification.SecondsFromNow, notification.Title, notification.Text);
+		}
 		EngineLoop.SendApplicationQuit();
 	}
 
@@ -40,11 +45,13 @@ public static class Scenes
 		List<string> sheep = new List<string>();
 		foreach (FlockSheep one in flock.mSheeps)
 		{
-			// A colour or hat from the shop shows after the position.
+			// A colour or hat from the shop shows after the position, then the sheep's plan and state.
 			BaseAnimationController look = one.GetComponent<BaseAnimationController>();
 			string colour = look.GetWoolColorType() != SheepColor.kWhite ? " " + look.GetWoolColorType() : string.Empty;
 			string hat = look.GetHatSprite() != HatSpriteProvider.Hat.kHatNone ? " " + look.GetHatSprite() : string.Empty;
-			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat));
+			Plan plan = one.GetComponent<PlanController>().GetCurrentPlan();
+			ISheepState doing = one.GetComponent<SheepStateMachine>().GetCurrentState();
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4} {5} {6}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat, plan == null ? "-" : plan.GetType().Name, doing == null ? "-" : doing.GetType().Name));
 		}
 		List<string> amounts = new List<string>();
 		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)
@@ -180,12 +187,15 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationZ = 1f;
 		Add<SaveGameObjectOther>(mainCamera);
 
-		// The UI camera looks at the HUD far from the pasture. The popups size their borders from
-		// the world height of the screen's top edge (a 15.75th of it), which is 5 here.
+		// The UI camera looks at the HUD beside the pasture, level with its ground: a placed
+		// object's accept and cancel buttons are its children, and it counts their colliders into
+		// its height (PlaceablePropInputHandler), so a HUD higher up lifts them off the screen.
+		// The popups size their borders from the world height of the screen's top edge (a 15.75th
+		// of it), which is 1 here: a 32nd of the screen's height.
 		GameObject uiCamera = new GameObject("UI Camera");
 		uiCamera.tag = "UI_Camera";
 		uiCamera.layer = LayerMask.NameToLayer("UI");
-		uiCamera.transform.position = new Vector3(1000f, 4f, 0f);
+		uiCamera.transform.position = new Vector3(1000f, 0f, 0f);
 		Camera ui = Add<Camera>(uiCamera);
 		ui.orthographic = true;
 		ui.orthographicSize = 1f;
@@ -408,6 +418,9 @@ public static class Scenes
 		bubble.layer = LayerMask.NameToLayer("UI");
 		Sprite("ExpBubbleFront", bubble);
 		Helper.CreateText(Child("LevelText", bubble), Resources.Load<Material>("Scene/LevelText"), "1");
+		// A fifth of a unit high, as the chest: the popups that sit below it (the scenario
+		// selection) move down by its height.
+		bubble.transform.localScale = Vector3.one * 0.2f;
 		Add<ExperienceDisplay>(Manager("ExperienceDisplay", managers)).bubblePrefab = bubble;
 		Add<FlockSizeDisplay>(Manager("FlockSizeDisplay", managers));
 		// The pause button adds its sprite itself; its collider has the sprite's size.

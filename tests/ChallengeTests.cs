@@ -8,11 +8,11 @@ public class ChallengeTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			game.Play();
+			game.Play("ButtonYes");
 			ChallengeController controller = GlobalGameObjects.ChallengeController;
 			Challenge challenge = controller.StartChallenge(typeof(ChallengeSheepDrink), GlobalGameObjects.FlockManager.mSheeps[0].gameObject);
-			EngineLoop.RunFrames(30);
-			game.Press("ButtonConfirm");
+			EngineLoop.RunFrames(60);
+			game.Tap("ButtonConfirm");
 			EngineLoop.RunFrames(30);
 			int stars = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars];
 			for (int i = 0; i < challenge.targetAmount; i++)

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -19,6 +18,31 @@ public sealed class GameSession : IDisposable
 		}
 	}
 
+	// Into the game from the first start: the consent popup answered (ButtonYes or ButtonNo), the
+	// play button pressed and the day's reward put away.
+	public void Play(string answer)
+	{
+		EngineLoop.RunFrames(100);
+		Tap(answer);
+		EngineLoop.RunFrames(100);
+		Tap("PlayButton");
+		EngineLoop.RunFrames(150);
+		PopupQueue.CloseCurrentPopup();
+		EngineLoop.RunFrames(30);
+	}
+
+	// The game starts again from its loading scene, as SaveGameManager.LoadCustomSaveGame does,
+	// and loads what it saved.
+	public void Restart()
+	{
+		Application.LoadLevel("LoadingScene");
+		EngineLoop.RunFrame();
+		for (int i = 0; i < 1200 && !GlobalGameObjects.SaveGameManager.FinishedLoading(); i++)
+		{
+			EngineLoop.RunFrame();
+		}
+	}
+
 	// A finger taps the screen point, as the host's tap command does.
 	public void Tap(Vector2 point)
 	{
@@ -28,47 +52,12 @@ public sealed class GameSession : IDisposable
 		EngineLoop.RunFrame();
 	}
 
-	// A first start played onto the pasture: the analytics question answered, Play tapped on the
-	// main menu and the daily reward taken.
-	public void Play()
+	// A finger taps the middle of the named object's collider, where the player sees it.
+	public void Tap(string name)
 	{
-		Press("ButtonYes");
-		EngineLoop.RunFrames(60);
-		Press("PlayButton");
-		EngineLoop.RunFrames(60);
-		Press("ButtonYes");
-		EngineLoop.RunFrames(60);
-	}
-
-	// A finger taps the named object where the host's look lists it, once it has been on the
-	// screen for a second (a popup slides in first), waiting up to 20 seconds for it.
-	public void Press(string name)
-	{
-		int shown = 0;
-		for (int frame = 0; frame < 600 && shown < 30; frame++)
-		{
-			shown = Find(name) != null ? shown + 1 : 0;
-			EngineLoop.RunFrame();
-		}
-		Vector2? point = Find(name);
-		if (point == null)
-		{
-			throw new InvalidOperationException(name + " is not on the screen");
-		}
-		Tap(point.Value);
-	}
-
-	static Vector2? Find(string name)
-	{
-		foreach (string line in Scenes.Look().Split('\n'))
-		{
-			if (line.StartsWith(name + " at "))
-			{
-				string[] point = line.Substring(name.Length + 4).Split(' ');
-				return new Vector2(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture));
-			}
-		}
-		return null;
+		Collider collider = GameObject.Find(name).GetComponent<Collider>();
+		Camera camera = collider.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
+		Tap(camera.WorldToScreenPoint(collider.bounds.center));
 	}
 
 	public void Dispose()
@@ -78,8 +67,7 @@ public sealed class GameSession : IDisposable
 		Application.LoadLevel("GameSessionEmpty");
 		EngineLoop.RunFrame();
 		ObjectPool.GetInstance().Reset();
-		// Time runs again for the next game, as in a new process: the menu or a popup of this one
-		// may have stopped it.
+		// Time runs again, as in a new process: the menu or a popup left open had stopped it.
 		while (TimeScaleHandler.IsPaused())
 		{
 			TimeScaleHandler.RequestStart();
