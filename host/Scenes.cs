@@ -163,7 +163,9 @@ public static class Scenes
 		GameObject prefabs = new GameObject("Prefabs");
 		prefabs.SetActive(false);
 
-		Add<WorldConstraints>(new GameObject("WorldConstraints"));
+		// The cloud layer, where clouds and balloons fly, rises to the back no higher than the
+		// camera's view reaches there.
+		Add<WorldConstraints>(new GameObject("WorldConstraints")).cloudBackHeight = 2.5f;
 		new GameObject("Props");
 		new GameObject("sheep");
 		new GameObject("ShadowRoot").tag = "ShadowRoot";
@@ -216,7 +218,8 @@ public static class Scenes
 		Add<PlayerStats>(Manager("PlayerStats", managers)).MaxLevel = 50;
 		Add<FlockManager>(Manager("FlockManager", managers));
 		Add<SheepSpawner>(Manager("SheepSpawner", managers));
-		Add<TutorialSystem>(Manager("TutorialSystem", managers));
+		GameObject tutorials = Manager("TutorialSystem", managers);
+		Add<TutorialSystem>(tutorials);
 
 		GameObject world = Manager("WorldGenerator", managers);
 		WorldGenerator worldGenerator = Add<WorldGenerator>(world);
@@ -389,13 +392,17 @@ public static class Scenes
 		SetField(popups, "headlineHeightPercentage", 0.2f);
 		SetField(popups, "headlineWidthPercentage", 0.8f);
 		SetField(popups, "popupBackgroundOverlayColor", new Color(0f, 0f, 0f, 0.5f));
-		// The boards' tutorial animation: an animator playing the topic's state.
-		SetField(popups, "tutorialAnimationPrefab", Template("TutorialAnimation", prefabs, typeof(Animator)));
+		// The boards' tutorial animation: an animator playing the topic's state, drawn by a sprite in
+		// the tutorial animation material, which the tutorial board clips to its frame.
+		GameObject tutorialAnimation = Template("TutorialAnimation", prefabs, typeof(Animator));
+		Sprite("AnimationFrame", tutorialAnimation).GetComponent<SpriteRenderer>().sharedMaterial = PopupConfiguration.TutorialAnimationMaterial();
+		SetField(popups, "tutorialAnimationPrefab", tutorialAnimation);
 		Add<PopupManager>(Manager("PopupManager", managers));
 		MessageSystem messages = Add<MessageSystem>(Manager("MessageSystem", managers));
 		messages.displayDuration = 3f;
 		messages.fadeDuration = 0.5f;
-		Add<TutorialDisplay>(Manager("TutorialDisplay", managers));
+		// The tutorials' display sits beside the TutorialSystem, which takes it from its own object.
+		Add<TutorialDisplay>(tutorials);
 		GamePadHints hints = Add<GamePadHints>(Manager("GamePadHints", managers));
 		foreach (GamePadHints.deviceTypesGamePad device in Enum.GetValues(typeof(GamePadHints.deviceTypesGamePad)))
 		{
