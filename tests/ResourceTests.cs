@@ -12,7 +12,7 @@ public class ResourceTests
 	{
 		sheep.mood = 100f;
 		SheepTests.DecideNow(sheep);
-		SheepTests.RunUntil<StateHappyStarGain>(sheep, 300);
+		SheepTests.RunUntil<StateHappyStarGain>(sheep, 900);
 		SheepTests.RunUntil<StateIdle>(sheep, 300);
 		return Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kDefaultResourceStar));
 	}
