@@ -51,7 +51,9 @@ public static class Scenes
 			string hat = look.GetHatSprite() != HatSpriteProvider.Hat.kHatNone ? " " + look.GetHatSprite() : string.Empty;
 			Plan plan = one.GetComponent<PlanController>().GetCurrentPlan();
 			ISheepState doing = one.GetComponent<SheepStateMachine>().GetCurrentState();
-			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4} {5} {6}", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat, plan == null ? "-" : plan.GetType().Name, doing == null ? "-" : doing.GetType().Name));
+			// Then its needs, each with its value.
+			string needs = string.Join(" ", Array.ConvertAll(one.GetSheepValues() ?? new SheepValue[0], v => string.Format(CultureInfo.InvariantCulture, "{0} {1:0}", v.need.ToString().Substring(1), v.value)));
+			sheep.Add(string.Format(CultureInfo.InvariantCulture, "{0} at ({1:0.0}, {2:0.0}){3}{4} {5} {6} [{7}]", galrerel.Language.Get(one.Name), one.transform.position.x, one.transform.position.z, colour, hat, plan == null ? "-" : plan.GetType().Name, doing == null ? "-" : doing.GetType().Name, needs));
 		}
 		List<string> amounts = new List<string>();
 		foreach (KeyValuePair<Resource, int> amount in resources.ResourceAmounts)
