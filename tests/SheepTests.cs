@@ -185,7 +185,7 @@ public class SheepTests
 	}
 
 	// Runs frames until the sheep follows a plan of that type.
-	static T RunUntilPlan<T>(FlockSheep sheep, int frames) where T : Plan
+	internal static T RunUntilPlan<T>(FlockSheep sheep, int frames) where T : Plan
 	{
 		PlanController plans = sheep.GetComponent<PlanController>();
 		for (int i = 0; i < frames && !(plans.GetCurrentPlan() is T); i++)

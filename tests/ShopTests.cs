@@ -94,7 +94,7 @@ public class ShopTests
 	}
 
 	// Experience as experience bubbles bring it, and the time the level-up messages take.
-	private static void LevelUp(int experience)
+	internal static void LevelUp(int experience)
 	{
 		GlobalGameObjects.PlayerStats.Experience += experience;
 		EngineLoop.RunFrames(60);
@@ -106,7 +106,7 @@ public class ShopTests
 
 	// A finger taps the named thing where look lists it, once it has been on the screen for a
 	// second (a popup takes taps once it has opened).
-	private static void Press(string name)
+	internal static void Press(string name)
 	{
 		for (int frame = 0; frame < 900 && LookAt(name) == null; frame++)
 		{
@@ -118,14 +118,14 @@ public class ShopTests
 		EngineLoop.RunFrames(30);
 	}
 
-	private static string LookAt(string name)
+	internal static string LookAt(string name)
 	{
 		return Scenes.Look().Split('\n').FirstOrDefault(l => l.StartsWith(name + " at "));
 	}
 
 	// The shop opened at the item (as a tutorial opens it), and, once the sheep is in view and
 	// free to take an item, a finger drags the item out onto it, following it.
-	private static void DragToSheep(ItemEnum item)
+	internal static void DragToSheep(ItemEnum item)
 	{
 		GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { item });
 		EngineLoop.RunFrames(5);
@@ -152,7 +152,7 @@ public class ShopTests
 	}
 
 	// A finger touches from, moves to where to says over the frames and lifts.
-	private static void Touch(Vector2 from, Func<Vector3> to, int frames)
+	internal static void Touch(Vector2 from, Func<Vector3> to, int frames)
 	{
 		Input.BeginTouch(0, from);
 		EngineLoop.RunFrame();
@@ -165,17 +165,17 @@ public class ShopTests
 		EngineLoop.RunFrame();
 	}
 
-	private static Vector2 Point(string x, string y)
+	internal static Vector2 Point(string x, string y)
 	{
 		return new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture));
 	}
 
-	private static FlockSheep Sheep()
+	internal static FlockSheep Sheep()
 	{
 		return GlobalGameObjects.FlockManager.mSheeps[0];
 	}
 
-	private static int Amount(Resource resource)
+	internal static int Amount(Resource resource)
 	{
 		return GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
 	}
