@@ -129,9 +129,9 @@ public class ItemTests
 			Place(ItemEnum.ItemTreeSeedling, new Vector3(640f, 200f), "Button_Accept");
 			Assert.Single(InPasture(ObjectPool.ObjectType.kPropTreeSeedling));
 			Assert.Equal(petals - 1, ShopTests.Amount(Resource.Petal));
-			// Three times as fast, the game's own key for it: a seedling grows in 30 to 60 seconds.
-			Input.TapKey(KeyCode.Keypad3);
-			EngineLoop.RunFrames(610);
+			// Fifteen times as fast, the game's own key for it: a seedling grows in 30 to 60 seconds.
+			Input.TapKey(KeyCode.KeypadDivide);
+			EngineLoop.RunFrames(125);
 
 			Assert.Empty(InPasture(ObjectPool.ObjectType.kPropTreeSeedling));
 			Assert.Equal(trees + 1, InPasture(ObjectPool.ObjectType.kPropTree).Count);
