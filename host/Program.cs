@@ -2,7 +2,9 @@
 // (Scenes), runs frames, prints the game's log and turns the commands read from standard input,
 // one a line, into the device's input. Coordinates are screen pixels from the bottom-left corner.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 
 public static class Program
@@ -19,6 +21,7 @@ public static class Program
 		while (!EngineLoop.hasQuit && (line = Console.ReadLine()) != null)
 		{
 			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			int heard = MasterAudio.PlayedSounds.Count;
 			try
 			{
 				Run(words);
@@ -27,10 +30,28 @@ public static class Program
 			{
 				Console.WriteLine("bad command: " + line);
 			}
+			PrintSounds(heard);
 		}
 		if (!EngineLoop.hasQuit)
 		{
 			Scenes.Quit();
+		}
+	}
+
+	// What the player heard during the command: the sounds played from the given one on (the
+	// sound group, and the variation where it has another name), at their volume.
+	static void PrintSounds(int from)
+	{
+		List<string> sounds = new List<string>();
+		for (int i = from; i < MasterAudio.PlayedSounds.Count; i++)
+		{
+			SoundGroupVariation sound = MasterAudio.PlayedSounds[i];
+			string name = sound.name != sound.soundGroup ? sound.soundGroup + "/" + sound.name : sound.soundGroup;
+			sounds.Add(string.Format(CultureInfo.InvariantCulture, "{0} {1:0.00}", name, sound.volume));
+		}
+		if (sounds.Count > 0)
+		{
+			Console.WriteLine("sounds: " + string.Join(", ", sounds));
 		}
 	}
 
@@ -89,7 +110,8 @@ public static class Program
 		EngineLoop.RunFrame();
 	}
 
-	// pad plug | pad BUTTON | pad STICK X Y (the stick stays there until set back to 0 0).
+	// pad plug | pad BUTTON [N] (held N frames, else one) | pad STICK X Y (the stick stays there
+	// until set back to 0 0).
 	static void Pad(string[] words)
 	{
 		int button = Array.FindIndex(kPadButtons, b => b.Equals(words[1], StringComparison.OrdinalIgnoreCase));
@@ -102,7 +124,7 @@ public static class Program
 		else if (button >= 0)
 		{
 			Input.SetJoystickButton(1, button, true);
-			EngineLoop.RunFrame();
+			EngineLoop.RunFrames(words.Length > 2 ? Int(words, 2) : 1);
 			Input.SetJoystickButton(1, button, false);
 			EngineLoop.RunFrame();
 		}

@@ -74,7 +74,13 @@ public static class Scenes
 			Collider collider = handler.GetComponent<Collider>();
 			Vector3 center = collider != null ? collider.bounds.center : handler.transform.position + handler.averageColliderCenter;
 			Vector3 point = camera.WorldToScreenPoint(slider != null ? slider.GetThumbColliderBounds().center : center);
-			if (handler.isActiveAndEnabled && point.z > camera.nearClipPlane && point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height)
+			// A pad's cursor is where it points, and shows while its pad is in use.
+			CursorInputHandler cursor = handler as CursorInputHandler;
+			if (cursor != null)
+			{
+				point = new Vector3(cursor.GetScreenPosition().x, cursor.GetScreenPosition().y, camera.nearClipPlane + 1f);
+			}
+			if ((cursor == null || cursor.GetGamePad().IsActive()) && handler.isActiveAndEnabled && point.z > camera.nearClipPlane && point.x >= 0f && point.x <= Screen.width && point.y >= 0f && point.y <= Screen.height)
 			{
 				string line = string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", handler.name, point.x, point.y);
 				if (slider != null)
