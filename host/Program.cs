@@ -110,8 +110,8 @@ public static class Program
 		EngineLoop.RunFrame();
 	}
 
-	// pad plug | pad BUTTON [N] (held N frames, else one) | pad STICK X Y (the stick stays there
-	// until set back to 0 0).
+	// pad plug | pad BUTTON | pad BUTTON 1 (held down until pad BUTTON 0) | pad STICK X Y (the
+	// stick stays there until set back to 0 0).
 	static void Pad(string[] words)
 	{
 		int button = Array.FindIndex(kPadButtons, b => b.Equals(words[1], StringComparison.OrdinalIgnoreCase));
@@ -121,10 +121,15 @@ public static class Program
 			Input.SetJoystick(1, "Xbox 360 Controller");
 			EngineLoop.RunFrame();
 		}
+		else if (button >= 0 && words.Length > 2)
+		{
+			Input.SetJoystickButton(1, button, Int(words, 2) != 0);
+			EngineLoop.RunFrame();
+		}
 		else if (button >= 0)
 		{
 			Input.SetJoystickButton(1, button, true);
-			EngineLoop.RunFrames(words.Length > 2 ? Int(words, 2) : 1);
+			EngineLoop.RunFrame();
 			Input.SetJoystickButton(1, button, false);
 			EngineLoop.RunFrame();
 		}
