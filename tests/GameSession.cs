@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // The game started as the host starts it, with its own save folder; disposing it leaves an empty
@@ -67,6 +68,10 @@ public sealed class GameSession : IDisposable
 		Application.LoadLevel("GameSessionEmpty");
 		EngineLoop.RunFrame();
 		ObjectPool.GetInstance().Reset();
+		// The pads and their cursors are made anew, as in a new process: their cursors went with
+		// the scene.
+		typeof(GamePadController).GetField("sIsInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		GamePadController.GetActiveGamePads().Clear();
 		// Time runs again, as in a new process: the menu or a popup left open had stopped it.
 		while (TimeScaleHandler.IsPaused())
 		{

@@ -93,6 +93,73 @@ public class ShopTests
 		}
 	}
 
+	[Fact]
+	public void ScenarioLockedUntilLevelSevenIsThenBoughtWithGemsForTheMissingStarsAndTheFarmChangesToIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			Press("chest");
+			Press("kBackground");
+			// The tiles show the scenarios other than the current one: pirate first. Locked, its
+			// tile changes nothing.
+			Press("_Root");
+			Assert.Equal(Environments.kFarm, GlobalGameObjects.EnvironmentsManager.CurrentEnvironment);
+			Assert.IsType<PopupQueue.PopupEnvironmentSelectionParameters>(PopupQueue.currentlyOpenPopupParameters);
+			Press("ButtonBackground");
+
+			// Level 7 unlocks it for 100 stars.
+			LevelUp(265);
+			int gems = Amount(Resource.Gem);
+			Press("kBackground");
+			Press("_Root");
+			Press("ButtonYes");
+			EngineLoop.RunFrames(300);
+
+			Assert.Equal(Environments.kPirate, GlobalGameObjects.EnvironmentsManager.CurrentEnvironment);
+			Assert.Equal(EnvironmentData.State.kStateActive, GlobalGameObjects.EnvironmentsManager.GetEnvironmentData(Environments.kPirate).GetState());
+			Assert.Equal(0, Amount(Resource.HappyStars));
+			Assert.True(Amount(Resource.Gem) < gems);
+		}
+	}
+
+	[Fact]
+	public void GemPackLeftUnpaidGivesNoGemsAndOnePaidGivesItsAmount()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			int gems = Amount(Resource.Gem);
+			Press("ResourceAmountDisplay_Gem");
+			// The store answers on the next frame: the purchase failed.
+			Press("Root");
+			Assert.Equal(gems, Amount(Resource.Gem));
+			Assert.False(GlobalGameObjects.InAppPurchaseManager.HasPendingPurchaseRequest());
+
+			galrerel.BillingManager.Instance.Pay(galrerel.BillingManager.Instance.GetModule("IAP_Android").BackendData["billingmanager.consumable.item.0"]);
+			Press("Root");
+			Assert.Equal(gems + 25, Amount(Resource.Gem));
+		}
+	}
+
+	[Fact]
+	public void CheatsStayOffUntilTheirToggleAddsTheCheatTabToTheShop()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonNo");
+			Press("chest");
+			Assert.Null(LookAt("kCheat"));
+
+			// What the pause handler's "Toggle Cheats" does, a button only a debug build shows.
+			Config.EnableCheats(true);
+			GlobalGameObjects.Cheats.EnableCheats(true);
+			EngineLoop.RunFrames(30);
+			Assert.NotNull(LookAt("kCheat"));
+			Config.EnableCheats(false);
+		}
+	}
+
 	// Experience as experience bubbles bring it, and the time the level-up messages take.
 	private static void LevelUp(int experience)
 	{
@@ -106,7 +173,7 @@ public class ShopTests
 
 	// A finger taps the named thing where look lists it, once it has been on the screen for a
 	// second (a popup takes taps once it has opened).
-	private static void Press(string name)
+	internal static void Press(string name)
 	{
 		for (int frame = 0; frame < 900 && LookAt(name) == null; frame++)
 		{
@@ -118,7 +185,7 @@ public class ShopTests
 		EngineLoop.RunFrames(30);
 	}
 
-	private static string LookAt(string name)
+	internal static string LookAt(string name)
 	{
 		return Scenes.Look().Split('\n').FirstOrDefault(l => l.StartsWith(name + " at "));
 	}
@@ -129,7 +196,17 @@ public class ShopTests
 	{
 		GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { item });
 		EngineLoop.RunFrames(5);
-		for (int frame = 0; frame < 900 && !SheepTakesItems(); frame++)
+		BringSheepIntoView(() => Sheep().GetComponent<InputHandler>().WantsToClaim());
+		ShopHudItem hudItem = GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>().First(i => i.GetShopItem().itemIdentifier == item);
+		Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => Camera.main.WorldToScreenPoint(Sheep().transform.position + Sheep().GetComponent<InputHandler>().averageColliderCenter), 5);
+		// The shop slides back in a quarter second.
+		EngineLoop.RunFrames(10);
+	}
+
+	// Waits until the sheep is in view and ready.
+	internal static void BringSheepIntoView(Func<bool> ready)
+	{
+		for (int frame = 0; frame < 900 && !(ready() && SheepInView()); frame++)
 		{
 			// A finger swipes the pasture towards a sheep out of view.
 			float x = Camera.main.WorldToScreenPoint(Sheep().transform.position).x;
@@ -139,16 +216,12 @@ public class ShopTests
 			}
 			EngineLoop.RunFrame();
 		}
-		ShopHudItem hudItem = GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>().First(i => i.GetShopItem().itemIdentifier == item);
-		Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => Camera.main.WorldToScreenPoint(Sheep().transform.position + Sheep().GetComponent<InputHandler>().averageColliderCenter), 5);
-		// The shop slides back in a quarter second.
-		EngineLoop.RunFrames(10);
 	}
 
-	private static bool SheepTakesItems()
+	private static bool SheepInView()
 	{
 		Vector3 point = Camera.main.WorldToScreenPoint(Sheep().transform.position);
-		return Sheep().GetComponent<InputHandler>().WantsToClaim() && point.x > 300f && point.x < 1100f;
+		return point.x > 300f && point.x < 1100f;
 	}
 
 	// A finger touches from, moves to where to says over the frames and lifts.
@@ -170,7 +243,7 @@ public class ShopTests
 		return new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture));
 	}
 
-	private static FlockSheep Sheep()
+	internal static FlockSheep Sheep()
 	{
 		return GlobalGameObjects.FlockManager.mSheeps[0];
 	}
