@@ -42,7 +42,7 @@ public class DeviceTests
 		using (GameSession game = new GameSession())
 		{
 			game.Play("ButtonNo");
-			ShopTests.BringSheepIntoView(() => true);
+			ShopTests.BringSheepIntoView(() => ShopTests.Sheep().GetComponent<InputHandler>().WantsToClaim());
 			Input.SetJoystick(1, "Xbox 360 Controller");
 			EngineLoop.RunFrame();
 			GamePad pad = GamePadController.GetGamePad(0);
