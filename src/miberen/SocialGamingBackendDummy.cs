@@ -18,8 +18,8 @@ namespace miberen
         #region Construction
 
         /// <summary>
-        /// Every call here is a no-op and Create always succeeds, so the manager can run without
-        /// the native service. Unlike the currency dummy, it fires no callbacks.
+        /// Every call here but RequestAchievements is a no-op and Create always succeeds, so the
+        /// manager can run without the native service.
         /// </summary>
         public SocialGamingBackendDummy(string moduleIdentifier) : base(moduleIdentifier, "dummy", string.Empty) {}
 
@@ -83,6 +83,9 @@ namespace miberen
 
         public override void RequestAchievements()
         {
+            // Fires the failed-to-receive callback (11) at once, so the game waiting for its online
+            // progress counts its achievements on its own.
+            NativeMessageHandler.FireNativeCallback(SocialGamingManager.Instance.GetReceiverId(), 11, ModuleIdentifier);
         }
 
         public override void UnlockAchievement(string achievementIdentifier, bool forceSend)
