@@ -51,6 +51,9 @@ public static class Program
 		case "drag":
 			Touch(Position(words, 1), Position(words, 3), Int(words, 5));
 			break;
+		case "shake":
+			Shake(words);
+			break;
 		case "key":
 			Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 			EngineLoop.RunFrame();
@@ -83,6 +86,25 @@ public static class Program
 			{
 				Input.MoveTouch(0, Vector2.Lerp(from, to, (float)i / frames));
 			}
+			EngineLoop.RunFrame();
+		}
+		Input.EndTouch(0);
+		EngineLoop.RunFrame();
+	}
+
+	// shake X Y DX DY N: a finger touches X Y, moves by DX DY and back again N times, two frames a
+	// stroke, and lifts.
+	static void Shake(string[] words)
+	{
+		Vector2 from = Position(words, 1);
+		Vector2 to = from + Position(words, 3);
+		Input.BeginTouch(0, from);
+		EngineLoop.RunFrame();
+		for (int i = 0; i < 2 * Int(words, 5); i++)
+		{
+			Input.MoveTouch(0, Vector2.Lerp(from, to, 0.5f));
+			EngineLoop.RunFrame();
+			Input.MoveTouch(0, i % 2 == 0 ? to : from);
 			EngineLoop.RunFrame();
 		}
 		Input.EndTouch(0);

@@ -58,7 +58,10 @@ public static class Scenes
 		{
 			amounts.Add(amount.Key + " " + amount.Value);
 		}
-		return string.Format("frame {0}: {1}; {2} sheep: {3}; {4}", Time.frameCount, state.GetState(), sheep.Count, string.Join(", ", sheep), string.Join(", ", amounts));
+		// The time of day (0 midnight, 0.5 noon), as the sky shows it.
+		DayController day = GlobalGameObjects.DayController;
+		string time = string.Format(CultureInfo.InvariantCulture, "; {0} {1:0.00}", day.IsNight() ? "night" : "day", day.timeValue);
+		return string.Format("frame {0}: {1}; {2} sheep: {3}; {4}{5}", Time.frameCount, state.GetState(), sheep.Count, string.Join(", ", sheep), string.Join(", ", amounts), time);
 	}
 
 	// What can be touched: each input handler on the screen, at the middle of its collider (or of
@@ -84,6 +87,11 @@ public static class Scenes
 				if (handler.GetComponent<Toggle>() != null)
 				{
 					line += handler.GetComponent<Toggle>().GetValue() ? " on" : " off";
+				}
+				// A cloud shows its size, and its rain while it rains.
+				if (handler.GetComponent<Cloud.CloudData>() != null)
+				{
+					line += " size " + handler.GetComponent<Cloud.CloudData>().size + (handler.GetComponent<Cloud.RainController>().IsRaining() ? " raining" : string.Empty);
 				}
 				lines.Add(line);
 			}
