@@ -27,4 +27,68 @@ public class ChallengeTests
 			Assert.Equal(stars + challenge.rewardAmount, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars]);
 		}
 	}
+
+	// The balloon that shows a challenge above the pasture, once it is accepted.
+	static T Balloon<T>(Challenge challenge) where T : BalloonModule
+	{
+		return GlobalGameObjects.ChallengeController.GetBalloon<T>(challenge.GetType().ToString());
+	}
+
+	[Fact]
+	public void TutorialChallengeIsOfferedAndShownOnItsBalloonAndATapOnTheSheepChecksItOffAndPays()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game);
+			SheepTests.ToTheMiddle(sheep);
+			// What the feeding tutorial does once the sheep has eaten.
+			TutorialSystem.GetInstance().EnqueueTutorial<TutorialTurnSheep>(0f);
+			TutorialTests.RunUntil<TutorialTurnSheep>(Tutorial.TutorialState.kStateHighlight, 150);
+			TutorialTests.TapSheepAndBubbles(game, sheep);
+			PopupQueue.PopupChallengeParameters offer = Assert.IsType<PopupQueue.PopupChallengeParameters>(PopupQueue.currentlyOpenPopupParameters);
+			int stars = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars];
+
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(30);
+			Challenge challenge = GlobalGameObjects.ChallengeController.GetChallenge(typeof(ChallengeTurnSheepSingle));
+			Assert.NotNull(Balloon<ChallengeBalloon>(challenge));
+			game.Tap(SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f));
+			// The sheep turns and its head shows the checkmark.
+			for (int i = 0; i < 30 && Object.FindObjectsOfType<Checkmark>().Length == 0; i++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			Assert.NotEmpty(Object.FindObjectsOfType<Checkmark>());
+			EngineLoop.RunFrames(150);
+			Assert.True(challenge.IsSolved());
+			Assert.Equal(stars + offer.SolvedResourceAmount, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars]);
+			Assert.Equal(Tutorial.TutorialState.kStateDone, TutorialTests.State<TutorialTurnSheep>());
+		}
+	}
+
+	[Fact]
+	public void ChallengeIsOfferedOnASheepsExclamationMarkAndShownOnItsBalloonOnceAccepted()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialCampfire");
+			// What the campfire tutorial does when it ends.
+			GlobalGameObjects.ChallengeController.SkipWaitTime();
+			EngineLoop.RunFrames(2);
+			Assert.True(sheep.GetComponent<SheepChallengeHandler>().hasExclamationMark);
+			SheepTests.ToTheMiddle(sheep);
+
+			game.Tap(SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f));
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupChallengeParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(30);
+
+			Assert.False(sheep.GetComponent<SheepChallengeHandler>().hasExclamationMark);
+			ChallengeBalloon balloon = Object.FindObjectOfType<ChallengeBalloon>();
+			Assert.NotNull(balloon);
+			Assert.Contains("0 %", System.Array.ConvertAll(balloon.GetComponentsInChildren<CCText>(), x => x.Text));
+		}
+	}
 }

@@ -1,0 +1,64 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The tutorials of the first start, played as a player plays them: the arrow's sheep tapped, its
+/// speech bubbles tapped on, its board confirmed and its task done.
+/// </summary>
+public class TutorialTests
+{
+	internal static Tutorial.TutorialState State<T>() where T : Tutorial
+	{
+		return TutorialSystem.GetInstance().GetTutorialState<T>();
+	}
+
+	// Runs frames until the tutorial is in the state.
+	internal static void RunUntil<T>(Tutorial.TutorialState state, int frames) where T : Tutorial
+	{
+		for (int i = 0; i < frames && State<T>() != state; i++)
+		{
+			EngineLoop.RunFrame();
+		}
+		Assert.Equal(state, State<T>());
+	}
+
+	// The finger taps the sheep the arrow points at, then each speech bubble the sheep says.
+	internal static void TapSheepAndBubbles(GameSession game, FlockSheep sheep)
+	{
+		game.Tap(SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f));
+		EngineLoop.RunFrames(30);
+		for (PopupSpeechbubble bubble = Object.FindObjectOfType<PopupSpeechbubble>(); bubble != null; bubble = Object.FindObjectOfType<PopupSpeechbubble>())
+		{
+			game.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(bubble.GetComponentInChildren<BoxCollider>().bounds.center));
+			EngineLoop.RunFrames(30);
+		}
+	}
+
+	[Fact]
+	public void FirstTutorialPointsAtTheSheepExplainsOnItsBoardGrowsGrassAndEndsWhenTheSheepEatsIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
+			RunUntil<TutorialFeedSheep>(Tutorial.TutorialState.kStateHighlight, 150);
+			SheepTests.ToTheMiddle(sheep);
+			int grass = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count;
+
+			TapSheepAndBubbles(game, sheep);
+			Assert.IsType<PopupQueue.PopupTutorialBoardParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(60);
+			Assert.Equal(grass + 1, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count);
+
+			// Time passes until the sheep is hungry.
+			sheep.food.value = -10f;
+			SheepTests.DecideNow(sheep);
+			SheepTests.RunUntil<StateEating>(sheep, 900);
+			SheepTests.RunUntil<StateIdle>(sheep, 300);
+
+			Assert.Equal(Tutorial.TutorialState.kStateDone, State<TutorialFeedSheep>());
+			RunUntil<TutorialTurnSheep>(Tutorial.TutorialState.kStateHighlight, 300);
+		}
+	}
+}
