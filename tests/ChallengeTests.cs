@@ -91,4 +91,67 @@ public class ChallengeTests
 			Assert.Contains("0 %", System.Array.ConvertAll(balloon.GetComponentsInChildren<CCText>(), x => x.Text));
 		}
 	}
+
+	[Fact]
+	public void LightningOnTheMushroomTutorialsMushroomBringsAGemQuestOnTheSheepWhoseResourcesCollectedPayGems()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialCampfire", "TutorialThunderCloud");
+			SheepTests.ToTheMiddle(sheep);
+			// What the thunder cloud tutorial does when it ends.
+			TutorialSystem.GetInstance().EnqueueTutorial<TutorialMushroom>(0f);
+			TutorialTests.RunUntil<TutorialMushroom>(Tutorial.TutorialState.kStateHighlight, 150);
+			TutorialTests.TapSheepAndBubbles(game, sheep);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(30);
+			GameObject mushroom = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableMushroom));
+			// A thunder cloud drifts over it and the finger taps it.
+			Vector3 over = mushroom.transform.position;
+			over.y = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(over.z);
+			GameObject thunder = GlobalGameObjects.CloudMaster.CreateCloud(over, Cloud.CloudSizeController.MAX_SIZE);
+			EngineLoop.RunFrame();
+			game.Tap(SheepTests.OnScreen(thunder.transform.position));
+			EngineLoop.RunFrames(30);
+			Assert.Equal(Tutorial.TutorialState.kStateDone, TutorialTests.State<TutorialMushroom>());
+
+			// The next sheep with an exclamation mark offers the gem quest.
+			GlobalGameObjects.ChallengeController.SkipWaitTime();
+			EngineLoop.RunFrames(2);
+			SheepTests.ToTheMiddle(sheep);
+			game.Tap(SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f));
+			EngineLoop.RunFrames(30);
+			PopupQueue.PopupGemChallengeParameters offer = Assert.IsType<PopupQueue.PopupGemChallengeParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(30);
+			Challenge quest = null;
+			foreach (System.Type type in kGemQuestResources.Keys)
+			{
+				quest = quest ?? GlobalGameObjects.ChallengeController.GetChallenge(type);
+			}
+			Assert.NotNull(Balloon<ChallengeGemBalloon>(quest));
+			int gems = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem];
+
+			// The finger collects the resource it asks for, one at a time.
+			ObjectPool.ObjectType resource = kGemQuestResources[quest.GetType()];
+			for (int i = 0; i < quest.targetAmount; i++)
+			{
+				GameObject item = ObjectPool.GetInstance().GetObject(resource, 0, false, true, sheep.transform.position + new Vector3(1.5f, 0.5f, 0f));
+				EngineLoop.RunFrame();
+				game.Tap(SheepTests.OnScreen(item.GetComponent<Collider>().bounds.center));
+			}
+			EngineLoop.RunFrames(150);
+
+			Assert.True(quest.IsSolved());
+			Assert.Equal(gems + offer.SolvedResourceAmount, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Gem]);
+		}
+	}
+
+	static readonly System.Collections.Generic.Dictionary<System.Type, ObjectPool.ObjectType> kGemQuestResources = new System.Collections.Generic.Dictionary<System.Type, ObjectPool.ObjectType>
+	{
+		{ typeof(GemChallengeCollectHappystars), ObjectPool.ObjectType.kDefaultResourceStar },
+		{ typeof(GemChallengeCollectPetals), ObjectPool.ObjectType.kDefaultResourcePetal },
+		{ typeof(GemChallengeCollectWood), ObjectPool.ObjectType.kDefaultResourceWood },
+		{ typeof(GemChallengeCollectWool), ObjectPool.ObjectType.kDefaultResourceWool },
+	};
 }
