@@ -19,4 +19,50 @@ public class SocialGamingTests
 
 		Assert.True(rainMaker.IsDone());
 	}
+
+	[Fact]
+	public void TappedCloudsCountTowardsTheirAchievementWithTheDummyBackend()
+	{
+		using (GameSession game = new GameSession())
+		{
+			SheepTests.Play(game);
+			AchievementManager.Achievement skyscraper = GlobalGameObjects.AchievementManager.savedAchievements.Find(x => x.identifier == "grp.com.hg.cloudsandsheep2.skyscraper");
+			Vector3 at = new Vector3(Camera.main.transform.position.x, 0f, 3f);
+			at.y = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(at.z);
+			GameObject cloud = GlobalGameObjects.CloudMaster.CreateCloud(at, 4);
+			EngineLoop.RunFrame();
+
+			game.Tap(SheepTests.OnScreen(cloud.transform.position));
+
+			Assert.Equal(1, skyscraper.progress);
+		}
+	}
+
+	[Fact]
+	public void StatisticsPopupOfTheSettingsShowsTheStarsCollected()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game);
+			SheepTests.ToTheMiddle(sheep);
+			GameObject star = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kDefaultResourceStar, 0, false, true, sheep.transform.position + new Vector3(1.5f, 0.5f, 0f));
+			EngineLoop.RunFrame();
+			game.Tap(SheepTests.OnScreen(star.GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(90);
+
+			Input.TapKey(KeyCode.Escape);
+			EngineLoop.RunFrames(30);
+			game.Tap("button_stats");
+			EngineLoop.RunFrames(30);
+
+			// Each row is its label and then its value.
+			Transform rows = Object.FindObjectOfType<PopupStatistics>().transform.Find("TextBox/TextCarrier");
+			int label = 0;
+			while (rows.GetChild(label).GetComponent<CCText>().Text != galrerel.Language.Get("T_STATISTICS_COLLECTED_HAPPY_STARS"))
+			{
+				label++;
+			}
+			Assert.Equal("1", rows.GetChild(label + 1).GetComponent<CCText>().Text);
+		}
+	}
 }
