@@ -61,4 +61,33 @@ public class TutorialTests
 			RunUntil<TutorialTurnSheep>(Tutorial.TutorialState.kStateHighlight, 300);
 		}
 	}
+
+	[Fact]
+	public void TutorialLeftUndoneForTwoMinutesGetsAHint()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game);
+			SheepTests.ToTheMiddle(sheep);
+			// What the feeding tutorial does once the sheep has eaten.
+			TutorialSystem.GetInstance().EnqueueTutorial<TutorialTurnSheep>(0f);
+			RunUntil<TutorialTurnSheep>(Tutorial.TutorialState.kStateHighlight, 150);
+			TapSheepAndBubbles(game, sheep);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(30);
+			Assert.NotEqual(Tutorial.TutorialState.kStateHighlight, State<TutorialHint>());
+
+			// Fifteen times as fast, the game's own key for it.
+			Input.TapKey(KeyCode.KeypadDivide);
+			RunUntil<TutorialHint>(Tutorial.TutorialState.kStateHighlight, 300);
+			Input.TapKey(KeyCode.Keypad1);
+			SheepTests.ToTheMiddle(sheep);
+			EngineLoop.RunFrame();
+			// The hint's arrow points at the sheep, whose tap says what to do.
+			game.Tap(SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f));
+			EngineLoop.RunFrames(30);
+
+			Assert.Equal(galrerel.Language.Get("T_HINT_TURN"), Object.FindObjectOfType<PopupSpeechbubble>().GetComponentInChildren<CCText>().Text);
+		}
+	}
 }
