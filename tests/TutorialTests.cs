@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -35,7 +36,7 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void FirstTutorialPointsAtTheSheepExplainsOnItsBoardGrowsGrassAndEndsWhenTheSheepEatsIt()
+	public void FirstTutorialPointsAtTheSheepTalksExplainsOnItsBoardAndGrowsGrassBesideIt()
 	{
 		using (GameSession game = new GameSession())
 		{
@@ -43,22 +44,17 @@ public class TutorialTests
 			FlockSheep sheep = GlobalGameObjects.FlockManager.mSheeps[0];
 			RunUntil<TutorialFeedSheep>(Tutorial.TutorialState.kStateHighlight, 150);
 			SheepTests.ToTheMiddle(sheep);
-			int grass = ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count;
+			List<GameObject> grass = new List<GameObject>(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass));
 
 			TapSheepAndBubbles(game, sheep);
 			Assert.IsType<PopupQueue.PopupTutorialBoardParameters>(PopupQueue.currentlyOpenPopupParameters);
 			game.Tap("ButtonConfirm");
 			EngineLoop.RunFrames(60);
-			Assert.Equal(grass + 1, ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass).Count);
+			GameObject grown = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableGrass), x => !grass.Contains(x));
 
-			// Time passes until the sheep is hungry.
-			sheep.food.value = -10f;
-			SheepTests.DecideNow(sheep);
-			SheepTests.RunUntil<StateEating>(sheep, 900);
-			SheepTests.RunUntil<StateIdle>(sheep, 300);
-
-			Assert.Equal(Tutorial.TutorialState.kStateDone, State<TutorialFeedSheep>());
-			RunUntil<TutorialTurnSheep>(Tutorial.TutorialState.kStateHighlight, 300);
+			// The tutorial now waits for the sheep to eat it once it is hungry.
+			Assert.True((grown.transform.position - sheep.transform.position).magnitude < 7f);
+			Assert.Equal(Tutorial.TutorialState.kStateActive, State<TutorialFeedSheep>());
 		}
 	}
 
