@@ -106,7 +106,11 @@ public class ChallengeTests
 			game.Tap("ButtonConfirm");
 			EngineLoop.RunFrames(30);
 			GameObject mushroom = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableMushroom));
-			// A thunder cloud drifts over it and the finger taps it.
+			// The mushroom lies beside the sheep, where no button lies over it; a thunder cloud
+			// drifts over it and the finger taps it.
+			Vector3 beside = sheep.transform.position + new Vector3(2f, 0f, 0f);
+			beside.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(beside);
+			mushroom.transform.position = beside;
 			Vector3 over = mushroom.transform.position;
 			over.y = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(over.z);
 			GameObject thunder = GlobalGameObjects.CloudMaster.CreateCloud(over, Cloud.CloudSizeController.MAX_SIZE);
