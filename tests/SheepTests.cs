@@ -224,7 +224,7 @@ public class SheepTests
 			FlockSheep sheep = Play(game, kNeedsFree);
 			Array.Find(sheep.GetSheepValues(), x => x.need == need).value = -90f;
 
-			sheep.GetComponent<PlanController>().DecideNewPlan();
+			DecideNow(sheep);
 
 			Assert.IsType(planType, sheep.GetComponent<PlanController>().GetCurrentPlan());
 		}
