@@ -138,7 +138,9 @@ public class SheepTests
 			EngineLoop.RunFrame();
 			RunUntil<StateUserInputRoll>(sheep, 1);
 			Input.MoveTouch(0, tail + away);
-			EngineLoop.RunFrames(5);
+			// Held past its charge (0.9 s), the sheep blinks at the finger.
+			EngineLoop.RunFrames(30);
+			Assert.Same(Animations.FullRollChargeIdleBlinking, sheep.GetComponent<BaseAnimationController>().currentAnim);
 			Input.EndTouch(0);
 			EngineLoop.RunFrame();
 
