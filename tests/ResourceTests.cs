@@ -65,6 +65,29 @@ public class ResourceTests
 		}
 	}
 
+	// A tree gives wood and a flower petals: once it glitters, a tap shakes one out, which flies
+	// into the storage by itself.
+	[Theory]
+	[InlineData(ObjectPool.ObjectType.kPropTree, Resource.Wood)]
+	[InlineData(ObjectPool.ObjectType.kConsumableFlower, Resource.Petal)]
+	public void GlitteringPlantTappedGivesItsResource(ObjectPool.ObjectType plant, Resource resource)
+	{
+		using (GameSession game = new GameSession())
+		{
+			SheepTests.Play(game, "TutorialWood", "TutorialPickFlowers");
+			int stored = GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
+			GameObject spawner = ObjectPool.GetInstance().GetObject(plant, 0, false, true, new Vector3(Camera.main.transform.position.x, 0f, 4f));
+			// Its first wait (30 to 60 s) is over, as TutorialIncreasePasture shortens a tree's.
+			spawner.GetComponent<ItemSpawner>().timeUntilAvailable = 1f;
+			EngineLoop.RunFrames(60);
+
+			game.Tap(SheepTests.OnScreen(spawner.GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(150);
+
+			Assert.Equal(stored + 1, GlobalGameObjects.ResourceManager.ResourceAmounts[resource]);
+		}
+	}
+
 	[Fact]
 	public void ExperienceBubblesOneOverTheLevelBringTheNextLevel()
 	{
