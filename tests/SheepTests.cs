@@ -255,6 +255,30 @@ public class SheepTests
 	}
 
 	[Fact]
+	public void ThirstySheepWalksToThePuddleAndDrinks()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			// A rain cloud's drops leave a puddle and fill it.
+			GameObject puddle = GlobalGameObjects.WorldGenerator.SpawnPuddle(sheep.transform.position + new Vector3(2f, 0f, 0f));
+			EngineLoop.RunFrame();
+			puddle.GetComponent<PuddleWaterController>().HitByRain(200f);
+			EngineLoop.RunFrames(40);
+			sheep.water.value = -70f;
+			DecideNow(sheep);
+
+			RunUntilPlan<PlanDrinkWater>(sheep, 900);
+			RunUntil<StateDrinking>(sheep, 600);
+			float water = sheep.water.value;
+			RunUntil<StateIdle>(sheep, 600);
+
+			Assert.True(sheep.water.value > water + 10f);
+		}
+	}
+
+	[Fact]
 	public void ColdSheepWarmsUpAtTheCampfire()
 	{
 		using (GameSession game = new GameSession())
