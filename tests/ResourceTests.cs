@@ -65,6 +65,28 @@ public class ResourceTests
 		}
 	}
 
+	[Fact]
+	public void FullStarsDisplayTappedSellsMoreRoomForGems()
+	{
+		using (GameSession game = new GameSession())
+		{
+			SheepTests.Play(game, "TutorialIncreaseStorage");
+			ResourceManager resources = GlobalGameObjects.ResourceManager;
+			resources.AddResource(Resource.HappyStars, 100);
+			int gems = resources.ResourceAmounts[Resource.Gem];
+
+			game.Tap("ResourceAmountDisplay_HappyStars");
+			EngineLoop.RunFrames(60);
+			// The star shop's tile that makes room, beside the one that sells stars.
+			Collider upgrade = Object.FindObjectOfType<UpgradeResourceStorageModule>().GetComponentInChildren<Collider>();
+			game.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(upgrade.bounds.center));
+			EngineLoop.RunFrames(60);
+
+			Assert.Equal(20, resources.ResourceMax[Resource.HappyStars]);
+			Assert.Equal(gems - 12, resources.ResourceAmounts[Resource.Gem]);
+		}
+	}
+
 	// A tree gives wood and a flower petals: once it glitters, a tap shakes one out, which flies
 	// into the storage by itself.
 	[Theory]
