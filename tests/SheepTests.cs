@@ -245,12 +245,14 @@ public class SheepTests
 
 			RunUntilPlan<PlanEatFood>(sheep, 900);
 			StateEating eating = RunUntil<StateEating>(sheep, 600);
+			// The nearest grass, which may be the pasture's own, grown only partly.
 			Consumable grass = (Consumable)eating.target;
 			float food = sheep.food.value;
+			float left = grass.consumeValue;
 			RunUntil<StateIdle>(sheep, 300);
 
-			Assert.True(sheep.food.value > food + 10f);
-			Assert.True(grass.consumeValue < grass.maxConsumeValue);
+			Assert.True(grass.consumeValue < left);
+			Assert.True(sheep.food.value > food + (left - grass.consumeValue) * grass.foodFactor / 2f);
 		}
 	}
 
