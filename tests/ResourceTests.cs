@@ -7,10 +7,12 @@ using Xunit;
 /// </summary>
 public class ResourceTests
 {
-	// A happy sheep jumps and drops its star; the star is returned once the star appears.
+	// A happy sheep jumps and drops its star; the star is returned once the star appears. The star
+	// is due now, as TutorialDisrupt makes it (forceHappyStar): a star dropped while the game was
+	// being entered put the next one 30 s off.
 	static GameObject HappyStar(FlockSheep sheep)
 	{
-		sheep.mood = 100f;
+		sheep.GetComponent<PlanController>().forceHappyStar();
 		SheepTests.DecideNow(sheep);
 		SheepTests.RunUntil<StateHappyStarGain>(sheep, 300);
 		SheepTests.RunUntil<StateIdle>(sheep, 300);
