@@ -98,12 +98,13 @@ public class ResourceTests
 	{
 		using (GameSession game = new GameSession())
 		{
-			SheepTests.Play(game, "TutorialWood", "TutorialPickFlowers");
+			// The sheep stands aside, where it does not walk in front of the plant.
+			SheepTests.ToTheMiddle(SheepTests.Play(game, "TutorialWood", "TutorialPickFlowers"));
 			int stored = GlobalGameObjects.ResourceManager.ResourceAmounts[resource];
-			GameObject spawner = ObjectPool.GetInstance().GetObject(plant, 0, false, true, new Vector3(Camera.main.transform.position.x, 0f, 4f));
+			GameObject spawner = ObjectPool.GetInstance().GetObject(plant, 0, false, true, new Vector3(Camera.main.transform.position.x + 3f, 0f, 4f));
 			// Its first wait (30 to 60 s) is over, as TutorialIncreasePasture shortens a tree's.
 			spawner.GetComponent<ItemSpawner>().timeUntilAvailable = 1f;
-			EngineLoop.RunFrames(60);
+			EngineLoop.RunFrames(40);
 
 			game.Tap(SheepTests.OnScreen(spawner.GetComponent<Collider>().bounds.center));
 			EngineLoop.RunFrames(150);

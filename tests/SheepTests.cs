@@ -160,6 +160,7 @@ public class SheepTests
 			int stored = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
 			// Grown wool makes the sheep's next plan growing it.
 			sheep.wool = 20f;
+			DecideNow(sheep);
 			RunUntil<StateGrowWool>(sheep, 300);
 			RunUntil<StateIdle>(sheep, 300);
 			Assert.Equal(WoolSizeController.WoolSize.kSizeSmall, wool.GetWoolSize());
