@@ -138,7 +138,9 @@ public class SheepTests
 			EngineLoop.RunFrame();
 			RunUntil<StateUserInputRoll>(sheep, 1);
 			Input.MoveTouch(0, tail + away);
-			EngineLoop.RunFrames(5);
+			// Held past its charge (0.9 s), the sheep blinks at the finger.
+			EngineLoop.RunFrames(30);
+			Assert.Same(Animations.FullRollChargeIdleBlinking, sheep.GetComponent<BaseAnimationController>().currentAnim);
 			Input.EndTouch(0);
 			EngineLoop.RunFrame();
 
@@ -158,6 +160,7 @@ public class SheepTests
 			int stored = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wool];
 			// Grown wool makes the sheep's next plan growing it.
 			sheep.wool = 20f;
+			DecideNow(sheep);
 			RunUntil<StateGrowWool>(sheep, 300);
 			RunUntil<StateIdle>(sheep, 300);
 			Assert.Equal(WoolSizeController.WoolSize.kSizeSmall, wool.GetWoolSize());
@@ -224,7 +227,7 @@ public class SheepTests
 			FlockSheep sheep = Play(game, kNeedsFree);
 			Array.Find(sheep.GetSheepValues(), x => x.need == need).value = -90f;
 
-			sheep.GetComponent<PlanController>().DecideNewPlan();
+			DecideNow(sheep);
 
 			Assert.IsType(planType, sheep.GetComponent<PlanController>().GetCurrentPlan());
 		}
@@ -243,12 +246,38 @@ public class SheepTests
 
 			RunUntilPlan<PlanEatFood>(sheep, 900);
 			StateEating eating = RunUntil<StateEating>(sheep, 600);
+			// The nearest grass, which may be the pasture's own, grown only partly.
 			Consumable grass = (Consumable)eating.target;
 			float food = sheep.food.value;
+			float left = grass.consumeValue;
 			RunUntil<StateIdle>(sheep, 300);
 
-			Assert.True(sheep.food.value > food + 10f);
-			Assert.True(grass.consumeValue < grass.maxConsumeValue);
+			Assert.True(grass.consumeValue < left);
+			Assert.True(sheep.food.value > food + (left - grass.consumeValue) * grass.foodFactor / 2f);
+		}
+	}
+
+	[Fact]
+	public void ThirstySheepWalksToThePuddleAndDrinks()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			ToTheMiddle(sheep);
+			// A rain cloud's drops leave a puddle and fill it.
+			GameObject puddle = GlobalGameObjects.WorldGenerator.SpawnPuddle(sheep.transform.position + new Vector3(2f, 0f, 0f));
+			EngineLoop.RunFrame();
+			puddle.GetComponent<PuddleWaterController>().HitByRain(200f);
+			EngineLoop.RunFrames(40);
+			sheep.water.value = -70f;
+			DecideNow(sheep);
+
+			RunUntilPlan<PlanDrinkWater>(sheep, 900);
+			RunUntil<StateDrinking>(sheep, 600);
+			float water = sheep.water.value;
+			RunUntil<StateIdle>(sheep, 600);
+
+			Assert.True(sheep.water.value > water + 10f);
 		}
 	}
 
