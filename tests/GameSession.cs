@@ -12,6 +12,8 @@ public sealed class GameSession : IDisposable
 	public GameSession()
 	{
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", folder);
+		// Every test plays the same game: the sheep's random choices repeat from run to run.
+		UnityEngine.Random.InitState(1);
 		Scenes.Start();
 		for (int i = 0; i < 1200 && (GlobalGameObjects.SaveGameManager == null || !GlobalGameObjects.SaveGameManager.FinishedLoading()); i++)
 		{

@@ -247,10 +247,13 @@ public class WeatherTests
 			Assert.Equal(Mathf.RoundToInt(settings.cloudFactor * CloudDensityController.DEFAULT_CLOUD_AMOUNT), GlobalGameObjects.CloudDensityController.cloudTargetAmount);
 			Assert.Equal(settings.maxWindSpeed, GlobalGameObjects.CloudMaster.maxWindForce);
 
+			// A wind as strong as the weather lets it blow: at the weakest wind a cloud does not
+			// reach the least speed it moves at.
+			CloudMaster master = GlobalGameObjects.CloudMaster;
+			master.windForce = -master.maxWindForce;
 			CloudData cloud = CloudOver(Middle(), 4);
 			float x = cloud.transform.position.x;
 			EngineLoop.RunFrames(90);
-			CloudMaster master = GlobalGameObjects.CloudMaster;
 			Assert.InRange(Mathf.Abs(master.windForce), master.minWindForce, master.maxWindForce);
 			Assert.Equal(Mathf.Sign(master.windForce), Mathf.Sign(cloud.transform.position.x - x));
 		}

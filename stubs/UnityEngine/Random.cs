@@ -6,6 +6,12 @@ namespace UnityEngine
 	{
 		static System.Random mRandom = new System.Random();
 
+		// Draws the numbers that follow from the seed, so a run can be repeated.
+		public static void InitState(int seed)
+		{
+			mRandom = new System.Random(seed);
+		}
+
 		// 0..1, both ends included.
 		public static float value
 		{
