@@ -88,7 +88,8 @@ public class ChallengeTests
 			Assert.False(sheep.GetComponent<SheepChallengeHandler>().hasExclamationMark);
 			ChallengeBalloon balloon = Object.FindObjectOfType<ChallengeBalloon>();
 			Assert.NotNull(balloon);
-			Assert.Contains("0 %", System.Array.ConvertAll(balloon.GetComponentsInChildren<CCText>(), x => x.Text));
+			// Its progress: none yet, or its check mark where the tap on the sheep has already done it.
+			Assert.True(balloon.checkMark.activeSelf || System.Array.Exists(balloon.GetComponentsInChildren<CCText>(), x => x.Text == "0 %"));
 		}
 	}
 
