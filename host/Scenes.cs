@@ -510,7 +510,29 @@ public static class Scenes
 		LookupTextureManager.LookupObject puddles = new LookupTextureManager.LookupObject { name = "puddles", sprites = new Sprite[] { Resources.Load<Sprite>("Sprites/Puddles/puddle_normal"), Resources.Load<Sprite>("Sprites/Puddles/puddle_transparent") }, materials = new Material[] { Resources.Load<Material>("Materials/Puddle") } };
 		LookupTextureManager.LookupObject shadows = new LookupTextureManager.LookupObject { name = "shadows", sprites = new Sprite[0], materials = new Material[0] };
 		SetField(Add<LookupTextureManager>(Manager("LookupTextureManager", managers)), "lookupObjects", new LookupTextureManager.LookupObject[] { puddles, shadows });
-		Add<Cheats>(Manager("Cheats", managers));
+		// The cheats' keys (README), apart from the keys the game reads itself (Escape, F1, 1 to 6,
+		// Tab, the keypad) and from the two it takes for none (PageDown, F15).
+		Cheats cheats = Add<Cheats>(Manager("Cheats", managers));
+		cheats.keyToSpawnHeart = KeyCode.H;
+		cheats.keyToStartTutorial = KeyCode.T;
+		cheats.keyToGrowFruits = KeyCode.F;
+		cheats.keyToPauseGame = KeyCode.P;
+		cheats.keyToSpawnEachConsumable = KeyCode.C;
+		cheats.keyToSpawnThunderCloud = KeyCode.L;
+		cheats.keyToSpawnHappyStarsFromSheep = KeyCode.S;
+		cheats.keyToStartChallenge = KeyCode.Q;
+		cheats.keyToToggleCheats = KeyCode.F12;
+		cheats.keyToSpawnSheep = KeyCode.N;
+		cheats.keyToRemoveAllConsumables = KeyCode.R;
+		cheats.keyToSpawnAPuddle = KeyCode.D;
+		cheats.keyToToggleTvLayout = KeyCode.V;
+		cheats.keyToKillSheep = KeyCode.K;
+		cheats.keyToAddLevel = KeyCode.E;
+		cheats.keyToMakeNeedsAppear = KeyCode.M;
+		cheats.keyToUnlockAllItems = KeyCode.U;
+		cheats.keyToIncreasePasture = KeyCode.I;
+		cheats.keyToResetShop = KeyCode.Backspace;
+		cheats.keyForUltimateCheat = KeyCode.F11;
 	}
 
 	// A field the scene sets that the script keeps private ([SerializeField]).

@@ -207,7 +207,7 @@ namespace UnityEngine
 
 		public static void SetKey(KeyCode key, bool held)
 		{
-			if (held)
+			if (held && key != KeyCode.None)
 			{
 				mKeysHeld.Add(key);
 			}
@@ -218,12 +218,16 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// A key pressed and let go: down this frame, up the next.
+		/// A key pressed and let go: down this frame, up the next. The engine never reports None
+		/// (no key) as pressed.
 		/// </summary>
 		public static void TapKey(KeyCode key)
 		{
-			mKeysHeld.Add(key);
-			mKeysToRelease.Add(key);
+			if (key != KeyCode.None)
+			{
+				mKeysHeld.Add(key);
+				mKeysToRelease.Add(key);
+			}
 		}
 
 		public static void SetButton(string buttonName, bool held)
