@@ -250,9 +250,10 @@ public static class Scenes
 		sign.AddComponent<BoxCollider>();
 		limitter.increasePrefab = Template(sign, typeof(ModularInputHandler), typeof(ActivateOnTap), typeof(BounceOnTap), typeof(PastureIncreaseHandler));
 		limitter.maxFlockSizeOnStart = 5;
-		// Each entry is an upgrade to buy: a side starts before its first one (-1).
+		// Each entry is an upgrade to buy: a side starts before its first one (-1). The right side
+		// has the steps 0 to 6 that PastureSizeRightRequirement unlocks items at.
 		limitter.limitsLeft = new PastureLimitter.PastureLimit[] { Limit(4f, 2, 50), Limit(4f, 3, 150) };
-		limitter.limitsRight = new PastureLimitter.PastureLimit[] { Limit(4f, 2, 50), Limit(4f, 3, 150) };
+		limitter.limitsRight = new PastureLimitter.PastureLimit[] { Limit(4f, 2, 50), Limit(4f, 3, 150), Limit(4f, 3, 300), Limit(4f, 3, 500), Limit(4f, 3, 800), Limit(4f, 3, 1200), Limit(4f, 3, 1600) };
 		// The floor the generator made in the editor and the scene keeps.
 		worldGenerator.GenerateFloor();
 
