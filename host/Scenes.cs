@@ -1,7 +1,7 @@
-// The game's scenes, built in code as the engine would load them from its scene files: the loading
-// scene (SaveGameManager with its LoadingScreen) and the pasture level SaveGameManager loads, with
-// the objects GlobalGameObjects looks up. Art is a placeholder: Resources gives a blank sprite or
-// material for a path without a file.
+// The game's scenes, built in code as the engine would load them from its scene files: the splash
+// scene (MoreGames with its logos), the loading scene (SaveGameManager with its LoadingScreen) and
+// the pasture level SaveGameManager loads, with the objects GlobalGameObjects looks up. Art is a
+// placeholder: Resources gives a blank sprite or material for a path without a file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,12 +12,13 @@ using UnityEngine;
 
 public static class Scenes
 {
-	// Registers the levels and loads the loading scene: the game starts with the next frame.
+	// Registers the levels and loads the splash scene: the game starts with the next frame.
 	public static void Start()
 	{
+		EngineLoop.RegisterLevel("SplashScene", BuildSplashScene);
 		EngineLoop.RegisterLevel("LoadingScene", BuildLoadingScene);
 		EngineLoop.RegisterLevel("Pasture", BuildPasture);
-		Application.LoadLevel("LoadingScene");
+		Application.LoadLevel("SplashScene");
 	}
 
 	// The device's way of ending the game: it goes to the background, then quits. The local
@@ -35,6 +36,13 @@ public static class Scenes
 	// What a player would see: the frame, the game's state, the sheep and the resources.
 	public static string Status()
 	{
+		// The splash: the logo shown and how much of it the overlay still covers (1 all of it).
+		GameObject splash = GameObject.Find("Splash");
+		if (splash != null)
+		{
+			string logo = splash.transform.Find("LogoUnity").GetComponent<SpriteRenderer>().color.a > 0f ? "LogoUnity" : "LogoTalriTia";
+			return string.Format(CultureInfo.InvariantCulture, "frame {0}: splash; {1}, overlay {2:0.00}", Time.frameCount, logo, splash.transform.Find("Overlay").GetComponent<Renderer>().material.color.a);
+		}
 		StateHandler state = GlobalGameObjects.StateHandler;
 		FlockManager flock = GlobalGameObjects.FlockManager;
 		ResourceManager resources = GlobalGameObjects.ResourceManager;
@@ -147,6 +155,20 @@ public static class Scenes
 		{
 			lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", name, point.x, point.y));
 		}
+	}
+
+	// The splash: MoreGames fades its overlay off the first logo and back, then off the second
+	// logo, which waits unseen until then.
+	static void BuildSplashScene()
+	{
+		Add<Camera>(new GameObject("SplashCamera")).orthographic = true;
+		GameObject splash = new GameObject("Splash");
+		MoreGames moreGames = Add<MoreGames>(splash);
+		SetField(moreGames, "mOverlay", Quad("Overlay", splash).GetComponent<Renderer>());
+		SetField(moreGames, "mLogoTalriTia", Sprite("LogoTalriTia", splash).GetComponent<SpriteRenderer>());
+		SpriteRenderer unityLogo = Sprite("LogoUnity", splash).GetComponent<SpriteRenderer>();
+		unityLogo.color = new Color(1f, 1f, 1f, 0f);
+		SetField(moreGames, "mLogoUnity", unityLogo);
 	}
 
 	static void BuildLoadingScene()

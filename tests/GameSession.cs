@@ -3,19 +3,20 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-// The game started as the host starts it, with its own save folder; disposing it leaves an empty
-// scene and pool for the next test.
+// The game started as the host starts it, with its own save folder, and run through its splash
+// scene until loaded (unless told to stop at the splash); disposing it leaves an empty scene and
+// pool for the next test.
 public sealed class GameSession : IDisposable
 {
 	public readonly string folder = Path.Combine(Path.GetTempPath(), "GameSession-" + Guid.NewGuid().ToString("N"));
 
-	public GameSession()
+	public GameSession(bool untilLoaded = true)
 	{
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", folder);
 		// Every test plays the same game: the sheep's random choices repeat from run to run.
 		UnityEngine.Random.InitState(1);
 		Scenes.Start();
-		for (int i = 0; i < 1200 && (GlobalGameObjects.SaveGameManager == null || !GlobalGameObjects.SaveGameManager.FinishedLoading()); i++)
+		for (int i = 0; untilLoaded && i < 1200 && (GlobalGameObjects.SaveGameManager == null || !GlobalGameObjects.SaveGameManager.FinishedLoading()); i++)
 		{
 			EngineLoop.RunFrame();
 		}
