@@ -18,7 +18,7 @@ public static class Program
 	{
 		Scenes.Start();
 		string line;
-		while (!EngineLoop.hasQuit && (line = Console.ReadLine()) != null)
+		while (!EngineLoop.hasQuit && (line = Console.ReadLine()) != null && line.Trim() != "quit")
 		{
 			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			int heard = MasterAudio.PlayedSounds.Count;
@@ -32,10 +32,8 @@ public static class Program
 			}
 			PrintSounds(heard);
 		}
-		if (!EngineLoop.hasQuit)
-		{
-			Scenes.Quit();
-		}
+		// quit, the end of input, or the game quitting itself.
+		Scenes.Quit();
 	}
 
 	// What the player heard during the command: the sounds played from the given one on (the
@@ -84,9 +82,6 @@ public static class Program
 			break;
 		case "look":
 			Console.WriteLine(Scenes.Look());
-			break;
-		case "quit":
-			Scenes.Quit();
 			break;
 		case "":
 			break;

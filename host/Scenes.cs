@@ -22,10 +22,14 @@ public static class Scenes
 	}
 
 	// The device's way of ending the game: it goes to the background, then quits. The local
-	// notifications the game leaves with the device are printed, as the device will show them.
+	// notifications the game leaves with the device are printed, as the device will show them; a
+	// game that quit itself (Application.Quit) left them as it quit.
 	public static void Quit()
 	{
-		EngineLoop.SendApplicationPause(true);
+		if (!EngineLoop.hasQuit)
+		{
+			EngineLoop.SendApplicationPause(true);
+		}
 		foreach (galrerel.Framework.Notification notification in galrerel.Framework.ScheduledNotifications)
 		{
 			Console.WriteLine("notification in {0} s: {1}: {2}", notification.SecondsFromNow, notification.Title, notification.Text);
@@ -80,6 +84,11 @@ public static class Scenes
 	public static string Look()
 	{
 		List<string> lines = new List<string>();
+		// The splash and the loading screen have no input handlers: a tap anywhere skips the splash.
+		if (GlobalGameObjects.InputMaster == null)
+		{
+			return "loading";
+		}
 		foreach (InputHandler handler in GlobalGameObjects.InputMaster.CurrentlyActiveInputHandlers)
 		{
 			Camera camera = handler.gameObject.layer == LayerMask.NameToLayer("UI") ? GlobalGameObjects.UICamera : Camera.main;
@@ -124,6 +133,10 @@ public static class Scenes
 			foreach (CategoryTab tab in shop.GetComponentsInChildren<CategoryTab>())
 			{
 				LookAt(lines, tab.isBackButton ? "back" : tab.category.ToString(), tab.transform.position);
+			}
+			foreach (SubCategoryShopItem tile in shop.GetComponentsInChildren<SubCategoryShopItem>())
+			{
+				LookAt(lines, tile.category + (tile.IsLocked() ? " (locked)" : string.Empty), tile.transform.position);
 			}
 			foreach (ShopHudItem item in shop.GetComponentsInChildren<ShopHudItem>())
 			{
@@ -583,6 +596,7 @@ public static class Scenes
 	{
 		EnvironmentData data = (EnvironmentData)Default(typeof(EnvironmentData), "EnvironmentData/" + name);
 		data.environmentType = type;
+		SetField(data, "mEnumIdentifier", type.ToString());
 		data.materialName = name;
 		data.resourceName = name;
 		data.priceToBuy = price;

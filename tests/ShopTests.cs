@@ -101,9 +101,9 @@ public class ShopTests
 			game.Play("ButtonYes");
 			Press("chest");
 			Press("kBackground");
-			// The tiles show the scenarios other than the current one: pirate first. Locked, its
-			// tile changes nothing.
-			Press("_Root");
+			// The tiles show the scenarios other than the current one. Locked, the pirate's tile
+			// changes nothing.
+			Press("kPirate_Root");
 			Assert.Equal(Environments.kFarm, GlobalGameObjects.EnvironmentsManager.CurrentEnvironment);
 			Assert.IsType<PopupQueue.PopupEnvironmentSelectionParameters>(PopupQueue.currentlyOpenPopupParameters);
 			Press("ButtonBackground");
@@ -112,7 +112,7 @@ public class ShopTests
 			LevelUp(265);
 			int gems = Amount(Resource.Gem);
 			Press("kBackground");
-			Press("_Root");
+			Press("kPirate_Root");
 			Press("ButtonYes");
 			EngineLoop.RunFrames(300);
 
