@@ -194,7 +194,7 @@ public class StatisticsManager : MonoBehaviour, ISavegameSerializeable {
   {
     int exp = experience;
     
-    for(int i = 0; i < level; i ++)
+    for(int i = 1; i < level; i ++)
       exp += ((i + 4) * i + 15);
     
     // Absolute update, so the statistic keeps the highest total reached.

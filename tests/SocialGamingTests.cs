@@ -39,7 +39,7 @@ public class SocialGamingTests
 	}
 
 	[Fact]
-	public void StatisticsPopupOfTheSettingsShowsTheStarsCollected()
+	public void StatisticsPopupOfTheSettingsShowsTheStarsCollectedAndTheExperienceEarned()
 	{
 		using (GameSession game = new GameSession())
 		{
@@ -49,20 +49,30 @@ public class SocialGamingTests
 			EngineLoop.RunFrame();
 			game.Tap(SheepTests.OnScreen(star.GetComponent<Collider>().bounds.center));
 			EngineLoop.RunFrames(90);
+			// Past the first level's 20, as experience bubbles bring it.
+			int earned = GlobalGameObjects.PlayerStats.Experience + 25;
+			ShopTests.LevelUp(25);
 
 			Input.TapKey(KeyCode.Escape);
 			EngineLoop.RunFrames(30);
 			game.Tap("button_stats");
 			EngineLoop.RunFrames(30);
 
-			// Each row is its label and then its value.
-			Transform rows = Object.FindObjectOfType<PopupStatistics>().transform.Find("TextBox/TextCarrier");
-			int label = 0;
-			while (rows.GetChild(label).GetComponent<CCText>().Text != galrerel.Language.Get("T_STATISTICS_COLLECTED_HAPPY_STARS"))
-			{
-				label++;
-			}
-			Assert.Equal("1", rows.GetChild(label + 1).GetComponent<CCText>().Text);
+			Assert.Equal("1", Row("T_STATISTICS_COLLECTED_HAPPY_STARS"));
+			Assert.Equal(earned.ToString(), Row("T_STATISTICS_EXPERIENCE"));
 		}
+	}
+
+	// The value shown in the statistics popup beside the label: each row is its label and then its
+	// value.
+	static string Row(string label)
+	{
+		Transform rows = Object.FindObjectOfType<PopupStatistics>().transform.Find("TextBox/TextCarrier");
+		int index = 0;
+		while (rows.GetChild(index).GetComponent<CCText>().Text != galrerel.Language.Get(label))
+		{
+			index++;
+		}
+		return rows.GetChild(index + 1).GetComponent<CCText>().Text;
 	}
 }
