@@ -815,11 +815,11 @@ public abstract class BaseAnimationController : MonoBehaviour, Highlightable, IP
 			Environments currentEnv = GlobalGameObjects.EnvironmentsManager.CurrentEnvironment;
 			if (currentEnv == Environments.kPirate && mCurrentHat == HatSpriteProvider.Hat.kHatPirate && mWoolColor == SheepColor.kWhite)
 			{
-				GlobalGameObjects.AchievementManager.AddProgress("ACHIEVEMENT_ID_CAPTAIN_BLACK_BAA", 1);
+				GlobalGameObjects.AchievementManager.AddProgress("grp.com.hg.cloudsandsheep2.captainblackbaa", 1);
 			}
 			else if (currentEnv == Environments.kWildWest && mCurrentHat == HatSpriteProvider.Hat.kHatCowboy && mWoolColor == SheepColor.kWhite)
 			{
-				GlobalGameObjects.AchievementManager.AddProgress("ACHIEVEMENT_ID_BILLY_THE_SHEEP", 1);
+				GlobalGameObjects.AchievementManager.AddProgress("grp.com.hg.cloudsandsheep2.billythesheep", 1);
 			}
 		}
 	}

@@ -38,6 +38,25 @@ public class SocialGamingTests
 		}
 	}
 
+	[Theory]
+	[InlineData(Environments.kPirate, ItemEnum.ItemHatPirate, "grp.com.hg.cloudsandsheep2.captainblackbaa")]
+	[InlineData(Environments.kWildWest, ItemEnum.ItemHatCowboy, "grp.com.hg.cloudsandsheep2.billythesheep")]
+	public void WhiteRamWearingTheScenariosHatCountsTowardsItsAchievement(Environments environment, ItemEnum hat, string identifier)
+	{
+		using (GameSession game = new GameSession())
+		{
+			SheepTests.Play(game);
+			AchievementManager.Achievement achievement = GlobalGameObjects.AchievementManager.savedAchievements.Find(x => x.identifier == identifier);
+			// The hat as its level unlocks it, and the scenario as the shop changes to it once bought.
+			ShopItemHolder.GetInstance().GetItem(hat).Unlock(false);
+			ShopTests.DragToSheep(hat);
+			GlobalGameObjects.EnvironmentsManager.SetEnvironment(environment);
+			ShopTests.Press("ButtonYes");
+
+			Assert.Equal(1, achievement.progress);
+		}
+	}
+
 	[Fact]
 	public void StatisticsPopupOfTheSettingsShowsTheStarsCollectedAndTheExperienceEarned()
 	{
