@@ -183,6 +183,7 @@ public class ChallengeBalloon : BalloonModule
             );
 
         OnProgress(challenge.GetProgress());
+        transform.position = challenge.balloonPosition;
 
         // Registering with the challenge controller happens only after the data has been restored.
         base.OnLoad();

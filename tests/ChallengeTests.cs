@@ -28,6 +28,32 @@ public class ChallengeTests
 		}
 	}
 
+	[Fact]
+	public void AcceptedChallengesBalloonIsBackOnTheScreenWithItsProgressAfterARestart()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			ChallengeController controller = GlobalGameObjects.ChallengeController;
+			controller.StartChallenge(typeof(ChallengeSheepDrink), GlobalGameObjects.FlockManager.mSheeps[0].gameObject);
+			EngineLoop.RunFrames(60);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(30);
+			EngineLoop.SendApplicationPause(true);
+
+			game.Restart();
+			EngineLoop.RunFrames(100);
+			game.Tap("PlayButton");
+			EngineLoop.RunFrames(600);
+
+			Challenge challenge = controller.GetChallenge(typeof(ChallengeSheepDrink));
+			ChallengeBalloon balloon = Balloon<ChallengeBalloon>(challenge);
+			Vector3 point = Camera.main.WorldToScreenPoint(balloon.transform.position);
+			Assert.True(point.x > 0 && point.x < Screen.width && point.y > 0 && point.y < Screen.height, point.ToString());
+			Assert.Contains(balloon.GetComponentsInChildren<CCText>(), x => x.Text == string.Format("{0:0} %", challenge.GetProgress() * 100));
+		}
+	}
+
 	// The balloon that shows a challenge above the pasture, once it is accepted.
 	static T Balloon<T>(Challenge challenge) where T : BalloonModule
 	{
