@@ -117,7 +117,7 @@ public class FlockManager : MonoBehaviour
         }
         if (GlobalGameObjects.PastureLimitter.CanIncreasePasture() && GlobalGameObjects.PastureLimitter.signsVisible)
         {
-            GlobalGameObjects.PastureLimitter.OpenPastureIncreasePopup(PastureLimitter.PastureSide.kSideRight, null);
+            GlobalGameObjects.PastureLimitter.OpenPastureIncreasePopup(GlobalGameObjects.PastureLimitter.GetPriceForUpgrade(PastureLimitter.PastureSide.kSideRight) != null ? PastureLimitter.PastureSide.kSideRight : PastureLimitter.PastureSide.kSideLeft, null);
             return;
         }
         GoogleAnalyticsHandler.LogView("TOO_MANY_SHEEP");

@@ -73,4 +73,45 @@ public class PastureTests
 			Assert.Equal(flock.maxSheep, flock.mSheeps.Count);
 		}
 	}
+
+	[Fact]
+	public void SheepBoughtOnAFullPastureWhoseRightIsWidenedToTheEndOffersToWidenTheLeft()
+	{
+		using (GameSession game = new GameSession())
+		{
+			Play(game, "TutorialIncreasePasture");
+			PastureLimitter limitter = GlobalGameObjects.PastureLimitter;
+			FlockManager flock = GlobalGameObjects.FlockManager;
+			float left = GlobalGameObjects.WorldConstraints.worldMin.x;
+			while (limitter.GetPriceForUpgrade(PastureLimitter.PastureSide.kSideRight) != null)
+			{
+				// What a tap on the right sign does; the happy stars are made up with gems.
+				limitter.OpenPastureIncreasePopup(PastureLimitter.PastureSide.kSideRight);
+				ShopTests.Press("ButtonYes");
+				ShopTests.Press("ButtonYes");
+				for (int i = 0; i < 900 && limitter.PastureGetsUpdated(); i++)
+				{
+					EngineLoop.RunFrame();
+				}
+			}
+			while (flock.mSheeps.Count < flock.maxSheep)
+			{
+				GlobalGameObjects.SheepSpawner.SpawnSheep(new Vector3(flock.mSheeps.Count - 3f, 0f, 6f));
+				EngineLoop.RunFrame();
+			}
+
+			// As the shop's tutorial unlocks it.
+			System.Array.Find(ShopItemHolder.GetInstance().GetAllShopItems(), x => x.itemIdentifier == ItemEnum.ItemBuySheep).Unlock(false);
+			// A finger drags a new sheep out of the shop.
+			GlobalGameObjects.ShopHud.OpenShop(new System.Collections.Generic.List<ItemEnum> { ItemEnum.ItemBuySheep });
+			EngineLoop.RunFrames(10);
+			ShopHudItem hudItem = System.Array.Find(GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>(), x => x.GetShopItem().itemIdentifier == ItemEnum.ItemBuySheep);
+			ShopTests.Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => new Vector3(640f, 200f), 10);
+			ShopTests.Press("ButtonYes");
+			ShopTests.Press("ButtonYes");
+			EngineLoop.RunFrames(60);
+
+			Assert.True(GlobalGameObjects.WorldConstraints.worldMin.x < left);
+		}
+	}
 }
