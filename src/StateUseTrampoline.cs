@@ -152,7 +152,7 @@ public class StateUseTrampoline : StateUseToy
         // Update wool
         var originalWoolController = GetComponent<WoolSizeController>();
         var woolController = mTrampolineSheep.GetComponent<WoolSizeController>();
-        woolController.SetWoolSize(originalWoolController.GetWoolSize());
+        woolController.SetWoolSize(originalWoolController.GetWoolSize(), false);
         mTrampolineSheep.transform.position = transform.position;
         
         // The real body is hidden only after the proxy has copied color, hat, sickness and wool.

@@ -472,11 +472,16 @@ public class SheepTests
 	}
 
 	[Fact]
-	public void BoredSheepPlaysOnTheTrampoline()
+	public void BoredWoollySheepJumpsOnTheTrampolineAsItsStandInAndLands()
 	{
 		using (GameSession game = new GameSession())
 		{
 			FlockSheep sheep = Play(game, kNeedsFree);
+			// Grown wool makes the sheep's next plan growing it.
+			sheep.wool = 20f;
+			DecideNow(sheep);
+			RunUntil<StateGrowWool>(sheep, 300);
+			RunUntil<StateIdle>(sheep, 300);
 			ToTheMiddle(sheep);
 			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropTrampoline, 0, false, true, sheep.transform.position + new Vector3(2f, 0f, 0f));
 			float play = -90f;
@@ -485,8 +490,15 @@ public class SheepTests
 
 			RunUntilPlan<PlanPlayWithToy>(sheep, 900);
 			RunUntil<StateUseTrampoline>(sheep, 900);
+			EngineLoop.RunFrames(2);
+			// The stand-in jumps in the sheep's place with its wool; the sheep's own body is hidden.
+			SheepTrampolineAnimationController salto = sheep.GetComponentInChildren<SheepTrampolineAnimationController>();
+			Assert.True((salto.transform.position - sheep.transform.position).magnitude < 0.01f);
+			Assert.Equal(WoolSizeController.WoolSize.kSizeSmall, salto.GetComponent<WoolSizeController>().GetWoolSize());
+			Assert.False(sheep.transform.Find("body").gameObject.activeSelf);
 			RunUntil<StateIdle>(sheep, 900);
 
+			Assert.True(sheep.transform.Find("body").gameObject.activeSelf);
 			Assert.True(sheep.playValue.value > play);
 		}
 	}
