@@ -94,6 +94,30 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void TreeSeedlingBoughtAndPlantedSolvesTheTreeTutorialsChallenge()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game, "TutorialSplitClouds");
+			SheepTests.ToTheMiddle(sheep);
+			// What the flower picking tutorial does when it ends.
+			TutorialSystem.GetInstance().EnqueueTutorial<TutorialTree>(0f);
+			TutorialTests.RunUntil<TutorialTree>(Tutorial.TutorialState.kStateHighlight, 150);
+			TutorialTests.TapSheepAndBubbles(game, sheep);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(30);
+			Challenge challenge = GlobalGameObjects.ChallengeController.GetChallenge(typeof(ChallengeBuyTree));
+			Assert.Equal(0f, challenge.GetProgress());
+
+			ItemTests.Place(ItemEnum.ItemTreeSeedling, new Vector3(640f, 200f), "Button_Accept");
+			EngineLoop.RunFrames(150);
+
+			Assert.True(challenge.IsSolved());
+			Assert.Equal(Tutorial.TutorialState.kStateDone, TutorialTests.State<TutorialTree>());
+		}
+	}
+
+	[Fact]
 	public void LightningOnTheMushroomTutorialsMushroomBringsAGemQuestOnTheSheepWhoseResourcesCollectedPayGems()
 	{
 		using (GameSession game = new GameSession())

@@ -28,7 +28,7 @@ public class ItemTests
 
 	// The shop opened at the item, and a finger drags it out onto the pasture at the point; then
 	// the accept or cancel button over it is pressed.
-	static void Place(ItemEnum item, Vector3 point, string button)
+	internal static void Place(ItemEnum item, Vector3 point, string button)
 	{
 		GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { item });
 		EngineLoop.RunFrames(10);
