@@ -396,6 +396,8 @@ public static class Scenes
 		Sprite("band_back_sprite", Child("band_back", chestBody, typeof(ShopPartBandBack)));
 		Sprite("newitem_sprite", chest);
 		chest.transform.localScale = Vector3.one * 0.2f;
+		// Its clips pull the band out as the chest opens and in as it closes: the shop is as wide.
+		chest.GetComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/Chest");
 		ShopHud shop = Add<ShopHud>(Manager("ShopHud", managers));
 		shop.chestPrefab = chest;
 		// Half a chest in from the corner: the whole chest is on the screen.

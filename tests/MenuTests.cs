@@ -52,6 +52,27 @@ public class MenuTests
 		}
 	}
 
+	[Fact]
+	public void PauseButtonOpensTheSettingsBeforeAndAfterTheShopWasOpened()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			game.Tap("PauseButtonController");
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("Back-Button");
+			EngineLoop.RunFrames(30);
+
+			// The shop closed folds its band back into the chest, and its columns with it.
+			ShopTests.Press("chest");
+			ShopTests.Press("chest");
+			game.Tap("PauseButtonController");
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+		}
+	}
+
 	private static void Drag(Vector3 from, Vector3 to)
 	{
 		Camera camera = GlobalGameObjects.UICamera;

@@ -2,10 +2,11 @@
 // and RuntimeAnimatorController). Nothing is animated on screen: the animator keeps its parameters
 // and layer weights, and on each layer the state last played, whose time runs on with the game time
 // times the animator's speed. A state's length is that of the controller's clip of the same name
-// (1 second when there is none). Of the state machine there are the controller's transitions taken
-// by a trigger (it plays their state on the first layer and uses the trigger up), and of a clip's
-// curves those that show and hide the animator's children: the engine sets them every frame as the
-// clip's time passes their keys.
+// (1 second when there is none). Of the state machine there are the controller's default state
+// (the first layer plays it once the animator is enabled) and its transitions taken by a trigger (it
+// plays their state on the first layer and uses the trigger up), and of a clip's curves those that
+// show and hide the animator's children and those that scale them: the engine sets them every frame
+// as the first layer's clip's time passes their keys.
 using System;
 using System.Collections.Generic;
 
@@ -23,8 +24,19 @@ namespace UnityEngine
 			public bool active;
 		}
 
+		// A key of a scale curve: at time the child at path has the local scale; between two keys the
+		// scale runs straight from the one to the other.
+		[Serializable]
+		public class ScaleKey
+		{
+			public string path = string.Empty;
+			public float time;
+			public Vector3 scale = Vector3.one;
+		}
+
 		public float length = 1f;
 		public ActiveKey[] activeKeys = new ActiveKey[0];
+		public ScaleKey[] scaleKeys = new ScaleKey[0];
 	}
 
 	public class RuntimeAnimatorController : Object
@@ -39,6 +51,7 @@ namespace UnityEngine
 
 		public AnimationClip[] animationClips = new AnimationClip[0];
 		public Transition[] transitions = new Transition[0];
+		public string defaultState = string.Empty;
 	}
 
 	public struct AnimatorClipInfo
@@ -116,6 +129,12 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController = null;
 		public float speed = 1f;
 
+		// The engine animates every animator: a new one takes its default state in the next step.
+		public Animator()
+		{
+			sAnimating.Add(this);
+		}
+
 		/// <summary>
 		/// Plays the state on the layer (the first for -1) from normalizedTime; left out, a state
 		/// already playing goes on and another starts from its beginning.
@@ -136,6 +155,10 @@ namespace UnityEngine
 			{
 				state.mStateName = stateName;
 				state.mTime = normalizedTime * StateLength(stateName);
+			}
+			if (!sAnimating.Contains(this))
+			{
+				sAnimating.Add(this);
 			}
 		}
 
@@ -249,13 +272,13 @@ namespace UnityEngine
 		}
 
 		// The engine's animation step of each frame, between Update and LateUpdate: the clips that
-		// show and hide children set them as their time passes the keys.
+		// show, hide and scale children set them as their time passes the keys.
 		internal static void Animate()
 		{
 			for (int i = sAnimating.Count - 1; i >= 0; i--)
 			{
 				Animator animator = sAnimating[i];
-				if (animator == null || !animator.SetActiveKeys())
+				if (animator == null || !animator.SetKeys())
 				{
 					sAnimating.RemoveAt(i);
 				}
@@ -275,10 +298,6 @@ namespace UnityEngine
 				if (mTriggers.Remove(transition.trigger))
 				{
 					Play(transition.state, 0, 0f);
-					if (!sAnimating.Contains(this))
-					{
-						sAnimating.Add(this);
-					}
 					return;
 				}
 			}
@@ -286,7 +305,7 @@ namespace UnityEngine
 
 		// Sets the children the first layer's clip has keys for as they stand at its time; false once
 		// the clip has passed its last key.
-		private bool SetActiveKeys()
+		private bool SetKeys()
 		{
 			if (!isActiveAndEnabled)
 			{
@@ -294,6 +313,10 @@ namespace UnityEngine
 			}
 			Advance();
 			LayerState state = Layer(0);
+			if (state.mStateName.Length == 0 && runtimeAnimatorController != null && runtimeAnimatorController.defaultState.Length > 0)
+			{
+				state.mStateName = runtimeAnimatorController.defaultState;
+			}
 			AnimationClip clip = Clip(state.mStateName);
 			bool keysLeft = false;
 			Dictionary<string, bool> active = new Dictionary<string, bool>();
@@ -315,6 +338,30 @@ namespace UnityEngine
 				if (child != null)
 				{
 					child.gameObject.SetActive(path.Value);
+				}
+			}
+			// Each child's scale between the last key passed and the next (the first key's before it).
+			Dictionary<string, AnimationClip.ScaleKey> from = new Dictionary<string, AnimationClip.ScaleKey>();
+			Dictionary<string, AnimationClip.ScaleKey> to = new Dictionary<string, AnimationClip.ScaleKey>();
+			foreach (AnimationClip.ScaleKey key in (clip != null) ? clip.scaleKeys : new AnimationClip.ScaleKey[0])
+			{
+				if (key.time <= state.mTime || !from.ContainsKey(key.path))
+				{
+					from[key.path] = key;
+				}
+				if (key.time > state.mTime && !to.ContainsKey(key.path))
+				{
+					to[key.path] = key;
+				}
+				keysLeft |= key.time > state.mTime;
+			}
+			foreach (KeyValuePair<string, AnimationClip.ScaleKey> path in from)
+			{
+				Transform child = transform.Find(path.Key);
+				AnimationClip.ScaleKey next;
+				if (child != null)
+				{
+					child.localScale = to.TryGetValue(path.Key, out next) && next.time > path.Value.time ? Vector3.Lerp(path.Value.scale, next.scale, (state.mTime - path.Value.time) / (next.time - path.Value.time)) : path.Value.scale;
 				}
 			}
 			return keysLeft;
