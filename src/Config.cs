@@ -73,7 +73,8 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 
 	private static float mSoundVolume = 1f;
 	private static float mMusicVolume = 1f;
-	private static bool mAdsHidden = false;
+	// The game starts in the main menu, where the banner is hidden until the game is entered.
+	private static bool mAdsHidden = true;
 	private static bool mTvLayout = false;
 	private static long mLastUniqueId = 0;
 

@@ -100,7 +100,7 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
 		itemSelectionWrapper.transform.localScale = Vector3.one;
 
 		float yPos = mShopHud.GetChest().transform.position.y;
-		mHeightOfShownItems = ScreenHelper.GetScreenWorldHeight();
+		mHeightOfShownItems = ScreenHelper.GetScreenWorldHeight(false);
 		float chestVisibleBorderByFullWorldHeight = mHeightOfShownItems / Config.GetAvailableScreenHeight(false);
 		// Fraction of the shown height that lies above the chest. Example: shown height 10 and
 		// chest 3 units above the lower screen edge (with the ratio to the available height at 1)

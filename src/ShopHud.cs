@@ -608,7 +608,7 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver {
     }
 
     protected Vector3 CalculateCategoryParentPosition() {
-        float screenHeight = ScreenHelper.GetScreenWorldHeight();
+        float screenHeight = ScreenHelper.GetScreenWorldHeight(false);
         // Category row sits at 87.5% of screen height, or the full height when ads are shown, e.g.
         // 10 world units gives 8.75 or 10.
         float offset = screenHeight * 0.875f;

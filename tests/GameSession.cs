@@ -79,6 +79,8 @@ public sealed class GameSession : IDisposable
 		{
 			TimeScaleHandler.RequestStart();
 		}
+		// The banner is hidden again, as in a new process, which starts in the main menu.
+		Config.HideAds(true);
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", null);
 		Directory.Delete(folder, true);
 	}

@@ -53,6 +53,28 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void FirstMenusSettingsButtonOpensTheSettingsWhoseInfoPopupCloses()
+	{
+		using (GameSession game = new GameSession())
+		{
+			EngineLoop.RunFrames(100);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(100);
+
+			// Both buttons sit in the top band an ad banner would take, which the menu hides.
+			game.Tap("SettingsButton");
+			EngineLoop.RunFrames(60);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("button_info");
+			EngineLoop.RunFrames(60);
+			Assert.IsType<PopupQueue.PopupInfoParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("Back-Button");
+			EngineLoop.RunFrames(60);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+		}
+	}
+
+	[Fact]
 	public void PauseButtonOpensTheSettingsBeforeAndAfterTheShopWasOpened()
 	{
 		using (GameSession game = new GameSession())
