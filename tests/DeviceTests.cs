@@ -91,8 +91,8 @@ public class DeviceTests
 
 			// The two ambiences share the volume as night and day share the sky.
 			Assert.InRange(DayController.dayTimeValue, 0.1f, 0.4f);
-			Assert.Equal(1f - DayController.dayTimeValue, Last("AmbienceFarmNight").volume, 2);
-			Assert.Equal(DayController.dayTimeValue, Last("AmbienceFarmDay").volume, 2);
+			Assert.Equal(1f - DayController.dayTimeValue, Last("AmbienceFarmNight").volumePercentage, 2);
+			Assert.Equal(DayController.dayTimeValue, Last("AmbienceFarmDay").volumePercentage, 2);
 			Assert.Equal("MusicFarmNight", MasterAudio.PlayedSounds.Skip(heard).Last(s => s.soundGroup.StartsWith("MusicFarm")).soundGroup);
 		}
 	}

@@ -1,6 +1,8 @@
 // Stand-in for Master Audio's MasterAudio class (DarkTonic.MasterAudio): nothing is heard.
 // Every sound played is recorded in PlayedSounds (group, variation, volume, pitch, delay, position
-// or transform, start time) for the host and tests to read back. It counts as playing until it is
+// or transform, start time) for the host and tests to read back. As in the library, a sound's volume
+// is the one it was played or adjusted at times MasterVolumeLevel, which applies at once to the
+// sounds playing. It counts as playing until it is
 // stopped or, unless its clip loops, until its clip length has passed in game time. There are no
 // audio files: the host or a test gives a group's clips with AddVariation; a group or clip nobody
 // gave plays as one clip of length 0 named after the variation asked for, else the group.
@@ -24,8 +26,21 @@ namespace DarkTonic.MasterAudio
 		static MasterAudio sInstance;
 
 		public static readonly List<SoundGroupVariation> PlayedSounds = new List<SoundGroupVariation>();
-		public static float MasterVolumeLevel = 1f;
+		static float sMasterVolumeLevel = 1f;
 		public static float PlaylistMasterVolume = 1f;
+
+		public static float MasterVolumeLevel
+		{
+			get { return sMasterVolumeLevel; }
+			set
+			{
+				sMasterVolumeLevel = value;
+				foreach (SoundGroupVariation variation in sPlaying)
+				{
+					variation.AdjustVolume(variation.volumePercentage);
+				}
+			}
+		}
 
 		public static void AddVariation(string soundGroupName, string variationName, float clipLength, bool loop)
 		{
@@ -140,7 +155,7 @@ namespace DarkTonic.MasterAudio
 			variation.name = clip.mName;
 			variation.length = clip.mLength;
 			variation.loop = clip.mLoop;
-			variation.volume = volume;
+			variation.AdjustVolume(volume);
 			variation.pitch = pitch.HasValue ? pitch.Value : 1f;
 			variation.delay = delay;
 			variation.position = position;

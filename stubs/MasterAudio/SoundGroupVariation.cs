@@ -1,5 +1,6 @@
 // Stand-in for Master Audio's SoundGroupVariation: one sound that was played (see MasterAudio),
-// with what it was played with. Nothing is heard; the volume set on it is kept.
+// with what it was played with. Nothing is heard; volume is the one set on it (volumePercentage)
+// times the master volume level.
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -16,6 +17,7 @@ namespace DarkTonic.MasterAudio
 		public float length;
 		public bool loop;
 		public float volume;
+		public float volumePercentage;
 		public float pitch;
 		public float delay;
 		// Null for a sound played without a position.
@@ -27,7 +29,8 @@ namespace DarkTonic.MasterAudio
 
 		public void AdjustVolume(float volume)
 		{
-			this.volume = volume;
+			volumePercentage = volume;
+			this.volume = volume * MasterAudio.MasterVolumeLevel;
 		}
 
 		public void Stop()
