@@ -189,9 +189,10 @@ public class ItemTests
 			GameObject bucket = Assert.Single(InPasture(ObjectPool.ObjectType.kDefaultWaterBucket));
 			sheep.water.value = -20f;
 
-			// The finger carries the sheep to the bucket, stops and lets go.
+			// The finger carries the sheep in front of the bucket, stops and lets go: behind it, the
+			// spot where the sheep drinks can lie in the well.
 			Vector2 from = SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f);
-			Vector2 to = SheepTests.OnScreen(bucket.transform.position + new Vector3(-0.8f, 0.6f, 0f));
+			Vector2 to = SheepTests.OnScreen(bucket.transform.position + new Vector3(-0.8f, 0.6f, -0.5f));
 			Input.BeginTouch(0, from);
 			for (int i = 1; i <= 20; i++)
 			{

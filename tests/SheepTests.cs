@@ -109,10 +109,14 @@ public class SheepTests
 			float x = sheep.transform.position.x;
 			Vector2 body = Body(sheep);
 
+			// The finger lifts the sheep off the ground as it flicks, over three frames.
 			Input.BeginTouch(0, body);
 			EngineLoop.RunFrame();
-			Input.MoveTouch(0, body + new Vector2(100f, 150f));
-			EngineLoop.RunFrame();
+			for (int i = 1; i <= 3; i++)
+			{
+				Input.MoveTouch(0, body + new Vector2(100f, 150f) * i / 3f);
+				EngineLoop.RunFrame();
+			}
 			Input.EndTouch(0);
 			EngineLoop.RunFrame();
 
