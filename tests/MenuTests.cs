@@ -52,6 +52,49 @@ public class MenuTests
 		}
 	}
 
+	[Fact]
+	public void FirstMenusSettingsButtonOpensTheSettingsWhoseInfoPopupCloses()
+	{
+		using (GameSession game = new GameSession())
+		{
+			EngineLoop.RunFrames(100);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(100);
+
+			// Both buttons sit in the top band an ad banner would take, which the menu hides.
+			game.Tap("SettingsButton");
+			EngineLoop.RunFrames(60);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("button_info");
+			EngineLoop.RunFrames(60);
+			Assert.IsType<PopupQueue.PopupInfoParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("Back-Button");
+			EngineLoop.RunFrames(60);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+		}
+	}
+
+	[Fact]
+	public void PauseButtonOpensTheSettingsBeforeAndAfterTheShopWasOpened()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			game.Tap("PauseButtonController");
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+			game.Tap("Back-Button");
+			EngineLoop.RunFrames(30);
+
+			// The shop closed folds its band back into the chest, and its columns with it.
+			ShopTests.Press("chest");
+			ShopTests.Press("chest");
+			game.Tap("PauseButtonController");
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
+		}
+	}
+
 	private static void Drag(Vector3 from, Vector3 to)
 	{
 		Camera camera = GlobalGameObjects.UICamera;
