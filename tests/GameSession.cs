@@ -82,6 +82,12 @@ public sealed class GameSession : IDisposable
 		}
 		// The banner is hidden again, as in a new process, which starts in the main menu.
 		Config.HideAds(true);
+		// The splash's services forget its MoreGames, as in a new process: each splash left would
+		// answer the next splash's checks and run its logos and loading once more.
+		foreach (object service in new object[] { galrerel.MoreGamesManager.Instance, galrerel.ExpansionFileManager.Instance })
+		{
+			((System.Collections.IList)service.GetType().BaseType.GetField("mDelegates", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service)).Clear();
+		}
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", null);
 		Directory.Delete(folder, true);
 	}
