@@ -75,6 +75,7 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 	private static float mMusicVolume = 1f;
 	// The game starts in the main menu, where the banner is hidden until the game is entered.
 	private static bool mAdsHidden = true;
+	private static bool mAllowNotifications = true;
 	private static bool mTvLayout = false;
 	private static long mLastUniqueId = 0;
 
@@ -108,7 +109,11 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 	}
 
 	[SaveGameValue]
-	public static bool AllowNotifications { get; set; } = true;
+	public static bool AllowNotifications
+	{
+		get { return mAllowNotifications; }
+		set { mAllowNotifications = value; }
+	}
 
 	/// <summary>
 	/// The player's answer to the consent popup; no consent until it is answered.

@@ -188,7 +188,7 @@ public class EnvironmentData : IIconSupplier
 			sNameMap.Add(Environments.kPirate,"T_SCENARIO_PIRATE");
 			sNameMap.Add(Environments.kWildWest,"T_SCENARIO_COWBOY");
 		}
-		// An unmapped environment leaves result null, and that null is passed to galrerel.Language.Get.
+		// An unmapped environment leaves result null, and that null is passed to Language.Get.
 		sNameMap.TryGetValue(environment,out result);
 		return galrerel.Language.Get(result);
 	}

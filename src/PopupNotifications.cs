@@ -155,7 +155,7 @@ public class PopupNotifications : Popup
 		popup.textBoxOff.transform.parent = gameObject.transform;
 		popup.textBoxOff.HorizontalAnchor = CCText.HorizontalAnchorMode.Right;
 		popup.textBoxOff.VerticalAnchor = CCText.VerticalAnchorMode.Bottom;
-		// The looked-up text is passed to galrerel.Language.Get a second time below; the shown label is the
+		// The looked-up text is passed to Language.Get a second time below; the shown label is the
 		// result of that second lookup.
 		string textID = galrerel.Language.Get("T_NOTIFICATION_OFF");
 		popup.textBoxOff.Alignment = CCText.AlignmentMode.Right;

@@ -34,21 +34,15 @@ namespace galrerel
 		/// </summary>
 		public class Notification
 		{
-			public Notification(string title, string text, string tag, string iconName, bool autoCancel, int secondsFromNow)
+			public Notification(string title, string text, int secondsFromNow)
 			{
 				Title = title;
 				Text = text;
-				Tag = tag;
-				IconName = iconName;
-				AutoCancel = autoCancel;
 				SecondsFromNow = secondsFromNow;
 			}
 
 			public string Title { get; private set; }
 			public string Text { get; private set; }
-			public string Tag { get; private set; }
-			public string IconName { get; private set; }
-			public bool AutoCancel { get; private set; }
 			public int SecondsFromNow { get; private set; }
 		}
 
@@ -120,7 +114,7 @@ namespace galrerel
 		{
 			if (sNotificationsPermitted)
 			{
-				sNotifications.Add(new Notification(title, text, tag, iconName, autoCancel, secondsFromNow));
+				sNotifications.Add(new Notification(title, text, secondsFromNow));
 			}
 		}
 

@@ -61,16 +61,8 @@ namespace miberen
 			return mReceiverId;
 		}
 
-		/// <summary>
-		/// Only modules for all platforms are taken: a module meant for one platform belongs to that
-		/// platform's build.
-		/// </summary>
 		public void CreateModule(string moduleIdentifier, string moduleType, Platform platform)
 		{
-			if (platform != Platform.ALL)
-			{
-				return;
-			}
 			if (!mModuleTypes.ContainsKey(moduleIdentifier))
 			{
 				mModuleIdentifiers.Add(moduleIdentifier);

@@ -11,15 +11,13 @@ namespace galrerel
 	{
 		public class Module
 		{
-			public Module(string identifier, string type)
+			public Module(string identifier)
 			{
 				Identifier = identifier;
-				Type = type;
 				BackendData = new Dictionary<string, string>();
 			}
 
 			public string Identifier { get; private set; }
-			public string Type { get; private set; }
 			public Dictionary<string, string> BackendData { get; private set; }
 		}
 
@@ -48,7 +46,7 @@ namespace galrerel
 		/// </summary>
 		public void CreateModule(string moduleIdentifier, string moduleType, Enum platform)
 		{
-			mModules.Add(new Module(moduleIdentifier, moduleType));
+			mModules.Add(new Module(moduleIdentifier));
 		}
 
 		/// <summary>

@@ -200,12 +200,6 @@ namespace UnityEngine
 			mBools[name] = value;
 		}
 
-		public bool GetBool(string name)
-		{
-			bool value;
-			return mBools.TryGetValue(name, out value) && value;
-		}
-
 		/// <summary>
 		/// A trigger stays set until a transition of the controller uses it.
 		/// </summary>

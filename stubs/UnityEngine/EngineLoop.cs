@@ -5,7 +5,7 @@
 //                                         creates the level's objects; their scripts wake (Awake,
 //                                         OnEnable) once build returns, as when the engine loads
 //                                         a scene, so each Awake finds all the level's objects
-//   EngineLoop.SendApplicationPause(paused), SendApplicationFocus(focused), SendApplicationQuit()
+//   EngineLoop.SendApplicationPause(paused), SendApplicationQuit()
 //                                         the device's messages, sent to the active scripts
 //   EngineLoop.hasQuit                    true once the game has quit (Application.Quit or the host)
 // Messages are methods found by name (public or not) on the scripts. A script added to an active
@@ -119,11 +119,6 @@ namespace UnityEngine
 		public static void SendApplicationPause(bool paused)
 		{
 			SendToLive("OnApplicationPause", paused);
-		}
-
-		public static void SendApplicationFocus(bool focused)
-		{
-			SendToLive("OnApplicationFocus", focused);
 		}
 
 		public static void SendApplicationQuit()

@@ -21,16 +21,6 @@ namespace UnityEngine
 			}
 		}
 
-		public GradientAlphaKey[] alphaKeys
-		{
-			get { return (GradientAlphaKey[])mAlphaKeys.Clone(); }
-			set
-			{
-				mAlphaKeys = (GradientAlphaKey[])value.Clone();
-				Array.Sort(mAlphaKeys, (a, b) => a.time.CompareTo(b.time));
-			}
-		}
-
 		public Color Evaluate(float time)
 		{
 			Color color = Color.white;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's Input class: the device. Nothing is read from hardware; the host
-// sets touches, mouse, keys, axes and joysticks through the Set.../Begin.../End... methods below,
-// and the frame loop calls NextFrame() at the end of every frame, so a "Down"/"Up" state and a
-// touch's Began/Ended phase last exactly one frame, as on the device.
+// sets touches, keys, axes and joysticks through the Set.../Begin.../End.../Tap... methods below (the
+// device has no mouse and lies still), and the frame loop calls NextFrame() at the end of every
+// frame, so a "Down"/"Up" state and a touch's Began/Ended phase last exactly one frame, as on the
+// device.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -71,19 +72,9 @@ namespace UnityEngine
 			return !mMouseHeld[button] && mMouseHeldLastFrame[button];
 		}
 
-		public static bool GetKey(KeyCode key)
-		{
-			return mKeysHeld.Contains(key);
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return mKeysHeld.Contains(key) && !mKeysHeldLastFrame.Contains(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return !mKeysHeld.Contains(key) && mKeysHeldLastFrame.Contains(key);
 		}
 
 		/// <summary>
@@ -120,11 +111,6 @@ namespace UnityEngine
 		{
 			float value;
 			return mAxes.TryGetValue(axisName.ToLowerInvariant(), out value) ? value : 0f;
-		}
-
-		public static float GetAxisRaw(string axisName)
-		{
-			return GetAxis(axisName);
 		}
 
 		public static string[] GetJoystickNames()
@@ -168,7 +154,6 @@ namespace UnityEngine
 				return;
 			}
 			Touch touch = mTouches[index];
-			touch.deltaPosition += position - touch.position;
 			touch.position = position;
 			if (touch.phase != TouchPhase.Began)
 			{
@@ -183,38 +168,6 @@ namespace UnityEngine
 		public static void EndTouch(int fingerId)
 		{
 			SetTouchPhase(fingerId, TouchPhase.Ended);
-		}
-
-		public static void CancelTouch(int fingerId)
-		{
-			SetTouchPhase(fingerId, TouchPhase.Canceled);
-		}
-
-		public static void SetMousePresent(bool present)
-		{
-			mMousePresent = present;
-		}
-
-		public static void SetMousePosition(Vector3 position)
-		{
-			mMousePosition = position;
-		}
-
-		public static void SetMouseButton(int button, bool held)
-		{
-			mMouseHeld[button] = held;
-		}
-
-		public static void SetKey(KeyCode key, bool held)
-		{
-			if (held && key != KeyCode.None)
-			{
-				mKeysHeld.Add(key);
-			}
-			else
-			{
-				mKeysHeld.Remove(key);
-			}
 		}
 
 		/// <summary>
@@ -246,11 +199,6 @@ namespace UnityEngine
 		public static void SetAxis(string axisName, float value)
 		{
 			mAxes[axisName.ToLowerInvariant()] = value;
-		}
-
-		public static void SetAcceleration(Vector3 value)
-		{
-			mAcceleration = value;
 		}
 
 		/// <summary>
@@ -298,7 +246,6 @@ namespace UnityEngine
 					continue;
 				}
 				touch.phase = TouchPhase.Stationary;
-				touch.deltaPosition = Vector2.zero;
 				mTouches[i] = touch;
 			}
 

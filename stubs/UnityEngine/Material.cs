@@ -33,12 +33,6 @@ namespace UnityEngine
 		{
 			mGlobalFloats[propertyName] = value;
 		}
-
-		public static float GetGlobalFloat(string propertyName)
-		{
-			float value;
-			return mGlobalFloats.TryGetValue(propertyName, out value) ? value : 0f;
-		}
 	}
 
 	public class Material : Object
@@ -150,11 +144,6 @@ namespace UnityEngine
 			SetFloat(propertyName, value);
 		}
 
-		public int GetInt(string propertyName)
-		{
-			return (int)GetFloat(propertyName);
-		}
-
 		public void SetTexture(string propertyName, Texture value)
 		{
 			mTextures[propertyName] = value;
@@ -169,12 +158,6 @@ namespace UnityEngine
 		public void SetMatrix(string propertyName, Matrix4x4 value)
 		{
 			mMatrices[propertyName] = value;
-		}
-
-		public Matrix4x4 GetMatrix(string propertyName)
-		{
-			Matrix4x4 value;
-			return mMatrices.TryGetValue(propertyName, out value) ? value : Matrix4x4.identity;
 		}
 	}
 }

@@ -84,16 +84,6 @@ namespace UnityEngine
 			}
 		}
 
-		// A point, projected: divided by the resulting w.
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-			return new Vector3(
-				(m00 * p.x + m01 * p.y + m02 * p.z + m03) * w,
-				(m10 * p.x + m11 * p.y + m12 * p.z + m13) * w,
-				(m20 * p.x + m21 * p.y + m22 * p.z + m23) * w);
-		}
-
 		// A point under a transform without projection: the last row is not read.
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{

@@ -93,11 +93,6 @@ namespace UnityEngine
 			return -1;
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return (layer >= 0 && layer < kLayerNames.Length) ? kLayerNames[layer] : string.Empty;
-		}
-
 		/// <summary>
 		/// The mask of the named layers; names that are no layer add nothing.
 		/// </summary>

@@ -69,11 +69,6 @@ namespace UnityEngine
 			get { return mPivot; }
 		}
 
-		public float pixelsPerUnit
-		{
-			get { return mPixelsPerUnit; }
-		}
-
 		/// <summary>
 		/// In the sprite's own space: the rect in units, placed so the pivot is at the origin, 0.2
 		/// units deep as in the engine.

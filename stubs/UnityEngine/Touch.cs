@@ -18,14 +18,11 @@ namespace UnityEngine
 			this.fingerId = fingerId;
 			this.position = position;
 			this.phase = phase;
-			deltaPosition = Vector2.zero;
 		}
 
 		public int fingerId { get; set; }
 
 		public Vector2 position { get; set; }
-
-		public Vector2 deltaPosition { get; set; }
 
 		public TouchPhase phase { get; set; }
 	}
