@@ -236,6 +236,10 @@ public static class Scenes
 		cameraController.defaultMoveAccelerationX = 1f;
 		cameraController.defaultMoveAccelerationY = 1f;
 		cameraController.defaultMoveAccelerationZ = 1f;
+		// While a shop item is selected, the camera's handler takes every touch (ShopHud); this
+		// module hands the touch to the shop, which uses the item where the finger lifts, and drops
+		// the selection.
+		Add<SelectedShopItemHandler>(mainCamera);
 		Add<SaveGameObjectOther>(mainCamera);
 
 		// The UI camera looks at the HUD beside the pasture, level with its ground: a placed

@@ -155,6 +155,30 @@ public class SheepTests
 	}
 
 	[Fact]
+	public void SheepTappedWhileAShopItemIsSelectedTakesIt()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			ToTheMiddle(sheep);
+			// The finger has touched the pasture before (the camera keeps each finger it has seen).
+			game.Tap(new Vector2(640f, 150f));
+			// A tap on the item's tile selects it, and the shop slides out of the way.
+			GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { ItemEnum.ItemColorBlack });
+			EngineLoop.RunFrames(5);
+			ShopHudItem tile = Array.Find(GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>(), i => i.GetShopItem().itemIdentifier == ItemEnum.ItemColorBlack);
+			game.Tap(GlobalGameObjects.UICamera.WorldToScreenPoint(tile.transform.position));
+			EngineLoop.RunFrames(10);
+
+			game.Tap(Body(sheep));
+			EngineLoop.RunFrames(60);
+
+			Assert.Equal(SheepColor.kBlack, sheep.GetComponent<BaseAnimationController>().GetWoolColorType());
+			Assert.Null(GlobalGameObjects.ShopHud.GetSelectedShopItem());
+		}
+	}
+
+	[Fact]
 	public void WoollySheepShornWithTheScissorsGivesItsWool()
 	{
 		using (GameSession game = new GameSession())
