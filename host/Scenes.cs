@@ -216,7 +216,12 @@ public static class Scenes
 
 		// The cloud layer, where clouds and balloons fly, rises to the back no higher than the
 		// camera's view reaches there.
-		Add<WorldConstraints>(new GameObject("WorldConstraints")).cloudBackHeight = 2.5f;
+		WorldConstraints constraints = Add<WorldConstraints>(new GameObject("WorldConstraints"));
+		constraints.cloudBackHeight = 2.5f;
+		// The floor (WorldGenerator.GenerateFloorMesh) slopes down below 0 from the middle of the
+		// ground's depth on; the middle lies at the pasture's back edge, so the pasture's ground
+		// stays at 0 and up, where a falling sheep lands (StateFalling holds it at 0 and up).
+		constraints.groundMax.y = 25f;
 		new GameObject("Props");
 		new GameObject("sheep");
 		new GameObject("ShadowRoot").tag = "ShadowRoot";

@@ -127,6 +127,26 @@ public class SheepTests
 	}
 
 	[Fact]
+	public void SheepLiftedByAScenarioChangeFallBackOntoTheBackOfThePasture()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			Vector3 back = new Vector3(Camera.main.transform.position.x, 0f, 9f);
+			back.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(back);
+			sheep.transform.position = back;
+
+			GlobalGameObjects.EnvironmentsManager.SetEnvironment(Environments.kPirate);
+			EngineLoop.RunFrames(150);
+			// The popup telling of the new scenario holds the game until it is closed.
+			game.Tap("ButtonYes");
+
+			RunUntil<StateFalling>(sheep, 60);
+			RunUntil<StateLanding>(sheep, 300);
+		}
+	}
+
+	[Fact]
 	public void TailPulledAndLetGoRollsTheSheep()
 	{
 		using (GameSession game = new GameSession())
