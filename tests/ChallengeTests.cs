@@ -68,9 +68,7 @@ public class ChallengeTests
 			FlockSheep sheep = SheepTests.Play(game);
 			SheepTests.ToTheMiddle(sheep);
 			// What the feeding tutorial does once the sheep has eaten.
-			TutorialSystem.GetInstance().EnqueueTutorial<TutorialTurnSheep>(0f);
-			TutorialTests.RunUntil<TutorialTurnSheep>(Tutorial.TutorialState.kStateHighlight, 150);
-			TutorialTests.TapSheepAndBubbles(game, sheep);
+			TutorialTests.ShowAndTapThrough<TutorialTurnSheep>(game, sheep);
 			PopupQueue.PopupChallengeParameters offer = Assert.IsType<PopupQueue.PopupChallengeParameters>(PopupQueue.currentlyOpenPopupParameters);
 			int stars = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.HappyStars];
 
@@ -127,9 +125,7 @@ public class ChallengeTests
 			FlockSheep sheep = SheepTests.Play(game, "TutorialSplitClouds");
 			SheepTests.ToTheMiddle(sheep);
 			// What the flower picking tutorial does when it ends.
-			TutorialSystem.GetInstance().EnqueueTutorial<TutorialTree>(0f);
-			TutorialTests.RunUntil<TutorialTree>(Tutorial.TutorialState.kStateHighlight, 150);
-			TutorialTests.TapSheepAndBubbles(game, sheep);
+			TutorialTests.ShowAndTapThrough<TutorialTree>(game, sheep);
 			game.Tap("ButtonConfirm");
 			EngineLoop.RunFrames(30);
 			Challenge challenge = GlobalGameObjects.ChallengeController.GetChallenge(typeof(ChallengeBuyTree));
@@ -151,9 +147,7 @@ public class ChallengeTests
 			FlockSheep sheep = SheepTests.Play(game, "TutorialSplitClouds", "TutorialTree", "TutorialCampfire", "TutorialThunderCloud");
 			SheepTests.ToTheMiddle(sheep);
 			// What the thunder cloud tutorial does when it ends.
-			TutorialSystem.GetInstance().EnqueueTutorial<TutorialMushroom>(0f);
-			TutorialTests.RunUntil<TutorialMushroom>(Tutorial.TutorialState.kStateHighlight, 150);
-			TutorialTests.TapSheepAndBubbles(game, sheep);
+			TutorialTests.ShowAndTapThrough<TutorialMushroom>(game, sheep);
 			game.Tap("ButtonConfirm");
 			EngineLoop.RunFrames(30);
 			GameObject mushroom = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableMushroom));

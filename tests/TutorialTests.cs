@@ -24,6 +24,14 @@ public class TutorialTests
 	}
 
 	// The finger taps the sheep the arrow points at, then each speech bubble the sheep says.
+	/// <summary>What a tutorial's predecessor does when it ends: T is queued, points at the sheep, and its talk is tapped through.</summary>
+	internal static void ShowAndTapThrough<T>(GameSession game, FlockSheep sheep) where T : Tutorial
+	{
+		TutorialSystem.GetInstance().EnqueueTutorial<T>(0f);
+		RunUntil<T>(Tutorial.TutorialState.kStateHighlight, 150);
+		TapSheepAndBubbles(game, sheep);
+	}
+
 	internal static void TapSheepAndBubbles(GameSession game, FlockSheep sheep)
 	{
 		game.Tap(SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f));
@@ -66,9 +74,7 @@ public class TutorialTests
 			FlockSheep sheep = SheepTests.Play(game);
 			SheepTests.ToTheMiddle(sheep);
 			// What the feeding tutorial does once the sheep has eaten.
-			TutorialSystem.GetInstance().EnqueueTutorial<TutorialTurnSheep>(0f);
-			RunUntil<TutorialTurnSheep>(Tutorial.TutorialState.kStateHighlight, 150);
-			TapSheepAndBubbles(game, sheep);
+			ShowAndTapThrough<TutorialTurnSheep>(game, sheep);
 			game.Tap("ButtonConfirm");
 			EngineLoop.RunFrames(30);
 			Assert.NotEqual(Tutorial.TutorialState.kStateHighlight, State<TutorialHint>());
