@@ -23,8 +23,8 @@ public class TutorialTests
 		Assert.Equal(state, State<T>());
 	}
 
-	// The finger taps the sheep the arrow points at, then each speech bubble the sheep says.
-	/// <summary>What a tutorial's predecessor does when it ends: T is queued, points at the sheep, and its talk is tapped through.</summary>
+	// What a tutorial's predecessor does when it ends: T is queued, points at the sheep, and its
+	// talk is tapped through.
 	internal static void ShowAndTapThrough<T>(GameSession game, FlockSheep sheep) where T : Tutorial
 	{
 		TutorialSystem.GetInstance().EnqueueTutorial<T>(0f);
@@ -32,6 +32,7 @@ public class TutorialTests
 		TapSheepAndBubbles(game, sheep);
 	}
 
+	// The finger taps the sheep the arrow points at, then each speech bubble the sheep says.
 	internal static void TapSheepAndBubbles(GameSession game, FlockSheep sheep)
 	{
 		game.Tap(SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f));
