@@ -42,7 +42,12 @@ public class GrowingObject : MonoBehaviour, IResetable
 
 		SaveGameObjectPool poolObject = GetComponent<SaveGameObjectPool>();
 		pool.PoolObject(gameObject, poolObject.type, poolObject.variation);
-		pool.GetObject(finalObjectType, variation, false, true, position);
+		GameObject grown = pool.GetObject(finalObjectType, variation, false, true, position);
+		// The flower tutorial points at the first flower grown from the planted seedlings.
+		if (finalObjectType == ObjectPool.ObjectType.kConsumableFlower)
+		{
+			TutorialSystem.GetInstance().ShowTutorial<TutorialFlower>(grown);
+		}
 	}
 
 	public void Reset()

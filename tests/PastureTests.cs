@@ -61,6 +61,8 @@ public class PastureTests
 				GlobalGameObjects.SheepSpawner.SpawnSheep(new Vector3(flock.mSheeps.Count - 3f, 0f, 6f));
 				EngineLoop.RunFrame();
 			}
+			// It dies in front of the others, where its tombstone is in reach.
+			SheepTests.ToTheMiddle(sheep);
 			sheep.health.value = -90f;
 			SheepTests.RunUntil<StateDying>(sheep, 30);
 			EngineLoop.RunFrames(150);
@@ -112,6 +114,45 @@ public class PastureTests
 			EngineLoop.RunFrames(60);
 
 			Assert.True(GlobalGameObjects.WorldConstraints.worldMin.x < left);
+		}
+	}
+
+	[Fact]
+	public void PastureWidenedInItsTutorialLetsTheFarmsTreeGiveWoodForTheWoodTutorial()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game, "TutorialHeart");
+			SheepTests.ToTheMiddle(sheep);
+			// What the heart tutorial queues when it ends; its board brings the signs.
+			TutorialTests.ShowAndTapThrough<TutorialIncreasePasture>(game, sheep);
+			game.Tap("ButtonConfirm");
+			EngineLoop.RunFrames(60);
+			game.Tap(SheepTests.OnScreen(RightSign().GetComponent<Collider>().bounds.center));
+			EngineLoop.RunFrames(30);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(30);
+			game.Tap("ButtonYes");
+			TutorialTests.RunUntil<TutorialWood>(Tutorial.TutorialState.kStateActive, 300);
+			int wood = GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood];
+
+			// The tree the farm starts with glitters, and three taps on it give its wood.
+			GameObject tree = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kPropTree));
+			for (int i = 0; i < 5 && SheepTests.OnScreen(tree.transform.position).x < 300f; i++)
+			{
+				// A finger swipes the pasture towards it.
+				ShopTests.Touch(new Vector2(500f, 150f), () => new Vector3(900f, 150f), 10);
+				EngineLoop.RunFrames(30);
+			}
+			for (int i = 0; i < 3; i++)
+			{
+				game.Tap(SheepTests.OnScreen(tree.GetComponent<Collider>().bounds.center));
+				EngineLoop.RunFrames(30);
+			}
+			EngineLoop.RunFrames(120);
+
+			Assert.Equal(wood + 3, GlobalGameObjects.ResourceManager.ResourceAmounts[Resource.Wood]);
+			Assert.Equal(Tutorial.TutorialState.kStateDone, TutorialTests.State<TutorialWood>());
 		}
 	}
 }

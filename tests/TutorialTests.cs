@@ -93,4 +93,25 @@ public class TutorialTests
 			Assert.Equal(galrerel.Language.Get("T_HINT_TURN"), Object.FindObjectOfType<PopupSpeechbubble>().GetComponentInChildren<CCText>().Text);
 		}
 	}
+
+	[Fact]
+	public void FlowerGrownAfterThePlantingTutorialIsPointedAtAndTheSheepEatingItStartsThePartnerTutorial()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = SheepTests.Play(game, "TutorialSplitClouds", "TutorialLongpressSheep", "TutorialPlantFlowers");
+			// A seedling of those the planting tutorial has the player plant.
+			ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kConsumableFlowerSeedling, 0, false, true, new Vector3(Camera.main.transform.position.x + 2f, 0f, 3f));
+			RunUntil<TutorialFlower>(Tutorial.TutorialState.kStateActive, 1900);
+			GameObject flower = Assert.Single(ObjectPool.GetInstance().GetObjectsInPasture(ObjectPool.ObjectType.kConsumableFlower));
+
+			// The sheep beside it grows hungry and eats it.
+			sheep.transform.position = flower.transform.position + new Vector3(-1.5f, 0f, 0f);
+			sheep.food.value = -70f;
+			SheepTests.DecideNow(sheep);
+			RunUntil<TutorialPartnerFemale>(Tutorial.TutorialState.kStateHighlight, 900);
+
+			Assert.Equal(Tutorial.TutorialState.kStateDone, State<TutorialFlower>());
+		}
+	}
 }

@@ -248,12 +248,13 @@ public class WeatherTests
 			Assert.Equal(settings.maxWindSpeed, GlobalGameObjects.CloudMaster.maxWindForce);
 
 			// A wind as strong as the weather lets it blow: at the weakest wind a cloud does not
-			// reach the least speed it moves at.
+			// reach the least speed it moves at. The drought's wind, the weakest weather's, takes
+			// it there in about six seconds.
 			CloudMaster master = GlobalGameObjects.CloudMaster;
 			master.windForce = -master.maxWindForce;
 			CloudData cloud = CloudOver(Middle(), 4);
 			float x = cloud.transform.position.x;
-			EngineLoop.RunFrames(90);
+			EngineLoop.RunFrames(240);
 			Assert.InRange(Mathf.Abs(master.windForce), master.minWindForce, master.maxWindForce);
 			Assert.Equal(Mathf.Sign(master.windForce), Mathf.Sign(cloud.transform.position.x - x));
 		}
