@@ -253,8 +253,10 @@ public class SheepTests
 		{
 			FlockSheep sheep = Play(game);
 			float water = sheep.water.value;
+			float play = sheep.playValue.value;
 			EngineLoop.RunFrames(300);
 			Assert.True(sheep.water.value < water);
+			Assert.True(sheep.playValue.value < play);
 
 			sheep.water.value = -90f;
 
