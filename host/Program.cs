@@ -75,7 +75,7 @@ public static class Program
 			break;
 		case "key":
 			Input.TapKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-			EngineLoop.RunFrame();
+			EngineLoop.RunFrames(2);
 			break;
 		case "pad":
 			Pad(words);

@@ -246,6 +246,8 @@ public static class Scenes
 		// the selection.
 		Add<SelectedShopItemHandler>(mainCamera);
 		Add<SaveGameObjectOther>(mainCamera);
+		// F1 saves a picture of the main camera.
+		Add<Screenshot>(mainCamera);
 
 		// The UI camera looks at the HUD beside the pasture, level with its ground: a placed
 		// object's accept and cancel buttons are its children, and it counts their colliders into
@@ -264,7 +266,8 @@ public static class Scenes
 		ui.nearClipPlane = -10f;
 		ui.depth = 1f;
 		ui.clearFlags = CameraClearFlags.Depth;
-		Add<ScreenSizeController>(uiCamera);
+		// The TV layout (Config.UseTvLayout) widens the view by a tenth: a margin around the HUD.
+		Add<ScreenSizeController>(uiCamera).tvLayoutBorder = 0.1f;
 		Add<CameraEffect>(uiCamera);
 		Child("GamePadHintCarrier", uiCamera);
 

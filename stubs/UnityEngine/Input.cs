@@ -126,10 +126,12 @@ namespace UnityEngine
 		// --- set by the host ---
 
 		/// <summary>
-		/// A finger touches the screen: the touch is in phase Began for this frame.
+		/// A finger touches the screen: the touch is in phase Began for this frame. As on a touch
+		/// device, the mouse position is where the last finger touched.
 		/// </summary>
 		public static void BeginTouch(int fingerId, Vector2 position)
 		{
+			mMousePosition = position;
 			int index = FindTouch(fingerId);
 			Touch touch = new Touch(fingerId, position, TouchPhase.Began);
 			if (index < 0)
@@ -153,6 +155,7 @@ namespace UnityEngine
 				BeginTouch(fingerId, position);
 				return;
 			}
+			mMousePosition = position;
 			Touch touch = mTouches[index];
 			touch.position = position;
 			if (touch.phase != TouchPhase.Began)
