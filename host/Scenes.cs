@@ -532,6 +532,8 @@ public static class Scenes
 		music.menuMusicGroup = "MusicMenu";
 		// The menu music and the ambiences are looping clips: they play until they are stopped.
 		MasterAudio.AddVariation(music.menuMusicGroup, music.menuMusicGroup, 0f, true);
+		// The music groups play through the music bus, whose volume is the settings' music volume.
+		MasterAudio.RouteGroupToBus(music.menuMusicGroup, "Music");
 		List<AmbientMusicController.SoundgroupsForEnvironment> sounds = new List<AmbientMusicController.SoundgroupsForEnvironment>();
 		foreach (EnvironmentData data in environments.environments)
 		{
@@ -539,6 +541,8 @@ public static class Scenes
 			sounds.Add(new AmbientMusicController.SoundgroupsForEnvironment { environment = data.environmentType, musicDay = "Music" + name + "Day", musicNight = "Music" + name + "Night", ambientDay = "Ambience" + name + "Day", ambientNight = "Ambience" + name + "Night", ambientHighlightDay = "Highlight" + name + "Day", ambientHighlightNight = "Highlight" + name + "Night" });
 			MasterAudio.AddVariation("Ambience" + name + "Day", "Ambience" + name + "Day", 0f, true);
 			MasterAudio.AddVariation("Ambience" + name + "Night", "Ambience" + name + "Night", 0f, true);
+			MasterAudio.RouteGroupToBus("Music" + name + "Day", "Music");
+			MasterAudio.RouteGroupToBus("Music" + name + "Night", "Music");
 		}
 		music.soundgroupsForEnvironment = sounds.ToArray();
 		music.minMusicDelay = 10f;

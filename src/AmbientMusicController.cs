@@ -42,7 +42,6 @@ public class AmbientMusicController : MonoBehaviour
     private IEnumerator mAmbienceNightCoroutine;
     private float mAmbienceDayVolume = 1.0f;
     private float mAmbienceNightVolume = 1.0f;
-    private float mDefaultMasterVolume = 1.0f;
 
     public enum SoundState
     {
@@ -51,8 +50,7 @@ public class AmbientMusicController : MonoBehaviour
     };
 
     /// <summary>
-    /// Subscribes before waiting so an environment change during save loading is not missed; the
-    /// master volume captured after loading is what every crossfade fades back to.
+    /// Subscribes before waiting so an environment change during save loading is not missed.
     /// </summary>
     private IEnumerator Start()
     {
@@ -61,8 +59,7 @@ public class AmbientMusicController : MonoBehaviour
 
         if (GlobalGameObjects.SaveGameManager != null)
         {
-            // Waits until the save game has loaded so the master volume and day time read below
-            // reflect loaded values.
+            // Waits until the save game has loaded so the day time read below is the loaded one.
             while (!GlobalGameObjects.SaveGameManager.FinishedLoading())
             {
                 yield return null;
@@ -73,7 +70,6 @@ public class AmbientMusicController : MonoBehaviour
             yield return null;
         }
 
-        mDefaultMasterVolume = MasterAudio.MasterVolumeLevel;
         // Day and night ambience volumes always sum to 1, e.g. dayTimeValue 0.3 gives day 0.3 and
         // night 0.7.
         mAmbienceDayVolume = DayController.dayTimeValue;
@@ -123,7 +119,7 @@ public class AmbientMusicController : MonoBehaviour
             if (ratio < 0.5f)
             {
                 // fade out
-                MasterAudio.MasterVolumeLevel = (1.0f - ratio * 2.0f) * mDefaultMasterVolume;
+                MasterAudio.MasterVolumeLevel = (1.0f - ratio * 2.0f) * Config.soundVolume;
             }
             else
             {
@@ -161,15 +157,15 @@ public class AmbientMusicController : MonoBehaviour
                 }
 
                 // fade in
-                MasterAudio.MasterVolumeLevel = (ratio - 0.5f) * 2.0f * mDefaultMasterVolume;
+                MasterAudio.MasterVolumeLevel = (ratio - 0.5f) * 2.0f * Config.soundVolume;
             }
 
             yield return new WaitForEndOfFrame();
         }
 
-        // Restores the exact captured volume, since the last computed fade-in value may differ
+        // Restores the exact sound volume, since the last computed fade-in value may differ
         // slightly.
-        MasterAudio.MasterVolumeLevel = mDefaultMasterVolume;
+        MasterAudio.MasterVolumeLevel = Config.soundVolume;
     }
 
     private void StartMenuMusic()

@@ -105,6 +105,7 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 		{
 			mMusicVolume = value;
 			MasterAudio.PlaylistMasterVolume = value;
+			MasterAudio.SetBusVolumeByName("Music", value);
 		}
 	}
 
@@ -134,13 +135,13 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 	public static bool SAVEGAME_ONLY_adsRemoved { get; set; }
 
 	/// <summary>
-	/// Applies the loaded volumes, or the defaults when there was no save game, before the music
-	/// controller reads the master volume.
+	/// Applies the loaded volumes, or the defaults when there was no save game.
 	/// </summary>
 	public void OnLoad()
 	{
 		MasterAudio.MasterVolumeLevel = soundVolume;
 		MasterAudio.PlaylistMasterVolume = musicVolume;
+		MasterAudio.SetBusVolumeByName("Music", musicVolume);
 	}
 
 	#endregion
@@ -173,6 +174,7 @@ public class Config : MonoBehaviour, ISavegameSerializeable
 	{
 		MasterAudio.MasterVolumeLevel = pause ? 0f : soundVolume;
 		MasterAudio.PlaylistMasterVolume = pause ? 0f : musicVolume;
+		MasterAudio.SetBusVolumeByName("Music", pause ? 0f : musicVolume);
 	}
 
 	/// <summary>

@@ -1,3 +1,4 @@
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
@@ -29,6 +30,47 @@ public class MenuTests
 			game.Restart();
 			Assert.Equal(volume, Config.musicVolume, 3);
 			Assert.True(Config.AllowGoogleAnalytics);
+		}
+	}
+
+	[Fact]
+	public void SoundAndMusicVolumesSetInTheSettingsAreHeardInTheGameAndAfterARestart()
+	{
+		using (GameSession game = new GameSession())
+		{
+			EngineLoop.RunFrames(100);
+			game.Tap("ButtonYes");
+			EngineLoop.RunFrames(100);
+			game.Tap("SettingsButton");
+			EngineLoop.RunFrames(60);
+			foreach (string name in new string[] { "MusicSlider", "SoundSlider" })
+			{
+				Slider slider = GameObject.Find(name).GetComponent<Slider>();
+				Drag(slider.GetThumbColliderBounds().center, slider.GetComponent<Collider>().bounds.center);
+			}
+			float music = Config.musicVolume;
+			float sound = Config.soundVolume;
+			game.Tap("Back-Button");
+			EngineLoop.RunFrames(30);
+			int heard = MasterAudio.PlayedSounds.Count;
+			game.Tap("PlayButton");
+			EngineLoop.RunFrames(150);
+			PopupQueue.CloseCurrentPopup();
+			for (int frame = 0; frame < 1200 && MasterAudio.PlayedSounds.FindIndex(heard, s => s.soundGroup == "MusicFarmDay") < 0; frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+			// The music plays through the music volume and the sound volume, the rest through the
+			// sound volume only.
+			Assert.Equal(music * sound, Last("MusicFarmDay").volume, 3);
+			Assert.Equal(sound, Last("Popup").volume, 3);
+
+			EngineLoop.SendApplicationPause(true);
+			Config.musicVolume = 1f;
+			Config.soundVolume = 1f;
+			game.Restart();
+			EngineLoop.RunFrames(100);
+			Assert.Equal(music * sound, Last("MusicMenu").volume, 3);
 		}
 	}
 
@@ -93,6 +135,11 @@ public class MenuTests
 			EngineLoop.RunFrames(30);
 			Assert.IsType<PopupQueue.PopupSettingsParameters>(PopupQueue.currentlyOpenPopupParameters);
 		}
+	}
+
+	private static SoundGroupVariation Last(string group)
+	{
+		return MasterAudio.PlayedSounds.FindLast(s => s.soundGroup == group);
 	}
 
 	private static void Drag(Vector3 from, Vector3 to)

@@ -1,11 +1,11 @@
 // Stand-in for Master Audio's MasterAudio class (DarkTonic.MasterAudio): nothing is heard.
 // Every sound played is recorded in PlayedSounds (group, variation, volume, pitch, delay, position
 // or transform, start time) for the host and tests to read back. As in the library, a sound's volume
-// is the one it was played or adjusted at times MasterVolumeLevel, which applies at once to the
-// sounds playing. It counts as playing until it is
-// stopped or, unless its clip loops, until its clip length has passed in game time. There are no
-// audio files: the host or a test gives a group's clips with AddVariation; a group or clip nobody
-// gave plays as one clip of length 0 named after the variation asked for, else the group.
+// is the one it was played or adjusted at times its group's bus volume (1 for a group routed to no
+// bus) times MasterVolumeLevel, which apply at once to the sounds playing. It counts as playing
+// until it is stopped or, unless its clip loops, until its clip length has passed in game time.
+// There are no audio files: the host or a test gives a group's clips with AddVariation; a group or
+// clip nobody gave plays as one clip of length 0 named after the variation asked for, else the group.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,6 +22,8 @@ namespace DarkTonic.MasterAudio
 
 		static Dictionary<string, List<Clip>> sGroups = new Dictionary<string, List<Clip>>();
 		static List<SoundGroupVariation> sPlaying = new List<SoundGroupVariation>();
+		static Dictionary<string, string> sGroupBuses = new Dictionary<string, string>();
+		static Dictionary<string, float> sBusVolumes = new Dictionary<string, float>();
 		// The object whose Update ends the sounds whose time is up; made with the first sound.
 		static MasterAudio sInstance;
 
@@ -40,6 +42,28 @@ namespace DarkTonic.MasterAudio
 					variation.AdjustVolume(variation.volumePercentage);
 				}
 			}
+		}
+
+		public static void RouteGroupToBus(string sourceGroupName, string destinationBusName)
+		{
+			sGroupBuses[sourceGroupName] = destinationBusName;
+		}
+
+		public static void SetBusVolumeByName(string busName, float newVolume)
+		{
+			sBusVolumes[busName] = newVolume;
+			foreach (SoundGroupVariation variation in sPlaying)
+			{
+				variation.AdjustVolume(variation.volumePercentage);
+			}
+		}
+
+		// The volume of the group's bus: 1 for a group on no bus or on a bus whose volume was never set.
+		internal static float GetBusVolume(string soundGroupName)
+		{
+			string bus;
+			float volume;
+			return sGroupBuses.TryGetValue(soundGroupName, out bus) && sBusVolumes.TryGetValue(bus, out volume) ? volume : 1f;
 		}
 
 		public static void AddVariation(string soundGroupName, string variationName, float clipLength, bool loop)

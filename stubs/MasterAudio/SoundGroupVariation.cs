@@ -1,6 +1,6 @@
 // Stand-in for Master Audio's SoundGroupVariation: one sound that was played (see MasterAudio),
 // with what it was played with. Nothing is heard; volume is the one set on it (volumePercentage)
-// times the master volume level.
+// times its group's bus volume times the master volume level.
 using UnityEngine;
 
 namespace DarkTonic.MasterAudio
@@ -30,7 +30,7 @@ namespace DarkTonic.MasterAudio
 		public void AdjustVolume(float volume)
 		{
 			volumePercentage = volume;
-			this.volume = volume * MasterAudio.MasterVolumeLevel;
+			this.volume = volume * MasterAudio.GetBusVolume(soundGroup) * MasterAudio.MasterVolumeLevel;
 		}
 
 		public void Stop()
