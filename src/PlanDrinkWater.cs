@@ -83,11 +83,11 @@ public class PlanDrinkWater : Plan
 
     private void OnMovedToWater()
     {
-        // Drinks only if the target still has drinking as its default action and is enabled;
-        // otherwise the plan fails.
-        if (mFlockSheep != null && target.GetDefaultAction(mFlockSheep.IsBaby()) == typeof(StateDrinking) && target.enabled)
+        // Drinks the target's way (a bucket's with StateDrinkFromWaterbucket) if the target still
+        // has a drinking state as its default action and is enabled; otherwise the plan fails.
+        if (mFlockSheep != null && typeof(StateDrinking).IsAssignableFrom(target.GetDefaultAction(mFlockSheep.IsBaby())) && target.enabled)
         {
-            StateDrinking state = gameObject.AddComponent<StateDrinking>();
+            StateDrinking state = (StateDrinking)gameObject.AddComponent(target.GetDefaultAction(mFlockSheep.IsBaby()));
             state.target = target;
             state.OnStateSucceded += OnDrinkingSuccess;
             state.OnStateFailed += OnStateFailed;

@@ -168,29 +168,34 @@ public class ItemTests
 		}
 	}
 
+	// A well beside the sheep in the middle is tapped and gives its bucket.
+	static GameObject TapWell(GameSession game, FlockSheep sheep)
+	{
+		SheepTests.ToTheMiddle(sheep);
+		GameObject well = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropWell, 0, false, true, sheep.transform.position + new Vector3(2.5f, 0f, 0f));
+		// The well has water again after 30 to 60 seconds; no grass lies closer to the sheep than
+		// the bucket.
+		well.GetComponent<WellSpawner>().SetTimer(0f);
+		foreach (Consumable grass in Object.FindObjectsOfType<Consumable>())
+		{
+			grass.Remove();
+		}
+		EngineLoop.RunFrames(5);
+		game.Tap(OnScreen(well));
+		EngineLoop.RunFrames(90);
+		return Assert.Single(InPasture(ObjectPool.ObjectType.kDefaultWaterBucket));
+	}
+
 	[Fact]
 	public void TappedWellGivesABucketThatASheepDroppedBesideItDrinks()
 	{
 		using (GameSession game = new GameSession())
 		{
 			FlockSheep sheep = Play(game);
-			SheepTests.ToTheMiddle(sheep);
-			GameObject well = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kPropWell, 0, false, true, sheep.transform.position + new Vector3(2.5f, 0f, 0f));
-			// The well has water again after 30 to 60 seconds; no grass lies closer to the sheep
-			// than the bucket.
-			well.GetComponent<WellSpawner>().SetTimer(0f);
-			foreach (Consumable grass in Object.FindObjectsOfType<Consumable>())
-			{
-				grass.Remove();
-			}
-			EngineLoop.RunFrames(5);
-			game.Tap(OnScreen(well));
-			EngineLoop.RunFrames(90);
-			GameObject bucket = Assert.Single(InPasture(ObjectPool.ObjectType.kDefaultWaterBucket));
+			GameObject bucket = TapWell(game, sheep);
 			sheep.water.value = -20f;
 
-			// The finger carries the sheep in front of the bucket, stops and lets go: behind it, the
-			// spot where the sheep drinks can lie in the well.
+			// The finger carries the sheep in front of the bucket, stops and lets go.
 			Vector2 from = SheepTests.OnScreen(sheep.transform.position + Vector3.up * 0.6f);
 			Vector2 to = SheepTests.OnScreen(bucket.transform.position + new Vector3(-0.8f, 0.6f, -0.5f));
 			Input.BeginTouch(0, from);
@@ -205,6 +210,23 @@ public class ItemTests
 			SheepTests.RunUntil<StateDrinkFromWaterbucket>(sheep, 300);
 			SheepTests.RunUntil<StateIdle>(sheep, 120);
 			Assert.True(sheep.water.value > -10f);
+		}
+	}
+
+	[Fact]
+	public void ThirstySheepNearTheWellsBucketDrinksFromItByItself()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game);
+			TapWell(game, sheep);
+			sheep.water.value = -70f;
+			SheepTests.DecideNow(sheep);
+
+			SheepTests.RunUntilPlan<PlanDrinkWater>(sheep, 900);
+			SheepTests.RunUntil<StateDrinkFromWaterbucket>(sheep, 600);
+			SheepTests.RunUntil<StateIdle>(sheep, 300);
+			Assert.True(sheep.water.value > -60f);
 		}
 	}
 }
