@@ -121,6 +121,15 @@ public static class Scenes
 				lines.Add(line);
 			}
 		}
+		// A water bucket in the pasture has no handler: a thirsty sheep dropped beside it drinks.
+		foreach (Consumable bucket in UnityEngine.Object.FindObjectsOfType<Consumable>())
+		{
+			Vector3 point = Camera.main.WorldToScreenPoint(bucket.transform.position);
+			if (bucket.poolType == ObjectPool.ObjectType.kDefaultWaterBucket && point.x >= 0f && point.x <= Screen.width)
+			{
+				lines.Add(string.Format(CultureInfo.InvariantCulture, "{0} at {1:0} {2:0}", bucket.name, point.x, point.y));
+			}
+		}
 		// The shop's chest (its handler's colliders span the whole shop), and the open shop's tabs
 		// and items, which its two handlers tell apart by position.
 		ShopHud shop = GlobalGameObjects.ShopHud;
