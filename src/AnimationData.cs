@@ -35,14 +35,14 @@ public class AnimHelper
 		if (helper == null)
 			return false;
 		
-		// Equality uses the name only, while the hash also mixes in the duration.
+		// Equality uses the name only, and so does the hash.
 		return (name.Equals(helper.name));
 	}
 	
 	public override int GetHashCode()
 	{
 		// name[0] throws on an empty name.
-		return name.Length ^ name[0] ^ (int)duration;
+		return name.Length ^ name[0];
 	}
 }
 
@@ -155,10 +155,9 @@ public class AnimationData
 			return false;
 		
 		bool equalsNormal = normal.Equals(data.normal);
-		// A null mood on this side matches anything on the other side, so the comparison is not
-		// symmetric.
-		bool equalsHappy = (happy == null || happy.Equals(data.happy));
-		bool equalsAngry = (angry == null || angry.Equals(data.angry));
+		// A null mood only matches a null mood on the other side.
+		bool equalsHappy = object.Equals(happy, data.happy);
+		bool equalsAngry = object.Equals(angry, data.angry);
 		
 		return (equalsNormal && equalsHappy && equalsAngry);
 	}
@@ -167,6 +166,6 @@ public class AnimationData
 	{
 		// Only the normal animation feeds the hash, which is consistent with equality because
 		// equal objects share it.
-		return normal.name.Length ^ normal.name[0] ^ (int)normal.duration;
+		return normal.name.Length ^ normal.name[0];
 	}
 }
