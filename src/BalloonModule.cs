@@ -383,6 +383,12 @@ public abstract class BalloonModule : FlyingObjectModule, IActivatableOnTap, IPo
 
         mUpdatePosition = true;
         mInputHandler.BlockInput(false);
+
+        ActivateOnTap activator = this.GetComponent<ActivateOnTap>();
+        if (activator != null)
+        {
+            activator.RegisterActivatable(this);
+        }
     }
 
     public void OnDeactivated()
