@@ -74,7 +74,7 @@ public class BounceMeshOnTap : InputHandler
 	#region public methods	
 	
 	/// <summary>
-	/// Stops the running tween first, so repeated taps restart the bounce from the current shadow
+	/// Stops the running tween first, so repeated taps restart the bounce from the default shadow
 	/// size.
 	/// </summary>
 	public void TriggerBounce()
@@ -138,9 +138,9 @@ public class BounceMeshOnTap : InputHandler
 		}
 
 
-		// Reads the current shadow size as the base, so a bounce started mid-tween scales from
-		// that size.
-		mShadowsize = mMeshGenerator.shadowSize;
+		// Uses the default shadow size as the base, so a bounce started mid-tween does not
+		// compound the enlarged size.
+		mShadowsize = mMeshGenerator.GetDefaultSize();
 		StartCoroutine(mTweenComponent.Run(new Tween[]{
 			new TweenValueCustom(new TweenValue.ProgressAction(this.UpdateScale), 0.25f, Tween.TweenType.kTweenLinear)
 		}));
