@@ -69,17 +69,17 @@ public class CameraEffect : MonoBehaviour
     }
     
 	/// <summary>
-	/// Checks whether to activate the new effect with the given priority. Stops any current effect with a lower priority.
+	/// Checks whether to activate the new effect with the given priority. Stops any current effect with a lower or equal priority.
 	/// </summary>
 	/// <param name="priority">The priority of the new effect. Higher priority effects may not be terminated by lower priority effects.</param>
 	/// <param name="hideUI">If set to <c>true</c> hides the UI while the effect is played.</param>
 	private bool CheckNewEffect(int priority, bool hideUI = false)
     {
 		// check priority of new effect
-		if (priority <= mCurrentEffectPriority)
+		if (priority < mCurrentEffectPriority)
 		{
-			// Ties lose, so an effect cannot replace a running one of equal priority. Since the
-			// idle priority is 0, priorities of 0 or below never start.
+			// Ties win, so an effect can replace a running one of equal priority. Since the
+			// idle priority is 0, priorities below 0 never start.
 			return false;
 		}
 		
