@@ -242,10 +242,12 @@ public class CategorySelectionInputHandler : InputHandler, IInputModuleDispatche
 	{
 		if(GlobalGameObjects.Cheats.CheatsEnabled())
 		{
-			// The cheat tab is added only to mCategoryTabs, not to mShopItemCategoryToCategoryTab,
-			// so it gets no bounce effect or ItemDescription. Adding it again while it already
+			// The cheat tab is added to mCategoryTabs and mShopItemCategoryToCategoryTab, but gets
+			// no ItemDescription. Adding it again while it already
 			// exists throws on the duplicate key.
-			mCategoryTabs.Add(ShopItem.ShopItemCategory.kCheat.GetHashCode(), CreateCategoryTab(ShopItem.ShopItemCategory.kCheat) );
+			CategoryTab cheatTab = CreateCategoryTab(ShopItem.ShopItemCategory.kCheat);
+			mCategoryTabs.Add(ShopItem.ShopItemCategory.kCheat.GetHashCode(), cheatTab );
+			mShopItemCategoryToCategoryTab.Add(ShopItem.ShopItemCategory.kCheat, cheatTab);
 		}
 		else
 		{
@@ -253,6 +255,7 @@ public class CategorySelectionInputHandler : InputHandler, IInputModuleDispatche
 			{
 				Destroy(mCategoryTabs[ShopItem.ShopItemCategory.kCheat.GetHashCode()].gameObject);
 				mCategoryTabs.Remove(ShopItem.ShopItemCategory.kCheat.GetHashCode());
+				mShopItemCategoryToCategoryTab.Remove(ShopItem.ShopItemCategory.kCheat);
 				// After the cheat tab is removed the shop falls back to kSheepItem, so the current
 				// category never points at a destroyed tab.
 				mShopHud.ChangeCategory(ShopItem.ShopItemCategory.kSheepItem);
