@@ -148,10 +148,10 @@ public class CategoryTab : HighlightableCategory
     {
         mIsSelected = true;
 
-        // A missing selected object means Init has not run yet; Init then creates it and the
-        // repeated call takes this branch. For a back button that branch returns before changing
-        // anything.
-        if (mCategoryTabSelectedGameObject != null && mCategoryTabUnselectedGameObject != null)
+        // A missing unselected object, or a missing selected object on a non back tab, means Init
+        // has not run yet; Init then creates them and the repeated call takes this branch. For a
+        // back button that branch returns before changing anything.
+        if ((mCategoryTabSelectedGameObject != null || this.isBackButton) && mCategoryTabUnselectedGameObject != null)
         {
             if (this.isBackButton)
             {
