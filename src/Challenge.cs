@@ -343,7 +343,7 @@ public abstract class Challenge : MonoBehaviour
 		this.rewardAmount = int.Parse(values[4]);
 		this.experience = int.Parse(values[5]);
 		this.tutorialType = System.Type.GetType(values[6]);
-		if( values.Length>3)
+		if( values.Length>7)
 		{
 			this.balloonPosition = (Vector3)SaveGameValueSerializer.FromSaveGameValue(values[7],typeof(Vector3));
 		}
@@ -351,11 +351,14 @@ public abstract class Challenge : MonoBehaviour
 		{
 			this.balloonPosition = Vector3.up*3;
 		}
-		if ( values.Length >4 )
+		if ( values.Length >8 )
 		{
 			this.mItem = (ItemEnum)System.Enum.Parse(typeof(ItemEnum), values[8]);
 		}
-		this.activeSeconds = int.Parse(values[9]);
+		if ( values.Length >9 )
+		{
+			this.activeSeconds = int.Parse(values[9]);
+		}
 		// The session clock restarts on load, so the time spent while the game was closed is not
 		// counted.
 		this.activeSince = DateTime.Now;
