@@ -779,7 +779,9 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 		
 		if (c.GetChallengeType() == Challenge.ChallengeType.GemQuest)
 		{
+			currentGemQuest = c;
 			StartGemQuest();
+			StartCoroutine(CheckTimedQuest());
 			ShowGemPopup(target);
 		}
 		else
