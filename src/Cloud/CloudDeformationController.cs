@@ -156,7 +156,7 @@ namespace Cloud
 				// name; int.Parse throws if the name has none.
 				if(thunderCloudType == ~0)
 				{
-					thunderCloudType = int.Parse(string.Join(string.Empty, (from x in selectedSprite.name.ToCharArray() where "0223456789".Contains(x) select x.ToString()).ToArray()));
+					thunderCloudType = int.Parse(string.Join(string.Empty, (from x in selectedSprite.name.ToCharArray() where "0123456789".Contains(x) select x.ToString()).ToArray()));
 				}
 				else
 				{
