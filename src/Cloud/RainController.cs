@@ -44,14 +44,14 @@ namespace Cloud
         {
             mWorldgen = GlobalGameObjects.WorldGenerator;
             mCloudData = GetComponent<CloudData>();
-            mRainTimer = GetRainDuration();
+            mRainTimer = Random.Range(minTimeToRain, maxTimeToRain);
             mAutomaticalSpawnTimer = Random.Range(minTimeToAllowItemSpawnItemByItself, maxTimeToAllowItemSpawnItemByItself);
             mTimeToSpawnItem = DEFAULT_TIME_TO_SPAWN_ITEM;
         }
 
         public float GetRainDuration()
         {
-            return Random.Range(minTimeToRain, maxTimeToRain);
+            return Random.Range(minTimeRaining, maxTimeRaining);
         }
 
         public void StartRain()
@@ -287,14 +287,15 @@ namespace Cloud
                 bool stop = false;
                 // Each pass splits the water evenly among the targets still open; when a target
                 // fills up, another pass spreads the rest over the others.
-                while (water > 0f && rainTargets.Count > 0 || !stop) //in these cases stop is false.
+                while (water > 0f && rainTargets.Count > 0 && !stop) //in these cases stop is false.
                 {
                     int count = rainTargets.Count;
+                    float share = water / count;
                     stop = true; //if we dont remove any target we finish the loop.
                     for (int i = count - 1; i >= 0; --i)
                     {
                         RainTarget target = rainTargets[i];
-                        water -= target.HitByRain(rainPerSecond / count);
+                        water -= target.HitByRain(share);
                         if (target.rainAmount >= target.maxRainAmount) //target is full
                         {
                             rainTargets.RemoveAt(i);
