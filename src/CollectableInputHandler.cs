@@ -186,8 +186,8 @@ public abstract class CollectableInputHandler : IInputModule, IActivatableOnTap,
     }
 
     /// <summary>
-    /// Only the first call starts the coroutine; mAttracted is never reset here, so later calls do
-    /// nothing.
+    /// Only the first call starts the coroutine; mAttracted is reset only in OnActivated, so later
+    /// calls before the object is reused do nothing.
     /// </summary>
     public void MoveTowards(GamePad gamePad, float attractDistance)
     {
@@ -265,6 +265,12 @@ public abstract class CollectableInputHandler : IInputModule, IActivatableOnTap,
         autoCollect = true;
         autoCollectTimer = mDefaultCollectTimer;
         mWasTapped = false;
+        mAttracted = false;
+        ActivateOnTap aot = GetComponent<ActivateOnTap>();
+        if (aot != null)
+        {
+            aot.RegisterActivatable(this);
+        }
     }
 
     public void OnDeactivated()
