@@ -186,9 +186,9 @@ public abstract class ColorZone : MonoBehaviour
                 }
             }
 
-            // Unlike Update, this radius ignores localScale, so on scaled zones the overlap query
-            // differs from the colored area.
-            Collider[] overlaps = Physics.OverlapSphere(transform.position, mSphere.radius);
+            // Like Update, this radius includes localScale, so the overlap query matches the
+            // colored area.
+            Collider[] overlaps = Physics.OverlapSphere(transform.position, mSphere.radius * gameObject.transform.localScale.x);
 
             // check for new objects, must be done manually since they were not added to the trigger collider yet
             foreach (Collider col in overlaps)
