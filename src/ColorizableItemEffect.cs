@@ -73,6 +73,8 @@ public class ColorizableItemEffect : ColorizableObject
     /// </summary>
     public void ResetColors()
     {
+        // May run before Start, so Init guarantees mRenderer is filled.
+        Init();
         mSecondaryColor = Color.white;
 
         for (int i = 0; i < mRenderer.Length; i++)
