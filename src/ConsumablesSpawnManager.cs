@@ -205,10 +205,9 @@ public class ConsumablesSpawnManager : MonoBehaviour
 			//this is why we divide and then add randoreness ( half sheep influece on data atm ).
 			
 			int sheepCount = GlobalGameObjects.FlockManager.mSheeps.Count;
-			// Both sides of the division are int, so the sheep term is a whole number. With min 1
-			// and max 10, 5 sheep give 4 / 9 = 0, so _val is just Random.value / 2 until the count
-			// reaches the max.
-			float _val = ((sheepCount - data.minSheepForSpawnRate) / (data.maxSheepForSpawnRate - data.minSheepForSpawnRate)
+			// The division is done in float, so the sheep term is a fraction. With min 1 and
+			// max 10, 5 sheep give 4 / 9, about 0.44, which is then averaged with Random.value.
+			float _val = ((float)(sheepCount - data.minSheepForSpawnRate) / (data.maxSheepForSpawnRate - data.minSheepForSpawnRate)
 				+ 
 				Random.value) / 2.0f;
 			
