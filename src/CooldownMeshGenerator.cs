@@ -229,9 +229,9 @@ public class CooldownMeshGenerator : MonoBehaviour
         Vector2[] uvs = this.mTurnDirection == TurnDirection.DirectionCounterClockwise ? sDefaultUvsCounterClockwise.ToArray() : sDefaultUvsClockwise.ToArray();
 
         // CHANGE ALPHA
-        Color[] colors = this.mMesh.colors;
-        // Alpha is only rewritten when not fully opaque; a later call back at 1 keeps the previous
-        // faded alpha because colours are read from the mesh.
+        Color[] colors = Enumerable.Repeat(Color.white, positions.Length).ToArray();
+        // Alpha is only rewritten when not fully opaque; colours start from opaque white on every
+        // call.
         if (opacity != 1)
         {
             for (int colorIndex = (colors.Length - 1); colorIndex >= 0; colorIndex -= 1)
