@@ -50,9 +50,9 @@ public class CriticalSheepValue : SheepValue
                 if (this._value < -60f)
                 {
                     state = SheepValue.State.VeryLow;
-                    // Maps -60..-80 onto 0..1, e.g. -70 gives 0.5, mood -4, health -0.5, wool -2.
+                    // Maps -60..-80 onto 0..1, e.g. -70 gives 0.5, mood -2.25, health -0.5, wool -2.
                     float time = (this._value - -60f) / -20f;
-                    this.moodChange = Mathf.Lerp(-5f, -3f, time);
+                    this.moodChange = Mathf.Lerp(-1.5f, -3f, time);
                     this.healthChange = -1f * time;
                     this.woolChange = Mathf.Lerp(-1f, -3f, time);
                 }
