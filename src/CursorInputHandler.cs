@@ -318,6 +318,7 @@ public class CursorInputHandler : InputHandler, IBackButtonReceiver, IHighlightR
             SpriteRenderer[] cursorArrows = this.mCursorDisplay.GetComponentsInChildren<SpriteRenderer>();
             Color clr = Color.white;
             clr.a = this.mIsVisible ? 1f : 0f;
+            this.mCurrentCursorAlpha = clr.a;
             foreach (SpriteRenderer mCursorArrow in cursorArrows)
                 mCursorArrow.color = clr;
         }
