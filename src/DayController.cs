@@ -89,13 +89,13 @@ public class DayController : MonoBehaviour, ISavegameSerializeable
 			
 			if (sunRise)
 			{
-				// This branches on the curve value against 0.25, not 0.5, to choose the step
+				// This branches on the curve value against the 0.5 target to choose the step
 				// direction.
-				startTime = value > 0.25f ? (startTime - delta) : (startTime + delta);
+				startTime = value > dayDate ? (startTime - delta) : (startTime + delta);
 			}
 			else
 			{
-				startTime = value > 0.25f ? (startTime + delta) : (startTime - delta);
+				startTime = value > dayDate ? (startTime + delta) : (startTime - delta);
 			}
 			delta *= 0.5f;
 		}
