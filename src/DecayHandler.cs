@@ -509,6 +509,7 @@ public abstract class DecayHandler : MonoBehaviour, IActivatableOnTap, IPoolable
 			}
 		} else {
 			OnRebuild();
+			mIsRebuilding = true;
 		}
 	}
 
