@@ -286,7 +286,7 @@ public class FlexGridLayout : MonoBehaviour
                 }
             }
 
-            StartCoroutine(UpdateClipping(mats.Values.ToList()));
+            StartCoroutine(UpdateClipping(mats.Values.Where(m => m != null).ToList()));
         }
     }
 
