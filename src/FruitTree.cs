@@ -190,6 +190,7 @@ public class FruitTree : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 	private void SpawnFruit(int index)
 	{
 		Fruit fruit = fruits[index];
+		int harvestIndex = fruit.GetNumHarvests();
 		bool harvested = fruit.Harvest(animateRendererParent, regrowFruit);
 		
 		if(harvested && mSpawner != null)
@@ -240,7 +241,7 @@ public class FruitTree : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 			// a max of 2 and a maxAmount of 2, the first drop falls in [-2,0] and the second in
 			// [0,2].
 			float delta = (randomSpawnForceMax.x - randomSpawnForceMin.x) / fruit.GetMaxAmount();
-			float minX = randomSpawnForceMin.x + fruit.GetNumHarvests() * delta;
+			float minX = randomSpawnForceMin.x + harvestIndex * delta;
 			float maxX = minX + delta;
 			float xPos = UnityEngine.Random.Range(minX, maxX);
 			
