@@ -37,6 +37,15 @@ public class GamePadButtonHint : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        for (int i = 0; i < 2; ++i)
+        {
+            GamePadController.GetGamePad(i).becomeActiveCallback -= OnGamePadBecameActive;
+            GamePadController.GetGamePad(i).becomeInactiveCallback -= OnGamePadBecameInactive;
+        }
+    }
+
     void OnGamePadBecameActive()
     {
         // The sprite appears on the first activation only; further pads just raise the count.
