@@ -10,6 +10,7 @@ public class GamepadUIBaseInputHandler : InputHandler
 	protected InputHandler mHighlightedInputHandler;
 	protected bool mAlreadyMoved = false;
 	protected float mTimeSinceLastMove = 0f;
+	protected int mLastMovedGamePadIndex = -1;
 	public Dictionary<int, Vector2> cursorScreenPositions;
 	SpriteRenderer[] mHighlightCursorParts;
 	protected GameObject mHighLightCursorCarrier;
@@ -57,7 +58,8 @@ public class GamepadUIBaseInputHandler : InputHandler
 				// When another menu of this kind already holds the pad, the handler it first took
 				// the pad from is stored, so closing this menu returns the pad to that first owner
 				// and not to the menu underneath.
-				if (gamePad.GetClaimee () is GamepadUIBaseInputHandler)
+				if (gamePad.GetClaimee () is GamepadUIBaseInputHandler
+				    && (gamePad.GetClaimee () as GamepadUIBaseInputHandler).mGamePadIndexToInitialClaimee.ContainsKey (gamePad.GetIndex ()))
 					initialClaimee = (gamePad.GetClaimee () as GamepadUIBaseInputHandler).mGamePadIndexToInitialClaimee [gamePad.GetIndex ()];
 				mGamePadIndexToInitialClaimee.Add (gamePad.GetIndex (), initialClaimee);
 				gamePad.GetClaimee ().GiveInputsToHandler (this);
@@ -219,8 +221,8 @@ public class GamepadUIBaseInputHandler : InputHandler
 
 		mHighlightCursorParts = new SpriteRenderer[4];
 
-		// This coroutine runs until the carrier is destroyed, so each new carrier starts its own
-		// loop.
+		// This coroutine runs until the carrier is destroyed or replaced, so only the newest
+		// carrier's loop keeps running.
 		StartCoroutine (UpdateCursorHighlight ());
 		
 
@@ -326,7 +328,8 @@ public class GamepadUIBaseInputHandler : InputHandler
 	}
 
 	public IEnumerator UpdateCursorHighlight () {
-		while (mHighLightCursorCarrier != null) {
+		GameObject carrier = mHighLightCursorCarrier;
+		while (carrier != null && carrier == mHighLightCursorCarrier) {
 
 			yield return new WaitForEndOfFrame ();
 			// The frame is re-placed each frame so it follows a moving or resized target.
@@ -363,9 +366,9 @@ public class GamepadUIBaseInputHandler : InputHandler
 		maxAbsVal = Mathf.Max (Mathf.Abs (inputDPadX), Mathf.Abs (inputStickX));
 		maxAbsValup = Mathf.Max (Mathf.Abs (inputDPadY), Mathf.Abs (inputStickY));
 
-		// Holding a direction repeats the move once more than 0.3 seconds have passed, and
-		// releasing both axes re-arms it at once.
-		if ((maxAbsVal == 0 && maxAbsValup == 0) || mTimeSinceLastMove > 0.3f) {
+		// Holding a direction repeats the move once more than 0.3 seconds have passed, and the pad
+		// that moved last releasing both axes re-arms it at once.
+		if ((maxAbsVal == 0 && maxAbsValup == 0 && gamePad.GetIndex () == mLastMovedGamePadIndex) || mTimeSinceLastMove > 0.3f) {
 			mAlreadyMoved = false;
 			mTimeSinceLastMove = 0;
 		}
@@ -373,6 +376,8 @@ public class GamepadUIBaseInputHandler : InputHandler
 			// For each axis, whichever of D-pad or stick is deflected further wins, and its signed
 			// value is passed on.
 			OnDirectionalInput(maxAbsVal == Mathf.Abs(inputDPadX) ? inputDPadX : inputStickX, maxAbsValup == Mathf.Abs(inputDPadY) ? inputDPadY : inputStickY);
+			if (mAlreadyMoved)
+				mLastMovedGamePadIndex = gamePad.GetIndex ();
 		}
 		if (gamePad.GetButtonDown(GamePadButton.kButtonA) && mHighlightedInputHandler != null) {
 			mHighlightedInputHandler.HitControllerInput(gamePad.GetIndex());

@@ -19,9 +19,9 @@ public class InfoInputHandler : PopupInputhandler {
         float y = Mathf.Clamp(gamePad.GetAxis(GamePadAxis.kAxisDPadY) + gamePad.GetAxis(GamePadAxis.kAxisLeftAnalogY), -1f, 1f);
 
         mTimeSinceLastMove += RealTimesystem.RealDeltaTime;
-        // mAlreadyMoved is cleared on neutral input or after 0.3 seconds, which makes a held stick
-        // repeat.
-        if ((x == 0 && y == 0) || mTimeSinceLastMove > 0.3f) {
+        // mAlreadyMoved is cleared on neutral input from the pad that moved last or after 0.3
+        // seconds, which makes a held stick repeat.
+        if ((x == 0 && y == 0 && gamePad.GetIndex() == mLastMovedGamePadIndex) || mTimeSinceLastMove > 0.3f) {
             mAlreadyMoved = false;
             mTimeSinceLastMove = 0;
         }
@@ -42,7 +42,11 @@ public class InfoInputHandler : PopupInputhandler {
         } else if (sbValue == 1 && y < 0) {
             y = 0;
         }
-        OnDirectionalInput(x,y);
+        if (!mAlreadyMoved) {
+            OnDirectionalInput(x,y);
+            if (mAlreadyMoved)
+                mLastMovedGamePadIndex = gamePad.GetIndex();
+        }
 
         if (gamePad.GetButtonDown(GamePadButton.kButtonA) && mHighlightedInputHandler != null) {
             mHighlightedInputHandler.HitControllerInput(gamePad.GetIndex());
