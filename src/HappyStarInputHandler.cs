@@ -126,7 +126,8 @@ public class HappyStarInputHandler : ResourceInputHandler, IResetable
     public override void OnActivated()
     {
         base.OnActivated();
-        StartCoroutine(FlyUpwards(transform.position.y + Random.Range(0.75f, 1.25f)));
+        mStartPosition = transform.position;
+        StartCoroutine(FlyUpwards(mStartPosition.y + Random.Range(0.75f, 1.25f)));
     }
 
     /// <summary>
