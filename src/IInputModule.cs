@@ -80,13 +80,13 @@ public abstract class IInputModule : MonoBehaviour, System.IComparable<IInputMod
         }
 	}
 	/// <summary>
-	/// Unlike AddToInputHandler, this looks only at this object, so a module registered with a
-	/// parent's dispatcher is not removed here.
+	/// Removes this module from the dispatcher AddToInputHandler registered it with, falling back
+	/// to a handler on this object.
 	/// </summary>
 	protected virtual void RemoveFromInputHandler()
     {
 		//walk for the first input handler on this object that implements IInputModuleDispatcher
-        IInputModuleDispatcher dispatcher = null;
+        IInputModuleDispatcher dispatcher = mModuleDispatcher;
         InputHandler[] inputHandler = GetComponents<InputHandler>();
 		
 		for(int i=0; i<inputHandler.Length && dispatcher == null; dispatcher=inputHandler[i] as IInputModuleDispatcher, ++i);

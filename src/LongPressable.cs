@@ -258,8 +258,8 @@ public class LongPressable : IInputModule
 	
 	
 	/// <summary>
-	/// The handler is looked up on this object only, as in RemoveFromInputHandler; ending the input
-	/// here also fires the cancel or end callback.
+	/// The handler is looked up on this object only; ending the input here also fires the cancel or
+	/// end callback.
 	/// </summary>
 	void OnDisable()
 	{
