@@ -230,7 +230,7 @@ public abstract class ISheepState : MonoBehaviour
      */
     protected bool HasEnded(params MonoBehaviour[] references)
     {
-        // Returns false as soon as a reference is null; if none is null, the result is the ended
+        // Returns true as soon as a reference is null; if none is null, the result is the ended
         // flag.
         if ( references.Length > 0 )
         {
@@ -238,7 +238,7 @@ public abstract class ISheepState : MonoBehaviour
             {
                 if ( obj == null)
                 {
-                    return false;
+                    return true;
                 }
                 if ( references == null )
                 {
