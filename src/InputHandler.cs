@@ -185,7 +185,7 @@ public abstract class InputHandler : MonoBehaviour, IPoolable
         get
         {
             // This getter and averageColliderCenter use CalculateColliderBounds, which skips
-            // inactive colliders and does not mirror for negative scale. The reads below still go
+            // inactive colliders and mirrors for negative scale. The reads below still go
             // through the mirroring path only when the scale changes again.
             if (mScaleWhenCalculatedColliderBounds != transform.localScale)
             {
@@ -206,9 +206,9 @@ public abstract class InputHandler : MonoBehaviour, IPoolable
                 mScaleWhenCalculatedColliderBounds = transform.localScale;
                 CalculateColliderBounds();
             }
-            // The sign of the x scale flips the stored center for mirrored objects, so the center
+            // The stored center is already mirrored for negative x scale, so the center
             // and the bounds agree.
-            float _x = _averageColliderCenter.x * Mathf.Sign(transform.localScale.x);
+            float _x = _averageColliderCenter.x;
             return new Vector3(_x, _averageColliderCenter.y, _averageColliderCenter.z);
         }
         set
@@ -268,6 +268,13 @@ public abstract class InputHandler : MonoBehaviour, IPoolable
     private void CalculateColliderBounds()
     {		
         Helper.CalculateCombinedBoundsForColliders(GetComponentsInChildren<Collider>(),transform.position, ref _minColliderDimensions, ref _maxColliderDimensions, ref _averageColliderCenter);
+        if (transform.localScale.x < 0)
+        {
+            float magicOffset = -_minColliderDimensions.x;
+            _minColliderDimensions.x = -_maxColliderDimensions.x;
+            _maxColliderDimensions.x = magicOffset;
+            _averageColliderCenter.x *= -1;
+        }
         mScaleWhenCalculatedColliderBounds = transform.localScale;
     }
 
@@ -569,10 +576,10 @@ public abstract class InputHandler : MonoBehaviour, IPoolable
     /// </summary>
     public float GetPrioritizedInputValue(Vector3 screenPosition)
     {
-        // The depth value is at most 1, so a higher priority tier always beats a lower one when
-        // the tiers differ by at least 10x. Example: a HUD handler at 10000 gives at least 10, and
-        // a sheep at 1000 gives at most 1000. Close tiers can still be overtaken by depth.
-        return GetInputValue(screenPosition) * mPriority;
+        // The depth value is at most 1 and is added to the priority, so a higher priority tier
+        // always beats a lower one when the tiers differ by more than 1. Example: a HUD handler at
+        // 10000 gives at least 10000, and a sheep at 1000 gives at most 1001. Depth orders handlers within a tier.
+        return mPriority + GetInputValue(screenPosition);
     }
 
     public virtual void ClaimTouch( Touch touch ) {
