@@ -53,11 +53,11 @@ public class ItemFood : ShopItemSheep
         BaseAnimationController animationController = target.GetComponent<BaseAnimationController>();
         // An empty effect name for the sheep's age means no effect plays; there is no fallback to
         // the other one.
-        if (animationController.isBaby == true && !string.IsNullOrEmpty(this.fxAnimationBaby))
+        if (animationController.isBaby == true && !string.IsNullOrEmpty(this.fxAnimationBaby) && target.GetComponent<ItemEffectController>() != null)
         {
             target.GetComponent<ItemEffectController>().PlayItemEffect(this.fxAnimationBaby, new Vector3(0, 0, 0.05f));
         }
-        else if( animationController.isBaby == false && !string.IsNullOrEmpty(this.fxAnimationAdult))
+        else if( animationController.isBaby == false && !string.IsNullOrEmpty(this.fxAnimationAdult) && target.GetComponent<ItemEffectController>() != null)
         {
             target.GetComponent<ItemEffectController>().PlayItemEffect(this.fxAnimationAdult, new Vector3(0, 0, 0.05f));
         }
