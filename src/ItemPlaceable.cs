@@ -35,12 +35,12 @@ public class ItemPlaceable : ShopItem
 
 				ObjectPool objectPool = ObjectPool.GetInstance();
 				GameObject gameObject = objectPool.GetObject(poolType, poolVariation, false, true, position);
-				DecayHandler component = gameObject.GetComponent<DecayHandler>();
+				DecayHandler component = (gameObject != null) ? gameObject.GetComponent<DecayHandler>() : null;
 				if (component != null)
 				{
 					StartCoroutine(Bounce(gameObject, true, component.particleMesh));
 				}
-				RandomizableObject component2 = gameObject.GetComponent<RandomizableObject>();
+				RandomizableObject component2 = (gameObject != null) ? gameObject.GetComponent<RandomizableObject>() : null;
 				RandomizableObject component3 = target.GetComponent<RandomizableObject>();
 				if (component2 != null && component3 != null)
 				{
