@@ -209,7 +209,7 @@ public class ItemSelectionInputHandler : InputHandler, IInputModuleDispatcher, I
 		}
 
 		// add textGrayscaled material
-		textGrayscaled = mMaterialPriceTagLabel[1];
+		textGrayscaled = new Material(mMaterialPriceTagLabel[1]);
 		textGrayscaled.SetColor("_OutlineColor", new Color(1.0f, 1.0f, 1.0f, 1.0f));
 		textGrayscaled.SetColor("_MainColor", new Color(0.5f, 0.5f, 0.5f, 1.0f));
 	}
