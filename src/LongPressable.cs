@@ -325,7 +325,7 @@ public class LongPressable : IInputModule
 		{
 			// Moving past the limit cancels for the rest of this input, because UpdateInput skips
 			// updates while mLongPressFailed is set.
-			if (callbackCancel != null) 
+			if (callbackCancel != null && !mTriggered) 
 			{
 				callbackCancel();
 			}
@@ -400,9 +400,9 @@ public class LongPressable : IInputModule
 	private void IndicateLongPress(float percentage)
 	{
 		float overallPercentage = 0.25f;					//25% of time while nothing happens
-		// This divides a fraction by the duration and compares it with a fraction. Example: with a
-		// 1 s duration, the ring stays hidden for the first quarter.
-		float threshold =  overallPercentage / Config.LongPressDuration;
+		// The threshold is a fraction of the duration. Example: the ring stays hidden for the
+		// first quarter of the hold.
+		float threshold =  overallPercentage;
 		if (percentage < threshold)
 			return;
 		
