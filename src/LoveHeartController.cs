@@ -67,7 +67,7 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 	// Use this for initialization
 	void Start ()
 	{
-		// The target height depends on z, so it is read once here from the starting depth.
+		// The target height depends on z, so it is read here from the starting depth and again on each reuse.
 		mDestinationHeight = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(transform.position.z);
 		mShadow = GetComponent<ShadowMeshGenerator>();
 		mInputHandler = GetComponent<InputHandler>();
@@ -101,6 +101,7 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 				// removal.
 				if (!mSpawnedSheep && mTimeToDissolve < 0f)
 				{
+					autoRemove = false;
 					RemoveAnimated();
 				}
 			}
@@ -300,6 +301,7 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 		mGrantedPetals = false;
 		mTimeToDissolve = timeToDissolve;
 		autoRemove = true;
+		mDestinationHeight = GlobalGameObjects.WorldConstraints.GetCloudLayerHeight(transform.position.z);
 	}
 
 	public void OnDeactivated ()
