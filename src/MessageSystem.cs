@@ -84,7 +84,7 @@ public class MessageSystem : MonoBehaviour {
 		// Returns null if a message of the same type and text is queued or shown; callers must
 		// handle null.
 		for (int i = 0; i < mMessageQueue.Count; ++i) {
-			T message = mMessageQueue [i].GetComponent<T>();
+			T message = mMessageQueue [i] != null ? mMessageQueue [i].GetComponent<T>() : null;
 			if(message != null && message.MessageText.Equals(text))
 				return null;
 		}
