@@ -1062,6 +1062,7 @@ public class PlaceablePropInputHandler  : PlaceableObjectInputHandler, IBackButt
 			else
 			{
 				mItem.ActivateItem(this, false);
+				FinishDrag();
 			}
 		}
 		else
