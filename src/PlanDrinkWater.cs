@@ -94,9 +94,9 @@ public class PlanDrinkWater : Plan
 
             mSheepStateMachine.ForceState(state);
         }
-        else if (OnPlanFailed != null)
+        else
         {
-            OnPlanFailed();
+            OnStateFailed();
         }
     }
 
@@ -119,11 +119,10 @@ public class PlanDrinkWater : Plan
 
     private void OnStateFailed()
     {
-        // Looks for the puddle controller on the target's parent, while the other paths look on
-        // the target itself.
-        if (target != null && target.transform.parent != null)
+        // Looks for the puddle controller on the target itself, like the other paths.
+        if (target != null)
         {
-            PuddleWaterController puddleWC = target.transform.parent.gameObject.GetComponent<PuddleWaterController>();
+            PuddleWaterController puddleWC = target.gameObject.GetComponent<PuddleWaterController>();
             if (puddleWC != null)
             {
                 puddleWC.EnablePuddleRemoval();
