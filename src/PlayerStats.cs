@@ -63,7 +63,7 @@ public class PlayerStats : MonoBehaviour, ISavegameSerializeable
         List<IIconSupplier> unlockedNow = new List<IIconSupplier>();
 
         // Handles several level-ups from one big gain. Leftover experience carries over.
-        while (Experience >= GetExperienceRequiredForLevelUp())
+        while (Level < MaxLevel && Experience >= GetExperienceRequiredForLevelUp())
         {
             int reqExp = GetExperienceRequiredForLevelUp();
 
