@@ -706,12 +706,12 @@ public class PopupConfiguration : MonoBehaviour
 
 	public static CCFont StatisticsNumbersFontLight()
 	{
-		return instance.pageCounterFont;
+		return instance.statisticsNumberFontLight;
 	}
 
 	public static CCFont StatisticsNumbersFontDark()
 	{
-		return instance.pageCounterFont;
+		return instance.statisticsNumberFontDark;
 	}
 
 	public static Material InfoText() 
