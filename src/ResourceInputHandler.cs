@@ -122,8 +122,8 @@ public class ResourceInputHandler : CollectableInputHandler, Highlightable, ISav
             {
                 aot.InvokeActivation(gamePad.GetCursorScreenPosition(), ActivateOnTap.ActivatedByInputMethod.kGamePad);
             }
-            // Marked collected before UseObject so OnHit and the popup check see it.
-            mIsCollected = true;
+            // Collected before UseObject so OnHit and the popup check see it.
+            CollectResource();
         }
         UseObject(WasTapped(gamePad));
     }
