@@ -512,7 +512,7 @@ public class ResourceManager : MonoBehaviour, ISavegameSerializeable
 			{
 				// Adds each item's rounded gem cost separately, so the total can exceed one
 				// rounding over the summed shortfall.
-				missingResources += GetGemCostForMissingResource(res.resource ,missingAmount);
+				missingResources += GetGemCostForMissingResource(res.resource ,res.amount);
 			}
 		}
 		
