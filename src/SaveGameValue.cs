@@ -109,17 +109,16 @@ public static class SaveGameValueSerializer
 			}
 			return saveString;
 		}
-		// Popping empties the stack being saved. Because entries go from top to bottom and loading
-		// pushes them in file order, the loaded stack comes back reversed.
+		// Entries go from top to bottom without changing the stack, and loading pushes them in
+		// reverse file order.
 		if(variableType == typeof(Stack<Type>)) 
 		{
 			string saveString = string.Empty;
 			Stack<Type> stack = (Stack<Type>) (object) variable;
-			int stackCount = stack.Count;
 			
-			for(int i = 0; i < stackCount; ++i) 
+			foreach(Type stackEntry in stack) 
 			{
-				saveString += string.Format(nfi, "{0},", stack.Pop().ToSaveGameValue<Type>());
+				saveString += string.Format(nfi, "{0},", stackEntry.ToSaveGameValue<Type>());
 			}
 			return saveString;
 		}
@@ -133,7 +132,7 @@ public static class SaveGameValueSerializer
 			}
 			return saveString;
 		}
-		if(variableType == typeof(Type)) 
+		if(typeof(Type).IsAssignableFrom(variableType)) 
 		{
 			Type type = (Type)(object)variable;
 			// Every PlanInteraction subtype is saved under the PlanGuessIntention name.
@@ -338,7 +337,7 @@ public static class SaveGameValueSerializer
 		{
 			string[] savedValues = inputString.Split(new string[]{","}, StringSplitOptions.RemoveEmptyEntries);
 			Stack<Type> result = new Stack<Type>();
-			for(int i = 0; i < savedValues.Length; ++i) 
+			for(int i = savedValues.Length - 1; i >= 0; --i) 
 			{
 				result.Push((Type)FromSaveGameValue(savedValues[i], typeof(Type)));
 			}
