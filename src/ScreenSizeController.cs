@@ -10,6 +10,9 @@ public class ScreenSizeController : MonoBehaviour
 
 	public float tvLayoutBorder = 0.0f;
 
+	// Whether the last resize gave the ad strip to this camera's view; a layout change keeps that.
+	private bool mHideAdSpace = false;
+
 	protected virtual void Awake()
 	{
 		Config.OnAdsDisabled += OnScreenChanged;
@@ -20,6 +23,7 @@ public class ScreenSizeController : MonoBehaviour
 
 	public void CheckForResize(bool hide = false)
 	{
+		mHideAdSpace = hide;
 		float topVerticalScreenSpaceBorder = Config.GetAdHeight (true);
 		if (hide)
 			topVerticalScreenSpaceBorder = 0.0f;
@@ -85,7 +89,7 @@ public class ScreenSizeController : MonoBehaviour
 
 	private void OnScreenChanged()
 	{
-		CheckForResize (true);
+		CheckForResize (mHideAdSpace);
 	}
 
 	private void OnDestroy()
