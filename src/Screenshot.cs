@@ -84,6 +84,7 @@ public class Screenshot : MonoBehaviour
 				Destroy(renderTexture);
 				
 				byte[] bytes = texture.EncodeToPNG();
+				Destroy(texture);
 				string filename = GetScreenshotName();
 				System.IO.File.WriteAllBytes(filename, bytes);
 				this.Log(false, string.Format("Saved Screenshot: {0}", filename)); 
