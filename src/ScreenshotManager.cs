@@ -146,11 +146,13 @@ public class ScreenshotManager : MonoBehaviour, ISavegameSerializeable {
             // Gives up without saving once the counter loop has run past 990 times.
             if (counter > 990)
             {
+                Destroy(screenshot);
                 return;
             }
         }
 
 		File.WriteAllBytes(path, screenshot.EncodeToPNG());
+		Destroy(screenshot);
         galrerel.Framework.UpdateDeviceGallery(path);	
 	}
 
