@@ -202,24 +202,24 @@ public class ScrollAreaModule : IInputModule
 				{
 					if(mDelta.x > 0)
 					{
-						// The speed falls by cos(1 - min(1, 10·v)·π)·dt·0.065 each frame and is
+						// The speed falls by cos(max(0, 1 - min(1, 10·v)·π))·dt·0.065 each frame and is
 						// clamped at zero so it never changes sign.
-						mDelta.x = Mathf.Max(0, mDelta.x - Mathf.Cos(1 - Mathf.Min(1, mDelta.x * 10) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.x = Mathf.Max(0, mDelta.x - Mathf.Cos(Mathf.Max(0, 1 - Mathf.Min(1, mDelta.x * 10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 					else if(mDelta.x < 0)
 					{
-						mDelta.x = Mathf.Min(0, mDelta.x + Mathf.Cos(1 - Mathf.Min(1, mDelta.x * -10) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.x = Mathf.Min(0, mDelta.x + Mathf.Cos(Mathf.Max(0, 1 - Mathf.Min(1, mDelta.x * -10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 				}
 				else
 				{
 					if(mDelta.y > 0)
 					{
-						mDelta.y = Mathf.Max(0, mDelta.y - Mathf.Cos(1 - Mathf.Min(1, mDelta.y * 10) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.y = Mathf.Max(0, mDelta.y - Mathf.Cos(Mathf.Max(0, 1 - Mathf.Min(1, mDelta.y * 10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 					else if(mDelta.y < 0)
 					{
-						mDelta.y = Mathf.Min(0, mDelta.y + Mathf.Cos(1 - Mathf.Min(1, mDelta.y * -10) * Mathf.PI) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
+						mDelta.y = Mathf.Min(0, mDelta.y + Mathf.Cos(Mathf.Max(0, 1 - Mathf.Min(1, mDelta.y * -10) * Mathf.PI)) * RealTimesystem.RealDeltaTime * mScrollReduceFactor);
 					}
 				}
 				
