@@ -182,7 +182,9 @@ public class SheepNeedHandler : MonoBehaviour , IPoolable
 		// behind.
 		if (mThoughtBubble != null)
 		{
+			StopAllCoroutines();
 			GameObject.Destroy(mThoughtBubble.gameObject);
+			mFlockSheep.SetThoughtBubbleForbidden(false);
 		}
 	}
 
