@@ -56,6 +56,13 @@ public class SheepStateMachine : MonoBehaviour, IResetable
             // A stop handler can change the current state, which is why the current state is
             // checked again below.
             oldState.StopState(newState);
+
+            // If the stop handler forced another state, that state has already been started.
+            if (mState != null && mState != newState)
+            {
+                UnityEngine.Object.DestroyImmediate(oldState);
+                return;
+            }
         }
 
         // A new behavioral state could destroy itself so me need to check if it has a 
