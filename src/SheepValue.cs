@@ -95,18 +95,17 @@ public class SheepValue
             }
         }
         // The rate eases toward its target by target/5 per second, so it settles within about 5
-        // seconds. The step's sign follows the target, so for a positive target above the rate, or
-        // a negative one below, the rate closes in; other combinations jump straight to the target
-        // on the next Min or Max.
+        // seconds. The step always moves the rate toward the target, and the Min or Max stops it
+        // at the target.
         if (this.valueChangeOverTime < this.valueChangeOverTimeTarget)
         {
-            this.valueChangeOverTime = Mathf.Min(this.valueChangeOverTime + dt * this.valueChangeOverTimeTarget / 5f, this.valueChangeOverTimeTarget);
+            this.valueChangeOverTime = Mathf.Min(this.valueChangeOverTime + dt * Mathf.Abs(this.valueChangeOverTimeTarget) / 5f, this.valueChangeOverTimeTarget);
         }
         else
         {
             if (this.valueChangeOverTime > this.valueChangeOverTimeTarget)
             {
-                this.valueChangeOverTime = Mathf.Max(this.valueChangeOverTime + dt * this.valueChangeOverTimeTarget / 5f, this.valueChangeOverTimeTarget);
+                this.valueChangeOverTime = Mathf.Max(this.valueChangeOverTime - dt * Mathf.Abs(this.valueChangeOverTimeTarget) / 5f, this.valueChangeOverTimeTarget);
             }
         }
     }
