@@ -283,7 +283,7 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver
                     currentInputHandler.GetSubCategory(0).AddHighlight();
                 }
                 if (currentInputHandler.CategoryShopItems.Length > 0 && GetClaimedGamepadIndex() >= 0) {
-                    currentInputHandler.ShowItem(ItemEnum.PlaceHolder, GetClaimedGamepadIndex() > 0, _mCurrentlySelectedShopItemIndex - currentInputHandler.GetSubCategoryAmount());
+                    currentInputHandler.ShowItem(ItemEnum.PlaceHolder, GetClaimedGamepadIndex() > 0, currentInputHandler.GetSubCategoryAmount() + _mCurrentlySelectedShopItemIndex);
                 }
             }
             else if (GetClaimedGamepadIndex() >= 0)
@@ -347,7 +347,7 @@ public class ShopGamePadInputHandler : InputHandler, IBackButtonReceiver
 
         //Hier wird zwischen Kategorie und ShopSection verglichen ob die Switchen        
         Vector2 comparisonDirection = Vector2.zero;
-        // Right switches from tabs to items and left from items to tabs, since the tabs sit left
+        // Left switches from tabs to items and right from items to tabs, since the tabs sit right
         // of the items.
         if (itemSelection) {
             comparisonDirection = new Vector2(1, 0);
