@@ -108,6 +108,8 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
 
     private bool mIsInCooldown = false;
 
+    private Coroutine mCooldownCoroutine;
+
     // unlock
 
     private bool _isLocked = true;
@@ -163,7 +165,7 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
             mCooldownProgress = value; 
             if (!mIsInCooldown && value < 1f)
             { 
-                StartCoroutine(StartCooldown(value));
+                mCooldownCoroutine = StartCoroutine(StartCooldown(value));
             }
         }
     }
@@ -318,7 +320,7 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
         GoogleAnalyticsHandler.LogEvent("ITEM_PURCHASED", identifier, completeCost);
 
         // start cooldown
-        StartCoroutine(StartCooldown(0.0f));
+        mCooldownCoroutine = StartCoroutine(StartCooldown(0.0f));
 
         // get challenge reward info
         int amount = successCallback();
@@ -460,13 +462,14 @@ public abstract class ShopItem : MonoBehaviour, IComparable, IIconSupplier, ISav
     }
 
     /// <summary>
-    /// Only clears the flags. A running StartCooldown coroutine keeps stepping, because its loop
-    /// still sees progress below 1.
+    /// Clears the flags and stops a running StartCooldown coroutine.
     /// </summary>
     public void ResetCooldown()
     {
         if (mIsInCooldown)
         {
+            if (mCooldownCoroutine != null)
+                StopCoroutine(mCooldownCoroutine);
             mIsInCooldown = false;
             mCooldownProgress = 1.0f;
         }
