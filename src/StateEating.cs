@@ -33,8 +33,8 @@ public class StateEating : TargetState {
 	protected override void BeginState(ISheepState previousState)
 	{
 		mSheepMover = GetComponent<SheepMover>();
-		mConsumable = (Consumable)target;
-		mTossableConsumable = mConsumable.GetComponent<DragAndTossable>();
+		mConsumable = target as Consumable;
+		mTossableConsumable = mConsumable != null ? mConsumable.GetComponent<DragAndTossable>() : null;
 		// A love value below -50 counts as in love. It is recorded at the start so the head-fall
 		// only plays when this meal pushes the sheep across that threshold.
 		mInLove = mFlockSheep.love.value < -50.0f;
@@ -100,7 +100,7 @@ public class StateEating : TargetState {
 
 		// Challenges and the grass achievement count only when eating ran its full time or emptied
 		// the food.
-		if(mTimeToEat <= 0 || mConsumable.consumeValue <= 0)
+		if(mConsumable != null && (mTimeToEat <= 0 || mConsumable.consumeValue <= 0))
 		{
 			GlobalGameObjects.ChallengeController.OnChallengeProgress(typeof(ChallengeSheepEat), 1, true,
 			                                                          ItemEnum.PlaceHolder, transform.position + Checkmark.OFFSET_SHEEP);
