@@ -92,8 +92,7 @@ public class PlanMakeLove : PlanInteraction
     public void StartFlirting()
     {
         StateFlirting flirtingState = gameObject.AddComponent<StateFlirting>();
-        // An early end of flirting reports a failure and then a success; after the failure the
-        // connector ignores the success.
+        // An early end of flirting reports a failure, a full one a success.
         flirtingState.OnStateFailed += OnFail;
         flirtingState.OnStateSucceded += OnFinishedStep;
 

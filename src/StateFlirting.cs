@@ -49,9 +49,8 @@ public class StateFlirting : ISheepState
 				OnStateFailed();
 			}
 		}
-
-		// Success is reported on every end, even after a failure was reported for an early abort.
-		if(OnStateSucceded != null)
+		// Success is reported only when the state ends without an early abort.
+		else if(OnStateSucceded != null)
 		{
 			OnStateSucceded();
 		}
