@@ -82,9 +82,9 @@ public class StateHappyStarGain : ISheepState
       SpawnHappyStar(transform.position.y + 0.75f);
     }
 
-    // The timer counts up, so any end after the first frame reports failure, including the timeout
-    // end.
-    if(mTimer > 0.0f)
+    // An end before the animation duration has elapsed reports failure; the timeout end reports
+    // success.
+    if(mTimer < mAnimationDuration)
     {
       // execute callback
       if(OnStateFailed != null)
