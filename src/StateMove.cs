@@ -271,9 +271,13 @@ using System.Collections.Generic;
 					return;
 				}
 
-				// Only objects not already tracked count as new; known ones just stay in the list.
-				if (this.GetCollision(collisions[i].gameObject) == null) {
+				// Objects not tracked, or last touched over a second ago, count as new; recent ones just stay in the list.
+				CollisionHelper knownCollision = this.GetCollision(collisions[i].gameObject);
+				if (knownCollision == null) {
 					this.mLastSecondsCollisions.Add(new CollisionHelper(collisions[i].gameObject));
+					hasNewCollision = true;
+				} else if (knownCollision.lastCollision < Time.timeSinceLevelLoad - 1) {
+					knownCollision.SetCollision();
 					hasNewCollision = true;
 				}
 			}
