@@ -129,7 +129,7 @@ public class StateSleeping : ISheepState
 	
 	private void WoolOverlays(bool active)
 	{
-		SheepPartWoolOverlay[] woolOverlays = GetComponentsInChildren<SheepPartWoolOverlay>();
+		SheepPartWoolOverlay[] woolOverlays = GetComponentsInChildren<SheepPartWoolOverlay>(true);
 		foreach (SheepPartWoolOverlay part in woolOverlays) 
 		{
 			part.gameObject.SetActive(active);

@@ -124,7 +124,7 @@ public class StateWakeUp : ISheepState
 	// ------------------------------------------------- WOOL_OVERLAYS
 	private void WoolOverlays (bool active)
 	{
-		SheepPartWoolOverlay[] sheepParts = GetComponentsInChildren<SheepPartWoolOverlay>();
+		SheepPartWoolOverlay[] sheepParts = GetComponentsInChildren<SheepPartWoolOverlay>(true);
 		foreach (var sheepPart in sheepParts) 
 		{
 			sheepPart.gameObject.SetActive(active);

@@ -111,7 +111,7 @@ public class StateWarmUp : ISheepState
 	
 	private void WoolOverlays (bool active)
 	{
-		SheepPartWoolOverlay[] sheepParts = GetComponentsInChildren<SheepPartWoolOverlay>();
+		SheepPartWoolOverlay[] sheepParts = GetComponentsInChildren<SheepPartWoolOverlay>(true);
 		foreach (var sheepPart in sheepParts) 
 		{
 			sheepPart.gameObject.SetActive(active);
