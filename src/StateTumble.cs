@@ -58,12 +58,12 @@ public class StateTumble : ISheepState
 	
 	IEnumerator ReplayAnimation()
 	{
-		// Counts the clip down each frame and replays it until no replays remain, then ends the
-		// state unless it already ended.
-		while(!mEnded && mPlayTimes > 0)
+		// Counts the clip down each frame and replays it while replays remain; once the last clip
+		// has run out it ends the state unless it already ended.
+		while(!mEnded && (mPlayTimes > 0 || mAnimationTimer >= 0))
 		{
 			mAnimationTimer -= Time.deltaTime;
-			if(mAnimationTimer < 0)
+			if(mAnimationTimer < 0 && mPlayTimes > 0)
 			{
 				mPlayTimes--;
 				mSheepAnimationController.PlayAnimation(animData);
