@@ -67,6 +67,7 @@ public class StateWarmUp : ISheepState
 		mDuration = mSheepAnimationController.GetAnimationDuration(gotoWarmAnimation);
 		timer = mDuration - 0.1f;
 		lastHeat = mFlockSheep.heat.value;
+		heatUpMinTime = Random.Range(1,3);
 	}
 	
 	protected override void EndState (ISheepState nextState)
@@ -120,7 +121,7 @@ public class StateWarmUp : ISheepState
 
     float timer = 1.0f;
 	float lastHeat = -100.0f; // ~ infinity
-	float heatUpMinTime = Random.Range(1,3);
+	float heatUpMinTime = 1.0f;
 
 	void Update () 
 	{
