@@ -193,7 +193,7 @@ public class Strings {
 	public const string T_CONTROLS_CONFIRM = "T_CONTROLS_CONFIRM";
 	public const string T_CONTROLS_CONTINUE = "T_CONTROLS_CONTINUE";
 	public const string T_CONTROLS_MENU = "T_CONTROLS_MENU";
-	public const string T_CONTROLS_MOVE = "T_CONTROLS_MOVE ";
+	public const string T_CONTROLS_MOVE = "T_CONTROLS_MOVE";
 	public const string T_CONTROLS_PAUSE = "T_CONTROLS_PAUSE";
 	public const string T_CONTROLS_QUIT = "T_CONTROLS_QUIT";
 	public const string T_CONTROLS_SELECT = "T_CONTROLS_SELECT";
