@@ -128,7 +128,7 @@ public class SwingController : Toy, Highlightable, IResetable
 				{
 					// Braking is strongest near the bottom and fades to zero at the last peak;
 					// mMaxAngle is the signed angle at the last direction change.
-					mBoostForce = Mathf.Lerp(MAX_BREAK_POWER, 0, Mathf.Abs(currentAngle) / mMaxAngle);
+					mBoostForce = Mathf.Lerp(MAX_BREAK_POWER, 0, Mathf.Abs(currentAngle) / Mathf.Abs(mMaxAngle));
 				}
 				else
 				{
