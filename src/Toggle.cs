@@ -48,6 +48,7 @@ public class Toggle : MonoBehaviour
         mWidth = size.x;
         mHeight = size.y;
         mBorder = border;
+        mSize = size;
         value = startValue;
         mForegroundColor = frontColor;
         // The thumb is narrower than the track (0.6 of its width) and taller than it (1.4 of its
@@ -140,7 +141,7 @@ public class Toggle : MonoBehaviour
 
     public Vector3 GetSize()
     {
-        // mSize is never assigned in the shown code, so this returns its default value.
+        // mSize holds the size passed to Init.
         return mSize;
     }
 
