@@ -25,8 +25,8 @@ public class TumbleweedController : EnvironmentSpecificObject {
 	/// </summary>
 	public override void OnChanged() {
 		spawnTimer = float.MaxValue;
-		for (int i = 0; i < tumbleweeds.Length; i++) {
-			if (tumbleweeds != null) {
+		for (int i = 0; tumbleweeds != null && i < tumbleweeds.Length; i++) {
+			if (tumbleweeds[i] != null) {
 				var savegameObject = tumbleweeds[i].GetComponent<SaveGameObjectPool>();
 				if (savegameObject != null && savegameObject.type != ObjectPool.ObjectType.kNone) {
 					bool isActive = gameObject.activeSelf;
