@@ -140,11 +140,11 @@ public class TutorialSystem : MonoBehaviour, ISavegameSerializeable
 						Tutorial current = tempQueue.Dequeue();
 						if (current == tutorialA)
 						{
-							return 1;
+							return current == tutorialB ? 0 : -1;
 						}
 						else if (current == tutorialB)
 						{
-							return -1;
+							return 1;
 						}
 					}
 				}
