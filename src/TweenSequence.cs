@@ -7,15 +7,22 @@ using UnityEngine;
 /// </summary>
 public class TweenSequence : MonoBehaviour
 {
+	private Coroutine mCurrent;
+	private int mRunId;
+
 	public IEnumerator Run(params Tween[] tweens)
 	{
-		StopAllCoroutines();
+		int id = ++mRunId;
+		if (mCurrent != null) StopCoroutine(mCurrent);
 
 		foreach(Tween tween in tweens)
 		{
-			yield return StartCoroutine(tween.Run());
+			if (id != mRunId) yield break;
+			mCurrent = StartCoroutine(tween.Run());
+			yield return mCurrent;
 		}
 
+		if (id != mRunId) yield break;
 		Destroy(this);
 		yield return null;
 	}
