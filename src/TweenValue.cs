@@ -81,7 +81,7 @@ public class TweenValue : Tween
 			}
 			else
 			{
-				progress = 4 *Mathf.Pow(3*progress-3,2)/3;
+				progress = 8 *Mathf.Pow(3*progress-3,2)/3;
 			}
 			break;
 		}
