@@ -46,7 +46,7 @@ public class WorldConstraints : MonoBehaviour {
         float cameraWorldOffsetZ = (0 - worldMin.y) / worldDeltaZ;
 
         // Height of the cloud layer at z = 0. With defaults this is 2.
-        return cloudFrontHeight + cameraWorldOffsetZ * GetCloudLayerGradient();
+        return cloudFrontHeight + cameraWorldOffsetZ * (cloudBackHeight - cloudFrontHeight);
     }
 
     public float GetCloudLayerGradient() {
