@@ -435,6 +435,7 @@ public class WorldGenerator : MonoBehaviour
         }
 
         GenerateFloorMesh();
+        mVerts = null;
 
         // Get the actual data
         if (mVerts == null || mVerts.Length == 0)
