@@ -38,8 +38,8 @@ public static class XMLBuilderValue
 {
 	public static void Write(XMLBuilder xb, string valueName, string valueValue) 
 	{
-		// Names and values are inserted without escaping, so a "<" or "&" would make the XML
-		// unreadable on load.
-		xb.stringBuilder.AppendFormat("<{0}>{1}</{0}>\r\n", valueName, valueValue);
+		// Names are inserted without escaping, so a "<" or "&" in a name would make the XML
+		// unreadable on load. Values are escaped.
+		xb.stringBuilder.AppendFormat("<{0}>{1}</{0}>\r\n", valueName, System.Security.SecurityElement.Escape(valueValue));
 	}
 }
