@@ -160,6 +160,25 @@ public class ShopTests
 		}
 	}
 
+	[Fact]
+	public void CheatTabTappedAgainWhileShownLeavesTheShopTakingTaps()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonNo");
+			Config.EnableCheats(true);
+			GlobalGameObjects.Cheats.EnableCheats(true);
+			Press("chest");
+			Press("kCheat");
+			Assert.Equal(ShopItem.ShopItemCategory.kCheat, GlobalGameObjects.ShopHud.GetCurrentlyShownCategory());
+			Press("kCheat");
+			Press("kBuilding");
+			Config.EnableCheats(false);
+
+			Assert.Equal(ShopItem.ShopItemCategory.kBuilding, GlobalGameObjects.ShopHud.GetCurrentlyShownCategory());
+		}
+	}
+
 	// Experience as experience bubbles bring it, and the time the level-up messages take.
 	internal static void LevelUp(int experience)
 	{
