@@ -94,6 +94,32 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void SheepBoughtAgainInTheCooldownPaysGemsForTheStarsItLacks()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			// As the shop's tutorial unlocks it.
+			ShopItemHolder.GetInstance().GetItem(ItemEnum.ItemBuySheep).Unlock(false);
+			int gems = Amount(Resource.Gem);
+			// The first sheep costs 1 star of the 5; the second costs 5 of the 4 left, bought while
+			// the first purchase still cools down: 1 gem for the wait and 1 for the missing star.
+			for (int i = 0; i < 2; i++)
+			{
+				GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { ItemEnum.ItemBuySheep });
+				EngineLoop.RunFrames(10);
+				ShopHudItem hudItem = GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>().First(x => x.GetShopItem().itemIdentifier == ItemEnum.ItemBuySheep);
+				Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => new Vector3(640f, 200f), 10);
+				Press("Button_Accept");
+			}
+			Press("ButtonYes");
+
+			Assert.Equal(3, GlobalGameObjects.FlockManager.mSheeps.Count);
+			Assert.Equal(gems - 2, Amount(Resource.Gem));
+		}
+	}
+
+	[Fact]
 	public void ScenarioLockedUntilLevelSevenIsThenBoughtWithGemsForTheMissingStarsAndTheFarmChangesToIt()
 	{
 		using (GameSession game = new GameSession())
