@@ -366,6 +366,33 @@ public class SheepTests
 		}
 	}
 
+	[Fact]
+	public void WoollySheepTouchedInItsSleepShowsItsThighWoolAgain()
+	{
+		using (GameSession game = new GameSession())
+		{
+			FlockSheep sheep = Play(game, kNeedsFree);
+			// Grown wool makes the sheep's next plan growing it.
+			sheep.wool = 20f;
+			DecideNow(sheep);
+			RunUntil<StateGrowWool>(sheep, 300);
+			RunUntil<StateIdle>(sheep, 300);
+			ToTheMiddle(sheep);
+			sheep.energy.value = -90f;
+			DecideNow(sheep);
+			RunUntil<StateSleeping>(sheep, 600);
+			// Lying asleep, the sheep hides the wool over its thighs.
+			EngineLoop.RunFrames(200);
+
+			Input.BeginTouch(0, Body(sheep));
+			EngineLoop.RunFrames(3);
+			Input.EndTouch(0);
+			EngineLoop.RunFrames(60);
+
+			Assert.All(sheep.GetComponentsInChildren<SheepPartWoolOverlay>(true), part => Assert.True(part.gameObject.activeSelf));
+		}
+	}
+
 	// The tombstones on the pasture, plain and special.
 	static List<GameObject> Tombstones()
 	{
