@@ -95,6 +95,25 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void TutorialsQueuedWhenTheGameIsSavedComeBackInTheirOrderAfterARestart()
+	{
+		using (GameSession game = new GameSession())
+		{
+			SheepTests.Play(game);
+			TutorialSystem.GetInstance().EnqueueTutorial<TutorialThrowSheep>(600f);
+			TutorialSystem.GetInstance().EnqueueTutorial<TutorialTurnSheep>(600f);
+			EngineLoop.SendApplicationPause(true);
+
+			game.Restart();
+			EngineLoop.RunFrames(100);
+			game.Tap("PlayButton");
+			TutorialSystem.GetInstance().tutorialTimer = 0f;
+			RunUntil<TutorialThrowSheep>(Tutorial.TutorialState.kStateHighlight, 300);
+			Assert.Equal(Tutorial.TutorialState.kStateAvailable, State<TutorialTurnSheep>());
+		}
+	}
+
+	[Fact]
 	public void FlowerGrownAfterThePlantingTutorialIsPointedAtAndTheSheepEatingItStartsThePartnerTutorial()
 	{
 		using (GameSession game = new GameSession())
