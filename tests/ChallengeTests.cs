@@ -54,6 +54,22 @@ public class ChallengeTests
 		}
 	}
 
+	[Fact]
+	public void ChallengeSavedWithoutBalloonItemAndSecondsIsLoadedBack()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonYes");
+			ChallengeController controller = GlobalGameObjects.ChallengeController;
+			// What a save written before the balloon position, item and active seconds holds.
+			controller.saveCurrentChallenges = "ChallengeSheepDrink; 2; 1; 5; 3; 9; null||";
+
+			Challenge challenge = controller.GetChallenge(typeof(ChallengeSheepDrink));
+			Assert.NotNull(challenge);
+			Assert.Equal(5, challenge.targetAmount);
+		}
+	}
+
 	// The balloon that shows a challenge above the pasture, once it is accepted.
 	static T Balloon<T>(Challenge challenge) where T : BalloonModule
 	{
