@@ -50,7 +50,7 @@ public class ItemBuySheep : ItemPlaceable
                     if (tutorialSystem.IsTutorialFinished<TutorialRollSheep>())
                     {
                         //spawn baaaby sheep
-                        sheepitem = GlobalGameObjects.SheepSpawner.SpawnLanneRix(targetPosition);
+                        sheepitem = GlobalGameObjects.SheepSpawner.SpawnBaby(targetPosition);
                         if (sheepitem != null)
                         {
                             var stateMachine = sheepitem.GetComponent<SheepStateMachine>();

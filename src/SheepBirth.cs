@@ -26,7 +26,7 @@ public class SheepBirth : MonoBehaviour
 	/// </summary>
 	IEnumerator FallToGround()
 	{
-		GameObject go = GlobalGameObjects.SheepSpawner.SpawnLanneRix(new Vector3(transform.position.x, 1f, transform.position.z));
+		GameObject go = GlobalGameObjects.SheepSpawner.SpawnBaby(new Vector3(transform.position.x, 1f, transform.position.z));
 		Renderer[] sheepRenderer = go.GetComponentsInChildren<Renderer>();
 		for (int i = 0; i < sheepRenderer.Length; ++i)
 		{

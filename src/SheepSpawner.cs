@@ -65,7 +65,7 @@ public class SheepSpawner : MonoBehaviour
 				Collider[] collider = Physics.OverlapSphere(position, radius, LayerMask.GetMask("CollideWithSheep", "CollisionObject3D"));
 				if (collider.Length == 0)
 				{
-					SpawnLanneRix(position);
+					SpawnBaby(position);
 				}
 				else
 				{
@@ -99,7 +99,7 @@ public class SheepSpawner : MonoBehaviour
 		return @object;
 	}
 
-	public GameObject SpawnLanneRix(Vector3 position)
+	public GameObject SpawnBaby(Vector3 position)
 	{
 		WorldGenerator worldGenerator = GlobalGameObjects.WorldGenerator;
 		float groundHeight = worldGenerator.GetGroundHeight(position);

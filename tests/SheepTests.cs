@@ -478,7 +478,7 @@ public class SheepTests
 		using (GameSession game = new GameSession())
 		{
 			Play(game, kNeedsFree);
-			FlockSheep lamb = GlobalGameObjects.SheepSpawner.SpawnLanneRix(new Vector3(0f, 0f, 3f)).GetComponent<FlockSheep>();
+			FlockSheep lamb = GlobalGameObjects.SheepSpawner.SpawnBaby(new Vector3(0f, 0f, 3f)).GetComponent<FlockSheep>();
 			EngineLoop.RunFrame();
 			string name = lamb.Name;
 			// Three times as fast, the game's own key for it.
