@@ -310,7 +310,7 @@ public class StateIdle : ISheepState
 	}
 
 	/// <summary>
-	/// Chooses new animation to play for LanneRixs.
+	/// Chooses new animation to play for babies.
 	/// </summary>
 	private void GetNewIdleAnimationBaby()
 	{
