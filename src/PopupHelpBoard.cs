@@ -453,13 +453,13 @@ public class PopupHelpBoard : Popup
         float size = GlobalGameObjects.UICamera.orthographicSize;
 
         // SetPosition
-        StretchBox lolcat = mLinkedCurrent.Value.background;
+        StretchBox background = mLinkedCurrent.Value.background;
         // The background is placed from its left edge (x = -size) and sized 2*size wide, so it
         // spans the camera's full height-derived width.
-        lolcat.gameObject.transform.localPosition = new Vector3(-size, size*0.68f, 0);
+        background.gameObject.transform.localPosition = new Vector3(-size, size*0.68f, 0);
 
         // set new clipping area
-        lolcat.SetSize(size * 2, clippingHeight);
+        background.SetSize(size * 2, clippingHeight);
 
         // get the Textobject
         CCText newCCText = mLinkedCurrent.Value.text;
@@ -481,16 +481,16 @@ public class PopupHelpBoard : Popup
         newCCText.LineHeight = 1f;
 
         // set the clipping area
-        FitTextBoxInSpace(newCCText, lolcat.width * 0.85f, lolcat.height * DEFAULT_CLIPPING_WIDTH, FONT_SIZE_TEXT);
+        FitTextBoxInSpace(newCCText, background.width * 0.85f, background.height * DEFAULT_CLIPPING_WIDTH, FONT_SIZE_TEXT);
 
         // A wrapped caption needs a background 1.5 times taller (0.2 to 0.3). The box moves down
         // slightly and the text is refitted to the new box.
         if (newCCText.LineCount > 1)
         {
             clippingHeight = clippingHeight*1.5f;
-            lolcat.SetSize(lolcat.width, clippingHeight);
-            lolcat.gameObject.transform.localPosition = new Vector3(-size, size*0.635f, 0);
-            FitTextBoxInSpace(newCCText, lolcat.width * 0.85f, lolcat.height * DEFAULT_CLIPPING_WIDTH, FONT_SIZE_TEXT);
+            background.SetSize(background.width, clippingHeight);
+            background.gameObject.transform.localPosition = new Vector3(-size, size*0.635f, 0);
+            FitTextBoxInSpace(newCCText, background.width * 0.85f, background.height * DEFAULT_CLIPPING_WIDTH, FONT_SIZE_TEXT);
 
             newCCText.transform.localPosition = new Vector3(0.0f, size*0.79f, -0.25f); 
         }
