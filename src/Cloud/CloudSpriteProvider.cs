@@ -41,9 +41,9 @@ namespace Cloud
 
             // Returns the first matching entry's sprites, or null when no cloud type has that
             // category.
-            var foo = cloudTypes.Where(x => x.Category == size);
-            if (foo.Count() > 0)
-                return foo.First().Variations;
+            var matchingTypes = cloudTypes.Where(x => x.Category == size);
+            if (matchingTypes.Count() > 0)
+                return matchingTypes.First().Variations;
 
             return null;
         }
