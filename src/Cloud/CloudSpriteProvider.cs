@@ -28,15 +28,15 @@ namespace Cloud
 
         public Sprite[] GetSpritesForCloud(SizeCategory size, FrameType frameType)
         {
-            // Added-cloud frames ignore the parent size: rain looks up the special categories -99
-            // or -98, any other size uses category 1 or 2.
+            // Added-cloud frames ignore the parent size: rain looks up the special categories
+            // kAdditionalSmallRainClouds or kAdditionalBigRainClouds, any other size uses kSmall or kMedium.
             if (frameType == FrameType.kCloudAdditionSmall)
             {
-                size = size == SizeCategory.kRain ? (SizeCategory)(-99) : (SizeCategory)(1); //small
+                size = size == SizeCategory.kRain ? SizeCategory.kAdditionalSmallRainClouds : SizeCategory.kSmall; //small
             }
             else if (frameType == FrameType.kCloudAdditionMedium)
             {
-                size = size == SizeCategory.kRain ? (SizeCategory)(-98) : (SizeCategory)(2); //medium
+                size = size == SizeCategory.kRain ? SizeCategory.kAdditionalBigRainClouds : SizeCategory.kMedium; //medium
             }
 
             // Returns the first matching entry's sprites, or null when no cloud type has that
