@@ -75,11 +75,11 @@ public class StateWaitForEndOfAnimation : ISheepState
 	}
 		
 	// ------------------------------------------- ON_ANIMATION_CHANGED
-	private void OnAnimationChanged (AnimationData oldAnimmtion, AnimationData newAnimation)
+	private void OnAnimationChanged (AnimationData oldAnimation, AnimationData newAnimation)
 	{
 		// Only a change away from the watched clip ends the state. Restarting the same clip does
 		// not.
-		if (oldAnimmtion.Equals(animationToEnd) && ! oldAnimmtion.Equals(newAnimation))
+		if (oldAnimation.Equals(animationToEnd) && ! oldAnimation.Equals(newAnimation))
 		{
 			mSheepStateMachine.EndState();
 		}
