@@ -104,7 +104,7 @@ public class PopupScreenshot : Popup
 		mBackground = new StretchBox(size.x, size.y, borderSize * size.x, PopupConfiguration.ScreenshotPopupBackground(), PopupConfiguration.PopupBackgroundMaterial());
 		mBackground.gameObject.transform.parent = root;
 		// StretchBox is placed from its lower-left corner, so it is shifted by half its size to
-		// stay centred on the root. Line 344 repeats this every frame.
+		// stay centred on the root. The loop in ScalePhoto repeats this every frame.
 		mBackground.gameObject.transform.localPosition = new Vector3(0f - size.x * 0.5f, 0f - size.y * 0.5f, 0f);
 		mBackground.gameObject.layer = LayerMask.NameToLayer("UI");
 		mPhotoSize = new Vector3[2];
@@ -186,8 +186,8 @@ public class PopupScreenshot : Popup
 		// -0.05.
 		gameObject.transform.localPosition = mPhoto.transform.localPosition - new Vector3(0f, 0f, FRAME_EXTENT);
 		gameObject.transform.localScale = Vector3.one * (smallSize * 2f / mGlowRenderer.bounds.size.y);
-		// The frame is 0.025 larger than the photo, and line 181 offsets it by half of that
-		// (0.0125) plus half the photo to centre it.
+		// The frame is 0.025 larger than the photo, and its localPosition below offsets it by half
+		// of that (0.0125) plus half the photo to centre it.
 		mFrame = new StretchBox((smallSize * 2f) + 0.025f, (smallSize * 2f) + 0.025f, 0.15f, PopupConfiguration.ScreenshotPopupFrame(), PopupConfiguration.PopupBackgroundMaterial());
 		mFrame.gameObject.layer = LayerMask.NameToLayer("UI");
 		mFrame.gameObject.transform.parent = root;
@@ -345,7 +345,8 @@ public class PopupScreenshot : Popup
 				((Behaviour)mButtons[i]).enabled = true;
 			}
 		}
-		// All button actions are ignored until the animation ends and line 361 restores them.
+		// All button actions are ignored until the animation ends and the line after the loop
+		// restores them.
 		mProcessInputs = false;
 		mIsScaledDown = !mIsScaledDown;
 		Vector3[] vertices = new Vector3[4];
