@@ -188,7 +188,7 @@ public class PopupScreenshot : Popup
 		gameObject.transform.localScale = Vector3.one * (smallSize * 2f / mGlowRenderer.bounds.size.y);
 		// The frame is 0.025 larger than the photo, and its localPosition below offsets it by half
 		// of that (0.0125) plus half the photo to centre it.
-		mFrame = new StretchBox((smallSize * 2f) + 0.025f, (smallSize * 2f) + 0.025f, 0.15f, PopupConfiguration.ScreenshotPopupFrame(), PopupConfiguration.PopupBackgroundMaterial());
+		mFrame = new StretchBox((smallSize * 2f) + FRAME_EXTENT, (smallSize * 2f) + FRAME_EXTENT, 0.15f, PopupConfiguration.ScreenshotPopupFrame(), PopupConfiguration.PopupBackgroundMaterial());
 		mFrame.gameObject.layer = LayerMask.NameToLayer("UI");
 		mFrame.gameObject.transform.parent = root;
 		mFrame.gameObject.transform.localPosition = mPhoto.transform.localPosition - new Vector3(smallSize + 0.0125f, smallSize + 0.0125f, 0.05f);
@@ -377,8 +377,8 @@ public class PopupScreenshot : Popup
 			mPhoto.transform.localPosition = Vector3.Lerp(mPhotoPosition[0], mPhotoPosition[1], t);
 			Vector3 vector2 = Vector3.Lerp(mPhotoSize[0], mPhotoSize[1], t);
 			mPhotoCollider.size = vector2;
-			mFrame.SetSize(vector2.x + 0.025f, vector2.y + 0.025f);
-			mFrame.gameObject.transform.localPosition = mPhoto.transform.localPosition - new Vector3((vector2.x + 0.025f) * 0.5f, (vector2.y + 0.025f) * 0.5f, 0.05f);
+			mFrame.SetSize(vector2.x + FRAME_EXTENT, vector2.y + FRAME_EXTENT);
+			mFrame.gameObject.transform.localPosition = mPhoto.transform.localPosition - new Vector3((vector2.x + FRAME_EXTENT) * 0.5f, (vector2.y + FRAME_EXTENT) * 0.5f, 0.05f);
 			// The glow is 0.05 larger than the photo, while the frame is 0.025 larger.
 			float sx = (vector2.x + 0.05f) / mGlowRenderer.bounds.size.x;
 			float sy = (vector2.y + 0.05f) / mGlowRenderer.bounds.size.y;
@@ -386,7 +386,7 @@ public class PopupScreenshot : Popup
 			// reaches photo size + 0.05 whatever the sprite's pixel size.
 			mGlowRenderer.transform.localScale = new Vector3(mGlowRenderer.transform.localScale.x * sx, mGlowRenderer.transform.localScale.y * sy, mGlowRenderer.transform.localScale.z);
 			mGlowRenderer.transform.localPosition = mPhoto.transform.localPosition - new Vector3(0f, 0f, 0.025f);
-			float alpha = Mathf.Lerp(0.33f, 0f, t);
+			float alpha = Mathf.Lerp(GLOW_ALPHA, 0f, t);
 			mGlowRenderer.color = new Color(mGlowRenderer.color.r, mGlowRenderer.color.g, mGlowRenderer.color.b, alpha);
 
 			yield return null;
