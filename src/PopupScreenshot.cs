@@ -269,10 +269,10 @@ public class PopupScreenshot : Popup
 			// The loop runs backwards so RemoveAt does not skip entries.
 			for (int i = mButtons.Count - 1; i >= 0; i--)
 			{
-				if (((Object)mButtons[i]).name.Equals("SaveButton"))
+				if (mButtons[i].name.Equals("SaveButton"))
 				{
 					mButtons[i].GetComponent<SpriteRenderer>().sprite = PopupConfiguration.ScreenshotSaveSuccessfulButton();
-					((Behaviour)mButtons[i]).enabled = false;
+					mButtons[i].enabled = false;
 					// Removing the save button keeps ScalePhoto from re-enabling it after a zoom,
 					// so only one successful save is possible.
 					mButtons.RemoveAt(i);
@@ -330,7 +330,7 @@ public class PopupScreenshot : Popup
 			}
 			for (int i = 0; i < mButtons.Count; i++)
 			{
-				((Behaviour)mButtons[i]).enabled = false;
+				mButtons[i].enabled = false;
 			}
 		}
 		else
@@ -342,7 +342,7 @@ public class PopupScreenshot : Popup
 			}
 			for (int i = 0; i < mButtons.Count; i++)
 			{
-				((Behaviour)mButtons[i]).enabled = true;
+				mButtons[i].enabled = true;
 			}
 		}
 		// All button actions are ignored until the animation ends and the line after the loop
