@@ -221,7 +221,7 @@ public class SaveGameDeserializer
 			// Pool identifiers must have the form "ObjectType;typeId"; a shorter one throws when
 			// indexing.
 			string[] nameInformation = name.Split(new string[] {";"}, StringSplitOptions.RemoveEmptyEntries);
-			ObjectPool.ObjectType objectType = (ObjectPool.ObjectType)(ObjectPool.ObjectType)Enum.Parse(typeof(ObjectPool.ObjectType), nameInformation[0]);
+			ObjectPool.ObjectType objectType = (ObjectPool.ObjectType)Enum.Parse(typeof(ObjectPool.ObjectType), nameInformation[0]);
 			int typeId = int.Parse(nameInformation[1]);
 			
 			// A pooled object is taken from the pool rather than found in the scene, and then gets
