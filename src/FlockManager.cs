@@ -180,7 +180,7 @@ public class FlockManager : MonoBehaviour
     void UpdateSheepCounterAchievment()
     {
 
-        GlobalGameObjects.AchievementManager.SetProgress("grp.com.hg.cloudsandsheep2.sheepcounter", (int)mSheeps.Count);
+        GlobalGameObjects.AchievementManager.SetProgress("grp.com.hg.cloudsandsheep2.sheepcounter", mSheeps.Count);
         
     }
 	
@@ -203,7 +203,7 @@ public class FlockManager : MonoBehaviour
         SheepAmountUpdate();
 
         TutorialSystem tutorialSystem = TutorialSystem.GetInstance();
-        tutorialSystem.OnSheepDied((int)mSheeps.Count);
+        tutorialSystem.OnSheepDied(mSheeps.Count);
         bool showShopTutorial = tutorialSystem.IsTutorialFinished<TutorialShop>() || tutorialSystem.IsTutorialActive<TutorialShop>();
         bool showFriendTutorial = (tutorialSystem.IsTutorialFinished<TutorialFlower>() || tutorialSystem.IsTutorialActive<TutorialFlower>()) && !((tutorialSystem.IsTutorialFinished<TutorialPartnerFemale>() || tutorialSystem.IsTutorialFinished<TutorialPartnerMale>()));
 
