@@ -538,10 +538,10 @@ public class PlanController : MonoBehaviour, IItemUser, IResetable
 
         if (other != null)
         {
-            PlanInteraction plan = (PlanInteraction)StartNewPlan<T>(fromGuessIntention);
+            PlanInteraction plan = StartNewPlan<T>(fromGuessIntention);
             // The partner's current plan is stopped and replaced too; both plans are then linked
             // through one connector.
-            PlanInteraction otherPlan = (PlanInteraction)other.StartNewPlan<T>(fromGuessIntention);
+            PlanInteraction otherPlan = other.StartNewPlan<T>(fromGuessIntention);
 
             C connector = new C();
             connector.Init(plan, otherPlan);
@@ -577,8 +577,8 @@ public class PlanController : MonoBehaviour, IItemUser, IResetable
 
         if (other != null)
         {
-            PlanInteraction plan = (PlanInteraction)StartNewPlan<T>(fromGuessIntention);
-            PlanInteraction otherPlan = (PlanInteraction)other.StartNewPlan<T>(fromGuessIntention);
+            PlanInteraction plan = StartNewPlan<T>(fromGuessIntention);
+            PlanInteraction otherPlan = other.StartNewPlan<T>(fromGuessIntention);
 
             InteractionConnector connector = new C();
             connector.Init(plan, otherPlan);
