@@ -85,7 +85,7 @@ public class PlanTalkToSheep : PlanInteraction {
 	/// back through OnFinishedTalking so the dialogue can advance.
 	/// </summary>
 	public void StartTalking() {
-		StateTalk innerState = (StateTalk) gameObject.AddComponent<StateTalk>();
+		StateTalk innerState = gameObject.AddComponent<StateTalk>();
 		innerState.OnStateSucceded += OnFinishedTalking;
 		innerState.OnStateFailed += OnFail;
 
@@ -112,7 +112,7 @@ public class PlanTalkToSheep : PlanInteraction {
         {
             waitingState.SetSuccessful();
         }
-        StateLaughing innerState = (StateLaughing)gameObject.AddComponent<StateLaughing>();
+        StateLaughing innerState = gameObject.AddComponent<StateLaughing>();
         innerState.OnStateSucceded += OnFinishedTalking;
         innerState.OnStateFailed += OnFail;
 
@@ -121,7 +121,7 @@ public class PlanTalkToSheep : PlanInteraction {
     }
 
 	public void StartWatching() {
-		StateWatchAround innerState = (StateWatchAround) gameObject.AddComponent<StateWatchAround>();
+		StateWatchAround innerState = gameObject.AddComponent<StateWatchAround>();
 		innerState.OnStateSucceded += OnFinishedTalking;
 		innerState.OnStateFailed += OnFail;
 
