@@ -84,15 +84,15 @@ using System.Collections.Generic;
  			this.mRollSheep.transform.parent = this.transform;
  			this.mRollSheep.transform.localScale = Vector3.one;
 			
-			WoolSizeController woolSizeController = this.gameObject.GetComponent<WoolSizeController>() as WoolSizeController;
+			WoolSizeController woolSizeController = this.gameObject.GetComponent<WoolSizeController>();
 			WoolSizeController.WoolSize currentWoolSize = woolSizeController.GetWoolSize();
-			Animator animator = this.mRollSheep.GetComponent<Animator>() as Animator;
+			Animator animator = this.mRollSheep.GetComponent<Animator>();
 			if (this.mSheepAnimationController.isBaby) {
 				animator.Play("babyanimation_roll");
 			} else {
 				WoolSpriteProvider woolSpriteProvider = GlobalGameObjects.WoolSpriteProvider;
 				SheepPartBody sheepPartBody = this.mRollSheep.GetComponentInChildren<SheepPartBody>();
-				SpriteRenderer renderer = sheepPartBody.GetComponent<SpriteRenderer>() as SpriteRenderer;
+				SpriteRenderer renderer = sheepPartBody.GetComponent<SpriteRenderer>();
 				renderer.sprite = woolSpriteProvider.GetRollSpriteForWoolSize(currentWoolSize);
 				if (currentWoolSize == WoolSizeController.WoolSize.kSizeNone) {
 					sheepPartBody.GetComponent<SheepSprite>().spriteType = SheepSprite.SheepSpriteType.kDefault;
