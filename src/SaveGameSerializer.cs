@@ -89,7 +89,7 @@ public class SaveGameSerializer
 			XMLBuilderValue.Write(xb, "ObjectIdentifier", saveGameObject.GetObjectIdentifier());
 			// The header values must keep this order, because GetGameObject reads them in
 			// sequence.
-			XMLBuilderValue.Write(xb, "ObjectUniqueId", ((long)saveGameObject.uniqueId).ToSaveGameValue<long>());
+			XMLBuilderValue.Write(xb, "ObjectUniqueId", saveGameObject.uniqueId.ToSaveGameValue<long>());
 
 			// We also need savegameobjecttypes, as they might have progress to save
 			foreach(MonoBehaviour component in gameObject.GetComponents<MonoBehaviour>().Where(x => x is ISavegameSerializeable))
