@@ -78,7 +78,7 @@ public abstract class GemsModul : FlexGridModule
     protected void CreateRoot()
     {
         mRoot = new GameObject("Root");
-        mRoot.transform.parent = ((Component)this).transform;
+        mRoot.transform.parent = transform;
         // Centers the root in the grid cell; the grid extends down, so y is negative.
         mRoot.transform.localPosition = new Vector3(GridWidth * 0.5f, -GridHeight * 0.5f, 0f);
         // This offset is applied only to children later; the root itself stays centered in the
