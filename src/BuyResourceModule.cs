@@ -108,7 +108,7 @@ public class BuyResourceModule : ResourceShopModule
         // in total vertically.
         priceLabelHolder.transform.localScale = GetTextScale(priceLabel, buttonSize.x - priceIconRenderer.bounds.size.x - borderMargin * 2f, buttonSize.y - borderMargin * 3f);
         
-        float priceLabelWidth = priceLabel.mesh.bounds.size.x * ((Component)priceLabel).transform.localScale.x;
+        float priceLabelWidth = priceLabel.mesh.bounds.size.x * priceLabel.transform.localScale.x;
         // Splits the leftover width into three equal gaps: before the label, between label and
         // icon, and after the icon. Example: button 2, label 0.8, icon 0.5 gives (2 - 0.1 - 0.8 -
         // 0.5) / 3 = 0.2.
