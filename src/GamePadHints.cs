@@ -255,7 +255,7 @@ public class GamePadHints : MonoBehaviour
 		text.HorizontalAnchor = anchorHorizontal;
 		text.Text = description;
 	
-		((MonoBehaviour) text).GetComponent<Renderer>().material = textMaterial;
+		text.GetComponent<Renderer>().material = textMaterial;
 		text.Color = Color.white;	
 		text.LineHeight = 1f;
 		
@@ -263,7 +263,7 @@ public class GamePadHints : MonoBehaviour
 		
 		GameObject textShadow = Helper.CreateTextShadow(parent, textShadowMaterial, new Vector2(0f, -0.01f));
 		
-		textShadow.transform.parent = ((MonoBehaviour)text).gameObject.transform;
+		textShadow.transform.parent = text.gameObject.transform;
 		
 		return text;
 	}
