@@ -46,7 +46,7 @@ public class PopupDailyReward : Popup
 		gemDisplay.transform.parent = gameObject.transform;
 		gemDisplay.transform.localPosition = new Vector3(0f, 0f - num2 - 0.15f, -1f);
 		num2 += 0.25f + num;
-		GameObject buttons = popupDailyReward.GetButtons(defaultPopupSize, 0.2f, new Action(((Popup)popupDailyReward).ClosePopup), false, 0f);
+		GameObject buttons = popupDailyReward.GetButtons(defaultPopupSize, 0.2f, new Action(popupDailyReward.ClosePopup), false, 0f);
 		buttons.transform.parent = gameObject.transform;
 		// The x term cancels to zero. The buttons and the counter share one row, so num2 advances
 		// only once after both.
