@@ -413,7 +413,7 @@ public class UpgradeResourceStorageModule : ResourceShopModule
         _priceResource.transform.parent = _priceBox.transform;
         _priceResource.layer = root.layer;
         SpriteRenderer resourceRenderer = _priceResource.AddComponent<SpriteRenderer>();
-        resourceRenderer.sprite = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(priceResource).simpleIcon as Sprite;
+        resourceRenderer.sprite = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(priceResource).simpleIcon;
 
         float boundsX = resourceRenderer.bounds.size.x;
         float boundsY = resourceRenderer.bounds.size.y;
