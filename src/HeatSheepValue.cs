@@ -52,23 +52,23 @@ public class HeatSheepValue : SheepValue
         this.moodChange = 0f;
         this.healthChange = 0f;
         this.woolChange = 0f;
-        if (this._value < -80f)
+        if (this._value < LIMIT_LETHAL)
         {
             state = SheepValue.State.Lethal;
-            this.moodChange = -3f;
-            this.healthChange = -1f;
-            this.woolChange = -1f;
+            this.moodChange = MAX_MOOD_CHANGE;
+            this.healthChange = MAX_HEALTH_CHANGE;
+            this.woolChange = MAX_WOOL_CHANGE;
         }
         else
         {
-            if (this._value < -50f)
+            if (this._value < LIMIT_LOW)
             {
                 state = SheepValue.State.Low;
                 // Maps -50..-80 onto 0..1, e.g. -65 gives 0.5, mood -1.5, health and wool -0.5.
-                float num = (this._value - -50f) / -30f;
-                this.moodChange = -3f * num;
-                this.healthChange = -1f * num;
-                this.woolChange = -1f * num;
+                float num = (this._value - LIMIT_LOW) / -30f;
+                this.moodChange = MAX_MOOD_CHANGE * num;
+                this.healthChange = MAX_HEALTH_CHANGE * num;
+                this.woolChange = MAX_WOOL_CHANGE * num;
             }
             else
             {
@@ -83,7 +83,7 @@ public class HeatSheepValue : SheepValue
         {
             this.healthChange = 0f;
         }
-        this._value = Mathf.Clamp(newValue, -100f, 25f);
+        this._value = Mathf.Clamp(newValue, LIMIT_MIN, MAX_HEAT);
         this.state = state;
         if (this.constrainValue && this._value <= -49f)
         {
