@@ -31,7 +31,7 @@ public class PoisonSheepValue : SheepValue
             }
             else
             {
-                if (!this._isPoisoned && this._value < -50f)
+                if (!this._isPoisoned && this._value < LIMIT_LOW)
                 {
                     _isPoisoned = true;
                 }
@@ -46,24 +46,24 @@ public class PoisonSheepValue : SheepValue
         this.moodChange = 0f;
         this.healthChange = 0f;
         this.woolChange = 0f;
-        if (this._value < -80f)
+        if (this._value < LIMIT_LETHAL)
         {
             state = SheepValue.State.Lethal;
-            this.moodChange = -3f;
-            this.healthChange = -1f;
-            this.woolChange = -1f;
+            this.moodChange = MAX_MOOD_CHANGE;
+            this.healthChange = MAX_HEALTH_CHANGE;
+            this.woolChange = MAX_WOOL_CHANGE;
         }
         else
         {
-            if (this._value < -50f)
+            if (this._value < LIMIT_LOW)
             {
                 state = SheepValue.State.Low;
                 // Both branches scale from -40, e.g. -60 gives 0.5, mood -1.5, health and wool
                 // -0.5. Lerp clamps above 1, so -80 already gives full effect.
                 float time = (this._value - LIMIT_LITTLE) / LIMIT_LITTLE;
-                this.moodChange = Mathf.Lerp(0f, -3f, time);
-                this.healthChange = Mathf.Lerp(0f, -1f, time);
-                this.woolChange = Mathf.Lerp(0f, -1f, time);
+                this.moodChange = Mathf.Lerp(0f, MAX_MOOD_CHANGE, time);
+                this.healthChange = Mathf.Lerp(0f, MAX_HEALTH_CHANGE, time);
+                this.woolChange = Mathf.Lerp(0f, MAX_WOOL_CHANGE, time);
             }
             else
             {
@@ -73,9 +73,9 @@ public class PoisonSheepValue : SheepValue
                     if (this.isPoisoned)
                     {
                         float time2 = (this._value - LIMIT_LITTLE) / LIMIT_LITTLE;
-                        this.moodChange = Mathf.Lerp(0f, -3f, time2);
-                        this.healthChange = Mathf.Lerp(0f, -1f, time2);
-                        this.woolChange = Mathf.Lerp(0f, -1f, time2);
+                        this.moodChange = Mathf.Lerp(0f, MAX_MOOD_CHANGE, time2);
+                        this.healthChange = Mathf.Lerp(0f, MAX_HEALTH_CHANGE, time2);
+                        this.woolChange = Mathf.Lerp(0f, MAX_WOOL_CHANGE, time2);
                     }
                 }
                 else
@@ -92,7 +92,7 @@ public class PoisonSheepValue : SheepValue
         {
             this.healthChange = 0f;
         }
-        this._value = Mathf.Clamp(newValue, -100f, 100f);
+        this._value = Mathf.Clamp(newValue, LIMIT_MIN, LIMIT_MAX);
         this.state = state;
         if (this.constrainValue && this._value <= -49f)
         {
