@@ -15,7 +15,7 @@ public class EnergySheepValue : SheepValue
         get
         {
             // Sleepy is recomputed on every read from the current value below -50.
-            if (this._value < -50f)
+            if (this._value < LIMIT_LOW)
             {
                 _isSleepy = true;
             }
@@ -33,16 +33,16 @@ public class EnergySheepValue : SheepValue
         this.healthChange = 0f;
         this.woolChange = 0f;
         // Thresholds use the value from before this update.
-        if (this._value < -60f)
+        if (this._value < LIMIT_VERY_LOW)
         {
             state = SheepValue.State.Lethal;
             // Maps -60..-100 onto 0..1, e.g. -80 gives 0.5 and mood -1.5.
-            float time = (this._value - -60f) / -40f;
-            this.moodChange = -3f * time;
+            float time = (this._value - LIMIT_VERY_LOW) / -40f;
+            this.moodChange = MAX_MOOD_CHANGE * time;
         }
         else
         {
-            if (this._value < -50f)
+            if (this._value < LIMIT_LOW)
             {
                 state = SheepValue.State.Low;
             }
@@ -56,7 +56,7 @@ public class EnergySheepValue : SheepValue
                 }
             }
         }
-        this._value = Mathf.Clamp(newValue, -100f, 100f);
+        this._value = Mathf.Clamp(newValue, LIMIT_MIN, LIMIT_MAX);
         this.state = state;
         if (this.constrainValue && this._value <= -49f)
         {
