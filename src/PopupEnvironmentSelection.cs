@@ -33,40 +33,40 @@ public class PopupEnvironmentSelection : Popup
 		public Environment(PopupEnvironmentSelection popup, Vector2 size, float angle, EnvironmentData data, ScrollAreaModule scrollModule)
 		{
 			mPopup = popup;
-			Sprite sprite = PopupConfiguration.EnvironmentStretchboxFront();
+			Sprite stretchboxFront = PopupConfiguration.EnvironmentStretchboxFront();
 			Sprite stretchboxBack = PopupConfiguration.EnvironmentStretchboxBack();
 			Sprite stretchboxActive = PopupConfiguration.EnvironmentStretchboxActive();
 			Sprite priceTagBackgroundBoxSmall = GlobalGameObjects.ShopHud.priceTagBackgroundBoxSmall;
 			Sprite priceTagBackgroundBoxSmallForeground = GlobalGameObjects.ShopHud.priceTagBackgroundBoxSmallForeground;
 			Material material = new Material(PopupConfiguration.UnlitColorMaterial());
-			Material material2 = GlobalGameObjects.PopupProvider.materialStretchbox;
+			Material labelMaterial = GlobalGameObjects.PopupProvider.materialStretchbox;
 			this.gameObject = new GameObject(data.GetEnumIdentifier() + "_Root");
-			GameObject gameObject = new GameObject("BackgroundRoot");
-			gameObject.transform.parent = this.gameObject.transform;
-			GameObject gameObject2 = new GameObject("StretchboxRoot");
-			gameObject2.transform.parent = gameObject.transform;
-			gameObject2.transform.localPosition = Vector3.zero;
+			GameObject backgroundRoot = new GameObject("BackgroundRoot");
+			backgroundRoot.transform.parent = this.gameObject.transform;
+			GameObject stretchboxRoot = new GameObject("StretchboxRoot");
+			stretchboxRoot.transform.parent = backgroundRoot.transform;
+			stretchboxRoot.transform.localPosition = Vector3.zero;
 			// Shrinks the square so that, once tilted by the angle, its bounding width is 90% of
 			// the tile width: width × (|sin| + |cos|) = 0.9 × size.x. For example, at 5° the sum
 			// is about 0.087 + 0.996 = 1.083, so a tile 1.0 wide gets a box about 0.83 wide.
-			float num = size.x * 0.9f / (Mathf.Abs(Mathf.Sin((float)Math.PI / 180f * angle)) + Mathf.Abs(Mathf.Cos((float)Math.PI / 180f * angle)));
-			CreateDefaultBackground(gameObject2, num, data, stretchboxBack, sprite, material);
-			CreateActiveBackground(gameObject2, num, stretchboxActive, material);
+			float boxWidth = size.x * 0.9f / (Mathf.Abs(Mathf.Sin((float)Math.PI / 180f * angle)) + Mathf.Abs(Mathf.Cos((float)Math.PI / 180f * angle)));
+			CreateDefaultBackground(stretchboxRoot, boxWidth, data, stretchboxBack, stretchboxFront, material);
+			CreateActiveBackground(stretchboxRoot, boxWidth, stretchboxActive, material);
 			CreateTitle(this.gameObject, data, size);
-			CreateIcon(gameObject, data, size);
+			CreateIcon(backgroundRoot, data, size);
 			// Lowers the box and icon by 30% of the height left over above the square, leaving
 			// room for the title placed at 0.375 × size.y.
-			gameObject.transform.localPosition = new Vector3(0f, (0f - (size.y - size.x)) * 0.3f, 0f);
+			backgroundRoot.transform.localPosition = new Vector3(0f, (0f - (size.y - size.x)) * 0.3f, 0f);
 			MakeButton(size, scrollModule);
 			Vector2 stretchboxSize = new Vector2(0.4f, 0.2f);
-			float num2 = 0.033f;
-			CreatePriceLabel(gameObject2, data, num, stretchboxSize, num2, priceTagBackgroundBoxSmall, priceTagBackgroundBoxSmallForeground, material2);
+			float margin = 0.033f;
+			CreatePriceLabel(stretchboxRoot, data, boxWidth, stretchboxSize, margin, priceTagBackgroundBoxSmall, priceTagBackgroundBoxSmallForeground, labelMaterial);
 			stretchboxSize = new Vector2(0.85f, 0.275f);
-			CreateUnlockLabel(gameObject2, data, num, stretchboxSize, priceTagBackgroundBoxSmallForeground, priceTagBackgroundBoxSmall, material2);
+			CreateUnlockLabel(stretchboxRoot, data, boxWidth, stretchboxSize, priceTagBackgroundBoxSmallForeground, priceTagBackgroundBoxSmall, labelMaterial);
 			// Rotation is applied only after the price and unlock labels are parented here, so
 			// they tilt together with the box. The title and icon are not under this root and stay
 			// upright.
-			gameObject2.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
+			stretchboxRoot.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
 			int layer = LayerMask.NameToLayer("UI");
 			// Runs after every child is created, so each one is drawn and hit-tested on the UI
 			// layer. Children added later would keep the default layer.
@@ -82,14 +82,14 @@ public class PopupEnvironmentSelection : Popup
 
 		protected void CreateDefaultBackground(GameObject root, float boxWidth, EnvironmentData data, Sprite stretchboxBack, Sprite stretchboxFront, Material material)
 		{
-			StretchBox stretchBox = new StretchBox(boxWidth, boxWidth, 0.2f, stretchboxBack, material);
-			stretchBox.gameObject.transform.parent = root.transform;
-			stretchBox.gameObject.transform.localPosition = new Vector3((0f - boxWidth) * 0.5f, (0f - boxWidth) * 0.5f, 0f);
-			mDefaultBackground = stretchBox.gameObject;
-			StretchBox stretchBox2 = new StretchBox(boxWidth, boxWidth, 0.2f, stretchboxFront, material);
-			stretchBox2.SetColor(data.iconBackgroundColor);
-			stretchBox2.gameObject.transform.parent = stretchBox.gameObject.transform;
-			stretchBox2.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.05f);
+			StretchBox backBox = new StretchBox(boxWidth, boxWidth, 0.2f, stretchboxBack, material);
+			backBox.gameObject.transform.parent = root.transform;
+			backBox.gameObject.transform.localPosition = new Vector3((0f - boxWidth) * 0.5f, (0f - boxWidth) * 0.5f, 0f);
+			mDefaultBackground = backBox.gameObject;
+			StretchBox frontBox = new StretchBox(boxWidth, boxWidth, 0.2f, stretchboxFront, material);
+			frontBox.SetColor(data.iconBackgroundColor);
+			frontBox.gameObject.transform.parent = backBox.gameObject.transform;
+			frontBox.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.05f);
 		}
 
 		protected void CreateActiveBackground(GameObject root, float boxWidth, Sprite stretchboxActive, Material material)
@@ -102,10 +102,10 @@ public class PopupEnvironmentSelection : Popup
 
 		protected void CreateTitle(GameObject root, EnvironmentData data, Vector2 size)
 		{
-			GameObject gameObject = new GameObject("Title");
-			gameObject.transform.parent = root.transform;
-			CCText cCText = gameObject.AddComponent<CCText>();
-			gameObject.AddComponent<LocalizedCCText>();
+			GameObject title = new GameObject("Title");
+			title.transform.parent = root.transform;
+			CCText cCText = title.AddComponent<CCText>();
+			title.AddComponent<LocalizedCCText>();
 			cCText.GetComponent<Renderer>().material = PopupConfiguration.EnvironmentIconTitleMaterial();
 			cCText.Alignment = CCText.AlignmentMode.Center;
 			cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
@@ -118,15 +118,15 @@ public class PopupEnvironmentSelection : Popup
 
 		protected void CreateIcon(GameObject root, EnvironmentData data, Vector2 size)
 		{
-			GameObject gameObject = new GameObject("Icon");
-			gameObject.transform.parent = root.transform;
-			gameObject.transform.localPosition = new Vector3(0f, 0f, -0.1f);
-			mIconRenderer = gameObject.AddComponent<SpriteRenderer>();
+			GameObject icon = new GameObject("Icon");
+			icon.transform.parent = root.transform;
+			icon.transform.localPosition = new Vector3(0f, 0f, -0.1f);
+			mIconRenderer = icon.AddComponent<SpriteRenderer>();
 			mIconRenderer.sprite = data.icon;
 			mIconRenderer.material = PopupConfiguration.SaturationMaterial();
 			// Bounds are read while the scale is still 1, so the icon's height ends up at 70% of
 			// the tile width whatever the sprite's pixel size.
-			gameObject.transform.localScale = Vector3.one * (size.x * 0.7f / mIconRenderer.bounds.size.y);
+			icon.transform.localScale = Vector3.one * (size.x * 0.7f / mIconRenderer.bounds.size.y);
 		}
 
 		protected void MakeButton(Vector2 size, ScrollAreaModule scrollModule)
@@ -146,9 +146,9 @@ public class PopupEnvironmentSelection : Popup
 			mPriceLabel = new GameObject("PriceBox");
 			mPriceLabel.transform.parent = root.transform;
 			mPriceLabel.transform.localPosition = new Vector3(0f, (0f - boxWidth) * 0.52f, -0.2f);
-			StretchBox stretchBox = new StretchBox(stretchboxSize.x, stretchboxSize.y, 0.2f, background, spriteMaterial);
-			stretchBox.gameObject.transform.parent = mPriceLabel.transform;
-			stretchBox.gameObject.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.5f, (0f - stretchboxSize.y) * 0.5f, -0.1f);
+			StretchBox backgroundBox = new StretchBox(stretchboxSize.x, stretchboxSize.y, 0.2f, background, spriteMaterial);
+			backgroundBox.gameObject.transform.parent = mPriceLabel.transform;
+			backgroundBox.gameObject.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.5f, (0f - stretchboxSize.y) * 0.5f, -0.1f);
 			new StretchBox(stretchboxSize.x, stretchboxSize.y, 0.2f, foreground, spriteMaterial)
 			{
 				gameObject = 
@@ -160,32 +160,32 @@ public class PopupEnvironmentSelection : Popup
 					}
 				}
 			}.SetColor(GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(Resource.HappyStars).buttonColor);
-			GameObject gameObject = new GameObject("PriceIcon");
-			gameObject.transform.parent = mPriceLabel.transform;
-			gameObject.transform.localPosition = new Vector3(stretchboxSize.x * 0.15f, 0f, -0.25f);
-			SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+			GameObject priceIcon = new GameObject("PriceIcon");
+			priceIcon.transform.parent = mPriceLabel.transform;
+			priceIcon.transform.localPosition = new Vector3(stretchboxSize.x * 0.15f, 0f, -0.25f);
+			SpriteRenderer spriteRenderer = priceIcon.AddComponent<SpriteRenderer>();
 			spriteRenderer.sprite = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(Resource.HappyStars).simpleIcon;
 			float x = spriteRenderer.bounds.size.x;
 			float y = spriteRenderer.bounds.size.y;
 			// Divides by the larger side so the icon fits a unit square, then takes 55% of the
 			// label height, keeping its aspect ratio.
-			float num = ((x > y) ? (1f / x) : (1f / y));
-			gameObject.transform.localScale = Vector3.one * num * stretchboxSize.y * 0.55f;
-			GameObject gameObject2 = new GameObject("Price");
-			gameObject2.transform.parent = mPriceLabel.transform;
-			gameObject2.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.15f, 0f, -0.25f);
+			float unitScale = ((x > y) ? (1f / x) : (1f / y));
+			priceIcon.transform.localScale = Vector3.one * unitScale * stretchboxSize.y * 0.55f;
+			GameObject priceText = new GameObject("Price");
+			priceText.transform.parent = mPriceLabel.transform;
+			priceText.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.15f, 0f, -0.25f);
 			Material priceMaterial = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(Resource.HappyStars).priceMaterial;
-			CCText cCText = Helper.CreateText(gameObject2, priceMaterial, data.priceToBuy.ToString());
+			CCText cCText = Helper.CreateText(priceText, priceMaterial, data.priceToBuy.ToString());
 			cCText.Font = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(Resource.HappyStars).priceFont;
 			// Text is shrunk to the width left after the icon and two margins, and to the height
 			// minus three margins.
-			gameObject2.transform.localScale = GetTextScale(cCText, stretchboxSize.x - spriteRenderer.bounds.size.x - margin * 2f, stretchboxSize.y - margin * 3f);
-			float num2 = cCText.mesh.bounds.size.x * cCText.transform.localScale.x;
+			priceText.transform.localScale = GetTextScale(cCText, stretchboxSize.x - spriteRenderer.bounds.size.x - margin * 2f, stretchboxSize.y - margin * 3f);
+			float textWidth = cCText.mesh.bounds.size.x * cCText.transform.localScale.x;
 			// The free horizontal space is split into three equal gaps. The text sits at the left
 			// margin, and the icon is centred two gaps further right, after the text.
-			float num3 = (stretchboxSize.x - margin * 2f - num2 - spriteRenderer.bounds.size.x) / 3f;
-			gameObject2.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.5f + margin + num2 * 0.5f, 0f, -0.25f);
-			gameObject.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.5f + margin + num3 * 2f + num2 + spriteRenderer.bounds.size.x * 0.5f, 0f, -0.25f);
+			float gap = (stretchboxSize.x - margin * 2f - textWidth - spriteRenderer.bounds.size.x) / 3f;
+			priceText.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.5f + margin + textWidth * 0.5f, 0f, -0.25f);
+			priceIcon.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.5f + margin + gap * 2f + textWidth + spriteRenderer.bounds.size.x * 0.5f, 0f, -0.25f);
 		}
 
 		protected void CreateUnlockLabel(GameObject root, EnvironmentData data, float boxWidth, Vector2 stretchboxSize, Sprite foreground, Sprite background, Material spriteMaterial)
@@ -196,34 +196,34 @@ public class PopupEnvironmentSelection : Popup
 			StretchBox stretchBox = new StretchBox(stretchboxSize.x, stretchboxSize.y, 0.2f, background, spriteMaterial);
 			stretchBox.gameObject.transform.parent = mUnlockLabel.transform;
 			stretchBox.gameObject.transform.localPosition = new Vector3((0f - stretchboxSize.x) * 0.5f, (0f - stretchboxSize.y) * 0.5f, -0.1f);
-			GameObject gameObject = stretchBox.gameObject;
+			GameObject backgroundBox = stretchBox.gameObject;
 			stretchBox = new StretchBox(stretchboxSize.x, stretchboxSize.y, 0.2f, foreground, spriteMaterial);
-			stretchBox.gameObject.transform.parent = gameObject.transform;
+			stretchBox.gameObject.transform.parent = backgroundBox.transform;
 			stretchBox.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.15f);
 			stretchBox.SetColor(new Color(0.8f, 0.8f, 0.8f, 1f));
-			GameObject gameObject2 = stretchBox.gameObject;
-			GameObject gameObject3 = new GameObject("LockIcon");
-			gameObject3.transform.parent = mUnlockLabel.transform;
+			GameObject foregroundBox = stretchBox.gameObject;
+			GameObject lockIcon = new GameObject("LockIcon");
+			lockIcon.transform.parent = mUnlockLabel.transform;
 			// The StretchBox origin is its lower-left corner, so 0.55 of its width sets the lock
 			// icon just right of the label's centre line.
-			gameObject3.transform.localPosition = new Vector3(gameObject.GetComponent<Renderer>().bounds.size.x * 0.55f, 0f, -0.3f);
-			SpriteRenderer spriteRenderer = gameObject3.AddComponent<SpriteRenderer>();
+			lockIcon.transform.localPosition = new Vector3(backgroundBox.GetComponent<Renderer>().bounds.size.x * 0.55f, 0f, -0.3f);
+			SpriteRenderer spriteRenderer = lockIcon.AddComponent<SpriteRenderer>();
 			spriteRenderer.sprite = PopupConfiguration.LockIcon();
 			// Scaled so the lock is 70% of the label's rendered height.
-			gameObject3.transform.localScale = Vector3.one * (gameObject.GetComponent<Renderer>().bounds.size.y * 0.7f / spriteRenderer.bounds.size.y);
-			GameObject gameObject4 = new GameObject("UnlockText");
-			CCText cCText = gameObject4.AddComponent<CCText>();
+			lockIcon.transform.localScale = Vector3.one * (backgroundBox.GetComponent<Renderer>().bounds.size.y * 0.7f / spriteRenderer.bounds.size.y);
+			GameObject unlockText = new GameObject("UnlockText");
+			CCText cCText = unlockText.AddComponent<CCText>();
 			cCText.GetComponent<Renderer>().sharedMaterial = PopupConfiguration.LockedTextMaterial();
 			cCText.Font = BitmapManager.GetFont(PopupConfiguration.LockedTextMaterial());
 			cCText.Alignment = CCText.AlignmentMode.Center;
 			cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
 			cCText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
 			cCText.Text = data.GetUnlockText();
-			Popup.FitTextBoxInSpace(cCText, gameObject2.GetComponent<Renderer>().bounds.size.x * 0.8f, gameObject2.GetComponent<Renderer>().bounds.size.y * 0.8f, 0.1f);
-			gameObject4.transform.parent = gameObject2.transform;
+			Popup.FitTextBoxInSpace(cCText, foregroundBox.GetComponent<Renderer>().bounds.size.x * 0.8f, foregroundBox.GetComponent<Renderer>().bounds.size.y * 0.8f, 0.1f);
+			unlockText.transform.parent = foregroundBox.transform;
 			// Offsets by the extents because the parent StretchBox is anchored at its lower-left
 			// corner. This places the centre-anchored text in the middle of the box.
-			cCText.transform.localPosition = new Vector3(gameObject2.GetComponent<Renderer>().bounds.extents.x, gameObject2.GetComponent<Renderer>().bounds.extents.y, -0.35f);
+			cCText.transform.localPosition = new Vector3(foregroundBox.GetComponent<Renderer>().bounds.extents.x, foregroundBox.GetComponent<Renderer>().bounds.extents.y, -0.35f);
 		}
 
 		protected Vector3 GetTextScale(CCText label, float maxX, float maxY)
@@ -231,9 +231,9 @@ public class PopupEnvironmentSelection : Popup
 			// The mesh bounds must be current before the scale is derived. An empty text would
 			// give a zero size and an infinite scale.
 			label.mesh.RecalculateBounds();
-			float num = maxX / label.mesh.bounds.size.x;
-			float num2 = maxY / label.mesh.bounds.size.y;
-			return Vector3.one * Mathf.Min(num, num2);
+			float scaleX = maxX / label.mesh.bounds.size.x;
+			float scaleY = maxY / label.mesh.bounds.size.y;
+			return Vector3.one * Mathf.Min(scaleX, scaleY);
 		}
 
 		public void UpdateDisplay()
@@ -352,9 +352,9 @@ public class PopupEnvironmentSelection : Popup
 		get
 		{
 			float availableScreenHeight = Config.GetAvailableScreenHeight(true);
-			float num = Screen.width;
-			float num2 = (float)Screen.height * availableScreenHeight;
-			return new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (num / num2), 1.6f);
+			float screenWidth = Screen.width;
+			float usableScreenHeight = (float)Screen.height * availableScreenHeight;
+			return new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (screenWidth / usableScreenHeight), 1.6f);
 		}
 	}
 
@@ -383,59 +383,59 @@ public class PopupEnvironmentSelection : Popup
 		{
 			Popup.StopTimeScale();
 		}
-		Vector2 vector = SIZE;
-		int num = LayerMask.NameToLayer("UI");
+		Vector2 size = SIZE;
+		int layer = LayerMask.NameToLayer("UI");
 		float borderDistance = 0.25f;
-		GameObject gameObject = new GameObject("PopupRoot");
-		PopupEnvironmentSelection popupEnvironmentSelection = gameObject.AddComponent<PopupEnvironmentSelection>();
+		GameObject root = new GameObject("PopupRoot");
+		PopupEnvironmentSelection popupEnvironmentSelection = root.AddComponent<PopupEnvironmentSelection>();
 		popupEnvironmentSelection.mPauseGame = param.ShouldPause;
-		GameObject gameObject2 = popupEnvironmentSelection.CreateBackground(vector, borderDistance);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3((0f - vector.x) * 0.5f, (0f - vector.y) * 0.5f, 0f);
-		float num2 = 0.075f;
-		GameObject gameObject3 = popupEnvironmentSelection.CreateIcon(param.CategoryIcon, param.ButtonBackground, vector.y * 0.225f);
-		float x = gameObject3.GetComponent<Renderer>().bounds.size.x;
-		gameObject3.transform.parent = gameObject.transform;
+		GameObject background = popupEnvironmentSelection.CreateBackground(size, borderDistance);
+		background.transform.parent = root.transform;
+		background.transform.localPosition = new Vector3((0f - size.x) * 0.5f, (0f - size.y) * 0.5f, 0f);
+		float topMargin = 0.075f;
+		GameObject icon = popupEnvironmentSelection.CreateIcon(param.CategoryIcon, param.ButtonBackground, size.y * 0.225f);
+		float iconWidth = icon.GetComponent<Renderer>().bounds.size.x;
+		icon.transform.parent = root.transform;
 		// Left-aligns the category icon with the popup edge: its centre is half its own width in
 		// from -size.x/2.
-		gameObject3.transform.localPosition = new Vector3((0f - vector.x + x) * 0.5f, vector.y * 0.5f - num2, -0.15f);
-		GameObject gameObject4 = popupEnvironmentSelection.CreateBackButton(param.BackButton, param.ButtonBackground, vector.y * 0.15f);
-		float x2 = gameObject4.GetComponentInChildren<Renderer>().bounds.size.x;
-		gameObject4.transform.parent = gameObject.transform;
+		icon.transform.localPosition = new Vector3((0f - size.x + iconWidth) * 0.5f, size.y * 0.5f - topMargin, -0.15f);
+		GameObject backButton = popupEnvironmentSelection.CreateBackButton(param.BackButton, param.ButtonBackground, size.y * 0.15f);
+		float backButtonWidth = backButton.GetComponentInChildren<Renderer>().bounds.size.x;
+		backButton.transform.parent = root.transform;
 		// The back button sits just right of the icon, with a 0.025 gap.
-		gameObject4.transform.localPosition = new Vector3((0f - vector.x) * 0.5f + x + x2 * 0.5f + 0.025f, vector.y * 0.5f - num2, -0.175f);
-		float x3 = gameObject4.GetComponentInChildren<ModularInputHandler>().maxColliderDimensions.x;
-		float x4 = ScreenHelper.GetScreenLowerLeftCorner(false).x;
+		backButton.transform.localPosition = new Vector3((0f - size.x) * 0.5f + iconWidth + backButtonWidth * 0.5f + 0.025f, size.y * 0.5f - topMargin, -0.175f);
+		float backButtonReach = backButton.GetComponentInChildren<ModularInputHandler>().maxColliderDimensions.x;
+		float screenLeft = ScreenHelper.GetScreenLowerLeftCorner(false).x;
 		// The title gets the screen width minus the back button's collider reach on both sides, so
 		// it stays centred without overlapping the button.
-		float width = ScreenHelper.GetScreenWorldWidth() - (x3 - x4) * 2f;
-		GameObject gameObject5 = popupEnvironmentSelection.CreateTitle(galrerel.Language.Get("T_SCENARIO_TITLE"), vector.y * 0.08f, width);
-		gameObject5.transform.parent = gameObject.transform;
-		gameObject5.transform.localPosition = new Vector3(0f, vector.y * 0.5f - num2, -0.1f);
+		float width = ScreenHelper.GetScreenWorldWidth() - (backButtonReach - screenLeft) * 2f;
+		GameObject title = popupEnvironmentSelection.CreateTitle(galrerel.Language.Get("T_SCENARIO_TITLE"), size.y * 0.08f, width);
+		title.transform.parent = root.transform;
+		title.transform.localPosition = new Vector3(0f, size.y * 0.5f - topMargin, -0.1f);
 		// Tile height is the popup height minus the header row and a 0.2 margin. Tiles are 0.8
 		// times as wide as they are tall.
-		float num3 = vector.y - num2 - x * 0.5f - 0.2f;
-		GameObject gameObject6 = popupEnvironmentSelection.CreateSelection(new Vector2(num3 * 0.8f, num3), 0f - num2);
-		gameObject6.transform.parent = gameObject.transform;
-		gameObject6.transform.localPosition = Vector3.zero;
+		float tileHeight = size.y - topMargin - iconWidth * 0.5f - 0.2f;
+		GameObject selection = popupEnvironmentSelection.CreateSelection(new Vector2(tileHeight * 0.8f, tileHeight), 0f - topMargin);
+		selection.transform.parent = root.transform;
+		selection.transform.localPosition = Vector3.zero;
 		// The whole popup is scaled by the usable screen-height fraction. This is why SIZE and the
 		// scroll range are expressed in unscaled units.
-		gameObject.transform.localScale *= Config.GetAvailableScreenHeight(true);
+		root.transform.localScale *= Config.GetAvailableScreenHeight(true);
 		// Centres the popup in the screen area above the ad band, then moves it below the
 		// experience bubble.
-		Vector3 vector2 = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.5f, ((float)Screen.height - Config.GetAdHeight(true)) * 0.5f, 0f));
-		vector2.y -= GlobalGameObjects.ExperienceDisplay.GetBubbleSize().y;
-		vector2.z = -1.5f;
-		gameObject.transform.position = vector2;
-		ScrollAreaModule componentInChildren = gameObject6.GetComponentInChildren<ScrollAreaModule>();
+		Vector3 position = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3((float)Screen.width * 0.5f, ((float)Screen.height - Config.GetAdHeight(true)) * 0.5f, 0f));
+		position.y -= GlobalGameObjects.ExperienceDisplay.GetBubbleSize().y;
+		position.z = -1.5f;
+		root.transform.position = position;
+		ScrollAreaModule scrollArea = selection.GetComponentInChildren<ScrollAreaModule>();
 		// The default position is recorded only after the root has its final position and scale,
 		// so scrolling resets to the right place.
-		componentInChildren.SetDefaultPosition(componentInChildren.transform.position);
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
+		scrollArea.SetDefaultPosition(scrollArea.transform.position);
+		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
 		// The layer is set after every child exists, including the tiles' children.
 		foreach (Transform transform in componentsInChildren)
 		{
-			transform.gameObject.layer = num;
+			transform.gameObject.layer = layer;
 		}
 		popupEnvironmentSelection.mFadeOutFinishedAction = param.Callback;
 		return popupEnvironmentSelection;
@@ -449,11 +449,11 @@ public class PopupEnvironmentSelection : Popup
 
 	protected GameObject CreateTitle(string headline, float height, float width)
 	{
-		float num = 0.04f;
-		GameObject gameObject = new GameObject("Title");
-		GameObject gameObject2 = new GameObject("Main");
-		CCText cCText = gameObject2.AddComponent<CCText>();
-		cCText.transform.parent = gameObject.transform;
+		float shadowOffset = 0.04f;
+		GameObject title = new GameObject("Title");
+		GameObject mainText = new GameObject("Main");
+		CCText cCText = mainText.AddComponent<CCText>();
+		cCText.transform.parent = title.transform;
 		cCText.Text = galrerel.Language.Get(headline);
 		cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
 		cCText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
@@ -466,40 +466,40 @@ public class PopupEnvironmentSelection : Popup
 		Popup.FitTextBoxInSpace(cCText, width, height, 0.2f);
 		cCText.gameObject.transform.localScale = Vector3.one * (height / cCText.mesh.bounds.size.y);
 		cCText.gameObject.transform.localPosition = new Vector3(0f, 0f, -0.1f);
-		Helper.CreateTextShadow(cCText.gameObject, GlobalGameObjects.PopupProvider.materialBackground, new Vector2(0f, (0f - num) * 0.33f), 0f, new Color(67f / 255f, 30f / 255f, 84f / 255f));
-		GameObject gameObject3 = Helper.CreateTextShadow(cCText.gameObject, GlobalGameObjects.PopupProvider.materialShadow, new Vector2(0f, 0f - num));
-		gameObject3.transform.Translate(0f, 0f, 0.01f);
-		return gameObject;
+		Helper.CreateTextShadow(cCText.gameObject, GlobalGameObjects.PopupProvider.materialBackground, new Vector2(0f, (0f - shadowOffset) * 0.33f), 0f, new Color(67f / 255f, 30f / 255f, 84f / 255f));
+		GameObject shadow = Helper.CreateTextShadow(cCText.gameObject, GlobalGameObjects.PopupProvider.materialShadow, new Vector2(0f, 0f - shadowOffset));
+		shadow.transform.Translate(0f, 0f, 0.01f);
+		return title;
 	}
 
 	protected GameObject CreateIcon(Sprite iconSprite, Sprite backgroundSprite, float height)
 	{
-		GameObject gameObject = new GameObject("IconBackground");
-		SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
-		spriteRenderer.sprite = backgroundSprite;
-		GameObject gameObject2 = new GameObject("Icon");
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(0f, 0f, -0.05f);
-		SpriteRenderer spriteRenderer2 = gameObject2.AddComponent<SpriteRenderer>();
-		spriteRenderer2.sprite = iconSprite;
-		gameObject.transform.localScale = Vector3.one * (height / spriteRenderer.bounds.size.y);
-		return gameObject;
+		GameObject iconBackground = new GameObject("IconBackground");
+		SpriteRenderer backgroundRenderer = iconBackground.AddComponent<SpriteRenderer>();
+		backgroundRenderer.sprite = backgroundSprite;
+		GameObject icon = new GameObject("Icon");
+		icon.transform.parent = iconBackground.transform;
+		icon.transform.localPosition = new Vector3(0f, 0f, -0.05f);
+		SpriteRenderer iconRenderer = icon.AddComponent<SpriteRenderer>();
+		iconRenderer.sprite = iconSprite;
+		iconBackground.transform.localScale = Vector3.one * (height / backgroundRenderer.bounds.size.y);
+		return iconBackground;
 	}
 
 	protected GameObject CreateBackButton(Sprite buttonSprite, Sprite backgroundSprite, float height)
 	{
-		GameObject gameObject = new GameObject("ButtonRoot");
-		GameObject gameObject2 = BasicButton.CreateButton("ButtonBackground", backgroundSprite, delegate
+		GameObject root = new GameObject("ButtonRoot");
+		GameObject buttonBackground = BasicButton.CreateButton("ButtonBackground", backgroundSprite, delegate
 		{
 			ClosePopup();
-		}, gameObject.transform, 12100f, true);
-		GameObject gameObject3 = new GameObject("Button");
-		gameObject3.transform.parent = gameObject2.transform;
-		gameObject3.transform.localPosition = new Vector3(0f, 0f, -0.05f);
-		SpriteRenderer spriteRenderer = gameObject3.AddComponent<SpriteRenderer>();
+		}, root.transform, 12100f, true);
+		GameObject buttonIcon = new GameObject("Button");
+		buttonIcon.transform.parent = buttonBackground.transform;
+		buttonIcon.transform.localPosition = new Vector3(0f, 0f, -0.05f);
+		SpriteRenderer spriteRenderer = buttonIcon.AddComponent<SpriteRenderer>();
 		spriteRenderer.sprite = buttonSprite;
-		gameObject2.transform.localScale = Vector3.one * (height / gameObject2.GetComponent<Renderer>().bounds.size.y);
-		return gameObject;
+		buttonBackground.transform.localScale = Vector3.one * (height / buttonBackground.GetComponent<Renderer>().bounds.size.y);
+		return root;
 	}
 
 	protected GameObject CreateSelection(Vector2 size, float offsetY)
@@ -509,48 +509,48 @@ public class PopupEnvironmentSelection : Popup
 		EnvironmentData[] array = new EnvironmentData[environments.Length - 1];
 		Environments currentEnvironment = GlobalGameObjects.EnvironmentsManager.CurrentEnvironment;
 		int i = 0;
-		int num = 0;
+		int count = 0;
 		for (; i < environments.Length; i++)
 		{
 			if (environments[i].environmentType != currentEnvironment)
 			{
-				array[num] = environments[i];
-				num++;
+				array[count] = environments[i];
+				count++;
 			}
 		}
-		float num2 = 0.075f;
-		float num3 = 1f;
+		float gap = 0.075f;
+		float slotWidth = 1f;
 		// When all tiles fit without scrolling, the spare width is spread into equal gaps: gap =
 		// (W − n) / (n + 1). For example, W = 5 with 3 tiles gives gaps of 0.5.
-		if ((float)array.Length * (num3 + num2) + num2 < SIZE.x)
+		if ((float)array.Length * (slotWidth + gap) + gap < SIZE.x)
 		{
-			num2 = (SIZE.x - (float)array.Length * num3) / (float)(array.Length + 1);
+			gap = (SIZE.x - (float)array.Length * slotWidth) / (float)(array.Length + 1);
 		}
-		GameObject gameObject = new GameObject("SelectionRoot");
-		BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
+		GameObject root = new GameObject("SelectionRoot");
+		BoxCollider boxCollider = root.AddComponent<BoxCollider>();
 		boxCollider.size = new Vector3(SIZE.x, SIZE.y, FONT_SIZE_TEXT);
-		GameObject gameObject2 = new GameObject("ScrollArea");
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = Vector3.zero;
+		GameObject scrollArea = new GameObject("ScrollArea");
+		scrollArea.transform.parent = root.transform;
+		scrollArea.transform.localPosition = Vector3.zero;
 		// The scroll range is the content width beyond the visible width, converted to scaled
 		// units. It is 0 when everything fits, which disables scrolling.
-		float value = Mathf.Max(((float)array.Length * (1f + num2) + num2 - SIZE.x) * Config.GetAvailableScreenHeight(true), 0f);
-		gameObject.AddComponent<ModularInputHandler>();
-		ScrollAreaModule scrollAreaModule = gameObject.AddComponent<ScrollAreaModule>();
-		scrollAreaModule.Init(gameObject2.transform, ScrollAreaModule.ScrollDirection.kScrollHorizontal, 0.5f, value, null);
+		float value = Mathf.Max(((float)array.Length * (1f + gap) + gap - SIZE.x) * Config.GetAvailableScreenHeight(true), 0f);
+		root.AddComponent<ModularInputHandler>();
+		ScrollAreaModule scrollAreaModule = root.AddComponent<ScrollAreaModule>();
+		scrollAreaModule.Init(scrollArea.transform, ScrollAreaModule.ScrollDirection.kScrollHorizontal, 0.5f, value, null);
 		for (int j = 0; j < array.Length; j++)
 		{
 			// Neighbouring tiles tilt in opposite directions, by +5° and −5°.
 			float angle = ((j % 2 != 0) ? (-5f) : 5f);
 			EnvironmentData data = array[j % array.Length];
 			Environment environment = new Environment(this, size, angle, data, scrollAreaModule);
-			environment.transform.parent = gameObject2.transform;
+			environment.transform.parent = scrollArea.transform;
 			// Tile j is centred one unit-wide slot plus one gap further right than tile j−1,
 			// starting from the left edge.
-			environment.transform.localPosition = new Vector3((0f - SIZE.x) * 0.5f + num3 * 0.5f + num2 + (float)j * (num3 + num2), offsetY, -0.1f);
+			environment.transform.localPosition = new Vector3((0f - SIZE.x) * 0.5f + slotWidth * 0.5f + gap + (float)j * (slotWidth + gap), offsetY, -0.1f);
 			mEnvironments.Add(environment);
 		}
-		return gameObject;
+		return root;
 	}
 
 	protected override void UpdateFadeIn(float percentage)
