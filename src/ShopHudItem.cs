@@ -70,38 +70,38 @@ public class ShopHudItem : HighlightableShopObject
 		mShopIconContainer.transform.parent = base.transform;
 		mShopIconContainer.transform.localPosition = Vector3.zero;
 		mShopIconContainer.transform.localScale = Vector3.one;
-		GameObject obj = new GameObject("counterRotator");
-		obj.transform.parent = mShopIconContainer.transform;
-		obj.transform.localScale = Vector3.one;
-		obj.transform.localPosition = Vector3.zero;
+		GameObject counterRotator = new GameObject("counterRotator");
+		counterRotator.transform.parent = mShopIconContainer.transform;
+		counterRotator.transform.localScale = Vector3.one;
+		counterRotator.transform.localPosition = Vector3.zero;
 		// Applies the inverse of the slot tilt, e.g. a 4 degree tilt becomes 356, so the icon
 		// stays level inside the tilted container.
-		obj.transform.localRotation = Quaternion.Euler(360f - rotationForPricetag.eulerAngles.x, 360f - rotationForPricetag.eulerAngles.y, 360f - rotationForPricetag.eulerAngles.z);
-		GameObject gameObject = new GameObject("_iconSprite");
-		gameObject.transform.parent = obj.transform;
-		gameObject.layer = base.gameObject.layer;
+		counterRotator.transform.localRotation = Quaternion.Euler(360f - rotationForPricetag.eulerAngles.x, 360f - rotationForPricetag.eulerAngles.y, 360f - rotationForPricetag.eulerAngles.z);
+		GameObject icon = new GameObject("_iconSprite");
+		icon.transform.parent = counterRotator.transform;
+		icon.layer = base.gameObject.layer;
 		// Fits the icon's longer side to 75% of the 0.8 shop-width frame, e.g. shop width 1 and a
 		// 2-unit-tall sprite gives scale 0.8 / 2 * 0.75 = 0.3.
-		gameObject.transform.localScale = Vector3.one * (0.8f * GlobalGameObjects.ShopHud.GetShopWidth() / Mathf.Max(currentItem.icon.bounds.size.y, currentItem.icon.bounds.size.x)) * 0.75f;
-		gameObject.transform.localRotation = Quaternion.identity;
-		SpriteRenderer spriteRenderer = gameObject.AddComponent<SpriteRenderer>();
+		icon.transform.localScale = Vector3.one * (0.8f * GlobalGameObjects.ShopHud.GetShopWidth() / Mathf.Max(currentItem.icon.bounds.size.y, currentItem.icon.bounds.size.x)) * 0.75f;
+		icon.transform.localRotation = Quaternion.identity;
+		SpriteRenderer spriteRenderer = icon.AddComponent<SpriteRenderer>();
 		spriteRenderer.sprite = currentItem.icon;
 		spriteRenderer.material = material;
 		// Small negative z offsets order the layers: background +1e-6, icon -1e-6, overlay -2e-6,
 		// so nearer layers draw on top without z-fighting.
-		gameObject.transform.localPosition = new Vector3(0f, 0f, -1E-06f);
+		icon.transform.localPosition = new Vector3(0f, 0f, -1E-06f);
 		if (currentItem.hasOverlay)
 		{
-			GameObject obj2 = new GameObject("_iconSpriteOverlay");
-			obj2.transform.parent = gameObject.transform;
-			obj2.transform.localPosition = new Vector3(0f, 0f, -2E-06f);
-			obj2.layer = base.gameObject.layer;
-			obj2.transform.localScale = Vector3.one;
-			obj2.transform.localRotation = Quaternion.identity;
-			SpriteRenderer spriteRenderer2 = obj2.AddComponent<SpriteRenderer>();
-			spriteRenderer2.sprite = currentItem.overlayImage;
-			spriteRenderer2.material = material;
-			spriteRenderer2.material.color = currentItem.overlayColor;
+			GameObject iconOverlay = new GameObject("_iconSpriteOverlay");
+			iconOverlay.transform.parent = icon.transform;
+			iconOverlay.transform.localPosition = new Vector3(0f, 0f, -2E-06f);
+			iconOverlay.layer = base.gameObject.layer;
+			iconOverlay.transform.localScale = Vector3.one;
+			iconOverlay.transform.localRotation = Quaternion.identity;
+			SpriteRenderer overlayRenderer = iconOverlay.AddComponent<SpriteRenderer>();
+			overlayRenderer.sprite = currentItem.overlayImage;
+			overlayRenderer.material = material;
+			overlayRenderer.material.color = currentItem.overlayColor;
 		}
 		mItemBackgroundStretchBox = new StretchBox(0.8f * GlobalGameObjects.ShopHud.GetShopWidth(), 0.8f * GlobalGameObjects.ShopHud.GetShopWidth(), 0.0735f, itemSelectionInputHandler.iconBackground, mItemSelectionInputHandler.material, false);
 		mItemBackgroundStretchBox.gameObject.layer = LayerMask.NameToLayer("UI");
@@ -110,32 +110,32 @@ public class ShopHudItem : HighlightableShopObject
 		// centre it on the slot.
 		mItemBackgroundStretchBox.gameObject.transform.localPosition = new Vector3((0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / 2f, (0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / 2f, 1E-06f);
 		mItemBackgroundStretchBox.gameObject.transform.localScale = Vector3.one;
-		StretchBox stretchBox = new StretchBox(0.8f * GlobalGameObjects.ShopHud.GetShopWidth(), 0.8f * GlobalGameObjects.ShopHud.GetShopWidth(), 0.0735f, itemSelectionInputHandler.iconBackgroundSmall, mItemSelectionInputHandler.material, false);
-		stretchBox.SetColor(color);
-		stretchBox.gameObject.layer = mItemBackgroundStretchBox.gameObject.layer;
-		stretchBox.gameObject.transform.parent = mItemBackgroundStretchBox.gameObject.transform;
-		stretchBox.gameObject.transform.localPosition = new Vector3(0f, 0f, -1E-07f);
-		stretchBox.gameObject.transform.localScale = Vector3.one;
+		StretchBox smallBackground = new StretchBox(0.8f * GlobalGameObjects.ShopHud.GetShopWidth(), 0.8f * GlobalGameObjects.ShopHud.GetShopWidth(), 0.0735f, itemSelectionInputHandler.iconBackgroundSmall, mItemSelectionInputHandler.material, false);
+		smallBackground.SetColor(color);
+		smallBackground.gameObject.layer = mItemBackgroundStretchBox.gameObject.layer;
+		smallBackground.gameObject.transform.parent = mItemBackgroundStretchBox.gameObject.transform;
+		smallBackground.gameObject.transform.localPosition = new Vector3(0f, 0f, -1E-07f);
+		smallBackground.gameObject.transform.localScale = Vector3.one;
 		// Height starts at the frame and grows by the price-tag part below; GetHeight reports it
 		// for the layout.
 		mObjectHeight = mItemBackgroundStretchBox.height;
 		if (currentItem.isLocked)
 		{
-			GameObject gameObject2 = new GameObject("_lockIcon");
-			gameObject2.transform.parent = mItemBackgroundStretchBox.gameObject.transform;
-			gameObject2.layer = base.gameObject.layer;
-			gameObject2.transform.localScale = Vector3.one * mShopHud.GetChest().transform.localScale.x;
-			gameObject2.transform.localPosition = new Vector3(0f, stretchBox.height, -0.0001f);
-			SpriteRenderer spriteRenderer3 = gameObject2.AddComponent<SpriteRenderer>();
-			spriteRenderer3.sprite = mShopHud.lockedIcon;
-			spriteRenderer3.material = itemSelectionInputHandler.material;
+			GameObject lockIcon = new GameObject("_lockIcon");
+			lockIcon.transform.parent = mItemBackgroundStretchBox.gameObject.transform;
+			lockIcon.layer = base.gameObject.layer;
+			lockIcon.transform.localScale = Vector3.one * mShopHud.GetChest().transform.localScale.x;
+			lockIcon.transform.localPosition = new Vector3(0f, smallBackground.height, -0.0001f);
+			SpriteRenderer lockRenderer = lockIcon.AddComponent<SpriteRenderer>();
+			lockRenderer.sprite = mShopHud.lockedIcon;
+			lockRenderer.material = itemSelectionInputHandler.material;
 		}
 		// Zero-amount prices are dropped, so the number of tags shown is the number of currencies
 		// actually charged.
-		ShopItem.CurrencyPrices[] array = currentItem.itemPrice.Where((ShopItem.CurrencyPrices x) => x.amount > 0).ToArray();
+		ShopItem.CurrencyPrices[] prices = currentItem.itemPrice.Where((ShopItem.CurrencyPrices x) => x.amount > 0).ToArray();
 		Quaternion rotation = Quaternion.Euler(360f - rotationForPricetag.eulerAngles.x, 360f - rotationForPricetag.eulerAngles.y, 360f - rotationForPricetag.eulerAngles.z);
 		mShopIconContainer.gameObject.transform.localRotation = rotationForPricetag;
-		int num = array.Length;
+		int priceCount = prices.Length;
 		// Locked items show no price; they reserve 40% of a small tag's height instead so the row
 		// spacing stays close.
 		if (currentItem.isLocked)
@@ -143,40 +143,40 @@ public class ShopHudItem : HighlightableShopObject
 			mObjectHeight += mShopHud.priceTagBackgroundBoxSmall.bounds.size.y * GlobalGameObjects.ShopHud.GetChest().transform.localScale.y * 0.4f;
 			return;
 		}
-		switch (num)
+		switch (priceCount)
 		{
 		case 1:
 		{
-			ShopItem.CurrencyPrices currencyPrices = array[0];
-			Vector3 localScale3 = GlobalGameObjects.ShopHud.GetChest().transform.localScale;
-			Material spriteMaterial3 = (mShopItem.ShowGreyscaledInShop() ? mItemSelectionInputHandler.textGrayscaled : mItemSelectionInputHandler.GetPriceTagMaterial(currencyPrices.resource));
-			CCFont priceFont3 = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(currencyPrices.resource).priceFont;
-			Sprite background3 = mShopHud.priceTagBackgroundBoxSmall;
-			Sprite foreground3 = mShopHud.priceTagBackgroundBoxSmallForeground;
+			ShopItem.CurrencyPrices currencyPrices = prices[0];
+			Vector3 scale = GlobalGameObjects.ShopHud.GetChest().transform.localScale;
+			Material textMaterial = (mShopItem.ShowGreyscaledInShop() ? mItemSelectionInputHandler.textGrayscaled : mItemSelectionInputHandler.GetPriceTagMaterial(currencyPrices.resource));
+			CCFont priceFont = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(currencyPrices.resource).priceFont;
+			Sprite background = mShopHud.priceTagBackgroundBoxSmall;
+			Sprite foreground = mShopHud.priceTagBackgroundBoxSmallForeground;
 			// Only 90% of the tag height is added because the tag overlaps the bottom of the
 			// frame.
-			mObjectHeight += localScale3.y * background3.bounds.size.y * 0.9f;
-			mPriceTagContainer = CreatePriceTagSingle(currencyPrices, localScale3, rotation, base.transform, material, spriteMaterial3, priceFont3, background3, foreground3);
+			mObjectHeight += scale.y * background.bounds.size.y * 0.9f;
+			mPriceTagContainer = CreatePriceTagSingle(currencyPrices, scale, rotation, base.transform, material, textMaterial, priceFont, background, foreground);
 			break;
 		}
 		case 2:
 		{
-			Vector3 localScale2 = GlobalGameObjects.ShopHud.GetChest().transform.localScale;
-			Material spriteMaterial = (mShopItem.ShowGreyscaledInShop() ? mItemSelectionInputHandler.textGrayscaled : mItemSelectionInputHandler.GetPriceTagMaterial(array[0].resource));
-			Material lowerTextMaterial = (mShopItem.ShowGreyscaledInShop() ? mItemSelectionInputHandler.textGrayscaled : mItemSelectionInputHandler.GetPriceTagMaterial(array[1].resource));
-			CCFont lowerTextFont = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(array[0].resource).priceFont;
-			CCFont upperTextFont = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(array[1].resource).priceFont;
-			Sprite background2 = mShopHud.priceTagBackgroundBoxBig;
+			Vector3 scale = GlobalGameObjects.ShopHud.GetChest().transform.localScale;
+			Material lowerTextMaterial = (mShopItem.ShowGreyscaledInShop() ? mItemSelectionInputHandler.textGrayscaled : mItemSelectionInputHandler.GetPriceTagMaterial(prices[0].resource));
+			Material upperTextMaterial = (mShopItem.ShowGreyscaledInShop() ? mItemSelectionInputHandler.textGrayscaled : mItemSelectionInputHandler.GetPriceTagMaterial(prices[1].resource));
+			CCFont lowerTextFont = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(prices[0].resource).priceFont;
+			CCFont upperTextFont = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(prices[1].resource).priceFont;
+			Sprite background = mShopHud.priceTagBackgroundBoxBig;
 			Sprite foregroundTop = mShopHud.priceTagBackgroundBoxBigForegroundUpper;
 			Sprite foregroundBottom = mShopHud.priceTagBackgroundBoxBigForegroundLower;
-			mObjectHeight += localScale2.y * background2.bounds.size.y * 0.9f;
-			mPriceTagContainer = CreatePriceTagDouble(array, localScale2, rotation, base.transform, material, spriteMaterial, lowerTextMaterial, lowerTextFont, upperTextFont, background2, foregroundTop, foregroundBottom);
+			mObjectHeight += scale.y * background.bounds.size.y * 0.9f;
+			mPriceTagContainer = CreatePriceTagDouble(prices, scale, rotation, base.transform, material, lowerTextMaterial, upperTextMaterial, lowerTextFont, upperTextFont, background, foregroundTop, foregroundBottom);
 			break;
 		}
 		// Only zero, one or two charged currencies can be drawn; more throws and leaves the slot
 		// without a price tag.
 		default:
-			throw new InvalidOperationException("can not handle " + num + " price tags");
+			throw new InvalidOperationException("can not handle " + priceCount + " price tags");
 		case 0:
 			break;
 		}
@@ -193,90 +193,90 @@ public class ShopHudItem : HighlightableShopObject
 	/// </summary>
 	public static GameObject CreatePriceTagDouble(ShopItem.CurrencyPrices[] costs, Vector3 scale, Quaternion rotation, Transform root, Material spriteMaterial, Material lowerTextMaterial, Material upperTextMaterial, CCFont lowerTextFont, CCFont upperTextFont, Sprite background, Sprite foregroundTop, Sprite foregroundBottom)
 	{
-		Vector2 vector = background.bounds.size;
-		GameObject gameObject = new GameObject("priceTagContainer");
-		gameObject.transform.parent = root;
-		gameObject.transform.localPosition = new Vector3(0f, (0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / 2f - vector.y * 0.07f, -5E-06f);
-		GameObject obj = new GameObject("priceBackground");
-		SpriteRenderer spriteRenderer = obj.AddComponent<SpriteRenderer>();
+		Vector2 backgroundSize = background.bounds.size;
+		GameObject container = new GameObject("priceTagContainer");
+		container.transform.parent = root;
+		container.transform.localPosition = new Vector3(0f, (0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / 2f - backgroundSize.y * 0.07f, -5E-06f);
+		GameObject priceBackground = new GameObject("priceBackground");
+		SpriteRenderer spriteRenderer = priceBackground.AddComponent<SpriteRenderer>();
 		spriteRenderer.sprite = background;
 		spriteRenderer.sharedMaterial = spriteMaterial;
 		spriteRenderer.gameObject.layer = LayerMask.NameToLayer("UI");
-		spriteRenderer.gameObject.transform.parent = gameObject.transform;
+		spriteRenderer.gameObject.transform.parent = container.transform;
 		spriteRenderer.gameObject.transform.localPosition = Vector3.zero;
-		obj.transform.localScale = Vector3.one;
-		int num = 0;
-		GameObject gameObject2 = new GameObject("priceWrapper");
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject2.transform.localPosition = Vector3.zero + Vector3.forward * -1E-05f;
+		priceBackground.transform.localScale = Vector3.one;
+		int row = 0;
+		GameObject priceWrapper = new GameObject("priceWrapper");
+		priceWrapper.transform.parent = container.transform;
+		priceWrapper.transform.localScale = Vector3.one;
+		priceWrapper.transform.localPosition = Vector3.zero + Vector3.forward * -1E-05f;
 		ShopItem.CurrencyPrices[] array = costs;
 		foreach (ShopItem.CurrencyPrices currencyPrices in array)
 		{
 			int amount = currencyPrices.amount;
 			Resource resource = currencyPrices.resource;
 			Sprite shopResourceIcon = GlobalGameObjects.ResourceManager.GetShopResourceIcon(resource);
-			Vector2 vector2 = new Vector2(vector.x * 0.75f, vector.y * 0.35f);
-			GameObject gameObject3 = new GameObject("priceTagForeground");
-			SpriteRenderer spriteRenderer2 = gameObject3.AddComponent<SpriteRenderer>();
+			Vector2 contentSpace = new Vector2(backgroundSize.x * 0.75f, backgroundSize.y * 0.35f);
+			GameObject foreground = new GameObject("priceTagForeground");
+			SpriteRenderer foregroundRenderer = foreground.AddComponent<SpriteRenderer>();
 			// The first entry takes the top foreground, every later one the bottom; only two
 			// entries are expected here.
-			spriteRenderer2.sprite = ((num == 0) ? foregroundTop : foregroundBottom);
-			spriteRenderer2.color = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(resource).popupColor;
-			spriteRenderer2.sharedMaterial = spriteMaterial;
-			gameObject3.layer = LayerMask.NameToLayer("UI");
-			gameObject3.transform.parent = obj.transform;
-			gameObject3.transform.localPosition = Vector3.forward * -1E-05f;
-			gameObject3.transform.localScale = Vector3.one;
-			GameObject gameObject4 = new GameObject("priceCarrier");
-			gameObject4.transform.parent = gameObject2.transform;
-			gameObject4.transform.localScale = Vector3.one;
+			foregroundRenderer.sprite = ((row == 0) ? foregroundTop : foregroundBottom);
+			foregroundRenderer.color = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(resource).popupColor;
+			foregroundRenderer.sharedMaterial = spriteMaterial;
+			foreground.layer = LayerMask.NameToLayer("UI");
+			foreground.transform.parent = priceBackground.transform;
+			foreground.transform.localPosition = Vector3.forward * -1E-05f;
+			foreground.transform.localScale = Vector3.one;
+			GameObject carrier = new GameObject("priceCarrier");
+			carrier.transform.parent = priceWrapper.transform;
+			carrier.transform.localScale = Vector3.one;
 			// Entry 0 uses lowerTextMaterial and lowerTextFont despite being drawn in the top row.
-			GameObject gameObject5 = CreateTextLabel(amount, resource, (num == 0) ? lowerTextMaterial : upperTextMaterial);
-			gameObject5.transform.parent = gameObject4.transform;
-			gameObject5.transform.localScale = Vector3.one;
-			CCText component = gameObject5.GetComponent<CCText>();
-			component.WordWrap = false;
-			component.mesh.RecalculateBounds();
-			component.Font = ((num == 0) ? lowerTextFont : upperTextFont);
-			Vector3 size = component.GetComponent<Renderer>().bounds.size;
-			component.transform.localScale = Vector3.one;
-			GameObject gameObject6 = new GameObject("_" + resource.ToString() + "_icon");
-			gameObject6.transform.parent = gameObject4.transform;
-			gameObject6.transform.localScale = Vector3.one;
-			gameObject6.layer = LayerMask.NameToLayer("UI");
-			SpriteRenderer spriteRenderer3 = gameObject6.AddComponent<SpriteRenderer>();
-			spriteRenderer3.sharedMaterial = spriteMaterial;
-			spriteRenderer3.sprite = shopResourceIcon;
-			Vector2 vector3 = spriteRenderer3.bounds.size;
+			GameObject label = CreateTextLabel(amount, resource, (row == 0) ? lowerTextMaterial : upperTextMaterial);
+			label.transform.parent = carrier.transform;
+			label.transform.localScale = Vector3.one;
+			CCText labelText = label.GetComponent<CCText>();
+			labelText.WordWrap = false;
+			labelText.mesh.RecalculateBounds();
+			labelText.Font = ((row == 0) ? lowerTextFont : upperTextFont);
+			Vector3 size = labelText.GetComponent<Renderer>().bounds.size;
+			labelText.transform.localScale = Vector3.one;
+			GameObject icon = new GameObject("_" + resource.ToString() + "_icon");
+			icon.transform.parent = carrier.transform;
+			icon.transform.localScale = Vector3.one;
+			icon.layer = LayerMask.NameToLayer("UI");
+			SpriteRenderer iconRenderer = icon.AddComponent<SpriteRenderer>();
+			iconRenderer.sharedMaterial = spriteMaterial;
+			iconRenderer.sprite = shopResourceIcon;
+			Vector2 iconDimensions = iconRenderer.bounds.size;
 			// Scales the text so its height equals the currency icon's height before the pair is
 			// fitted into the row.
-			float y = vector3.y / component.GetComponent<Renderer>().bounds.size.y;
-			gameObject5.transform.localScale = Vector3.one * y;
-			component.mesh.RecalculateBounds();
-			size = component.GetComponent<Renderer>().bounds.size;
-			float globalScaleForTransform = Helper.GetGlobalScaleForTransform(component.transform).x;
+			float y = iconDimensions.y / labelText.GetComponent<Renderer>().bounds.size.y;
+			label.transform.localScale = Vector3.one * y;
+			labelText.mesh.RecalculateBounds();
+			size = labelText.GetComponent<Renderer>().bounds.size;
+			float globalScaleForTransform = Helper.GetGlobalScaleForTransform(labelText.transform).x;
 			// Width is set in local units, so the world size is divided by the global scale to
 			// keep the text from wrapping or clipping.
-			component.Width = size.x / globalScaleForTransform;
-			float num2 = size.x - vector3.x;
+			labelText.Width = size.x / globalScaleForTransform;
+			float widthDifference = size.x - iconDimensions.x;
 			// Fits the number and icon into 75% by 35% of the background, limited by whichever
 			// axis is tighter.
-			float num3 = Mathf.Min(vector2.y / size.y, vector2.x / (size.x + vector3.x));
-			gameObject4.transform.localScale = Vector3.one * num3;
+			float carrierScale = Mathf.Min(contentSpace.y / size.y, contentSpace.x / (size.x + iconDimensions.x));
+			carrier.transform.localScale = Vector3.one * carrierScale;
 			// Dividing by the carrier scale keeps the offset a fixed world distance after the
 			// carrier is shrunk.
-			gameObject6.transform.localPosition = new Vector3(((num % 2 == 0) ? 1 : (-1)) * (spriteRenderer3.bounds.size.x / 2f) / num3, 0f, 0f);
-			component.transform.localPosition = new Vector3(((num % 2 == 0) ? (-1) : 1) * (size.x / 2f) / num3, 0f, -0.001f);
-			float globalScaleForTransform2 = Helper.GetGlobalScaleForTransform(gameObject4.transform).x;
+			icon.transform.localPosition = new Vector3(((row % 2 == 0) ? 1 : (-1)) * (iconRenderer.bounds.size.x / 2f) / carrierScale, 0f, 0f);
+			labelText.transform.localPosition = new Vector3(((row % 2 == 0) ? (-1) : 1) * (size.x / 2f) / carrierScale, 0f, -0.001f);
+			float carrierGlobalScale = Helper.GetGlobalScaleForTransform(carrier.transform).x;
 			// Even rows shift up and right by a quarter of the tag height, odd rows down and left,
 			// giving the staggered two-line layout.
-			gameObject4.transform.localPosition = Vector3.right * num2 / 2f * globalScaleForTransform2 * ((num % 2 == 0) ? 1 : (-1)) + Vector3.up * vector.y / 4f * ((num % 2 == 0) ? 1 : (-1)) + Vector3.back * 0.0001f;
-			num++;
+			carrier.transform.localPosition = Vector3.right * widthDifference / 2f * carrierGlobalScale * ((row % 2 == 0) ? 1 : (-1)) + Vector3.up * backgroundSize.y / 4f * ((row % 2 == 0) ? 1 : (-1)) + Vector3.back * 0.0001f;
+			row++;
 		}
-		gameObject.transform.localRotation = rotation;
-		gameObject.transform.localScale = scale;
-		return gameObject;
+		container.transform.localRotation = rotation;
+		container.transform.localScale = scale;
+		return container;
 	}
 
 	public float GetHeight()
@@ -290,9 +290,9 @@ public class ShopHudItem : HighlightableShopObject
 	/// </summary>
 	private static GameObject CreateTextLabel(int amount, Resource resource, Material textMaterial)
 	{
-		GameObject gameObject = new GameObject("_" + resource.ToString() + "_label");
-		gameObject.layer = LayerMask.NameToLayer("UI");
-		CCText cCText = gameObject.AddComponent<CCText>();
+		GameObject label = new GameObject("_" + resource.ToString() + "_label");
+		label.layer = LayerMask.NameToLayer("UI");
+		CCText cCText = label.AddComponent<CCText>();
 		cCText.Text = amount.ToString();
 		cCText.Alignment = CCText.AlignmentMode.Justify;
 		cCText.GetComponent<Renderer>().sharedMaterial = textMaterial;
@@ -301,7 +301,7 @@ public class ShopHudItem : HighlightableShopObject
 		cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
 		cCText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
 		cCText.mesh.RecalculateBounds();
-		return gameObject;
+		return label;
 	}
 
 	/// <summary>
@@ -313,80 +313,80 @@ public class ShopHudItem : HighlightableShopObject
 		int amount = currencyPrice.amount;
 		Resource resource = currencyPrice.resource;
 		Sprite shopResourceIcon = GlobalGameObjects.ResourceManager.GetShopResourceIcon(resource);
-		GameObject gameObject = new GameObject("priceTagContainer");
-		gameObject.transform.parent = root;
-		gameObject.transform.localScale = Vector3.one;
-		GameObject obj = new GameObject("ItemPriceBackground");
-		SpriteRenderer spriteRenderer = obj.AddComponent<SpriteRenderer>();
+		GameObject container = new GameObject("priceTagContainer");
+		container.transform.parent = root;
+		container.transform.localScale = Vector3.one;
+		GameObject priceBackground = new GameObject("ItemPriceBackground");
+		SpriteRenderer spriteRenderer = priceBackground.AddComponent<SpriteRenderer>();
 		spriteRenderer.sprite = background;
 		spriteRenderer.sharedMaterial = spriteMaterial;
-		obj.gameObject.layer = LayerMask.NameToLayer("UI");
-		obj.gameObject.transform.parent = gameObject.transform;
-		obj.gameObject.transform.localPosition = Vector3.zero;
-		obj.gameObject.transform.localScale = size;
+		priceBackground.gameObject.layer = LayerMask.NameToLayer("UI");
+		priceBackground.gameObject.transform.parent = container.transform;
+		priceBackground.gameObject.transform.localPosition = Vector3.zero;
+		priceBackground.gameObject.transform.localScale = size;
 		// A floor of 0.1 keeps the content space above zero when the sprite bounds come back
 		// empty.
-		Vector2 vector = new Vector2(Mathf.Max(0.1f, spriteRenderer.bounds.size.x), Mathf.Max(0.1f, spriteRenderer.bounds.size.y));
-		GameObject obj2 = new GameObject("ItemPriceBackgroundSmall");
-		SpriteRenderer spriteRenderer2 = obj2.AddComponent<SpriteRenderer>();
-		spriteRenderer2.sprite = foreground;
-		spriteRenderer2.material = spriteMaterial;
-		obj2.gameObject.layer = LayerMask.NameToLayer("UI");
-		obj2.gameObject.transform.parent = obj.gameObject.transform;
-		obj2.gameObject.transform.localPosition = Vector3.forward * -1E-05f;
-		spriteRenderer2.color = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(resource).popupColor;
-		obj2.gameObject.transform.localScale = Vector3.one;
-		GameObject gameObject2 = new GameObject("priceCarrier");
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localScale = Vector3.one;
+		Vector2 backgroundSize = new Vector2(Mathf.Max(0.1f, spriteRenderer.bounds.size.x), Mathf.Max(0.1f, spriteRenderer.bounds.size.y));
+		GameObject priceForeground = new GameObject("ItemPriceBackgroundSmall");
+		SpriteRenderer foregroundRenderer = priceForeground.AddComponent<SpriteRenderer>();
+		foregroundRenderer.sprite = foreground;
+		foregroundRenderer.material = spriteMaterial;
+		priceForeground.gameObject.layer = LayerMask.NameToLayer("UI");
+		priceForeground.gameObject.transform.parent = priceBackground.gameObject.transform;
+		priceForeground.gameObject.transform.localPosition = Vector3.forward * -1E-05f;
+		foregroundRenderer.color = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(resource).popupColor;
+		priceForeground.gameObject.transform.localScale = Vector3.one;
+		GameObject carrier = new GameObject("priceCarrier");
+		carrier.transform.parent = container.transform;
+		carrier.transform.localScale = Vector3.one;
 		// Places the tag just under the frame: half the frame height down, minus half the scaled
 		// tag height.
-		gameObject.transform.localPosition = new Vector3(0f, (0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / 2f - vector.y * 0.5f * size.y, -5E-06f);
-		GameObject gameObject3 = CreateTextLabel(amount, resource, textMaterial);
-		gameObject3.transform.parent = gameObject2.transform;
-		gameObject3.transform.localScale = Vector3.one;
-		CCText component = gameObject3.GetComponent<CCText>();
-		component.Font = textFont;
-		component.WordWrap = false;
-		component.mesh.RecalculateBounds();
-		Vector2 vector2 = new Vector2(vector.x * 0.6f, vector.y * 0.6f);
-		GameObject gameObject4 = new GameObject("_" + resource.ToString() + "_icon");
-		gameObject4.transform.parent = gameObject2.transform;
-		gameObject4.layer = LayerMask.NameToLayer("UI");
-		gameObject4.transform.localScale = Vector3.one;
-		SpriteRenderer spriteRenderer3 = gameObject4.AddComponent<SpriteRenderer>();
-		spriteRenderer3.material = spriteMaterial;
-		spriteRenderer3.sprite = shopResourceIcon;
-		Vector2 vector3 = spriteRenderer3.bounds.size;
-		float y = vector3.y / component.GetComponent<Renderer>().bounds.size.y;
-		gameObject3.transform.localScale = Vector3.one * y;
-		component.mesh.RecalculateBounds();
-		float globalScaleForTransform = Helper.GetGlobalScaleForTransform(component.transform).x;
+		container.transform.localPosition = new Vector3(0f, (0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / 2f - backgroundSize.y * 0.5f * size.y, -5E-06f);
+		GameObject label = CreateTextLabel(amount, resource, textMaterial);
+		label.transform.parent = carrier.transform;
+		label.transform.localScale = Vector3.one;
+		CCText labelText = label.GetComponent<CCText>();
+		labelText.Font = textFont;
+		labelText.WordWrap = false;
+		labelText.mesh.RecalculateBounds();
+		Vector2 contentSpace = new Vector2(backgroundSize.x * 0.6f, backgroundSize.y * 0.6f);
+		GameObject icon = new GameObject("_" + resource.ToString() + "_icon");
+		icon.transform.parent = carrier.transform;
+		icon.layer = LayerMask.NameToLayer("UI");
+		icon.transform.localScale = Vector3.one;
+		SpriteRenderer iconRenderer = icon.AddComponent<SpriteRenderer>();
+		iconRenderer.material = spriteMaterial;
+		iconRenderer.sprite = shopResourceIcon;
+		Vector2 iconDimensions = iconRenderer.bounds.size;
+		float y = iconDimensions.y / labelText.GetComponent<Renderer>().bounds.size.y;
+		label.transform.localScale = Vector3.one * y;
+		labelText.mesh.RecalculateBounds();
+		float globalScaleForTransform = Helper.GetGlobalScaleForTransform(labelText.transform).x;
 		// One percent extra width stops the last digit being clipped when Width is set from the
 		// bounds.
-		Vector2 vector4 = component.GetComponent<Renderer>().bounds.size * 1.01f;
-		component.Width = vector4.x / globalScaleForTransform;
-		float num = Mathf.Min(vector2.y / vector3.y, vector2.x / (vector4.x + vector3.x));
+		Vector2 textDimensions = labelText.GetComponent<Renderer>().bounds.size * 1.01f;
+		labelText.Width = textDimensions.x / globalScaleForTransform;
+		float carrierScale = Mathf.Min(contentSpace.y / iconDimensions.y, contentSpace.x / (textDimensions.x + iconDimensions.x));
 		// A zero-height text or a zero-size icon gives 0/0; the carrier is then collapsed to scale
 		// 0 instead of passing NaN to the transform.
-		if (float.IsNaN(num))
+		if (float.IsNaN(carrierScale))
 		{
-			Debug.Log($"carrierScale was NaN... contentSpace.y {vector2.y} | textDimensions.y {vector4.y} | contentSpace.x {vector2.x} | textDimensions.x {vector4.x} | iconDimensions.x {vector3.x}");
-			num = 0f;
+			Debug.Log($"carrierScale was NaN... contentSpace.y {contentSpace.y} | textDimensions.y {textDimensions.y} | contentSpace.x {contentSpace.x} | textDimensions.x {textDimensions.x} | iconDimensions.x {iconDimensions.x}");
+			carrierScale = 0f;
 		}
-		gameObject2.transform.localScale = Vector3.one * num;
-		vector3 *= num;
-		float x = component.GetComponent<Renderer>().bounds.size.x;
+		carrier.transform.localScale = Vector3.one * carrierScale;
+		iconDimensions *= carrierScale;
+		float x = labelText.GetComponent<Renderer>().bounds.size.x;
 		x = (float.IsNaN(x) ? 0.1f : x);
 		// World positions are used here because the carrier was already scaled; the icon sits
 		// right of centre and the text left of it.
-		gameObject4.transform.position = gameObject2.transform.position + new Vector3(vector3.x / 2f, 0f, -0.0001f);
-		component.transform.position = gameObject2.transform.position + new Vector3((0f - x) / 2f, 0f, -0.0001f);
-		float num2 = x - vector3.x;
+		icon.transform.position = carrier.transform.position + new Vector3(iconDimensions.x / 2f, 0f, -0.0001f);
+		labelText.transform.position = carrier.transform.position + new Vector3((0f - x) / 2f, 0f, -0.0001f);
+		float widthDifference = x - iconDimensions.x;
 		// Centres the pair by shifting it by half the width difference between text and icon.
-		gameObject2.transform.localPosition = Vector3.right * num2 / 2f + Vector3.back * 1E-05f;
-		gameObject.transform.localRotation = rotation;
-		return gameObject;
+		carrier.transform.localPosition = Vector3.right * widthDifference / 2f + Vector3.back * 1E-05f;
+		container.transform.localRotation = rotation;
+		return container;
 	}
 
 	private Quaternion GetRotationForPricetag(int counter)
@@ -420,23 +420,23 @@ public class ShopHudItem : HighlightableShopObject
 		{
 			if (mCooldownMeshGenerator == null)
 			{
-				GameObject gameObject = new GameObject("_CooldownMesh");
-				gameObject.transform.parent = base.transform;
+				GameObject cooldownMesh = new GameObject("_CooldownMesh");
+				cooldownMesh.transform.parent = base.transform;
 				// Dividing by this object's scale keeps the dial in the top-left corner of the
 				// frame in world units whatever the slot scale.
-				gameObject.transform.localPosition = new Vector3((0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / base.transform.localScale.x * 0.45f, 0.8f * GlobalGameObjects.ShopHud.GetShopWidth() / base.transform.localScale.y * 0.45f, -0.00015f);
-				gameObject.layer = base.gameObject.layer;
+				cooldownMesh.transform.localPosition = new Vector3((0f - 0.8f) * GlobalGameObjects.ShopHud.GetShopWidth() / base.transform.localScale.x * 0.45f, 0.8f * GlobalGameObjects.ShopHud.GetShopWidth() / base.transform.localScale.y * 0.45f, -0.00015f);
+				cooldownMesh.layer = base.gameObject.layer;
 				// Sizes the dial so its radius is 15% of the shop width.
-				gameObject.transform.localScale = Vector3.one * (mShopHud.GetShopWidth() * 0.15f / mShopHud.cooldownSprite.bounds.extents.x);
-				GameObject gameObject2 = new GameObject("meshBackground");
-				gameObject2.transform.parent = gameObject.transform;
-				SpriteRenderer spriteRenderer = gameObject2.AddComponent<SpriteRenderer>();
+				cooldownMesh.transform.localScale = Vector3.one * (mShopHud.GetShopWidth() * 0.15f / mShopHud.cooldownSprite.bounds.extents.x);
+				GameObject meshBackground = new GameObject("meshBackground");
+				meshBackground.transform.parent = cooldownMesh.transform;
+				SpriteRenderer spriteRenderer = meshBackground.AddComponent<SpriteRenderer>();
 				spriteRenderer.sprite = mShopHud.cooldownBackground;
 				spriteRenderer.sharedMaterial = mCooldownMaterial;
-				gameObject2.transform.localPosition = new Vector3(0f, 0f, 5E-05f);
-				gameObject2.transform.localScale = Vector3.one;
-				gameObject2.layer = base.gameObject.layer;
-				mCooldownMeshGenerator = gameObject.AddComponent<CooldownMeshGenerator>();
+				meshBackground.transform.localPosition = new Vector3(0f, 0f, 5E-05f);
+				meshBackground.transform.localScale = Vector3.one;
+				meshBackground.layer = base.gameObject.layer;
+				mCooldownMeshGenerator = cooldownMesh.AddComponent<CooldownMeshGenerator>();
 				mCooldownMeshGenerator.sprite = mShopHud.cooldownSprite;
 				mCooldownMeshGenerator.radius = mShopHud.cooldownSprite.bounds.extents.x;
 				mCooldownMeshGenerator.Init();
