@@ -27,58 +27,58 @@ public class PopupDailyReward : Popup
 		// The double-reward offer only appears when the reward is not already doubled, the ad
 		// module is not the dummy one, and an ad is ready now. The message is built only when all
 		// of these hold.
-		bool flag = !param.doubledReward && miberen.AbstractManager<galrerel.InterstitialManager, miberen.InterstitialConnector, galrerel.InterstitialManager.Delegate>.Instance.GetModuleType("AdColonyDoubleDaily") != "dummy" && GlobalGameObjects.InterstitialManager.IsDoubleDailyInterstitialReady();
+		bool offerDoubleReward = !param.doubledReward && miberen.AbstractManager<galrerel.InterstitialManager, miberen.InterstitialConnector, galrerel.InterstitialManager.Delegate>.Instance.GetModuleType("AdColonyDoubleDaily") != "dummy" && GlobalGameObjects.InterstitialManager.IsDoubleDailyInterstitialReady();
 		int layer = LayerMask.NameToLayer("UI");
-		float num = 0.08f;
-		float num2 = num;
-		float z = 0.4f;
-		GameObject gameObject = new GameObject("PopupRoot");
-		PopupDailyReward popupDailyReward = gameObject.AddComponent<PopupDailyReward>();
+		float rowGap = 0.08f;
+		float height = rowGap;
+		float borderDistance = 0.4f;
+		GameObject root = new GameObject("PopupRoot");
+		PopupDailyReward popupDailyReward = root.AddComponent<PopupDailyReward>();
 		popupDailyReward.mPauseGame = param.ShouldPause;
-		float num3 = 0f;
-		GameObject gameObject2 = Popup.CreateHeadline(defaultPopupSize, galrerel.Language.Get("T_DAILY_REWARD"), out num3);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(0f, 0f - num2 - num3 * 0.5f, -1f);
-		// num2 is a running downward layout cursor. Each block is placed at -num2 and then
-		// advances it, so the background created afterwards is sized to the total num2.
-		num2 += num3 + num;
+		float headlineHeight = 0f;
+		GameObject headline = Popup.CreateHeadline(defaultPopupSize, galrerel.Language.Get("T_DAILY_REWARD"), out headlineHeight);
+		headline.transform.parent = root.transform;
+		headline.transform.localPosition = new Vector3(0f, 0f - height - headlineHeight * 0.5f, -1f);
+		// height is a running downward layout cursor. Each block is placed at -height and then
+		// advances it, so the background created afterwards is sized to the total height.
+		height += headlineHeight + rowGap;
 		GameObject gemDisplay = popupDailyReward.GetGemDisplay(param.gemAmount, defaultPopupSize.x * 0.8f, 0.3f);
-		gemDisplay.transform.parent = gameObject.transform;
-		gemDisplay.transform.localPosition = new Vector3(0f, 0f - num2 - 0.15f, -1f);
-		num2 += 0.25f + num;
+		gemDisplay.transform.parent = root.transform;
+		gemDisplay.transform.localPosition = new Vector3(0f, 0f - height - 0.15f, -1f);
+		height += 0.25f + rowGap;
 		GameObject buttons = popupDailyReward.GetButtons(defaultPopupSize, 0.2f, new Action(popupDailyReward.ClosePopup), false, 0f);
-		buttons.transform.parent = gameObject.transform;
-		// The x term cancels to zero. The buttons and the counter share one row, so num2 advances
+		buttons.transform.parent = root.transform;
+		// The x term cancels to zero. The buttons and the counter share one row, so height advances
 		// only once after both.
-		buttons.transform.localPosition = new Vector3(defaultPopupSize.x * 0.5f - defaultPopupSize.x * 0.5f, 0f - num2 - Popup.FONT_SIZE_TEXT, -5f);
+		buttons.transform.localPosition = new Vector3(defaultPopupSize.x * 0.5f - defaultPopupSize.x * 0.5f, 0f - height - Popup.FONT_SIZE_TEXT, -5f);
 		GameObject counterObject = popupDailyReward.GetCounterObject(param.maxDays, param.consecutiveDay, defaultPopupSize.x * 0.7f, Popup.FONT_SIZE_TEXT);
-		counterObject.transform.parent = gameObject.transform;
-		counterObject.transform.localPosition = new Vector3(defaultPopupSize.x * 0.075f - defaultPopupSize.x * 0.5f, 0f - num2 - Popup.FONT_SIZE_TEXT, -5f);
-		num2 += 0.25f + num;
-		GameObject gameObject3 = popupDailyReward.CreateBackground(new Vector2(defaultPopupSize.x, num2), z);
-		gameObject3.transform.parent = gameObject.transform;
-		gameObject3.transform.localPosition = new Vector3((0f - defaultPopupSize.x) * 0.5f, 0f - num2, 0f);
-		defaultPopupSize.y = num2;
-		if (flag)
+		counterObject.transform.parent = root.transform;
+		counterObject.transform.localPosition = new Vector3(defaultPopupSize.x * 0.075f - defaultPopupSize.x * 0.5f, 0f - height - Popup.FONT_SIZE_TEXT, -5f);
+		height += 0.25f + rowGap;
+		GameObject background = popupDailyReward.CreateBackground(new Vector2(defaultPopupSize.x, height), borderDistance);
+		background.transform.parent = root.transform;
+		background.transform.localPosition = new Vector3((0f - defaultPopupSize.x) * 0.5f, 0f - height, 0f);
+		defaultPopupSize.y = height;
+		if (offerDoubleReward)
 		{
 			GameObject message = popupDailyReward.GetMessage();
-			message.transform.parent = gameObject.transform;
+			message.transform.parent = root.transform;
 			// The message hangs below the background, with its offset based on the icon height. It
 			// starts at zero scale and opens later through OpenMessage, which GetMessage starts.
-			message.transform.localPosition = new Vector3(0f, 0f - num2 - PopupConfiguration.DailyRewardDoubleIcon().bounds.size.y * 0.15f, 0f);
+			message.transform.localPosition = new Vector3(0f, 0f - height - PopupConfiguration.DailyRewardDoubleIcon().bounds.size.y * 0.15f, 0f);
 			message.transform.localScale = Vector3.zero;
 		}
 		// Every child, including those made in the helper methods, must be on the UI layer for the
 		// UI camera to render and hit them.
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
+		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
 		foreach (Transform obj in componentsInChildren)
 		{
 			obj.gameObject.layer = layer;
 		}
-		Popup.PlaceInMidOfScreen(gameObject, true);
+		Popup.PlaceInMidOfScreen(root, true);
 		// Shifts the popup up by part of its height. It moves up by two thirds when the offer
 		// message hangs below it and by half otherwise, so the message stays on screen.
-		gameObject.transform.position += Vector3.up * num2 * (flag ? (2f / 3f) : 0.5f);
+		root.transform.position += Vector3.up * height * (offerDoubleReward ? (2f / 3f) : 0.5f);
 		GoogleAnalyticsHandler.LogView("DAILY_REWARD_POPUP");
 		return popupDailyReward;
 	}
@@ -127,57 +127,57 @@ public class PopupDailyReward : Popup
 
 	private GameObject GetMessage()
 	{
-		GameObject gameObject = new GameObject("Message");
-		messageTween = gameObject.AddComponent<TweenComponent>();
+		GameObject message = new GameObject("Message");
+		messageTween = message.AddComponent<TweenComponent>();
 		messageTween.destroyOnFinish = false;
-		float num = Config.GetAvailableScreenHeight(true);
-		float num2 = Screen.width;
-		float num3 = (float)Screen.height * num;
+		float availableScreenHeight = Config.GetAvailableScreenHeight(true);
+		float screenWidth = Screen.width;
+		float usableScreenHeight = (float)Screen.height * availableScreenHeight;
 		// Makes the message strip as wide as the visible UI area, derived from the orthographic
 		// camera and the available screen height fraction.
-		Vector2 vector = new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (num2 / num3) / ScreenData.densityScale / num, 0.15f);
-		StretchBox stretchBox = new StretchBox(vector.x, vector.y, Popup.FONT_SIZE_TEXT, PopupConfiguration.RewardBackground(), PopupConfiguration.PopupBackgroundMaterial());
-		stretchBox.gameObject.transform.parent = gameObject.transform;
-		stretchBox.gameObject.transform.localPosition = new Vector3((0f - vector.x) * 0.5f, (0f - vector.y) * 0.5f, -1f);
-		GameObject gameObject2 = new GameObject("Icon");
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localScale = Vector3.one * 0.25f;
-		gameObject2.transform.localPosition = new Vector3(0f, 0f, -1.1f);
-		SpriteRenderer spriteRenderer = gameObject2.AddComponent<SpriteRenderer>();
+		Vector2 stripSize = new Vector2(GlobalGameObjects.UICamera.orthographicSize * 2f * (screenWidth / usableScreenHeight) / ScreenData.densityScale / availableScreenHeight, 0.15f);
+		StretchBox stripBox = new StretchBox(stripSize.x, stripSize.y, Popup.FONT_SIZE_TEXT, PopupConfiguration.RewardBackground(), PopupConfiguration.PopupBackgroundMaterial());
+		stripBox.gameObject.transform.parent = message.transform;
+		stripBox.gameObject.transform.localPosition = new Vector3((0f - stripSize.x) * 0.5f, (0f - stripSize.y) * 0.5f, -1f);
+		GameObject icon = new GameObject("Icon");
+		icon.transform.parent = message.transform;
+		icon.transform.localScale = Vector3.one * 0.25f;
+		icon.transform.localPosition = new Vector3(0f, 0f, -1.1f);
+		SpriteRenderer spriteRenderer = icon.AddComponent<SpriteRenderer>();
 		spriteRenderer.sprite = PopupConfiguration.DailyRewardDoubleIcon();
-		GameObject gameObject3 = new GameObject("SpeechBubble");
-		gameObject3.transform.parent = gameObject2.transform;
-		StretchBox stretchBox2 = new StretchBox(Popup.DEFAULT_SIZE.x * 0.8f, 2.25f * vector.y, 0.365f, PopupConfiguration.SpeechbubbleStretchbox(), PopupConfiguration.PopupBackgroundMaterial());
-		stretchBox2.gameObject.transform.parent = gameObject3.transform;
-		stretchBox2.gameObject.transform.localPosition = Vector3.zero;
+		GameObject speechBubble = new GameObject("SpeechBubble");
+		speechBubble.transform.parent = icon.transform;
+		StretchBox bubbleBox = new StretchBox(Popup.DEFAULT_SIZE.x * 0.8f, 2.25f * stripSize.y, 0.365f, PopupConfiguration.SpeechbubbleStretchbox(), PopupConfiguration.PopupBackgroundMaterial());
+		bubbleBox.gameObject.transform.parent = speechBubble.transform;
+		bubbleBox.gameObject.transform.localPosition = Vector3.zero;
 		float width = PopupConfiguration.SpeechbubbleStretchbox().textureRect.width;
 		float height = PopupConfiguration.SpeechbubbleStretchbox().textureRect.height;
-		float num4 = 0.12166667f * width / height;
-		// Aligns the bubble edge with the icon. num4 is the border inset, where 0.12166667 is
-		// scaled by the sprite aspect ratio.
-		float num5 = 0.5f * spriteRenderer.sprite.bounds.size.x - num4 * gameObject3.transform.localScale.x;
-		gameObject3.transform.localPosition = new Vector3(num5, -0.6f, 0.05f);
-		GameObject gameObject4 = new GameObject("Button");
-		gameObject4.transform.parent = gameObject3.transform;
+		float borderInset = 0.12166667f * width / height;
+		// Aligns the bubble edge with the icon. borderInset is 0.12166667 scaled by the sprite
+		// aspect ratio.
+		float bubbleX = 0.5f * spriteRenderer.sprite.bounds.size.x - borderInset * speechBubble.transform.localScale.x;
+		speechBubble.transform.localPosition = new Vector3(bubbleX, -0.6f, 0.05f);
+		GameObject buttonCarrier = new GameObject("Button");
+		buttonCarrier.transform.parent = speechBubble.transform;
 		mPlayButton = BasicButton.CreateButton("ButtonDoubleReward", PopupConfiguration.DailyRewardDoubleButton(), delegate
 		{
 			ShowInterstitial();
-		}, gameObject4.transform, 12000f);
-		mPlayButton.transform.parent = gameObject4.transform;
+		}, buttonCarrier.transform, 12000f);
+		mPlayButton.transform.parent = buttonCarrier.transform;
 		mPlayButton.transform.localScale = Vector3.one * 0.25f;
 		mPlayButton.transform.localPosition = Vector3.zero;
-		gameObject4.transform.localPosition = new Vector3(stretchBox2.width - 0.75f * mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * mPlayButton.transform.localScale.x, 0.1975f, -1.15f);
-		CreateSpinner(gameObject4);
+		buttonCarrier.transform.localPosition = new Vector3(bubbleBox.width - 0.75f * mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * mPlayButton.transform.localScale.x, 0.1975f, -1.15f);
+		CreateSpinner(buttonCarrier);
 		GameObject textbox = new GameObject("Textbox");
-		textbox.transform.parent = gameObject3.transform;
-		float num6 = gameObject4.transform.localPosition.x - stretchBox2.gameObject.transform.localPosition.x - mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * mPlayButton.transform.localScale.x;
-		textbox.transform.localPosition = new Vector3(0.5f * num6 + 0.3f * mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * mPlayButton.transform.localScale.x, gameObject4.transform.localPosition.y, -1.15f);
+		textbox.transform.parent = speechBubble.transform;
+		float textWidth = buttonCarrier.transform.localPosition.x - bubbleBox.gameObject.transform.localPosition.x - mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * mPlayButton.transform.localScale.x;
+		textbox.transform.localPosition = new Vector3(0.5f * textWidth + 0.3f * mPlayButton.GetComponent<SpriteRenderer>().sprite.bounds.size.x * mPlayButton.transform.localScale.x, buttonCarrier.transform.localPosition.y, -1.15f);
 		CCText textObject = Helper.CreateText(textbox, GlobalGameObjects.PopupProvider.materialSpeechBubble, galrerel.Language.Get("T_DOUBLE_REWARD"));
-		Popup.FitTextBoxInSpace(textObject, num6, stretchBox2.height - 0.15f, 1f);
-		gameObject2.transform.localPosition = new Vector3((0f - 0.5f) * stretchBox2.width, gameObject2.transform.localPosition.y, gameObject2.transform.localPosition.z);
+		Popup.FitTextBoxInSpace(textObject, textWidth, bubbleBox.height - 0.15f, 1f);
+		icon.transform.localPosition = new Vector3((0f - 0.5f) * bubbleBox.width, icon.transform.localPosition.y, icon.transform.localPosition.z);
 		// Opens the offer after 0.5 real seconds, so it still runs when time scale is paused.
 		StartCoroutine(OpenMessage(0.25f, true, 0.5f));
-		return gameObject;
+		return message;
 	}
 
 	protected void CreateSpinner(GameObject root)
@@ -194,104 +194,104 @@ public class PopupDailyReward : Popup
 
 	protected GameObject GetButtons(Vector2 popupSize, float height, Action callback, bool shouldPauseGame, float borderDistance)
 	{
-		GameObject gameObject = new GameObject("ButtonRoot");
-		GameObject gameObject2 = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), delegate
+		GameObject root = new GameObject("ButtonRoot");
+		GameObject acceptButton = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), delegate
 		{
 			StartCoroutine(ClosePopupWithMessage());
-		}, gameObject.transform, 12000f);
-		gameObject2.transform.parent = gameObject.transform;
+		}, root.transform, 12000f);
+		acceptButton.transform.parent = root.transform;
 		// Scales the button so its rendered height equals the height parameter.
-		gameObject2.transform.localScale = Vector3.one * height / gameObject2.GetComponent<Renderer>().bounds.size.y;
-		gameObject2.transform.localPosition = new Vector3(popupSize.x * 0.375f, 0f, -1f);
-		defaultInputHandler = gameObject2.GetComponent<InputHandler>();
-		return gameObject;
+		acceptButton.transform.localScale = Vector3.one * height / acceptButton.GetComponent<Renderer>().bounds.size.y;
+		acceptButton.transform.localPosition = new Vector3(popupSize.x * 0.375f, 0f, -1f);
+		defaultInputHandler = acceptButton.GetComponent<InputHandler>();
+		return root;
 	}
 
 	private void Update()
 	{
 		if (mSpinner != null && mSpinner.activeSelf)
 		{
-			float num = -180f * RealTimesystem.RealDeltaTime;
-			mSpinner.transform.Rotate(Vector3.forward, num);
+			float angle = -180f * RealTimesystem.RealDeltaTime;
+			mSpinner.transform.Rotate(Vector3.forward, angle);
 		}
 	}
 
 	protected GameObject GetGemDisplay(int gems, float width, float height)
 	{
-		GameObject gameObject = new GameObject("GemDisplayCarrier");
-		BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
+		GameObject carrier = new GameObject("GemDisplayCarrier");
+		BoxCollider boxCollider = carrier.AddComponent<BoxCollider>();
 		boxCollider.size = new Vector2(width, height);
-		gameObject.AddComponent<ModularInputHandler>().SetPriority(12000f);
-		ButtonInputHandler buttonInputHandler = gameObject.AddComponent<ButtonInputHandler>();
+		carrier.AddComponent<ModularInputHandler>().SetPriority(12000f);
+		ButtonInputHandler buttonInputHandler = carrier.AddComponent<ButtonInputHandler>();
 		// Tapping the gem display also closes the popup and grants the reward.
 		buttonInputHandler.OnInputEnd += ClosePopup;
 		buttonInputHandler.ShouldBounce(false);
-		StretchBox stretchBox = new StretchBox(width, height, 0.04f, PopupConfiguration.EnvironmentStretchboxBack(), PopupConfiguration.PopupBackgroundMaterial());
-		stretchBox.gameObject.transform.parent = gameObject.transform;
-		stretchBox.gameObject.transform.localPosition = new Vector3((0f - width) / 2f, (0f - height) / 2f, -0.1f);
-		float num = 0.02f;
-		StretchBox stretchBox2 = new StretchBox(width - num, height - num, 0.04f, PopupConfiguration.EnvironmentStretchboxBack(), PopupConfiguration.PopupBackgroundMaterial());
-		stretchBox2.gameObject.transform.parent = gameObject.transform;
-		stretchBox2.gameObject.transform.localPosition = new Vector3((0f - width) / 2f + num / 2f, (0f - height) / 2f + num / 2f, -0.15f);
-		stretchBox2.SetColor(new Color(224f / 255f, 242f / 255f, 1f));
-		Sprite sprite = PopupConfiguration.RewardGem();
-		Vector3 vector = new Vector3(width / 2f, height / 2f, -0.1f);
-		float num2 = 0f;
-		float num3 = 1f;
+		StretchBox outerBox = new StretchBox(width, height, 0.04f, PopupConfiguration.EnvironmentStretchboxBack(), PopupConfiguration.PopupBackgroundMaterial());
+		outerBox.gameObject.transform.parent = carrier.transform;
+		outerBox.gameObject.transform.localPosition = new Vector3((0f - width) / 2f, (0f - height) / 2f, -0.1f);
+		float inset = 0.02f;
+		StretchBox innerBox = new StretchBox(width - inset, height - inset, 0.04f, PopupConfiguration.EnvironmentStretchboxBack(), PopupConfiguration.PopupBackgroundMaterial());
+		innerBox.gameObject.transform.parent = carrier.transform;
+		innerBox.gameObject.transform.localPosition = new Vector3((0f - width) / 2f + inset / 2f, (0f - height) / 2f + inset / 2f, -0.15f);
+		innerBox.SetColor(new Color(224f / 255f, 242f / 255f, 1f));
+		Sprite gemSprite = PopupConfiguration.RewardGem();
+		Vector3 gemStart = new Vector3(width / 2f, height / 2f, -0.1f);
+		float gemOffset = 0f;
+		float gemScale = 1f;
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject gameObject2 = new GameObject("glowCarrier");
-			SpriteRenderer spriteRenderer = gameObject2.AddComponent<SpriteRenderer>();
-			spriteRenderer.sprite = PopupConfiguration.RewardGlow();
-			gameObject2.transform.parent = stretchBox.gameObject.transform;
-			gameObject2.transform.localPosition = new Vector3(width / 2f, height / 2f, -0.5f);
-			StartCoroutine(Rotate(gameObject2));
+			GameObject glow = new GameObject("glowCarrier");
+			SpriteRenderer glowRenderer = glow.AddComponent<SpriteRenderer>();
+			glowRenderer.sprite = PopupConfiguration.RewardGlow();
+			glow.transform.parent = outerBox.gameObject.transform;
+			glow.transform.localPosition = new Vector3(width / 2f, height / 2f, -0.5f);
+			StartCoroutine(Rotate(glow));
 		}
 		mGems = new List<GameObject>();
-		float num4 = 0f;
+		float shrinkParity = 0f;
 		// With an even count there is no centre gem, so the start point moves right by half a
-		// spacing and the pairs sit symmetrically about the middle. num4 then shifts the parity at
-		// which the scale shrinks, so mirrored gems share the same size.
+		// spacing and the pairs sit symmetrically about the middle. shrinkParity then shifts the
+		// parity at which the scale shrinks, so mirrored gems share the same size.
 		if (gems % 2 == 0)
 		{
-			vector.x += 0.5f * width * Mathf.Min(0.15f, 1f / (float)gems);
-			num4 = 1f;
+			gemStart.x += 0.5f * width * Mathf.Min(0.15f, 1f / (float)gems);
+			shrinkParity = 1f;
 		}
 		for (int j = 0; j < gems; j++)
 		{
 			GameObject item = new GameObject("gem " + j);
-			SpriteRenderer spriteRenderer2 = item.AddComponent<SpriteRenderer>();
-			spriteRenderer2.sprite = sprite;
-			item.transform.parent = stretchBox.gameObject.transform;
-			// Odd indices go left and even indices go right of the start by num2. num2 only grows
-			// after even indices, so each odd gem mirrors the even gem just before it.
-			item.transform.localPosition = vector + new Vector3(((j % 2 != 0) ? (-1) : 1) * num2, 0f, -3f);
-			item.transform.localScale = Mathf.Clamp01(Mathf.Min(width / spriteRenderer2.bounds.size.x, height / spriteRenderer2.bounds.size.y)) * num3 * Vector3.one * 0.8f;
+			SpriteRenderer gemRenderer = item.AddComponent<SpriteRenderer>();
+			gemRenderer.sprite = gemSprite;
+			item.transform.parent = outerBox.gameObject.transform;
+			// Odd indices go left and even indices go right of the start by gemOffset. gemOffset only
+			// grows after even indices, so each odd gem mirrors the even gem just before it.
+			item.transform.localPosition = gemStart + new Vector3(((j % 2 != 0) ? (-1) : 1) * gemOffset, 0f, -3f);
+			item.transform.localScale = Mathf.Clamp01(Mathf.Min(width / gemRenderer.bounds.size.x, height / gemRenderer.bounds.size.y)) * gemScale * Vector3.one * 0.8f;
 			mGems.Add(item);
 			StartCoroutine(AnimateGem(item, j));
-			GameObject gameObject3 = new GameObject("gemShadow");
-			gameObject3.transform.parent = item.transform;
-			gameObject3.transform.localPosition = new Vector3(0f, -0.1f, Popup.FONT_SIZE_TEXT);
-			gameObject3.transform.localScale = Vector3.one;
-			SpriteRenderer spriteRenderer3 = gameObject3.AddComponent<SpriteRenderer>();
-			spriteRenderer3.sprite = sprite;
-			spriteRenderer3.color = new Color(0f, 0f, 0f, 0.3f);
+			GameObject shadow = new GameObject("gemShadow");
+			shadow.transform.parent = item.transform;
+			shadow.transform.localPosition = new Vector3(0f, -0.1f, Popup.FONT_SIZE_TEXT);
+			shadow.transform.localScale = Vector3.one;
+			SpriteRenderer shadowRenderer = shadow.AddComponent<SpriteRenderer>();
+			shadowRenderer.sprite = gemSprite;
+			shadowRenderer.color = new Color(0f, 0f, 0f, 0.3f);
 			if (j % 2 == 0)
 			{
 				// Spacing is width * min(0.15, 1 / gems). For example 4 gems use 0.15 * width and
 				// 10 gems use 0.1 * width, so more gems pack tighter. A gems value of zero skips
 				// the loop, but the even branch above still divides by it; float division gives
 				// infinity, and Min then keeps 0.15.
-				num2 += width * Mathf.Min(0.15f, 1f / (float)gems);
+				gemOffset += width * Mathf.Min(0.15f, 1f / (float)gems);
 			}
-			if (j % 2 == (int)num4)
+			if (j % 2 == (int)shrinkParity)
 			{
 				// Each further pair shrinks by 0.15 of the base scale. More than about 12 gems
 				// would give a zero or negative scale.
-				num3 -= 0.15f;
+				gemScale -= 0.15f;
 			}
 		}
-		return gameObject;
+		return carrier;
 	}
 
 	private IEnumerator Rotate(GameObject go)
@@ -336,53 +336,53 @@ public class PopupDailyReward : Popup
 	/// </summary>
 	protected GameObject GetCounterObject(int maxAmount, int currentAmount, float width, float height)
 	{
-		GameObject gameObject = new GameObject("counter carrier");
-		StretchBox stretchBox = new StretchBox(width, height, 0.15f, PopupConfiguration.ChallengeRewardBackground(), PopupConfiguration.PopupBackgroundMaterial());
-		stretchBox.gameObject.transform.parent = gameObject.transform;
-		stretchBox.gameObject.transform.localPosition = new Vector3(0f, (0f - height) / 2f, 0f);
-		StretchBox stretchBox2 = new StretchBox(width * ((float)currentAmount / (float)maxAmount) * 0.98f, height - 0.02f, 0f, PopupConfiguration.ChallengeRewardBackground(), PopupConfiguration.PopupBackgroundMaterial());
-		stretchBox2.gameObject.transform.parent = gameObject.transform;
-		stretchBox2.gameObject.transform.localPosition = new Vector3(width * 0.01f, (0f - height) / 2f + 0.01f, -0.1f);
-		stretchBox2.SetColor(new Color(115f / 255f, 179f / 255f, 236f / 255f));
+		GameObject counter = new GameObject("counter carrier");
+		StretchBox bar = new StretchBox(width, height, 0.15f, PopupConfiguration.ChallengeRewardBackground(), PopupConfiguration.PopupBackgroundMaterial());
+		bar.gameObject.transform.parent = counter.transform;
+		bar.gameObject.transform.localPosition = new Vector3(0f, (0f - height) / 2f, 0f);
+		StretchBox fill = new StretchBox(width * ((float)currentAmount / (float)maxAmount) * 0.98f, height - 0.02f, 0f, PopupConfiguration.ChallengeRewardBackground(), PopupConfiguration.PopupBackgroundMaterial());
+		fill.gameObject.transform.parent = counter.transform;
+		fill.gameObject.transform.localPosition = new Vector3(width * 0.01f, (0f - height) / 2f + 0.01f, -0.1f);
+		fill.SetColor(new Color(115f / 255f, 179f / 255f, 236f / 255f));
 		for (int i = 1; i <= maxAmount; i++)
 		{
 			if (i < currentAmount)
 			{
-				float width2 = width / (float)maxAmount;
-				float height2 = height * 1.2f;
-				GameObject gameObject2 = new GameObject("inner outline " + i);
-				CCText textObject = Helper.CreateText(gameObject2, PopupConfiguration.DailyRewardOutlineMaterialInner(), i.ToString() ?? "");
-				Popup.FitTextBoxInSpace(textObject, width2, height2);
-				gameObject2.transform.parent = stretchBox.gameObject.transform;
-				gameObject2.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
-				GameObject gameObject3 = new GameObject("outer outline " + i);
-				CCText textObject2 = Helper.CreateText(gameObject3, PopupConfiguration.DailyRewardOutlineMaterialOuter(), i.ToString() ?? "");
-				Popup.FitTextBoxInSpace(textObject2, width2, height2);
-				gameObject3.transform.parent = stretchBox.gameObject.transform;
-				gameObject3.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
+				float slotWidth = width / (float)maxAmount;
+				float textHeight = height * 1.2f;
+				GameObject innerOutline = new GameObject("inner outline " + i);
+				CCText innerText = Helper.CreateText(innerOutline, PopupConfiguration.DailyRewardOutlineMaterialInner(), i.ToString() ?? "");
+				Popup.FitTextBoxInSpace(innerText, slotWidth, textHeight);
+				innerOutline.transform.parent = bar.gameObject.transform;
+				innerOutline.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
+				GameObject outerOutline = new GameObject("outer outline " + i);
+				CCText outerText = Helper.CreateText(outerOutline, PopupConfiguration.DailyRewardOutlineMaterialOuter(), i.ToString() ?? "");
+				Popup.FitTextBoxInSpace(outerText, slotWidth, textHeight);
+				outerOutline.transform.parent = bar.gameObject.transform;
+				outerOutline.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
 			}
 			else if (i == currentAmount)
 			{
-				float width3 = width / (float)maxAmount;
-				float height3 = height * 1.6f;
-				GameObject gameObject4 = new GameObject("inner outline " + i);
-				CCText textObject3 = Helper.CreateText(gameObject4, PopupConfiguration.DailyRewardHighlightedMaterial(), i.ToString() ?? "");
-				Popup.FitTextBoxInSpace(textObject3, width3, height3);
-				gameObject4.transform.parent = stretchBox.gameObject.transform;
-				gameObject4.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
+				float slotWidth = width / (float)maxAmount;
+				float textHeight = height * 1.6f;
+				GameObject dayLabel = new GameObject("inner outline " + i);
+				CCText dayText = Helper.CreateText(dayLabel, PopupConfiguration.DailyRewardHighlightedMaterial(), i.ToString() ?? "");
+				Popup.FitTextBoxInSpace(dayText, slotWidth, textHeight);
+				dayLabel.transform.parent = bar.gameObject.transform;
+				dayLabel.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -1f);
 			}
 			else
 			{
-				float width4 = width / (float)maxAmount;
-				float height4 = height * 1f;
-				GameObject gameObject5 = new GameObject("inner outline " + i);
-				CCText textObject4 = Helper.CreateText(gameObject5, PopupConfiguration.DailyRewardLaterMaterial(), i.ToString() ?? "");
-				Popup.FitTextBoxInSpace(textObject4, width4, height4);
-				gameObject5.transform.parent = stretchBox.gameObject.transform;
-				gameObject5.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
+				float slotWidth = width / (float)maxAmount;
+				float textHeight = height * 1f;
+				GameObject dayLabel = new GameObject("inner outline " + i);
+				CCText dayText = Helper.CreateText(dayLabel, PopupConfiguration.DailyRewardLaterMaterial(), i.ToString() ?? "");
+				Popup.FitTextBoxInSpace(dayText, slotWidth, textHeight);
+				dayLabel.transform.parent = bar.gameObject.transform;
+				dayLabel.transform.localPosition = new Vector3(width * ((float)i - 0.5f) / (float)maxAmount, height * 0.55f, -0.05f);
 			}
 		}
-		return gameObject;
+		return counter;
 	}
 
 	public void HideMessage(bool instant = false)
@@ -444,11 +444,11 @@ public class PopupDailyReward : Popup
 		{
 			// Flies copies and destroys the originals, because the originals are parented under
 			// the popup being removed.
-			GameObject gameObject = UnityEngine.Object.Instantiate(mGem);
-			gameObject.transform.position = mGem.transform.position;
-			gameObject.transform.localScale = mGem.transform.localScale;
-			gameObject.transform.rotation = mGem.transform.rotation;
-			FlyTowardsRessourceDisplay flyTowardsRessourceDisplay = gameObject.AddComponent<FlyTowardsRessourceDisplay>();
+			GameObject flyingGem = UnityEngine.Object.Instantiate(mGem);
+			flyingGem.transform.position = mGem.transform.position;
+			flyingGem.transform.localScale = mGem.transform.localScale;
+			flyingGem.transform.rotation = mGem.transform.rotation;
+			FlyTowardsRessourceDisplay flyTowardsRessourceDisplay = flyingGem.AddComponent<FlyTowardsRessourceDisplay>();
 			flyTowardsRessourceDisplay.isInHud = true;
 			flyTowardsRessourceDisplay.resourceType = Resource.Gem;
 			flyTowardsRessourceDisplay.Init(Resource.Gem);
