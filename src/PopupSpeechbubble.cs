@@ -29,16 +29,16 @@ public class PopupSpeechbubble : Popup
 		{
 			StopTimeScale();
 		}
-		Vector3 vector = Camera.main.WorldToScreenPoint(param.Target.transform.position);
-		Vector2 vector2 = new Vector2(1.5f, 1f);
-		int num = LayerMask.NameToLayer("UI");
-		float num2 = vector2.x * 0.025f;
+		Vector3 screenPosition = Camera.main.WorldToScreenPoint(param.Target.transform.position);
+		Vector2 size = new Vector2(1.5f, 1f);
+		int layer = LayerMask.NameToLayer("UI");
+		float borderDistance = size.x * 0.025f;
 		GameObject bg;
 		GameObject arrow;
 		// size goes in as the maximum text area and comes back as the fitted bubble size, so the
 		// collider and mSize below must be set after this call.
-		GameObject popupRoot = CreateBackgroundWithText(ref vector2, param.Description, num2, param.Target, out bg, out arrow);
-		popupRoot.layer = num;
+		GameObject popupRoot = CreateBackgroundWithText(ref size, param.Description, borderDistance, param.Target, out bg, out arrow);
+		popupRoot.layer = layer;
 		PopupSpeechbubble popupSpeechbubble = popupRoot.AddComponent<PopupSpeechbubble>();
 		popupSpeechbubble.mPauseGame = param.ShouldPause;
 		// Inputs stay blocked while the bubble is assembled and positioned, then are released once
@@ -47,11 +47,11 @@ public class PopupSpeechbubble : Popup
 		popupSpeechbubble.backbuttonCallback += param.CallbackCancel;
 		popupSpeechbubble.faceLeft = param.faceLeft;
 		BoxCollider boxCollider = bg.gameObject.AddComponent<BoxCollider>();
-		boxCollider.size = vector2;
+		boxCollider.size = size;
 		// The collider is centred at half the size because the bubble geometry starts at its local
 		// origin and extends up and right.
-		boxCollider.center = vector2 * 0.5f;
-		popupSpeechbubble.mSize = vector2;
+		boxCollider.center = size * 0.5f;
+		popupSpeechbubble.mSize = size;
 		ModularInputHandler modularInputHandler = bg.gameObject.AddComponent<ModularInputHandler>();
 		// High priority so a tap on the bubble is handled before input on the world objects
 		// underneath.
@@ -63,15 +63,15 @@ public class PopupSpeechbubble : Popup
 		popupRoot.transform.localScale *= Config.GetAvailableScreenHeight(true);
 		// Scale must be applied before placement, since PlaceOnTarget reads localScale to compute
 		// the on-screen width.
-		PlaceOnTarget(popupRoot, vector2, vector, param.faceLeft);
+		PlaceOnTarget(popupRoot, size, screenPosition, param.faceLeft);
 		// Every child is moved to the UI layer so the whole bubble renders in the UI camera only.
 		Transform[] componentsInChildren = popupRoot.GetComponentsInChildren<Transform>();
 		foreach (Transform obj in componentsInChildren)
 		{
-			obj.gameObject.layer = num;
+			obj.gameObject.layer = layer;
 		}
 		popupSpeechbubble.mSpeechBubble = popupRoot;
-		popupSpeechbubble.mScreenOffset = GlobalGameObjects.UICamera.WorldToScreenPoint(popupRoot.transform.position) - vector;
+		popupSpeechbubble.mScreenOffset = GlobalGameObjects.UICamera.WorldToScreenPoint(popupRoot.transform.position) - screenPosition;
 		popupSpeechbubble.mBlockInputs = false;
 		popupSpeechbubble.mTarget = param.Target;
 		popupSpeechbubble.FollowTarget();
@@ -95,10 +95,10 @@ public class PopupSpeechbubble : Popup
 	protected override Vector3 GetPositionForRootObject()
 	{
 		Camera uICamera = GlobalGameObjects.UICamera;
-		Camera component = GlobalGameObjects.CameraController.GetComponent<Camera>();
-		Vector3 vector = uICamera.ScreenToWorldPoint(component.WorldToScreenPoint(mTarget.transform.position));
-		vector.z = -6f;
-		return vector;
+		Camera worldCamera = GlobalGameObjects.CameraController.GetComponent<Camera>();
+		Vector3 position = uICamera.ScreenToWorldPoint(worldCamera.WorldToScreenPoint(mTarget.transform.position));
+		position.z = -6f;
+		return position;
 	}
 
 	/// <summary>
@@ -150,40 +150,40 @@ public class PopupSpeechbubble : Popup
 	protected static void PlaceOnTarget(GameObject obj, Vector3 size, Vector3 screenPosition, bool faceLeft)
 	{
 		Camera uICamera = GlobalGameObjects.UICamera;
-		Vector3 vector = new Vector3(size.x * obj.transform.localScale.x, size.y * obj.transform.localScale.y, 0f);
-		Vector3 vector2 = uICamera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, -1.25f));
-		vector2.x -= vector.x * 0.5f;
-		vector2.y += 0.25f;
-		Vector2 zero = Vector2.zero;
+		Vector3 scaledSize = new Vector3(size.x * obj.transform.localScale.x, size.y * obj.transform.localScale.y, 0f);
+		Vector3 bubblePosition = uICamera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, -1.25f));
+		bubblePosition.x -= scaledSize.x * 0.5f;
+		bubblePosition.y += 0.25f;
+		Vector2 shift = Vector2.zero;
 		// Positive when the bubble's top edge sits above the usable screen height, e.g. top at
 		// 1000 with screen 1024 and ad 50 gives 26 pixels to shift down.
-		float num = uICamera.WorldToScreenPoint(vector2 + vector).y - (float)Screen.height + (float)Config.GetAdHeight(true);
-		if (num > 0f)
+		float overflow = uICamera.WorldToScreenPoint(bubblePosition + scaledSize).y - (float)Screen.height + (float)Config.GetAdHeight(true);
+		if (overflow > 0f)
 		{
-			zero.y = num;
+			shift.y = overflow;
 		}
-		if (zero.x != 0f || zero.y != 0f)
+		if (shift.x != 0f || shift.y != 0f)
 		{
-			vector2 = uICamera.ScreenToWorldPoint(new Vector3(screenPosition.x - zero.x, screenPosition.y - zero.y, -1.25f));
-			vector2.x -= vector.x * 0.5f;
-			vector2.y += 0.25f;
+			bubblePosition = uICamera.ScreenToWorldPoint(new Vector3(screenPosition.x - shift.x, screenPosition.y - shift.y, -1.25f));
+			bubblePosition.x -= scaledSize.x * 0.5f;
+			bubblePosition.y += 0.25f;
 		}
-		obj.transform.position = vector2;
-		GameObject gameObject = obj.transform.Find("ArrowRoot").gameObject;
-		SpriteRenderer componentInChildren = gameObject.GetComponentInChildren<SpriteRenderer>();
-		Vector3 position = gameObject.transform.position;
-		Vector3 vector3 = uICamera.ScreenToWorldPoint(screenPosition);
+		obj.transform.position = bubblePosition;
+		GameObject arrowRoot = obj.transform.Find("ArrowRoot").gameObject;
+		SpriteRenderer arrowRenderer = arrowRoot.GetComponentInChildren<SpriteRenderer>();
+		Vector3 position = arrowRoot.transform.position;
+		Vector3 targetPosition = uICamera.ScreenToWorldPoint(screenPosition);
 		// The arrow is nudged 0.15 toward the facing side, then clamped so it keeps one arrow
 		// width clear of either bubble edge.
-		position.x = vector3.x + ((!faceLeft) ? 0.15f : (-0.15f));
-		float min = obj.transform.position.x + componentInChildren.bounds.size.x;
-		float max = obj.transform.position.x + vector.x - componentInChildren.bounds.size.x;
+		position.x = targetPosition.x + ((!faceLeft) ? 0.15f : (-0.15f));
+		float min = obj.transform.position.x + arrowRenderer.bounds.size.x;
+		float max = obj.transform.position.x + scaledSize.x - arrowRenderer.bounds.size.x;
 		position.x = Mathf.Clamp(position.x, min, max);
-		gameObject.transform.position = position;
-		Vector3 vector4 = uICamera.WorldToScreenPoint(gameObject.transform.position);
+		arrowRoot.transform.position = position;
+		Vector3 arrowScreenPosition = uICamera.WorldToScreenPoint(arrowRoot.transform.position);
 		// Mirror the arrow horizontally when the target lies to the right of it so the tip still
 		// points at the target.
-		gameObject.transform.localScale = new Vector3((!(screenPosition.x - vector4.x > 0f)) ? 1f : (-1f), 1f, 1f);
+		arrowRoot.transform.localScale = new Vector3((!(screenPosition.x - arrowScreenPosition.x > 0f)) ? 1f : (-1f), 1f, 1f);
 	}
 
 	/// <summary>
@@ -192,11 +192,11 @@ public class PopupSpeechbubble : Popup
 	/// </summary>
 	protected static GameObject CreateBackgroundWithText(ref Vector2 size, string text, float borderDistance, GameObject target, out GameObject bg, out GameObject arrow)
 	{
-		GameObject gameObject = new GameObject("Popup_Speechbubble");
+		GameObject root = new GameObject("Popup_Speechbubble");
 		float distance = PopupConfiguration.StretchBoxBorderSize();
-		GameObject gameObject2 = new GameObject("TextboxCarrier");
-		CCText cCText = gameObject2.AddComponent<CCText>();
-		cCText.transform.parent = gameObject.transform;
+		GameObject textboxCarrier = new GameObject("TextboxCarrier");
+		CCText cCText = textboxCarrier.AddComponent<CCText>();
+		cCText.transform.parent = root.transform;
 		cCText.HorizontalAnchor = CCText.HorizontalAnchorMode.Center;
 		cCText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
 		SetUpTextBox(cCText, text, GlobalGameObjects.PopupProvider.materialSpeechBubble);
@@ -209,29 +209,29 @@ public class PopupSpeechbubble : Popup
 		size *= cCText.transform.localScale.x;
 		size += new Vector2(0.3f, 0.3f);
 		StretchBox stretchBox = new StretchBox(size.x, size.y, distance * size.x, PopupConfiguration.SpeechbubbleStretchbox(), PopupConfiguration.PopupBackgroundMaterial(), true);
-		stretchBox.gameObject.transform.parent = gameObject.transform;
+		stretchBox.gameObject.transform.parent = root.transform;
 		cCText.gameObject.transform.localPosition = new Vector3(size.x / 2, size.y / 2 + 0.03f, -0.15f);
 		arrow = new GameObject("Arrow");
 		arrow.transform.localScale = Vector3.one * distance * size.x * 0.6f;
 		SpriteRenderer spriteRenderer = arrow.AddComponent<SpriteRenderer>();
 		spriteRenderer.sprite = PopupConfiguration.SpeechbubbleArrow();
-		GameObject gameObject3 = new GameObject("ArrowRoot");
-		gameObject3.transform.parent = gameObject.transform;
-		Vector3 b = new Vector3(0f, -size.x / 27f, -0.05f);
-		gameObject3.transform.position = stretchBox.gameObject.transform.position + b;
-		arrow.transform.parent = gameObject3.transform;
+		GameObject arrowRoot = new GameObject("ArrowRoot");
+		arrowRoot.transform.parent = root.transform;
+		Vector3 arrowOffset = new Vector3(0f, -size.x / 27f, -0.05f);
+		arrowRoot.transform.position = stretchBox.gameObject.transform.position + arrowOffset;
+		arrow.transform.parent = arrowRoot.transform;
 		arrow.transform.localPosition = new Vector3(0f, 0f, 0f);
 		bg = stretchBox.gameObject;
-		return gameObject;
+		return root;
 	}
 
 	protected virtual GameObject GetButtons(Vector2 size, Action negativeCallback, Action positveCallback, bool shouldPauseGame, float borderDistance)
 	{
-		Vector3 vector = GlobalGameObjects.UICamera.ScreenToWorldPoint(Vector3.zero);
-		Vector3 vector2 = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(0f, PopupConfiguration.StretchBoxBorderSize() * size.x, 0f));
-		float num = vector2.y - vector.y;
-		float num2 = size.y * 0.45f - num;
-		float num3 = FONT_SIZE_TEXT;
+		Vector3 screenBottom = GlobalGameObjects.UICamera.ScreenToWorldPoint(Vector3.zero);
+		Vector3 borderTop = GlobalGameObjects.UICamera.ScreenToWorldPoint(new Vector3(0f, PopupConfiguration.StretchBoxBorderSize() * size.x, 0f));
+		float borderHeight = borderTop.y - screenBottom.y;
+		float buttonScale = size.y * 0.45f - borderHeight;
+		float margin = FONT_SIZE_TEXT;
 		ButtonInputHandler.InputEndDelegate inputEndCallback = delegate
 		{
 			if (CanProcessInputs())
@@ -243,13 +243,13 @@ public class PopupSpeechbubble : Popup
 				ClosePopup();
 			}
 		};
-		GameObject gameObject = new GameObject("buttonCarrier");
-		GameObject gameObject2 = BasicButton.CreateButton("button_yes", PopupConfiguration.ButtonAccept(), inputEndCallback, gameObject.transform);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(size.x - gameObject2.GetComponent<Renderer>().bounds.size.x / 2f * num2 - num / num2 - num3, gameObject2.GetComponent<Renderer>().bounds.size.y / 2f * num2 + num / num2 + num3, -0.1f);
-		gameObject2.transform.localScale = Vector3.one * num2 * ScreenData.densityScale;
-		defaultInputHandler = gameObject2.GetComponent<InputHandler>();
-		return gameObject;
+		GameObject buttonCarrier = new GameObject("buttonCarrier");
+		GameObject acceptButton = BasicButton.CreateButton("button_yes", PopupConfiguration.ButtonAccept(), inputEndCallback, buttonCarrier.transform);
+		acceptButton.transform.parent = buttonCarrier.transform;
+		acceptButton.transform.localPosition = new Vector3(size.x - acceptButton.GetComponent<Renderer>().bounds.size.x / 2f * buttonScale - borderHeight / buttonScale - margin, acceptButton.GetComponent<Renderer>().bounds.size.y / 2f * buttonScale + borderHeight / buttonScale + margin, -0.1f);
+		acceptButton.transform.localScale = Vector3.one * buttonScale * ScreenData.densityScale;
+		defaultInputHandler = acceptButton.GetComponent<InputHandler>();
+		return buttonCarrier;
 	}
 
 	/// <summary>
@@ -262,22 +262,22 @@ public class PopupSpeechbubble : Popup
 		{
 			return;
 		}
-		ModularInputHandler componentInParent = mTarget.GetComponentInParent<ModularInputHandler>();
-		if (componentInParent != null)
+		ModularInputHandler inputHandler = mTarget.GetComponentInParent<ModularInputHandler>();
+		if (inputHandler != null)
 		{
-			componentInParent.onInputBlocked -= ClosePopup;
+			inputHandler.onInputBlocked -= ClosePopup;
 		}
 		TutorialSystem.GetInstance().FinishTutorial<TutorialSpeechbubble>();
 		if (backbuttonCallback != null)
 		{
 			backbuttonCallback();
 		}
-		SheepSpeechbubbleModule componentInParent2 = mTarget.GetComponentInParent<SheepSpeechbubbleModule>();
-		if (componentInParent2 != null)
+		SheepSpeechbubbleModule speechbubbleModule = mTarget.GetComponentInParent<SheepSpeechbubbleModule>();
+		if (speechbubbleModule != null)
 		{
-			componentInParent2.enabled = false;
-			componentInParent.RemoveInputModule(componentInParent2);
-			UnityEngine.Object.Destroy(componentInParent2);
+			speechbubbleModule.enabled = false;
+			inputHandler.RemoveInputModule(speechbubbleModule);
+			UnityEngine.Object.Destroy(speechbubbleModule);
 		}
 		RemovePopup(base.gameObject);
 	}
@@ -289,20 +289,20 @@ public class PopupSpeechbubble : Popup
 	public Vector3 GetTutorialArrowOffset()
 	{
 		Vector3 position = mSpeechBubble.transform.Find("ArrowRoot").position;
-		Vector3 vector = position - mSpeechBubble.transform.position;
-		vector /= mSpeechBubble.transform.localScale.x;
+		Vector3 offset = position - mSpeechBubble.transform.position;
+		offset /= mSpeechBubble.transform.localScale.x;
 		Vector3 result;
-		if (vector.x < mSize.x * 0.3f)
+		if (offset.x < mSize.x * 0.3f)
 		{
-			result = Vector3.right * vector.x * 2f;
+			result = Vector3.right * offset.x * 2f;
 		}
-		else if (vector.x < mSize.x * 0.6f)
+		else if (offset.x < mSize.x * 0.6f)
 		{
 			result = new Vector3(0.85f, 0f, 0f);
 		}
 		else
 		{
-			result = Vector3.right * vector.x / 2f;
+			result = Vector3.right * offset.x / 2f;
 		}
 		return result;
 	}
