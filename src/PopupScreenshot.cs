@@ -63,20 +63,20 @@ public class PopupScreenshot : Popup
 
 		Vector2 size = new Vector2(1.2f, 1.4f);
 		float smallSize = 0.5f;
-		GameObject gameObject = new GameObject("PopupScreenshot");
-		PopupScreenshot popupScreenshot = gameObject.AddComponent<PopupScreenshot>();
+		GameObject root = new GameObject("PopupScreenshot");
+		PopupScreenshot popupScreenshot = root.AddComponent<PopupScreenshot>();
 		popupScreenshot.mPauseGame = param.ShouldPause;
-		popupScreenshot.CreatePhoto(gameObject.transform, size, smallSize, param.screenShot);
+		popupScreenshot.CreatePhoto(root.transform, size, smallSize, param.screenShot);
 		GameObject buttons = popupScreenshot.CreateButtons(smallSize);
-		buttons.transform.parent = gameObject.transform;
+		buttons.transform.parent = root.transform;
 		// This centres the button row between the bottom edge of the background and the bottom of
 		// the small photo, then raises it 0.025. With size (1.2, 1.4), the photo centre y is
 		// 0.1225 and its bottom is -0.3775. The midpoint to -0.7 is -0.53875, which ends at
 		// -0.51375.
 		buttons.transform.localPosition = new Vector3(0f, -size.y * 0.5f + (popupScreenshot.mPhotoPosition[0].y - smallSize - -size.y * 0.5f) * 0.5f + 0.025f, -0.04f);
-		PlaceInMidOfScreen(gameObject, true);
+		PlaceInMidOfScreen(root, true);
 		// A small 2-degree tilt is applied to the whole popup.
-		gameObject.transform.localRotation = Quaternion.Euler(0f, 0f, 2f);
+		root.transform.localRotation = Quaternion.Euler(0f, 0f, 2f);
 		GoogleAnalyticsHandler.LogView("SCREENSHOT_POPUP");
 		return popupScreenshot;
 	}
@@ -90,13 +90,13 @@ public class PopupScreenshot : Popup
 	private void CreatePhoto(Transform root, Vector2 size, float smallSize, Texture2D screenshot)
 	{
 		mTexture = screenshot;
-		float num = ScreenHelper.GetScreenWorldHeight() * 0.9f;
+		float zoomedHeight = ScreenHelper.GetScreenWorldHeight() * 0.9f;
 		// The zoomed width follows the screen aspect, corrected for the usable height, so the full
 		// screenshot is not stretched.
-		float num2 = num * ((float)Screen.width / ((float)Screen.height * Config.GetAvailableScreenHeight()));
+		float zoomedWidth = zoomedHeight * ((float)Screen.width / ((float)Screen.height * Config.GetAvailableScreenHeight()));
 		mBackgroundSize = new Vector2[2];
 		mBackgroundSize[0] = size;
-		mBackgroundSize[1] = new Vector2(num2 + 0.028f, num + 0.028f);
+		mBackgroundSize[1] = new Vector2(zoomedWidth + 0.028f, zoomedHeight + 0.028f);
 		mPhotoPosition = new Vector3[2];
 		mPhotoPosition[0] = new Vector3(-0.01f, (size.y - size.x) * 0.5f + 0.0225f, -0.05f);
 		mPhotoPosition[1] = new Vector3(-0.01f, 0.0225f, -0.05f);
@@ -109,7 +109,7 @@ public class PopupScreenshot : Popup
 		mBackground.gameObject.layer = LayerMask.NameToLayer("UI");
 		mPhotoSize = new Vector3[2];
 		mPhotoSize[0] = new Vector3(smallSize * 2f, smallSize * 2f, 0.028f);
-		mPhotoSize[1] = new Vector3(num2, num, 0.028f);
+		mPhotoSize[1] = new Vector3(zoomedWidth, zoomedHeight, 0.028f);
 		mPhotoVertices = new Vector3[2][];
 		mPhotoVertices[0] = new Vector3[4];
 		mPhotoVertices[0][0] = new Vector3(0f - smallSize, smallSize, 0f);
@@ -117,10 +117,10 @@ public class PopupScreenshot : Popup
 		mPhotoVertices[0][2] = new Vector3(smallSize, 0f - smallSize, 0f);
 		mPhotoVertices[0][3] = new Vector3(0f - smallSize, 0f - smallSize, 0f);
 		mPhotoVertices[1] = new Vector3[4];
-		mPhotoVertices[1][0] = new Vector3(0f - num2 * 0.5f, num * 0.5f, 0f);
-		mPhotoVertices[1][1] = new Vector3(num2 * 0.5f, num * 0.5f, 0f);
-		mPhotoVertices[1][2] = new Vector3(num2 * 0.5f, 0f - num * 0.5f, 0f);
-		mPhotoVertices[1][3] = new Vector3(0f - num2 * 0.5f, 0f - num * 0.5f, 0f);
+		mPhotoVertices[1][0] = new Vector3(0f - zoomedWidth * 0.5f, zoomedHeight * 0.5f, 0f);
+		mPhotoVertices[1][1] = new Vector3(zoomedWidth * 0.5f, zoomedHeight * 0.5f, 0f);
+		mPhotoVertices[1][2] = new Vector3(zoomedWidth * 0.5f, 0f - zoomedHeight * 0.5f, 0f);
+		mPhotoVertices[1][3] = new Vector3(0f - zoomedWidth * 0.5f, 0f - zoomedHeight * 0.5f, 0f);
 		float u = 0.75f;
 		// The UV width is scaled by the inverse screen aspect so the small square shows a square
 		// crop of the screenshot. For example, an aspect of 1.5 gives v = 0.5: a centred region
@@ -176,16 +176,16 @@ public class PopupScreenshot : Popup
 		buttonInputHandler.releaseGamepadOnAButtonRelease = false;
 		buttonInputHandler.OnInputEnd += OnZoomClicked;
 		buttonInputHandler.ShouldBounce(false);
-		GameObject gameObject = new GameObject("Glow");
-		gameObject.layer = LayerMask.NameToLayer("UI");
-		gameObject.transform.parent = root;
-		mGlowRenderer = gameObject.AddComponent<SpriteRenderer>();
+		GameObject glow = new GameObject("Glow");
+		glow.layer = LayerMask.NameToLayer("UI");
+		glow.transform.parent = root;
+		mGlowRenderer = glow.AddComponent<SpriteRenderer>();
 		mGlowRenderer.sprite = PopupConfiguration.ScreenshotPopupGlow();
 		mGlowRenderer.color = new Color(1f, 1f, 1f, GLOW_ALPHA);
 		// The glow sits slightly in front of the photo, and the frame sits further forward at
 		// -0.05.
-		gameObject.transform.localPosition = mPhoto.transform.localPosition - new Vector3(0f, 0f, FRAME_EXTENT);
-		gameObject.transform.localScale = Vector3.one * (smallSize * 2f / mGlowRenderer.bounds.size.y);
+		glow.transform.localPosition = mPhoto.transform.localPosition - new Vector3(0f, 0f, FRAME_EXTENT);
+		glow.transform.localScale = Vector3.one * (smallSize * 2f / mGlowRenderer.bounds.size.y);
 		// The frame is 0.025 larger than the photo, and its localPosition below offsets it by half
 		// of that (0.0125) plus half the photo to centre it.
 		mFrame = new StretchBox((smallSize * 2f) + FRAME_EXTENT, (smallSize * 2f) + FRAME_EXTENT, 0.15f, PopupConfiguration.ScreenshotPopupFrame(), PopupConfiguration.PopupBackgroundMaterial());
@@ -196,32 +196,32 @@ public class PopupScreenshot : Popup
 
 	private GameObject CreateButtons(float photoSize)
 	{
-		GameObject gameObject = new GameObject("ButtonRoot");
-		float num = 0.225f;
-		GameObject gameObject2 = BasicButton.CreateButton("CloseButton", PopupConfiguration.ButtonIconCancel(), ClosePopup, gameObject.transform, 12000f);
-		gameObject2.transform.localScale = Vector3.one * num;
-		mButtons.Add(gameObject2.GetComponent<InputHandler>());
-		float x = gameObject2.GetComponent<Renderer>().bounds.size.x;
-		GameObject gameObject3 = BasicButton.CreateButton("ZoomButton", PopupConfiguration.ScreenshotZoomButton(), OnZoomClicked, gameObject.transform, 12000f);
-		gameObject3.transform.localScale = Vector3.one * num;
-		mButtons.Add(gameObject3.GetComponent<InputHandler>());
-		float x2 = gameObject3.GetComponent<Renderer>().bounds.size.x;
-		GameObject gameObject4 = BasicButton.CreateButton("SaveButton", PopupConfiguration.ScreenshotSaveLocalButton(), OnSaveClicked, gameObject.transform, 12000f);
-		gameObject4.transform.localScale = Vector3.one * num;
-		mButtons.Add(gameObject4.GetComponent<InputHandler>());
-		float x3 = gameObject4.GetComponent<Renderer>().bounds.size.x;
-		GameObject gameObject5 = BasicButton.CreateButton("ShareButton", PopupConfiguration.ScreenshotShareButton(), OnShareClicked, gameObject.transform, 12000f);
-		gameObject5.transform.localScale = Vector3.one * num;
-		mButtons.Add(gameObject5.GetComponent<InputHandler>());
-		float x4 = gameObject5.GetComponent<Renderer>().bounds.size.x;
+		GameObject root = new GameObject("ButtonRoot");
+		float buttonScale = 0.225f;
+		GameObject closeButton = BasicButton.CreateButton("CloseButton", PopupConfiguration.ButtonIconCancel(), ClosePopup, root.transform, 12000f);
+		closeButton.transform.localScale = Vector3.one * buttonScale;
+		mButtons.Add(closeButton.GetComponent<InputHandler>());
+		float closeWidth = closeButton.GetComponent<Renderer>().bounds.size.x;
+		GameObject zoomButton = BasicButton.CreateButton("ZoomButton", PopupConfiguration.ScreenshotZoomButton(), OnZoomClicked, root.transform, 12000f);
+		zoomButton.transform.localScale = Vector3.one * buttonScale;
+		mButtons.Add(zoomButton.GetComponent<InputHandler>());
+		float zoomWidth = zoomButton.GetComponent<Renderer>().bounds.size.x;
+		GameObject saveButton = BasicButton.CreateButton("SaveButton", PopupConfiguration.ScreenshotSaveLocalButton(), OnSaveClicked, root.transform, 12000f);
+		saveButton.transform.localScale = Vector3.one * buttonScale;
+		mButtons.Add(saveButton.GetComponent<InputHandler>());
+		float saveWidth = saveButton.GetComponent<Renderer>().bounds.size.x;
+		GameObject shareButton = BasicButton.CreateButton("ShareButton", PopupConfiguration.ScreenshotShareButton(), OnShareClicked, root.transform, 12000f);
+		shareButton.transform.localScale = Vector3.one * buttonScale;
+		mButtons.Add(shareButton.GetComponent<InputHandler>());
+		float shareWidth = shareButton.GetComponent<Renderer>().bounds.size.x;
 		// The width left over after the four buttons is split into three equal gaps across the
 		// small photo's width (2 * photoSize).
-		float x5 = (photoSize * 2f - x - x2 - x3 - x4) / 3f;
-		gameObject2.transform.localPosition = new Vector3((0f - photoSize) + x * 0.5f, 0f, 0f);
-		gameObject3.transform.localPosition = gameObject2.transform.localPosition + new Vector3(x2 + x5, 0f, 0f);
-		gameObject4.transform.localPosition = gameObject3.transform.localPosition + new Vector3(x3 + x5, 0f, 0f);
-		gameObject5.transform.localPosition = gameObject4.transform.localPosition + new Vector3(x4 + x5, 0f, 0f);
-		return gameObject;
+		float gap = (photoSize * 2f - closeWidth - zoomWidth - saveWidth - shareWidth) / 3f;
+		closeButton.transform.localPosition = new Vector3((0f - photoSize) + closeWidth * 0.5f, 0f, 0f);
+		zoomButton.transform.localPosition = closeButton.transform.localPosition + new Vector3(zoomWidth + gap, 0f, 0f);
+		saveButton.transform.localPosition = zoomButton.transform.localPosition + new Vector3(saveWidth + gap, 0f, 0f);
+		shareButton.transform.localPosition = saveButton.transform.localPosition + new Vector3(shareWidth + gap, 0f, 0f);
+		return root;
 	}
 
 	private void OnZoomClicked()
@@ -371,17 +371,17 @@ public class PopupScreenshot : Popup
 			}
 			mPhotoMesh.vertices = vertices;
 			mPhotoMesh.uv = uvs;
-			Vector2 vector = Vector2.Lerp(mBackgroundSize[0], mBackgroundSize[1], t);
-			mBackground.SetSize(vector.x, vector.y);
-			mBackground.gameObject.transform.localPosition = new Vector3(0f - vector.x * 0.5f, 0f - vector.y * 0.5f, 0f);
+			Vector2 backgroundSize = Vector2.Lerp(mBackgroundSize[0], mBackgroundSize[1], t);
+			mBackground.SetSize(backgroundSize.x, backgroundSize.y);
+			mBackground.gameObject.transform.localPosition = new Vector3(0f - backgroundSize.x * 0.5f, 0f - backgroundSize.y * 0.5f, 0f);
 			mPhoto.transform.localPosition = Vector3.Lerp(mPhotoPosition[0], mPhotoPosition[1], t);
-			Vector3 vector2 = Vector3.Lerp(mPhotoSize[0], mPhotoSize[1], t);
-			mPhotoCollider.size = vector2;
-			mFrame.SetSize(vector2.x + FRAME_EXTENT, vector2.y + FRAME_EXTENT);
-			mFrame.gameObject.transform.localPosition = mPhoto.transform.localPosition - new Vector3((vector2.x + FRAME_EXTENT) * 0.5f, (vector2.y + FRAME_EXTENT) * 0.5f, 0.05f);
+			Vector3 photoSize = Vector3.Lerp(mPhotoSize[0], mPhotoSize[1], t);
+			mPhotoCollider.size = photoSize;
+			mFrame.SetSize(photoSize.x + FRAME_EXTENT, photoSize.y + FRAME_EXTENT);
+			mFrame.gameObject.transform.localPosition = mPhoto.transform.localPosition - new Vector3((photoSize.x + FRAME_EXTENT) * 0.5f, (photoSize.y + FRAME_EXTENT) * 0.5f, 0.05f);
 			// The glow is 0.05 larger than the photo, while the frame is 0.025 larger.
-			float sx = (vector2.x + 0.05f) / mGlowRenderer.bounds.size.x;
-			float sy = (vector2.y + 0.05f) / mGlowRenderer.bounds.size.y;
+			float sx = (photoSize.x + 0.05f) / mGlowRenderer.bounds.size.x;
+			float sy = (photoSize.y + 0.05f) / mGlowRenderer.bounds.size.y;
 			// The current scale is multiplied by target size over current bounds, so the glow
 			// reaches photo size + 0.05 whatever the sprite's pixel size.
 			mGlowRenderer.transform.localScale = new Vector3(mGlowRenderer.transform.localScale.x * sx, mGlowRenderer.transform.localScale.y * sy, mGlowRenderer.transform.localScale.z);
