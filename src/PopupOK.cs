@@ -14,40 +14,40 @@ public class PopupOK : Popup
 		}
 		Vector2 size = Popup.DEFAULT_SIZE;
 		int layer = LayerMask.NameToLayer("UI");
-		// Gap between rows and at the top and bottom; num2 adds up the height as rows are placed
-		// below y 0.
-		float num = 0.06f;
-		float num2 = 0f + num;
+		// Gap between rows and at the top and bottom; height adds up the row heights as rows are
+		// placed below y 0.
+		float rowGap = 0.06f;
+		float height = 0f + rowGap;
 		float accuracyBorderDistance = 0.4f;
-		GameObject gameObject = new GameObject("PopupRoot");
-		PopupOK popupOK = gameObject.AddComponent<PopupOK>();
+		GameObject root = new GameObject("PopupRoot");
+		PopupOK popupOK = root.AddComponent<PopupOK>();
 		popupOK.mPauseGame = param.ShouldPause;
-		float num3 = 0f;
-		GameObject gameObject2 = Popup.CreateHeadline(size, param.Title, out num3);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(0f, -num2 - num3 * 0.5f, -1f);
-		// After the headline num2 = 0.06 + headline height + 0.06.
-		num2 += num3 + num;
-		GameObject gameObject3 = popupOK.GetButtons(size, 0.25f, param.CallbackConfirm, param.ShouldPause, accuracyBorderDistance);
-		gameObject3.transform.parent = gameObject.transform;
-		num3 = 0.25f;
-		gameObject3.transform.localPosition = new Vector3(0f, -num2 - num3 * 0.5f, -1.1f);
-		num2 += num3 + num;
-		// The extra gap is the bottom margin, so the background is exactly num2 tall.
-		num2 += num;
-		GameObject gameObject4 = popupOK.CreateBackground(new Vector2(size.x, num2), accuracyBorderDistance);
-		gameObject4.transform.parent = gameObject.transform;
-		gameObject4.transform.localPosition = new Vector3(-size.x * 0.5f, -num2, 0f);
-		size.y = num2;
-		gameObject.transform.localScale = Vector3.one * ScreenData.densityScale;
-		gameObject.transform.localScale *= Config.GetAvailableScreenHeight(true);
-		Popup.PlaceInMidOfScreen(gameObject, true);
+		float rowHeight = 0f;
+		GameObject headline = Popup.CreateHeadline(size, param.Title, out rowHeight);
+		headline.transform.parent = root.transform;
+		headline.transform.localPosition = new Vector3(0f, -height - rowHeight * 0.5f, -1f);
+		// After the headline height = 0.06 + headline height + 0.06.
+		height += rowHeight + rowGap;
+		GameObject buttons = popupOK.GetButtons(size, 0.25f, param.CallbackConfirm, param.ShouldPause, accuracyBorderDistance);
+		buttons.transform.parent = root.transform;
+		rowHeight = 0.25f;
+		buttons.transform.localPosition = new Vector3(0f, -height - rowHeight * 0.5f, -1.1f);
+		height += rowHeight + rowGap;
+		// The extra gap is the bottom margin, so the background is exactly height tall.
+		height += rowGap;
+		GameObject background = popupOK.CreateBackground(new Vector2(size.x, height), accuracyBorderDistance);
+		background.transform.parent = root.transform;
+		background.transform.localPosition = new Vector3(-size.x * 0.5f, -height, 0f);
+		size.y = height;
+		root.transform.localScale = Vector3.one * ScreenData.densityScale;
+		root.transform.localScale *= Config.GetAvailableScreenHeight(true);
+		Popup.PlaceInMidOfScreen(root, true);
 		// Rows were laid out downward from y 0; moving all by half the total height centres the
 		// stack on the root.
-		gameObject2.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject3.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject4.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
+		headline.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		buttons.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		background.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
 		foreach (Transform transform in componentsInChildren)
 		{
 			transform.gameObject.layer = layer;
@@ -57,16 +57,16 @@ public class PopupOK : Popup
 
 	protected virtual GameObject GetButtons(Vector2 popupSize, float height, System.Action positveCallback, bool shouldPauseGame, float borderDistance)
 	{
-		GameObject gameObject = new GameObject("ButtonRoot");
-		float num = 0.125f;
-		GameObject gameObject2 = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), this.ClosePopupWithCallback(positveCallback), gameObject.transform, 12000f, true);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localScale = Vector3.one * height / gameObject2.GetComponent<Renderer>().bounds.size.y;
+		GameObject root = new GameObject("ButtonRoot");
+		float rightMargin = 0.125f;
+		GameObject acceptButton = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), this.ClosePopupWithCallback(positveCallback), root.transform, 12000f, true);
+		acceptButton.transform.parent = root.transform;
+		acceptButton.transform.localScale = Vector3.one * height / acceptButton.GetComponent<Renderer>().bounds.size.y;
 		// The button is right-aligned: its centre is half its width plus 0.125 in from the right
 		// edge.
-		gameObject2.transform.localPosition = new Vector3(popupSize.x * 0.5f - gameObject2.GetComponent<SpriteRenderer>().bounds.size.x / 2f - num, 0f, -1f);
-		base.defaultInputHandler = gameObject2.GetComponent<InputHandler>();
-		return gameObject;
+		acceptButton.transform.localPosition = new Vector3(popupSize.x * 0.5f - acceptButton.GetComponent<SpriteRenderer>().bounds.size.x / 2f - rightMargin, 0f, -1f);
+		base.defaultInputHandler = acceptButton.GetComponent<InputHandler>();
+		return root;
 	}
 
 	public override void ClosePopup()
