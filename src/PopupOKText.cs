@@ -14,23 +14,23 @@ public class PopupOKText : PopupOK
 		}
 		Vector2 size = param.size;
 		int layer = LayerMask.NameToLayer("UI");
-		float num = 0.06f;
-		float num2 = 0f + num;
+		float rowGap = 0.06f;
+		float height = 0f + rowGap;
 		float accuracyBorderDistance = 0.4f;
-		GameObject gameObject = new GameObject("PopupRoot");
-		PopupOKText popupOKText = gameObject.AddComponent<PopupOKText>();
+		GameObject root = new GameObject("PopupRoot");
+		PopupOKText popupOKText = root.AddComponent<PopupOKText>();
 		popupOKText.mPauseGame = param.ShouldPause;
 		// The back button runs the confirm callback directly without closing the popup.
 		popupOKText.backbuttonCallback = param.CallbackConfirm;
-		float num3 = 0f;
-		GameObject gameObject2 = Popup.CreateHeadline(size, param.Title, out num3);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(0f, -num2 - num3 * 0.5f, -1f);
-		num2 += num3 + num;
-		num3 = param.TextBoxHeight;
-		GameObject gameObject3 = new GameObject("TextBox");
-		CCText ccText = gameObject3.AddComponent<CCText>();
-		gameObject3.AddComponent<LocalizedCCText>();
+		float rowHeight = 0f;
+		GameObject headline = Popup.CreateHeadline(size, param.Title, out rowHeight);
+		headline.transform.parent = root.transform;
+		headline.transform.localPosition = new Vector3(0f, -height - rowHeight * 0.5f, -1f);
+		height += rowHeight + rowGap;
+		rowHeight = param.TextBoxHeight;
+		GameObject textBox = new GameObject("TextBox");
+		CCText ccText = textBox.AddComponent<CCText>();
+		textBox.AddComponent<LocalizedCCText>();
 		ccText.HorizontalAnchor = param.anchorHorizontal;
 		ccText.VerticalAnchor = CCText.VerticalAnchorMode.Middle;
 		// Width is set first and then shrunk by FitTextBoxInSpace to 80% of the popup width and
@@ -42,36 +42,36 @@ public class PopupOKText : PopupOK
 		ccText.Font = BitmapManager.GetFont(GlobalGameObjects.PopupProvider.materialChallengeDescription);
 		ccText.Color = Color.white;
 		ccText.LineHeight = 1f;
-		Popup.FitTextBoxInSpace(ccText, size.x * 0.8f, num3, 1f);
-		float x = gameObject3.GetComponent<Renderer>().bounds.size.x;
-		gameObject3.transform.parent = gameObject.transform;
-		float num4 = 0f;
+		Popup.FitTextBoxInSpace(ccText, size.x * 0.8f, rowHeight, 1f);
+		float textWidth = textBox.GetComponent<Renderer>().bounds.size.x;
+		textBox.transform.parent = root.transform;
+		float textOffsetX = 0f;
 		// A left-anchored text starts at its own x, so it is moved left by half its width to
 		// centre the block.
 		if (param.anchorHorizontal == CCText.HorizontalAnchorMode.Left)
 		{
-			num4 = -x / 2f;
+			textOffsetX = -textWidth / 2f;
 		}
-		gameObject3.transform.localPosition = new Vector3(num4, -num2 - num3 * 0.5f, -1f);
-		num2 += num3 + num;
-		num3 = 0.25f;
-		GameObject gameObject4 = popupOKText.GetButtons(size, num3, param.CallbackConfirm, param.ShouldPause, accuracyBorderDistance);
-		gameObject4.transform.parent = gameObject.transform;
-		gameObject4.transform.localPosition = new Vector3(0f, -num2 - num3 * 0.5f, -1.1f);
-		num2 += num3 + num;
-		num2 += num;
-		GameObject gameObject5 = popupOKText.CreateBackground(new Vector2(size.x, num2), accuracyBorderDistance);
-		gameObject5.transform.parent = gameObject.transform;
-		gameObject5.transform.localPosition = new Vector3(-size.x * 0.5f, -num2, 0f);
-		size.y = num2;
-		gameObject.transform.localScale = Vector3.one * ScreenData.densityScale;
-		gameObject.transform.localScale *= Config.GetAvailableScreenHeight(true);
-		Popup.PlaceInMidOfScreen(gameObject, true);
-		gameObject2.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject3.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject4.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject5.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>();
+		textBox.transform.localPosition = new Vector3(textOffsetX, -height - rowHeight * 0.5f, -1f);
+		height += rowHeight + rowGap;
+		rowHeight = 0.25f;
+		GameObject buttons = popupOKText.GetButtons(size, rowHeight, param.CallbackConfirm, param.ShouldPause, accuracyBorderDistance);
+		buttons.transform.parent = root.transform;
+		buttons.transform.localPosition = new Vector3(0f, -height - rowHeight * 0.5f, -1.1f);
+		height += rowHeight + rowGap;
+		height += rowGap;
+		GameObject background = popupOKText.CreateBackground(new Vector2(size.x, height), accuracyBorderDistance);
+		background.transform.parent = root.transform;
+		background.transform.localPosition = new Vector3(-size.x * 0.5f, -height, 0f);
+		size.y = height;
+		root.transform.localScale = Vector3.one * ScreenData.densityScale;
+		root.transform.localScale *= Config.GetAvailableScreenHeight(true);
+		Popup.PlaceInMidOfScreen(root, true);
+		headline.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		textBox.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		buttons.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		background.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
 		foreach (Transform transform in componentsInChildren)
 		{
 			transform.gameObject.layer = layer;
@@ -81,14 +81,14 @@ public class PopupOKText : PopupOK
 
 	protected override GameObject GetButtons(Vector2 popupSize, float height, System.Action positveCallback, bool shouldPauseGame, float borderDistance)
 	{
-		GameObject gameObject = new GameObject("ButtonRoot");
-		GameObject gameObject2 = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), this.ClosePopupWithCallback(positveCallback), gameObject.transform, 12000f, true);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localScale = Vector3.one * height / gameObject2.GetComponent<Renderer>().bounds.size.y;
+		GameObject root = new GameObject("ButtonRoot");
+		GameObject acceptButton = BasicButton.CreateButton("ButtonYes", PopupConfiguration.ButtonAccept(), this.ClosePopupWithCallback(positveCallback), root.transform, 12000f, true);
+		acceptButton.transform.parent = root.transform;
+		acceptButton.transform.localScale = Vector3.one * height / acceptButton.GetComponent<Renderer>().bounds.size.y;
 		// Button centred, unlike the right-aligned button in PopupOK.
-		gameObject2.transform.localPosition = new Vector3(0f, 0f, -1f);
-		base.defaultInputHandler = gameObject2.GetComponent<InputHandler>();
-		return gameObject;
+		acceptButton.transform.localPosition = new Vector3(0f, 0f, -1f);
+		base.defaultInputHandler = acceptButton.GetComponent<InputHandler>();
+		return root;
 	}
 
 	public override void ClosePopup()
