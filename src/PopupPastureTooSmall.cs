@@ -15,53 +15,53 @@ public class PopupPastureTooSmall : PopupIncreasePasture
 		}
 		Vector2 size = Popup.DEFAULT_SIZE;
 		int layer = LayerMask.NameToLayer("UI");
-		float num = 0.06f;
-		float num2 = 0f + num;
+		float rowGap = 0.06f;
+		float height = 0f + rowGap;
 		float accuracyBorderDistance = 0.4f;
-		GameObject gameObject = new GameObject("PopupRoot");
-		PopupPastureTooSmall popupPastureTooSmall = gameObject.AddComponent<PopupPastureTooSmall>();
+		GameObject root = new GameObject("PopupRoot");
+		PopupPastureTooSmall popupPastureTooSmall = root.AddComponent<PopupPastureTooSmall>();
 		popupPastureTooSmall.mPauseGame = param.ShouldPause;
 		popupPastureTooSmall.mBlockInputs = true;
-		float num3 = 0f;
-		GameObject gameObject2 = Popup.CreateHeadline(size, param.Title, out num3);
-		gameObject2.transform.parent = gameObject.transform;
-		gameObject2.transform.localPosition = new Vector3(0f, -num2 - num3 * 0.5f, -1f);
-		num2 += num3 + num;
-		Vector2 size2 = new Vector2(size.x * 0.6f, 0.3f);
-		GameObject gameObject3 = popupPastureTooSmall.CreateContent(size2, param.FlockSizeIncrease);
-		gameObject3.transform.parent = gameObject.transform;
-		num3 = size2.y;
-		gameObject3.transform.localPosition = new Vector3(0f, -num2 - num3 * 0.5f, -1f);
-		num2 += num3 + num;
-		float num4 = 0f;
-		GameObject gameObject4 = popupPastureTooSmall.CreatePriceTag(param.Prices, out num4);
-		gameObject4.transform.parent = gameObject.transform;
-		GameObject gameObject5 = popupPastureTooSmall.GetButtons(size, 0.25f, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, accuracyBorderDistance);
-		gameObject5.transform.parent = gameObject.transform;
-		num3 = 0.25f;
+		float rowHeight = 0f;
+		GameObject headline = Popup.CreateHeadline(size, param.Title, out rowHeight);
+		headline.transform.parent = root.transform;
+		headline.transform.localPosition = new Vector3(0f, -height - rowHeight * 0.5f, -1f);
+		height += rowHeight + rowGap;
+		Vector2 contentSize = new Vector2(size.x * 0.6f, 0.3f);
+		GameObject content = popupPastureTooSmall.CreateContent(contentSize, param.FlockSizeIncrease);
+		content.transform.parent = root.transform;
+		rowHeight = contentSize.y;
+		content.transform.localPosition = new Vector3(0f, -height - rowHeight * 0.5f, -1f);
+		height += rowHeight + rowGap;
+		float priceTagHeight = 0f;
+		GameObject priceTag = popupPastureTooSmall.CreatePriceTag(param.Prices, out priceTagHeight);
+		priceTag.transform.parent = root.transform;
+		GameObject buttons = popupPastureTooSmall.GetButtons(size, 0.25f, param.CallbackCancel, param.CallbackConfirm, param.ShouldPause, accuracyBorderDistance);
+		buttons.transform.parent = root.transform;
+		rowHeight = 0.25f;
 		// The row is as tall as the larger of the buttons and the price tag.
-		gameObject5.transform.localPosition = new Vector3(0f, -num2 - Mathf.Max(num3, num4) * 0.5f, -1.1f);
-		num2 += Mathf.Max(num3, num4) + num;
-		ButtonInputHandler[] componentsInChildren = gameObject5.GetComponentsInChildren<ButtonInputHandler>();
+		buttons.transform.localPosition = new Vector3(0f, -height - Mathf.Max(rowHeight, priceTagHeight) * 0.5f, -1.1f);
+		height += Mathf.Max(rowHeight, priceTagHeight) + rowGap;
+		ButtonInputHandler[] buttonHandlers = buttons.GetComponentsInChildren<ButtonInputHandler>();
 		// The price tag sits midway between the first two buttons; GetButtons must make at least
 		// two button handlers or this indexing fails.
-		Vector3 position = (componentsInChildren[0].transform.position + componentsInChildren[1].transform.position) * 0.5f;
-		gameObject4.transform.position = position;
-		num2 += num;
-		GameObject gameObject6 = popupPastureTooSmall.CreateBackground(new Vector2(size.x, num2), accuracyBorderDistance);
-		gameObject6.transform.parent = gameObject.transform;
-		gameObject6.transform.localPosition = new Vector3(-size.x * 0.5f, -num2, 0f);
-		size.y = num2;
-		gameObject.transform.localScale = Vector3.one * ScreenData.densityScale;
-		gameObject.transform.localScale *= Config.GetAvailableScreenHeight(true);
-		Popup.PlaceInMidOfScreen(gameObject, true);
-		gameObject2.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject3.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject5.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject4.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		gameObject6.transform.localPosition += new Vector3(0f, num2 * 0.5f, 0f);
-		Transform[] componentsInChildren2 = gameObject.GetComponentsInChildren<Transform>();
-		foreach (Transform transform in componentsInChildren2)
+		Vector3 position = (buttonHandlers[0].transform.position + buttonHandlers[1].transform.position) * 0.5f;
+		priceTag.transform.position = position;
+		height += rowGap;
+		GameObject background = popupPastureTooSmall.CreateBackground(new Vector2(size.x, height), accuracyBorderDistance);
+		background.transform.parent = root.transform;
+		background.transform.localPosition = new Vector3(-size.x * 0.5f, -height, 0f);
+		size.y = height;
+		root.transform.localScale = Vector3.one * ScreenData.densityScale;
+		root.transform.localScale *= Config.GetAvailableScreenHeight(true);
+		Popup.PlaceInMidOfScreen(root, true);
+		headline.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		content.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		buttons.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		priceTag.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		background.transform.localPosition += new Vector3(0f, height * 0.5f, 0f);
+		Transform[] children = root.GetComponentsInChildren<Transform>();
+		foreach (Transform transform in children)
 		{
 			transform.gameObject.layer = layer;
 		}
@@ -75,10 +75,10 @@ public class PopupPastureTooSmall : PopupIncreasePasture
 		base.Start();
 		// The tap-outside handler is hooked in Start because the input preventer is made in
 		// base.Start.
-		InputPreventer componentInChildren = this.mRoot.GetComponentInChildren<InputPreventer>();
-		if (componentInChildren != null)
+		InputPreventer inputPreventer = this.mRoot.GetComponentInChildren<InputPreventer>();
+		if (inputPreventer != null)
 		{
-			componentInChildren.fallbackAction += new InputPreventer.FallbackAction(this.OnInputBesidesPopup);
+			inputPreventer.fallbackAction += new InputPreventer.FallbackAction(this.OnInputBesidesPopup);
 		}
 	}
 
