@@ -285,13 +285,13 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 
 	private void PayForRevive()
 	{
-		bool flag = true;
+		bool canAfford = true;
 		// All costs are checked before any is spent, so a shortfall never takes a partial payment.
 		for (int i = 0; i < mReviveCosts.Count; i++)
 		{
-			flag &= GlobalGameObjects.ResourceManager.HasResource(mReviveCosts[i].resource, mReviveCosts[i].amount);
+			canAfford &= GlobalGameObjects.ResourceManager.HasResource(mReviveCosts[i].resource, mReviveCosts[i].amount);
 		}
-		if (flag)
+		if (canAfford)
 		{
 			for (int j = 0; j < mReviveCosts.Count; j++)
 			{
@@ -301,14 +301,14 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 			return;
 		}
 		ShopItem.CurrencyPrices[] missingResources = ResourceManager.GetMissingResources(mReviveCosts);
-		bool flag2 = true;
+		bool onlyGemsMissing = true;
 		for (int k = 0; k < missingResources.Length; k++)
 		{
-			flag2 &= missingResources[k].resource == Resource.Gem;
+			onlyGemsMissing &= missingResources[k].resource == Resource.Gem;
 		}
 		// When only gems are short, the gem shop opens and the revive question is asked again
 		// whether the player buys or cancels.
-		if (flag2)
+		if (onlyGemsMissing)
 		{
 			PopupQueue.CreatePopup<PopupGems>(new PopupQueue.PopupGemsParameters
 			{
@@ -339,20 +339,20 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 		// sequence; OnActivated unblocks it when the object is reused.
 		mInputHandler.ReleaseAllInputs(false);
 		mInputHandler.BlockInput(true);
-		PlaceableObject component = GetComponent<PlaceableObject>();
-		component.SetObjectHighlighting(false);
-		SaveGameObjectPool component2 = GetComponent<SaveGameObjectPool>();
+		PlaceableObject placeableObject = GetComponent<PlaceableObject>();
+		placeableObject.SetObjectHighlighting(false);
+		SaveGameObjectPool saveGameObjectPool = GetComponent<SaveGameObjectPool>();
 		// Keeps the tombstone out of the save game, so an interrupted revive neither duplicates
 		// the sheep nor restores the grave.
-		component2.save = false;
-		GameObject @object = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepAdult);
-		SheepStateMachine component3 = @object.GetComponent<SheepStateMachine>();
-		StateRevive stateRevive = @object.AddComponent<StateRevive>();
+		saveGameObjectPool.save = false;
+		GameObject sheep = ObjectPool.GetInstance().GetObject(ObjectPool.ObjectType.kSheepAdult);
+		SheepStateMachine stateMachine = sheep.GetComponent<SheepStateMachine>();
+		StateRevive stateRevive = sheep.AddComponent<StateRevive>();
 		stateRevive.groundPosition = base.transform.position;
 		// The pooled sheep is held in StateRevive at the tomb position until the coroutine stops
 		// that state.
-		component3.ForceState(stateRevive);
-		StartCoroutine(ReviveSheep(@object));
+		stateMachine.ForceState(stateRevive);
+		StartCoroutine(ReviveSheep(sheep));
 	}
 
 	private IEnumerator ReviveSheep(GameObject sheep)
@@ -386,8 +386,8 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 		}
 		// The state is stopped only if it is still StateRevive, so a state set elsewhere in the
 		// meantime is left alone.
-		SheepStateMachine component = sheep.GetComponent<SheepStateMachine>();
-		StateRevive stateRevive = component.GetCurrentState() as StateRevive;
+		SheepStateMachine stateMachine = sheep.GetComponent<SheepStateMachine>();
+		StateRevive stateRevive = stateMachine.GetCurrentState() as StateRevive;
 		if (stateRevive != null)
 		{
 			stateRevive.StopState();
@@ -396,16 +396,16 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 
 	private void SetupSheep(GameObject sheep)
 	{
-		FlockSheep component = sheep.GetComponent<FlockSheep>();
-		component.gender = _sheepGender;
-		component.Name = sheepName;
-		component.statisticsLifeTime = _statisticsLifetime;
+		FlockSheep flockSheep = sheep.GetComponent<FlockSheep>();
+		flockSheep.gender = _sheepGender;
+		flockSheep.Name = sheepName;
+		flockSheep.statisticsLifeTime = _statisticsLifetime;
 		// The saved int is cast straight to the enum, so stored values must match WoolSize.
 		sheep.GetComponent<WoolSizeController>().SetWoolSize((WoolSizeController.WoolSize)woolSize, false);
-		SheepAnimationController component2 = sheep.GetComponent<SheepAnimationController>();
-		if (component2 != null)
+		SheepAnimationController animationController = sheep.GetComponent<SheepAnimationController>();
+		if (animationController != null)
 		{
-			component2.SetHatSprite(_sheepHat, _hatType);
+			animationController.SetHatSprite(_sheepHat, _hatType);
 		}
 		sheep.GetComponent<BaseAnimationController>().SetSheepColor(_sheepColor, true);
 	}
@@ -425,9 +425,9 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 		{
 			// The search radius grows with each try, from 0 up to 4.8 units on the 25th (24 / 25 ×
 			// 5).
-			float num = (float)tries / (float)maxTries * 5f;
-			float num2 = UnityEngine.Random.value * (float)Math.PI * 2f;
-			targetPosition = location + new Vector3(Mathf.Cos(num2) * num, 0f, Mathf.Sin(num2) * num);
+			float radius = (float)tries / (float)maxTries * 5f;
+			float angle = UnityEngine.Random.value * (float)Math.PI * 2f;
+			targetPosition = location + new Vector3(Mathf.Cos(angle) * radius, 0f, Mathf.Sin(angle) * radius);
 			// Kept one unit inside the world bounds; worldMin and worldMax hold z in their y
 			// component.
 			targetPosition.x = Mathf.Clamp(targetPosition.x, GlobalGameObjects.WorldConstraints.worldMin.x + 1f, GlobalGameObjects.WorldConstraints.worldMax.x - 1f);
