@@ -26,10 +26,10 @@ public class PopupStorageIncrease : Popup
 			TimeScaleHandler.RequestStop();
 		}
 		GameObject prefab = GlobalGameObjects.PrefabPreloader.GetPrefab("Prefabs/PopupLayouts/StorageIncreasePopup");
-		GameObject gameObject = new GameObject("PopupStorageIncreaseParent");
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(prefab);
-		gameObject2.transform.parent = gameObject.transform;
-		PopupStorageIncrease popup = gameObject.AddComponent<PopupStorageIncrease>();
+		GameObject root = new GameObject("PopupStorageIncreaseParent");
+		GameObject layoutObject = UnityEngine.Object.Instantiate(prefab);
+		layoutObject.transform.parent = root.transform;
+		PopupStorageIncrease popup = root.AddComponent<PopupStorageIncrease>();
 		popup.mPauseGame = param.ShouldPause;
 		popup.mBlockInputs = true;
 		float shopExtentX = GlobalGameObjects.ShopHud.GetShopExtentX();
@@ -37,7 +37,7 @@ public class PopupStorageIncrease : Popup
 		float resourceDisplayWidth = GlobalGameObjects.ResourceDisplay.GetResourceDisplayWidth();
 		// Available width, e.g. 10 screen units minus a 3-wide resource display and a 2-wide shop
 		// gives 5.
-		float num = screenWorldWidth - resourceDisplayWidth - shopExtentX;
+		float availableWidth = screenWorldWidth - resourceDisplayWidth - shopExtentX;
 		ResourceDisplay.ResourceGraphics graphicsForResource = GlobalGameObjects.ResourceDisplay.GetGraphicsForResource(param.resourceType);
 		GameObject cancelButton = BasicButton.CreateButton("Back-Button", graphicsForResource.close, delegate
 		{
@@ -50,12 +50,12 @@ public class PopupStorageIncrease : Popup
 				popup.ClosePopup();
 			}
 		}, popup.transform);
-		UpgradeStorageSpaceLayout component = gameObject2.GetComponent<UpgradeStorageSpaceLayout>();
-		component.Initialize(new UpgradeStorageSpaceLayout.UpgradeStorageSpaceLayoutData(gameObject.transform.position, new Vector3(num, ScreenHelper.GetScreenWorldHeight(true), 0f), popup, cancelButton, param.resourceType, param.resourceInputHandler));
+		UpgradeStorageSpaceLayout layout = layoutObject.GetComponent<UpgradeStorageSpaceLayout>();
+		layout.Initialize(new UpgradeStorageSpaceLayout.UpgradeStorageSpaceLayoutData(root.transform.position, new Vector3(availableWidth, ScreenHelper.GetScreenWorldHeight(true), 0f), popup, cancelButton, param.resourceType, param.resourceInputHandler));
 		// Position is locked to where the layout anchors for the tapped resource and reported back
 		// as the root position.
-		popup.mInitialRootPosition = component.GetLockedPosition(param.resourceInputHandler);
-		gameObject2.transform.localScale = Vector3.one * Config.GetAvailableScreenHeight(true);
+		popup.mInitialRootPosition = layout.GetLockedPosition(param.resourceInputHandler);
+		layoutObject.transform.localScale = Vector3.one * Config.GetAvailableScreenHeight(true);
 		GoogleAnalyticsHandler.LogView("INCREASE_STORAGE_POPUP");
 		return popup;
 	}
