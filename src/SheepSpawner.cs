@@ -26,18 +26,18 @@ public class SheepSpawner : MonoBehaviour
 
 	private void SpawnSheepOnStart()
 	{
-		int num = 0;
+		int spawned = 0;
 		float radius = 0.8f;
 		// Zero or a negative count means half of the flock maximum, using integer division.
-		int num2 = ((numSheepOnStart > 0) ? numSheepOnStart : (mFlockManager.maxSheep / 2));
+		int targetCount = ((numSheepOnStart > 0) ? numSheepOnStart : (mFlockManager.maxSheep / 2));
 		// The loop only ends once enough free spots are found; if the pasture has no free spot it
 		// never returns.
-		while (num < num2)
+		while (spawned < targetCount)
 		{
 			Vector3 randomPositionInPasture = GetRandomPositionInPasture();
 			if (!Physics.CheckSphere(randomPositionInPasture, radius, LayerMask.GetMask("CollideWithSheep", "CollisionObject3D")))
 			{
-				num++;
+				spawned++;
 				GameObject gameObject = SpawnSheep(randomPositionInPasture);
 				FlockSheep flockSheep = gameObject.GetComponent<FlockSheep>();
 				flockSheep.Name = "T_NAME_MALE_07";
@@ -80,10 +80,10 @@ public class SheepSpawner : MonoBehaviour
 
 	private Vector3 GetRandomPositionInPasture()
 	{
-		float num = 1f;
+		float margin = 1f;
 		// Keeps a 1 unit margin inside the world bounds; the world's y bounds are used as the z
 		// range.
-		return new Vector3(UnityEngine.Random.Range(GlobalGameObjects.WorldConstraints.worldMin.x + num, GlobalGameObjects.WorldConstraints.worldMax.x - num), 0f, UnityEngine.Random.Range(GlobalGameObjects.WorldConstraints.worldMin.y + num, GlobalGameObjects.WorldConstraints.worldMax.y - num));
+		return new Vector3(UnityEngine.Random.Range(GlobalGameObjects.WorldConstraints.worldMin.x + margin, GlobalGameObjects.WorldConstraints.worldMax.x - margin), 0f, UnityEngine.Random.Range(GlobalGameObjects.WorldConstraints.worldMin.y + margin, GlobalGameObjects.WorldConstraints.worldMax.y - margin));
 	}
 
 	public GameObject SpawnSheep(Vector3 position, bool spawnOnGround = true)
