@@ -29,32 +29,32 @@ public class ItemWater : ShopItemSheep
 
 	private void UseItem(InputHandler target)
 	{
-		FlockSheep component = target.GetComponent<FlockSheep>();
+		FlockSheep flockSheep = target.GetComponent<FlockSheep>();
 		// Water is added without a cap here; any limit lies with the value holder.
-		component.water.value += waterValue;
+		flockSheep.water.value += waterValue;
 		StateWaitForEndOfAnimation stateWaitForEndOfAnimation = target.gameObject.AddComponent<StateWaitForEndOfAnimation>();
 		stateWaitForEndOfAnimation.sourceItem = itemIdentifier;
 		stateWaitForEndOfAnimation.animationToEnd = Animations.FullWaterBucket;
 		// Non-abortable so the bucket animation ends before the sheep switches state.
 		stateWaitForEndOfAnimation.abortableByOtherState = false;
-		SheepStateMachine component2 = target.GetComponent<SheepStateMachine>();
-		component2.ForceState(stateWaitForEndOfAnimation);
-		ItemEffectController component3 = target.GetComponent<ItemEffectController>();
+		SheepStateMachine stateMachine = target.GetComponent<SheepStateMachine>();
+		stateMachine.ForceState(stateWaitForEndOfAnimation);
+		ItemEffectController itemEffectController = target.GetComponent<ItemEffectController>();
 		if (target.GetComponent<BaseAnimationController>().isBaby)
 		{
-			component3.PlayItemEffect("item_waterbucket_baby", new Vector3(0f, 0f, 0.05f));
+			itemEffectController.PlayItemEffect("item_waterbucket_baby", new Vector3(0f, 0f, 0.05f));
 		}
 		else
 		{
-			component3.PlayItemEffect("item_waterbucket_man", new Vector3(0f, 0f, 0.05f));
+			itemEffectController.PlayItemEffect("item_waterbucket_man", new Vector3(0f, 0f, 0.05f));
 		}
 		// Counts one drink per use towards the drink challenge.
 		GlobalGameObjects.ChallengeController.OnChallengeProgress(typeof(ChallengeSheepDrink), 1, true, ItemEnum.PlaceHolder, target.transform.position + Checkmark.OFFSET_SHEEP);
-		SheepNeedHandler component4 = target.GetComponent<SheepNeedHandler>();
-		if (component4 != null)
+		SheepNeedHandler needHandler = target.GetComponent<SheepNeedHandler>();
+		if (needHandler != null)
 		{
 			// Need handler is optional; sheep without one still drink.
-			component4.OnNeedSolved(SheepNeedSolution.Solution.kWaterBucket);
+			needHandler.OnNeedSolved(SheepNeedSolution.Solution.kWaterBucket);
 		}
 	}
 }
