@@ -14,20 +14,20 @@ public class PopupPressToContinue : Popup
 		{
 			Config.PauseSoundAndMusic(true);
 		}
-		GameObject gameObject = new GameObject("PopupRoot");
-		PopupPressToContinue popupPressToContinue = gameObject.AddComponent<PopupPressToContinue>();
+		GameObject root = new GameObject("PopupRoot");
+		PopupPressToContinue popupPressToContinue = root.AddComponent<PopupPressToContinue>();
 		popupPressToContinue.mPauseGame = param.ShouldPause;
 		popupPressToContinue.mPauseSoundAndMusic = param.pauseSoundAndMusic;
 		popupPressToContinue.mBlockInputs = true;
-		GameObject gameObject2 = new GameObject("Text");
-		gameObject2.layer = LayerMask.NameToLayer("UI");
+		GameObject textObject = new GameObject("Text");
+		textObject.layer = LayerMask.NameToLayer("UI");
 		string textID = "T_BUTTON_CONTINUE";
-		CCText text = Helper.CreateText(gameObject2, PopupConfiguration.PressToContinueTextMaterial(), galrerel.Language.Get(textID));
+		CCText text = Helper.CreateText(textObject, PopupConfiguration.PressToContinueTextMaterial(), galrerel.Language.Get(textID));
 		Popup.FitTextBoxInSpace(text, 1.4f, 0.3f, 0.12f);
-		gameObject2.transform.parent = gameObject.transform;
+		textObject.transform.parent = root.transform;
 		// Text placed three quarters of the camera half-height below the centre.
-		gameObject2.transform.localPosition = new Vector3(0f, -GlobalGameObjects.UICamera.orthographicSize * 0.75f, 0f);
-		Popup.PlaceInMidOfScreen(gameObject, true);
+		textObject.transform.localPosition = new Vector3(0f, -GlobalGameObjects.UICamera.orthographicSize * 0.75f, 0f);
+		Popup.PlaceInMidOfScreen(root, true);
 		return popupPressToContinue;
 	}
 
