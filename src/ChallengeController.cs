@@ -926,7 +926,7 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 	{
 		if (!mExistingExclamationMark)
 		{
-			List<SheepChallengeHandler> lanneRixs = new List<SheepChallengeHandler>();
+			List<SheepChallengeHandler> babySheeps = new List<SheepChallengeHandler>();
 			List<SheepChallengeHandler> sleepingSheeps = new List<SheepChallengeHandler>();
 			
 			if (mSheepChallengeHandlers.Count > 0)
@@ -941,7 +941,7 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 						FlockSheep flockSheep = temporaryHandler.GetComponent<FlockSheep>();
 						if (flockSheep != null && flockSheep.IsBaby())
 						{
-							lanneRixs.Add(temporaryHandler);
+							babySheeps.Add(temporaryHandler);
 						}
 						else if (temporaryHandler.GetComponent<StateSleeping>() != null)
 						{
@@ -961,9 +961,9 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 				mHandlerWithExclamationMark = sleepingSheeps[UnityEngine.Random.Range(0, sleepingSheeps.Count)];
 			}
 
-			if (mHandlerWithExclamationMark == null && lanneRixs.Count > 0)
+			if (mHandlerWithExclamationMark == null && babySheeps.Count > 0)
 			{
-				mHandlerWithExclamationMark = lanneRixs[UnityEngine.Random.Range(0, lanneRixs.Count)];
+				mHandlerWithExclamationMark = babySheeps[UnityEngine.Random.Range(0, babySheeps.Count)];
 			}
 
 			if (mHandlerWithExclamationMark != null)
