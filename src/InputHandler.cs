@@ -251,7 +251,7 @@ public abstract class InputHandler : MonoBehaviour, IPoolable
         }
         else
         {
-            cam = (GlobalGameObjects.CameraController.GetComponent<Camera>() as Camera);
+            cam = GlobalGameObjects.CameraController.GetComponent<Camera>();
         }
         return cam;
     }
