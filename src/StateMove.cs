@@ -306,7 +306,7 @@ using System.Collections.Generic;
 				// gets a random unit direction instead.
 				collisionDiff.Normalize();
 				if (collisionDiff.sqrMagnitude < 0.5f) {
-					float angle = UnityEngine.Random.value * (float)Mathf.PI * 2;
+					float angle = UnityEngine.Random.value * Mathf.PI * 2;
 					collisionDiff.x = Mathf.Cos(angle);
 					collisionDiff.z = Mathf.Sin(angle);
 				}
