@@ -65,7 +65,7 @@ public class SheepValue
     
     public virtual bool IsImportant()
     {
-        return this.value < -50f;
+        return this.value < LIMIT_LOW;
     }
     
     public virtual void setValue(float newValue)
@@ -89,9 +89,9 @@ public class SheepValue
         }
         else
         {
-            if (this.valueChangeOverTime < 0f && this.value > -100f && decreaseValues)
+            if (this.valueChangeOverTime < 0f && this.value > LIMIT_MIN && decreaseValues)
             {
-                this.value = Mathf.Max(this.value + this.valueChangeOverTime * dt, -100f);
+                this.value = Mathf.Max(this.value + this.valueChangeOverTime * dt, LIMIT_MIN);
             }
         }
         // The rate eases toward its target by target/5 per second, so it settles within about 5
@@ -99,13 +99,13 @@ public class SheepValue
         // at the target.
         if (this.valueChangeOverTime < this.valueChangeOverTimeTarget)
         {
-            this.valueChangeOverTime = Mathf.Min(this.valueChangeOverTime + dt * Mathf.Abs(this.valueChangeOverTimeTarget) / 5f, this.valueChangeOverTimeTarget);
+            this.valueChangeOverTime = Mathf.Min(this.valueChangeOverTime + dt * Mathf.Abs(this.valueChangeOverTimeTarget) / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, this.valueChangeOverTimeTarget);
         }
         else
         {
             if (this.valueChangeOverTime > this.valueChangeOverTimeTarget)
             {
-                this.valueChangeOverTime = Mathf.Max(this.valueChangeOverTime - dt * Mathf.Abs(this.valueChangeOverTimeTarget) / 5f, this.valueChangeOverTimeTarget);
+                this.valueChangeOverTime = Mathf.Max(this.valueChangeOverTime - dt * Mathf.Abs(this.valueChangeOverTimeTarget) / VALUE_CHANGE_OVER_TIME_TARGET_DELAY, this.valueChangeOverTimeTarget);
             }
         }
     }
