@@ -28,7 +28,7 @@ public class CriticalSheepValue : SheepValue
             // Health recovers linearly with a positive new value, e.g. 60 gives 0.25*60/100 =
             // 0.15.
             this.healthChange = 0.25f * newValue / 100f;
-            if (newValue > 50f)
+            if (newValue > LIMIT_SATISFIED)
             {
                 state = SheepValue.State.Satisfied;
                 this.moodChange = 1f;
@@ -38,27 +38,27 @@ public class CriticalSheepValue : SheepValue
         else
         {
             // Uses the old stored value, not newValue, to pick the state.
-            if (this._value < -80f)
+            if (this._value < LIMIT_LETHAL)
             {
                 state = SheepValue.State.Lethal;
-                this.moodChange = -3f;
-                this.healthChange = -1f;
-                this.woolChange = -3f;
+                this.moodChange = MAX_MOOD_CHANGE;
+                this.healthChange = MAX_HEALTH_CHANGE;
+                this.woolChange = MAX_WOOL_CHANGE;
             }
             else
             {
-                if (this._value < -60f)
+                if (this._value < LIMIT_VERY_LOW)
                 {
                     state = SheepValue.State.VeryLow;
                     // Maps -60..-80 onto 0..1, e.g. -70 gives 0.5, mood -2.25, health -0.5, wool -2.
-                    float time = (this._value - -60f) / -20f;
-                    this.moodChange = Mathf.Lerp(-1.5f, -3f, time);
-                    this.healthChange = -1f * time;
-                    this.woolChange = Mathf.Lerp(-1f, -3f, time);
+                    float time = (this._value - LIMIT_VERY_LOW) / -20f;
+                    this.moodChange = Mathf.Lerp(-1.5f, MAX_MOOD_CHANGE, time);
+                    this.healthChange = MAX_HEALTH_CHANGE * time;
+                    this.woolChange = Mathf.Lerp(-1f, MAX_WOOL_CHANGE, time);
                 }
                 else
                 {
-                    if (this._value < -50f)
+                    if (this._value < LIMIT_LOW)
                     {
                         state = SheepValue.State.Low;
                         this.moodChange = -1.5f;
@@ -77,7 +77,7 @@ public class CriticalSheepValue : SheepValue
         {
             this.healthChange = 0f;
         }
-        this._value = Mathf.Clamp(newValue, -100f, 100f);
+        this._value = Mathf.Clamp(newValue, LIMIT_MIN, LIMIT_MAX);
         this.state = state;
         // Constrained values never drop below -49, so they never reach Low, and the state is
         // forced back to Normal.
