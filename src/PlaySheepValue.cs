@@ -25,7 +25,7 @@ public class PlaySheepValue : SheepValue
         this.moodChange = 0f;
         // The bonus applies only when clamping raised the value and the result is below -50, i.e.
         // newValue was below -60.
-        if (this._value > newValue && this._value < -50f)
+        if (this._value > newValue && this._value < LIMIT_LOW)
         {
             this.moodChange = PlaySheepValue.MAX_MOOD_CHANGE;
         }
