@@ -178,7 +178,7 @@ public class TutorialSystem : MonoBehaviour, ISavegameSerializeable
 	/// <summary>
 	/// Counts down in Update; the next queued tutorial starts once it drops below zero.
 	/// </summary>
-	private float mTutorialTimer = 3; // default delay of 3 seconds
+	private float mTutorialTimer = TUTORIAL_DELAY_DEFAULT;
 	private Dictionary<string, TutorialObject> mTutorialObjects = new Dictionary<string, TutorialObject>();
 	private Dictionary<string, string> mAnimationsForGamepadMap = new Dictionary<string, string>();
 
@@ -368,10 +368,10 @@ public class TutorialSystem : MonoBehaviour, ISavegameSerializeable
 			Tutorial tutorial = mCurrentTutorials[i];
 			// After 120 s without progress, outside the highlight state, a hint tutorial pointing
 			// at this tutorial is started when possible.
-			if (tutorial.hintTimer < 120f && tutorial.GetState() != Tutorial.TutorialState.kStateHighlight)
+			if (tutorial.hintTimer < Tutorial.HINT_DELAY && tutorial.GetState() != Tutorial.TutorialState.kStateHighlight)
 			{
 				tutorial.hintTimer += Time.deltaTime;
-				if (tutorial.hintTimer >= 120f)
+				if (tutorial.hintTimer >= Tutorial.HINT_DELAY)
 				{
 					tutorial.hintTimer = 0;
 					bool startHint = true;
