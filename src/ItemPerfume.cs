@@ -10,9 +10,9 @@ public class ItemPerfume : ShopItemSheep
 
 	public override void ActivateItem(InputHandler target, bool isForFree = false)
 	{
-		SheepInputHandler component = target.GetComponent<SheepInputHandler>();
+		SheepInputHandler sheepInputHandler = target.GetComponent<SheepInputHandler>();
 		// Babies are rejected before any purchase, so nothing is charged for them.
-		if (component != null && !target.GetComponent<BaseAnimationController>().isBaby)
+		if (sheepInputHandler != null && !target.GetComponent<BaseAnimationController>().isBaby)
 		{
 			if (isForFree)
 			{
@@ -34,17 +34,17 @@ public class ItemPerfume : ShopItemSheep
 
 	private void UseItem(InputHandler target)
 	{
-		FlockSheep component = target.GetComponent<FlockSheep>();
-		component.love.value += loveValue;
+		FlockSheep flockSheep = target.GetComponent<FlockSheep>();
+		flockSheep.love.value += loveValue;
 		StateIdleForSeconds stateIdleForSeconds = target.gameObject.AddComponent<StateIdleForSeconds>();
 		// Non-abortable idle keeps the sheep still for 5.5 seconds so the effect plays on a
 		// stationary target.
 		stateIdleForSeconds.duration = 5.5f;
 		stateIdleForSeconds.abortableByOtherState = false;
-		SheepStateMachine component2 = target.GetComponent<SheepStateMachine>();
-		component2.ForceState(stateIdleForSeconds);
-		ItemEffectController component3 = target.GetComponent<ItemEffectController>();
-		component3.PlayItemEffect("item_perfume 1", new Vector3(0.7f, 0.9f, -0.05f), WoolSizeController.WoolPart.kPartBody);
+		SheepStateMachine stateMachine = target.GetComponent<SheepStateMachine>();
+		stateMachine.ForceState(stateIdleForSeconds);
+		ItemEffectController itemEffectController = target.GetComponent<ItemEffectController>();
+		itemEffectController.PlayItemEffect("item_perfume 1", new Vector3(0.7f, 0.9f, -0.05f), WoolSizeController.WoolPart.kPartBody);
 		Helper.PlaySoundWhenUnpaused(target, "ShopItemPerfume", target.transform.position);
 	}
 
