@@ -13,12 +13,12 @@ public class ItemScissor : ShopItemSheep
 
 	public override void ActivateItem(InputHandler target, bool isForFree = false)
 	{
-		SheepInputHandler component = target.GetComponent<SheepInputHandler>();
-		if (component != null && !target.GetComponent<BaseAnimationController>().isBaby)
+		SheepInputHandler sheepInputHandler = target.GetComponent<SheepInputHandler>();
+		if (sheepInputHandler != null && !target.GetComponent<BaseAnimationController>().isBaby)
 		{
-			WoolSizeController component2 = target.GetComponent<WoolSizeController>();
+			WoolSizeController woolSizeController = target.GetComponent<WoolSizeController>();
 			// Sheep without wool are rejected before paying, so shearing bare sheep costs nothing.
-			if (component2.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone)
+			if (woolSizeController.GetWoolSize() != WoolSizeController.WoolSize.kSizeNone)
 			{
 				if (isForFree)
 				{
