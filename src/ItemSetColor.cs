@@ -10,15 +10,15 @@ public class ItemSetColor : ShopItemSheep
 
 	public override void ActivateItem(InputHandler target, bool isForFree = false)
 	{
-		SheepInputHandler component = target.GetComponent<SheepInputHandler>();
-		if (component != null)
+		SheepInputHandler sheepInputHandler = target.GetComponent<SheepInputHandler>();
+		if (sheepInputHandler != null)
 		{
-			BaseAnimationController component2 = target.GetComponent<BaseAnimationController>();
-			if (component2 != null)
+			BaseAnimationController animationController = target.GetComponent<BaseAnimationController>();
+			if (animationController != null)
 			{
 				// Same colour already present returns before paying, so repainting is free of
 				// charge and effect.
-				if (component2.GetWoolColor() == CustomColor.GetColor(color))
+				if (animationController.GetWoolColor() == CustomColor.GetColor(color))
 				{
 					return;
 				}
@@ -45,15 +45,15 @@ public class ItemSetColor : ShopItemSheep
 		target.GetComponent<SheepStateMachine>().ForceState(stateChangeColor);
 		// Effect is limited to the descendant named fx7_sprite so it can be tinted.
 		string[] requiredDescendantNamesHack = { "fx7_sprite" };
-		ItemEffectController component = target.GetComponent<ItemEffectController>();
+		ItemEffectController itemEffectController = target.GetComponent<ItemEffectController>();
 		Helper.PlaySoundWhenUnpaused(target, "ShopItemPaintbrush", target.transform.position);
 		if (target.GetComponent<BaseAnimationController>().isBaby)
 		{
-			component.PlayItemEffect("item_brush_baby", new Vector3(0f, 0f, -0.05f), CustomColor.GetColor(color), requiredDescendantNamesHack);
+			itemEffectController.PlayItemEffect("item_brush_baby", new Vector3(0f, 0f, -0.05f), CustomColor.GetColor(color), requiredDescendantNamesHack);
 		}
         else
         {
-			component.PlayItemEffect("item_brush_man", new Vector3(0f, 0f, -0.05f), CustomColor.GetColor(color), requiredDescendantNamesHack);
+			itemEffectController.PlayItemEffect("item_brush_man", new Vector3(0f, 0f, -0.05f), CustomColor.GetColor(color), requiredDescendantNamesHack);
 		}
 	}
 
