@@ -34,19 +34,19 @@ public class ItemPlaceable : ShopItem
 				position.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(position);
 
 				ObjectPool objectPool = ObjectPool.GetInstance();
-				GameObject gameObject = objectPool.GetObject(poolType, poolVariation, false, true, position);
-				DecayHandler component = (gameObject != null) ? gameObject.GetComponent<DecayHandler>() : null;
-				if (component != null)
+				GameObject placedObject = objectPool.GetObject(poolType, poolVariation, false, true, position);
+				DecayHandler decayHandler = (placedObject != null) ? placedObject.GetComponent<DecayHandler>() : null;
+				if (decayHandler != null)
 				{
-					StartCoroutine(Bounce(gameObject, true, component.particleMesh));
+					StartCoroutine(Bounce(placedObject, true, decayHandler.particleMesh));
 				}
-				RandomizableObject component2 = (gameObject != null) ? gameObject.GetComponent<RandomizableObject>() : null;
-				RandomizableObject component3 = target.GetComponent<RandomizableObject>();
-				if (component2 != null && component3 != null)
+				RandomizableObject placedRandomizable = (placedObject != null) ? placedObject.GetComponent<RandomizableObject>() : null;
+				RandomizableObject previewRandomizable = target.GetComponent<RandomizableObject>();
+				if (placedRandomizable != null && previewRandomizable != null)
 				{
 					// Carries the preview's variant index over, so the placed object looks like
 					// the one the player saw.
-					component2.ActivateObjectByIndex(component3.GetIndex());
+					placedRandomizable.ActivateObjectByIndex(previewRandomizable.GetIndex());
 				}
 				MasterAudio.PlaySound3DAtVector3AndForget("ShopItemPlace", position);
 				if (successCallback != null)
@@ -61,7 +61,7 @@ public class ItemPlaceable : ShopItem
 					GlobalGameObjects.AchievementManager.AddProgress("grp.com.hg.cloudsandsheep2.artcollector", 1);
 				}
 				// Returns 0 when the pool gave no object, so the purchase reports nothing placed.
-				return (gameObject != null) ? 1 : 0;
+				return (placedObject != null) ? 1 : 0;
 			}), delegate () {
 				if (failCallback != null)
 				{
@@ -110,16 +110,16 @@ public class ItemPlaceable : ShopItem
 	{
 		int kStarAmount = 20;
 		GameObject original = GlobalGameObjects.PrefabPreloader.GetPrefab("Prefabs/Props/prefBuildFXBling");
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original, go.transform.position + Vector3.up * 0.3f + Vector3.back * 1f, Quaternion.identity);
-		gameObject.transform.localScale = Vector3.one;
+		GameObject starEffect = (GameObject)UnityEngine.Object.Instantiate(original, go.transform.position + Vector3.up * 0.3f + Vector3.back * 1f, Quaternion.identity);
+		starEffect.transform.localScale = Vector3.one;
 		if (mesh != null)
 		{
-			gameObject.GetComponent<MeshFilter>().mesh = mesh;
+			starEffect.GetComponent<MeshFilter>().mesh = mesh;
 			// Star count scales with mesh area: a 1 by 0.5 mesh gives floor(0.5 * 20) = 10
 			// particles.
 			int iAmount = Mathf.FloorToInt(mesh.bounds.size.x * mesh.bounds.size.y * kStarAmount);
-			gameObject.GetComponent<ParticleEmitter>().minEmission = iAmount;
-			gameObject.GetComponent<ParticleEmitter>().maxEmission = iAmount;
+			starEffect.GetComponent<ParticleEmitter>().minEmission = iAmount;
+			starEffect.GetComponent<ParticleEmitter>().maxEmission = iAmount;
 		}
 	}
 }
