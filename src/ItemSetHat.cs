@@ -39,26 +39,26 @@ public class ItemSetHat : ShopItemSheep
 
 	private void UseItem(InputHandler target)
 	{
-		BaseAnimationController component = target.GetComponent<BaseAnimationController>();
+		BaseAnimationController baseAnimationController = target.GetComponent<BaseAnimationController>();
 		// Taking a hat off never counts towards hat challenges or achievements.
 		if (hat != HatSpriteProvider.Hat.kHatNone)
 		{
-			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeHatRandom>(1, true, ItemEnum.PlaceHolder, component.transform.position + Checkmark.OFFSET_SHEEP);
+			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeHatRandom>(1, true, ItemEnum.PlaceHolder, baseAnimationController.transform.position + Checkmark.OFFSET_SHEEP);
 			GlobalGameObjects.AchievementManager.AddProgress("grp.com.hg.cloudsandsheep2.baadhatter", 1);
 		}
-		component.SetHatSprite(hat, type);
-		SheepStateMachine component2 = target.GetComponent<SheepStateMachine>();
+		baseAnimationController.SetHatSprite(hat, type);
+		SheepStateMachine stateMachine = target.GetComponent<SheepStateMachine>();
 		StateWaitForEndOfAnimation stateWaitForEndOfAnimation = target.gameObject.AddComponent<StateWaitForEndOfAnimation>();
 		stateWaitForEndOfAnimation.sourceItem = itemIdentifier;
 		stateWaitForEndOfAnimation.animationToEnd = Animations.FullHat;
 		stateWaitForEndOfAnimation.abortableByOtherState = false;
 		// Non-abortable wait lets the full hat animation finish before other states.
-		component2.ForceState(stateWaitForEndOfAnimation);
+		stateMachine.ForceState(stateWaitForEndOfAnimation);
 		// Empty soundName plays no sound; otherwise it picks the variation within the Hats group.
 		if (!string.IsNullOrEmpty(soundName))
 		{
 			string txt = soundName;
-			MasterAudio.PlaySound3DAtVector3("Hats", component.transform.position, 1f, null, 0f, txt);
+			MasterAudio.PlaySound3DAtVector3("Hats", baseAnimationController.transform.position, 1f, null, 0f, txt);
 		}
 	}
 
