@@ -9,15 +9,15 @@ public class ItemSleepingPill : ShopItemSheep
 
 	public override void ActivateItem(InputHandler target, bool isForFree = false)
 	{
-		SheepInputHandler component = target.GetComponent<SheepInputHandler>();
-		if (component != null)
+		SheepInputHandler sheepInputHandler = target.GetComponent<SheepInputHandler>();
+		if (sheepInputHandler != null)
 		{
 			FlockSheep fs = target.GetComponent<FlockSheep>();
 			PlanController pc = target.GetComponent<PlanController>();
-			SheepStateMachine component2 = target.GetComponent<SheepStateMachine>();
-			if (component2 != null)
+			SheepStateMachine stateMachine = target.GetComponent<SheepStateMachine>();
+			if (stateMachine != null)
 			{
-				ISheepState currentState = component2.GetCurrentState();
+				ISheepState currentState = stateMachine.GetCurrentState();
 				if (currentState != null)
 				{
 					// Sheep already sleeping or waking are rejected before paying.
@@ -29,7 +29,7 @@ public class ItemSleepingPill : ShopItemSheep
 			}
 			// All three components are required; a missing one makes the item do nothing and cost
 			// nothing.
-			if (pc != null && fs != null && component2 != null)
+			if (pc != null && fs != null && stateMachine != null)
 			{
 				if (isForFree)
 				{
