@@ -67,13 +67,13 @@ public class CriticalSheepValue : SheepValue
                 }
             }
         }
-        float num = Mathf.Sign(newValue - this._value);
-        if (num != Mathf.Sign(this.valueChangeOverTime))
+        float changeDirection = Mathf.Sign(newValue - this._value);
+        if (changeDirection != Mathf.Sign(this.valueChangeOverTime))
         {
             this.valueChangeOverTime = 0f;
         }
         // While the value is rising, no health loss is applied even in a bad state.
-        if (num > 0f && this.healthChange < 0f)
+        if (changeDirection > 0f && this.healthChange < 0f)
         {
             this.healthChange = 0f;
         }
