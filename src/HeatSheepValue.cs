@@ -65,10 +65,10 @@ public class HeatSheepValue : SheepValue
             {
                 state = SheepValue.State.Low;
                 // Maps -50..-80 onto 0..1, e.g. -65 gives 0.5, mood -1.5, health and wool -0.5.
-                float num = (this._value - LIMIT_LOW) / -30f;
-                this.moodChange = MAX_MOOD_CHANGE * num;
-                this.healthChange = MAX_HEALTH_CHANGE * num;
-                this.woolChange = MAX_WOOL_CHANGE * num;
+                float severity = (this._value - LIMIT_LOW) / -30f;
+                this.moodChange = MAX_MOOD_CHANGE * severity;
+                this.healthChange = MAX_HEALTH_CHANGE * severity;
+                this.woolChange = MAX_WOOL_CHANGE * severity;
             }
             else
             {
