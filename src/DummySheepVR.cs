@@ -122,8 +122,8 @@ public class DummySheepVR : MonoBehaviour
 
   private Vector3 FindTargetPosition()
   {
-    Vector3 vector3;
-    vector3 = new Vector3(Random.Range(this.mMinX, this.mMaxX), 0.0f, Random.Range(this.mMinZ, this.mMaxZ));
-    return vector3;
+    Vector3 targetPosition;
+    targetPosition = new Vector3(Random.Range(this.mMinX, this.mMaxX), 0.0f, Random.Range(this.mMinZ, this.mMaxZ));
+    return targetPosition;
   }
 }
