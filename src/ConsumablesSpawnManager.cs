@@ -340,7 +340,7 @@ public class ConsumablesSpawnManager : MonoBehaviour
 		int sectorsX = Mathf.FloorToInt((_maxX - _minX) / sectorSizeX);
 		int sectorsZ = Mathf.FloorToInt((_maxZ - _minZ) / sectorSizeZ);
 		
-		int num = sectorsX * sectorsZ;											//|-------------------------------------|
+		int sectorCount = sectorsX * sectorsZ;									//|-------------------------------------|
 		List<int> sectorUsed = new List<int>();									//| 0,0 | 1,0 | 2,0 | 3,0 | 4,0 | 5,0 |
 		
 		// pick locations now																	 | 0,1 | 1,1 | 2,1 | 3,1 | 4,1 | 5,1 | 
@@ -349,11 +349,11 @@ public class ConsumablesSpawnManager : MonoBehaviour
 			_tries++;
 			
 			// The list is rebuilt on every try, so each sector is tried once per try in a random
-			// order. At most triesBeforeAbort * num positions are checked.
+			// order. At most triesBeforeAbort * sectorCount positions are checked.
 			sectorUsed.Clear();
-			sectorUsed.Capacity = num;
+			sectorUsed.Capacity = sectorCount;
 			
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < sectorCount; i++)
 			{
 				sectorUsed.Add(i);
 			}
