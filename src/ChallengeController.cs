@@ -348,15 +348,15 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 		for (int i = 0; i < types.Length; i++)
 		{
 			Type type = types[i];
-			Challenge component = gameObject.AddComponent(type) as Challenge;
+			Challenge challenge = gameObject.AddComponent(type) as Challenge;
 			
-			if (component.GetChallengeType() == Challenge.ChallengeType.GemQuest)
+			if (challenge.GetChallengeType() == Challenge.ChallengeType.GemQuest)
 			{
-				mGemQuests.Add(component);
+				mGemQuests.Add(challenge);
 			}
 			else
 			{
-				mAllChallenges.Add(component);
+				mAllChallenges.Add(challenge);
 			}
 		}
 	}
@@ -541,10 +541,10 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 			debug.Add(new KeyValuePair<string, float>(pool[i].Key.ToString() + " Priority: " + pool[i].Value.ToString() + " Chance: ", i * i * priority));
 		}
 
-		string str = "Challenges:\n";
+		string debugText = "Challenges:\n";
 		for (int index = 0; index < debug.Count; index++)
 		{
-			str += debug[index].Key + Mathf.RoundToInt(100f * (debug[index].Value/sum)) + "%\n";
+			debugText += debug[index].Key + Mathf.RoundToInt(100f * (debug[index].Value/sum)) + "%\n";
 		}
 
 		// The draw lies in 1..sum. Accumulated weights are compared with >=, so an entry with
@@ -995,13 +995,13 @@ public class ChallengeController : MonoBehaviour, INotificationProvider, ISavega
 	{
 		// Moves a random item to the end count*3 times. The list is changed in place and also
 		// returned.
-		int num = list.Count() * 3;
-		while (num > 0)
+		int movesLeft = list.Count() * 3;
+		while (movesLeft > 0)
 		{
 			T item = list[UnityEngine.Random.Range(0, list.Count)];
 			list.Remove(item);
 			list.Add(item);
-			num--;
+			movesLeft--;
 		}
 		return list;
 	}
