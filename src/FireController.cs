@@ -278,14 +278,14 @@ public class FireController : MonoBehaviour, IPoolable, ISavegameSerializeable
 
             if(logLightRenderer.enabled)
             {
-                Color col2 = logLightRenderer.color;
+                Color glowColor = logLightRenderer.color;
                 // The log glow fades out over 0.5 s after the fire goes out, then the renderer is
                 // disabled.
-                col2.a -= (Time.deltaTime / 0.5f);
-                col2.a = Mathf.Max(col2.a, 0.0f);
-                logLightRenderer.color = col2;
+                glowColor.a -= (Time.deltaTime / 0.5f);
+                glowColor.a = Mathf.Max(glowColor.a, 0.0f);
+                logLightRenderer.color = glowColor;
 
-                if(col2.a <= 0.0f)
+                if(glowColor.a <= 0.0f)
                 {
                     logLightRenderer.enabled = false;
                 }
