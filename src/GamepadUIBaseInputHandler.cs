@@ -202,10 +202,10 @@ public class GamepadUIBaseInputHandler : InputHandler
 		base.GiveInputsToHandler (handler);
 		var shopGPIH = handler as ShopGamePadInputHandler;
 		if(shopGPIH != null)		
-			foreach(int num in cursorScreenPositions.Keys){
+			foreach(int padIndex in cursorScreenPositions.Keys){
 				// Passing input to the shop also hands it the saved cursor positions to restore
 				// later.
-				shopGPIH.GetShopHud().cursorScreenPositionBeforeOpeningShop[num] = cursorScreenPositions[num];
+				shopGPIH.GetShopHud().cursorScreenPositionBeforeOpeningShop[padIndex] = cursorScreenPositions[padIndex];
 			}
 	}
 
