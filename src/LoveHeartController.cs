@@ -179,11 +179,11 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 			}
 		}
 		
-		var vector = this.transform.position - mClosestCloud.transform.position;
+		var toHeart = this.transform.position - mClosestCloud.transform.position;
 
 		// Pull strength falls with squared distance: at 2 units, 1 - 4/16 = 0.75; beyond 4 units
 		// it is negative and the cloud is let go.
-		var factor = 1f - vector.sqrMagnitude / (MAX_ATTRACTION_DISTANCE * MAX_ATTRACTION_DISTANCE);
+		var factor = 1f - toHeart.sqrMagnitude / (MAX_ATTRACTION_DISTANCE * MAX_ATTRACTION_DISTANCE);
 		if (factor < 0f)
 		{
 			mClosestCloud = null;
@@ -192,7 +192,7 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 		
 		var delta = Time.deltaTime * ATTRACTION_FACTOR * factor;
 		
-		mClosestCloud.transform.position += vector.normalized * delta;
+		mClosestCloud.transform.position += toHeart.normalized * delta;
 		
 		var drift = mClosestCloud.GetComponent<Cloud.CloudDrifting>();
 		// Stops the cloud's own drift so it does not move away from the heart.
@@ -212,14 +212,14 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 		}
 		
 		// Assumes every colliding object carries CloudData; any other collider would throw here.
-		var component = other.gameObject.GetComponent<Cloud.CloudData>();
+		var cloudData = other.gameObject.GetComponent<Cloud.CloudData>();
 
 		// lets setup a new farm
-		if (!mSpawnedSheep && (component.userControlled || mInputHandler.HasUserInput()))
+		if (!mSpawnedSheep && (cloudData.userControlled || mInputHandler.HasUserInput()))
 		{
 			var sqrDist = MAX_ATTRACTION_DISTANCE * MAX_ATTRACTION_DISTANCE;
 			// Clouds that are already giving birth cannot start another one.
-			if (!component.givingBirth && Vector3.SqrMagnitude(component.transform.position - this.transform.position) < sqrDist)
+			if (!cloudData.givingBirth && Vector3.SqrMagnitude(cloudData.transform.position - this.transform.position) < sqrDist)
 			{
 				// During the heart tutorial a birth is allowed even when the flock is full.
 				if (GlobalGameObjects.FlockManager.IsNewSheepAllowed() || !TutorialSystem.GetInstance().IsTutorialFinished<TutorialHeart>())
@@ -251,16 +251,16 @@ public class LoveHeartController : MonoBehaviour, IResetable, IPoolable, ISavega
 	private GameObject FindClosestCloud ()
 	{
 		var mask = LayerMask.GetMask("Clouds");
-		var array = Physics.OverlapSphere(transform.position, MAX_ATTRACTION_DISTANCE, mask);
+		var colliders = Physics.OverlapSphere(transform.position, MAX_ATTRACTION_DISTANCE, mask);
 
 		var sqrMagnitudeClosest = float.MaxValue;
 		GameObject closestCloud = null;
 
-		foreach (var c in array)
+		foreach (var c in colliders)
 		{
-			var vector = c.transform.position - this.transform.position;
+			var toCloud = c.transform.position - this.transform.position;
 
-			var sqrMagnitude = vector.sqrMagnitude;
+			var sqrMagnitude = toCloud.sqrMagnitude;
 
 			// The zero-distance check skips a collider at the heart's own position; only clouds
 			// that can drift are taken.
