@@ -435,11 +435,11 @@ public class PullTail : IInputModule
     public override bool GamePadEnd(int number, bool justCleanUp)
     {
         mTailPos = Vector3.zero;
-        bool flag = InputEnd(Camera.main.WorldToScreenPoint(transform.position));
+        bool handled = InputEnd(Camera.main.WorldToScreenPoint(transform.position));
         // Reports handled even when InputEnd did not, if a roll was launched earlier in this
         // gesture.
         return mStartedRolling
-            || flag;
+            || handled;
     }
 
     private bool InputEnd(Vector3 screenPos)
