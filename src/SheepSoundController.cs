@@ -150,13 +150,13 @@ public class SheepSoundController : MonoBehaviour, IPoolable
 			// A direct play cancels any pending delayed sound.
 			StopCoroutine(mSoundDelayed);
 		}
-		bool flag = sLastPlayTime.ContainsKey(type);
+		bool hasLastPlayTime = sLastPlayTime.ContainsKey(type);
 		SheepSoundCategory categoryForSoundType = GetCategoryForSoundType(type);
 		// While a sound is still playing, another of the same category is dropped, but a different
 		// category may overlap.
 		if (!(mSoundStop > Time.timeSinceLevelLoad) || mLastPlayedCategory != categoryForSoundType)
 		{
-			if (flag)
+			if (hasLastPlayTime)
 			{
 				if (Time.time - sLastPlayTime[type] < GetSoundIntervalForSoundType(type))
 				{
@@ -417,11 +417,11 @@ public class SheepSoundController : MonoBehaviour, IPoolable
 		mFlockSheep.OnGenderChanged += SelectVoice;
 		// The sound transforms live under the sound root, not the sheep, so they must be destroyed
 		// separately in OnDestroy.
-		GameObject gameObject = new GameObject(base.name + "_StoppableSound");
-		mStoppableSound = gameObject.transform;
+		GameObject soundObject = new GameObject(base.name + "_StoppableSound");
+		mStoppableSound = soundObject.transform;
 		mStoppableSound.parent = Helper.GetSoundRoot();
-		gameObject = new GameObject(base.name + "_UnstoppableSound");
-		mUnstoppableSound = gameObject.transform;
+		soundObject = new GameObject(base.name + "_UnstoppableSound");
+		mUnstoppableSound = soundObject.transform;
 		mUnstoppableSound.parent = Helper.GetSoundRoot();
 	}
 
