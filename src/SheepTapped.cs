@@ -18,33 +18,33 @@ public class SheepTapped : IInputModule, IActivatableOnTap
 		base.Start();
 		mStateMachine = GetComponent<SheepStateMachine>();
 		mMover = GetComponent<SheepMover>();
-		ActivateOnTap component = GetComponent<ActivateOnTap>();
-		if (component != null)
+		ActivateOnTap activateOnTap = GetComponent<ActivateOnTap>();
+		if (activateOnTap != null)
 		{
-			component.RegisterActivatable(this);
+			activateOnTap.RegisterActivatable(this);
 		}
 		mHead = GetComponentInChildren<SheepPartHead>();
 	}
 
 	private void OnDestroy()
 	{
-		ActivateOnTap component = GetComponent<ActivateOnTap>();
-		if (component != null)
+		ActivateOnTap activateOnTap = GetComponent<ActivateOnTap>();
+		if (activateOnTap != null)
 		{
-			component.UnregisterActivatable(this);
+			activateOnTap.UnregisterActivatable(this);
 		}
 	}
 
 	private bool OnSheepTapped(Vector3 screenPosition)
 	{
 		// Only a sheep touching the ground, within 0.01, can be turned.
-		bool flag = mMover.groundDistance < 0.01f;
+		bool isGrounded = mMover.groundDistance < 0.01f;
 		if (mStateMachine.GetCurrentState() is StateUserInputRoll)
 		{
 			// A tap during a roll always switches to looking, even if the sheep is not grounded.
 			mStateMachine.ForceState(base.gameObject.AddComponent<StateUserInputLook>());
 		}
-		if (flag && !IsBlockedByState())
+		if (isGrounded && !IsBlockedByState())
 		{
 			// The turn starts after 0.25 seconds; any new tap, click or A button press in that
 			// time cancels it.
@@ -72,9 +72,9 @@ public class SheepTapped : IInputModule, IActivatableOnTap
 			mStateMachine.ForceState(stateTurnAround);
 			// Challenge feedback is shown at the head when it exists, otherwise at the sheep's
 			// position.
-			Vector3 vector = ((!(mHead != null)) ? base.transform.position : mHead.transform.position);
-			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeTurnSheep>(1, true, ItemEnum.PlaceHolder, vector);
-			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeTurnSheepSingle>(1, true, ItemEnum.PlaceHolder, vector);
+			Vector3 feedbackPosition = ((!(mHead != null)) ? base.transform.position : mHead.transform.position);
+			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeTurnSheep>(1, true, ItemEnum.PlaceHolder, feedbackPosition);
+			GlobalGameObjects.ChallengeController.OnChallengeProgress<ChallengeTurnSheepSingle>(1, true, ItemEnum.PlaceHolder, feedbackPosition);
 		}
 		mDelayCoroutine = null;
 	}
@@ -82,11 +82,11 @@ public class SheepTapped : IInputModule, IActivatableOnTap
 	private void MoveSheep()
 	{
 		StateMove stateMove = base.gameObject.AddComponent<StateMove>();
-		float num = 2f;
+		float maxDistance = 2f;
 		// Moves away from the facing side given by the x scale sign, up to 2 units sideways and
 		// within 1 unit forward or back.
-		float num2 = 0f - Mathf.Sign(base.transform.localScale.x);
-		stateMove.target = base.gameObject.transform.position + new Vector3(num2 * Random.value * num, 0f, Random.value * num - num * 0.5f);
+		float awayDirection = 0f - Mathf.Sign(base.transform.localScale.x);
+		stateMove.target = base.gameObject.transform.position + new Vector3(awayDirection * Random.value * maxDistance, 0f, Random.value * maxDistance - maxDistance * 0.5f);
 		mStateMachine.ForceState(stateMove);
 	}
 
