@@ -72,10 +72,10 @@ public class PoisonSheepValue : SheepValue
                 {
                     if (this.isPoisoned)
                     {
-                        float time2 = (this._value - LIMIT_LITTLE) / LIMIT_LITTLE;
-                        this.moodChange = Mathf.Lerp(0f, MAX_MOOD_CHANGE, time2);
-                        this.healthChange = Mathf.Lerp(0f, MAX_HEALTH_CHANGE, time2);
-                        this.woolChange = Mathf.Lerp(0f, MAX_WOOL_CHANGE, time2);
+                        float time = (this._value - LIMIT_LITTLE) / LIMIT_LITTLE;
+                        this.moodChange = Mathf.Lerp(0f, MAX_MOOD_CHANGE, time);
+                        this.healthChange = Mathf.Lerp(0f, MAX_HEALTH_CHANGE, time);
+                        this.woolChange = Mathf.Lerp(0f, MAX_WOOL_CHANGE, time);
                     }
                 }
                 else
