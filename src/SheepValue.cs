@@ -130,17 +130,17 @@ public class SheepValue
     /// </summary>
     public static float operator +(SheepValue a, float b)
     {
-        float num = a.value;
-        float num2 = num + b;
-        a.setValue(num2);
-        return num2;
+        float oldValue = a.value;
+        float newValue = oldValue + b;
+        a.setValue(newValue);
+        return newValue;
     }
     public static float operator -(SheepValue a, float b)
     {
-        float num = a.value;
-        float num2 = num - b;
-        a.setValue(num2);
-        return num2;
+        float oldValue = a.value;
+        float newValue = oldValue - b;
+        a.setValue(newValue);
+        return newValue;
     }
     public enum State
     {
