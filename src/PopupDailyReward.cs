@@ -70,10 +70,10 @@ public class PopupDailyReward : Popup
 		}
 		// Every child, including those made in the helper methods, must be on the UI layer for the
 		// UI camera to render and hit them.
-		Transform[] componentsInChildren = root.GetComponentsInChildren<Transform>();
-		foreach (Transform obj in componentsInChildren)
+		Transform[] transforms = root.GetComponentsInChildren<Transform>();
+		foreach (Transform t in transforms)
 		{
-			obj.gameObject.layer = layer;
+			t.gameObject.layer = layer;
 		}
 		Popup.PlaceInMidOfScreen(root, true);
 		// Shifts the popup up by part of its height. It moves up by two thirds when the offer
