@@ -255,15 +255,15 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 	{
 		if (GlobalGameObjects.FlockManager.IsNewSheepAllowed())
 		{
-			List<ShopItem.CurrencyPrices> list = new List<ShopItem.CurrencyPrices>();
+			List<ShopItem.CurrencyPrices> prices = new List<ShopItem.CurrencyPrices>();
 			// The 25 gem price is also written literally in the analytics event and the
 			// pay-with-gems total; all three have to change together.
-			list.Add(new ShopItem.CurrencyPrices(Resource.Gem, 25));
-			mReviveCosts = list;
+			prices.Add(new ShopItem.CurrencyPrices(Resource.Gem, 25));
+			mReviveCosts = prices;
 			PopupQueue.PopupYesNoPriceTextParameters popupYesNoPriceTextParameters = new PopupQueue.PopupYesNoPriceTextParameters();
 			popupYesNoPriceTextParameters.CallbackCancel = null;
 			popupYesNoPriceTextParameters.CallbackConfirm = PayForRevive;
-			popupYesNoPriceTextParameters.Prices = list.ToArray();
+			popupYesNoPriceTextParameters.Prices = prices.ToArray();
 			popupYesNoPriceTextParameters.FlockSizeVisibility = PopupQueue.Visibility.kShow;
 			popupYesNoPriceTextParameters.Title = galrerel.Language.GetStringWithParams("T_TOMBSTONE_HEADLINE", "name", galrerel.Language.Get(sheepName).ToUpper());
 			if (_sheepGender == FlockSheep.SheepGender.Male)
@@ -433,12 +433,12 @@ public class Tombstone : MonoBehaviour, IActivatableOnTap, IPoolable, ISavegameS
 			targetPosition.x = Mathf.Clamp(targetPosition.x, GlobalGameObjects.WorldConstraints.worldMin.x + 1f, GlobalGameObjects.WorldConstraints.worldMax.x - 1f);
 			targetPosition.z = Mathf.Clamp(targetPosition.z, GlobalGameObjects.WorldConstraints.worldMin.y + 1f, GlobalGameObjects.WorldConstraints.worldMax.y - 1f);
 			targetPosition.y = GlobalGameObjects.WorldGenerator.GetGroundHeight(targetPosition);
-			Collider[] array = Physics.OverlapSphere(targetPosition, maxSize, LayerMask.GetMask("CollisionObject3D", "CollideWithSheep"));
+			Collider[] overlaps = Physics.OverlapSphere(targetPosition, maxSize, LayerMask.GetMask("CollisionObject3D", "CollideWithSheep"));
 			hasValidTarget = true;
-			for (int i = 0; i < array.Length && hasValidTarget; i++)
+			for (int i = 0; i < overlaps.Length && hasValidTarget; i++)
 			{
 				// Only overlaps with sheep are allowed; any other collider rejects the spot.
-				if (!array[i].CompareTag("Sheep"))
+				if (!overlaps[i].CompareTag("Sheep"))
 				{
 					hasValidTarget = false;
 				}
