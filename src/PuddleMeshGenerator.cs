@@ -110,10 +110,10 @@ public class PuddleMeshGenerator : MeshGenerator, IResetable, ISavegameSerialize
 		// recreated only if the old one was destroyed.
 		SpawnSeedlings();
 
-		SpriteRenderer[] list = GetComponentsInChildren<SpriteRenderer>();
-		for (int i = 0; i < list.Length; i++)
+		SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			list[i].enabled = true;
+			renderers[i].enabled = true;
 		}
 
 		// This stops a Grow, Bounce or ShrinkAway left over from the previous use before the
@@ -600,10 +600,10 @@ public class PuddleMeshGenerator : MeshGenerator, IResetable, ISavegameSerialize
 
 			if (mIsLoadedFromSavegame)
 			{
-				SpriteRenderer[] list = GetComponentsInChildren<SpriteRenderer>();
-				for (int i = 0; i < list.Length; i++)
+				SpriteRenderer[] renderers = GetComponentsInChildren<SpriteRenderer>();
+				for (int i = 0; i < renderers.Length; i++)
 				{
-					list[i].enabled = true;
+					renderers[i].enabled = true;
 				}
 			}
 		}
