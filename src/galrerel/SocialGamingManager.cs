@@ -1884,18 +1884,18 @@ public class SocialGamingManager : AbstractManager<SocialGamingManager, SocialGa
     {
         // This always returns a new list, which is empty when the manager is not initialized or
         // the module is missing. Changing the list does not affect the cache.
-        List<Quest> list = new List<Quest>();
+        List<Quest> quests = new List<Quest>();
         if (IsInitialized)
         {
             SocialGamingConnector connector;
             if((connector = GetModule(moduleIdentifier)) != null)
             {
                 Dictionary<string, Quest>.ValueCollection values = connector.Quests.Values;
-                list.AddRange(values);
+                quests.AddRange(values);
             }
         }
 
-        return list;
+        return quests;
     }
 
 }
