@@ -65,14 +65,14 @@ public class ModularInputHandler : InputHandler, IBackButtonReceiver, IInputModu
     /// none gives a positive value.
     /// </summary>
     protected override float GetInputValue(Vector3 screenPosition) {
-        float val = 0f;
+        float highestValue = 0f;
         for (int i = 0; i < mInputModules.Count; i++) {
             if (mInputModules[i].WantsToClaim()) {
-                val = Mathf.Max(val, mInputModules[i].GetInputValue(screenPosition));
+                highestValue = Mathf.Max(highestValue, mInputModules[i].GetInputValue(screenPosition));
             }
         }
-        if (val > 0f) {
-            return val;
+        if (highestValue > 0f) {
+            return highestValue;
         }
         return base.GetInputValue(screenPosition);
     }
