@@ -706,16 +706,16 @@ public class PlaceablePropInputHandler  : PlaceableObjectInputHandler, IBackButt
 
 		if ( mHasButtons )
 		{
-			float val = mBtnAccept.GetComponent<Renderer>().material.GetFloat("_Saturation");
+			float saturation = mBtnAccept.GetComponent<Renderer>().material.GetFloat("_Saturation");
 			if ( mCanBeUsed )
 			{
-				val = Mathf.Min(1f, val + Time.deltaTime / 0.1f);
+				saturation = Mathf.Min(1f, saturation + Time.deltaTime / 0.1f);
 			}
 			else
 			{
-				val = Mathf.Max(0f, val - Time.deltaTime / 0.1f);
+				saturation = Mathf.Max(0f, saturation - Time.deltaTime / 0.1f);
 			}
-			mBtnAccept.GetComponent<Renderer>().material.SetFloat("_Saturation", val);
+			mBtnAccept.GetComponent<Renderer>().material.SetFloat("_Saturation", saturation);
 		}
 		else
 		{
