@@ -431,16 +431,17 @@ public class ShopHud : MonoBehaviour, IBackButtonReceiver {
             return;
         }
 
-        // A running slide is stopped first so two coroutines never lerp the transform at once; the
-        // new slide starts from wherever the old one stopped.
-        if (mMoveCoroutine != null) {
-            StopCoroutine(mMoveCoroutine);
-            mMoveCoroutine = null;
-        }
-
         // The && binds only to the move-in branch: moving out happens in any state, moving back in
         // only while the state handler is in Game and no move-out requests remain.
         if ((!mMovedOutOfScreen && !intoScreen) || (mMoveShopOutRequestAmount <= 0 && intoScreen) && GlobalGameObjects.StateHandler.GetState() == StateHandler.State.Game) {
+            // A running slide is stopped only here, where a new one replaces it, so two
+            // coroutines never lerp the transform at once; the new slide starts from wherever the
+            // old one stopped.
+            if (mMoveCoroutine != null) {
+                StopCoroutine(mMoveCoroutine);
+                mMoveCoroutine = null;
+            }
+
             // When the shop is hidden and already on screen, a move-in only updates the flag and
             // callback, with no slide.
             if (mMovedOutOfScreen || !shopVisible || !intoScreen) {

@@ -205,6 +205,32 @@ public class ShopTests
 		}
 	}
 
+	[Fact]
+	public void ShopGivenBackByOneOfTwoCallersWhileSlidingOutEndsItsSlideAndComesBackWithTheOther()
+	{
+		using (GameSession game = new GameSession())
+		{
+			game.Play("ButtonNo");
+			Press("chest");
+			ShopHud shop = GlobalGameObjects.ShopHud;
+			Vector3 home = shop.transform.localPosition;
+
+			// Two callers move the shop out (an item dragged out of it, a popup opening); the first
+			// gives it back before the slide has ended.
+			shop.MoveShopIntoScreen(false);
+			shop.MoveShopIntoScreen(false);
+			EngineLoop.RunFrames(2);
+			shop.MoveShopIntoScreen(true);
+			EngineLoop.RunFrames(15);
+			Assert.False(shop.IsShopMoving());
+			shop.MoveShopIntoScreen(true);
+			EngineLoop.RunFrames(15);
+
+			Assert.False(shop.IsShopMoving());
+			Assert.Equal(home, shop.transform.localPosition);
+		}
+	}
+
 	// Experience as experience bubbles bring it, and the time the level-up messages take.
 	internal static void LevelUp(int experience)
 	{
