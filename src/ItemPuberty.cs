@@ -1,14 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Grows a baby sheep into an adult; adults may still be targeted but nothing happens to them.
+/// Grows a baby sheep into an adult; adults may still be targeted, but are not charged and nothing
+/// happens to them.
 /// </summary>
 public class ItemPuberty : ShopItemSheep
 {
 	public override void ActivateItem(InputHandler target, bool isForFree = false)
 	{
 		SheepInputHandler component = target.GetComponent<SheepInputHandler>();
-		if (component != null)
+		// Adults are rejected before paying, so the item is only bought for a baby.
+		if (component != null && target.GetComponent<BaseAnimationController>().isBaby)
 		{
 			if (isForFree)
 			{
@@ -28,7 +30,6 @@ public class ItemPuberty : ShopItemSheep
 	private void UseItem(InputHandler target)
 	{
 		FlockSheep component = target.GetComponent<FlockSheep>();
-		// Purchase already happened by now, so a non-baby target is charged without effect.
 		if (component == null || !component.IsBaby())
 		{
 			return;
