@@ -140,15 +140,15 @@ public class TombstoneManager : MonoBehaviour
 
         // Starts invisible so ShowTombstone can grow it in.
         tombstone.transform.localScale = Vector3.zero;
-        StartCoroutine(ShowTombstone(tombstone));
         
         // These are this manager's own child sprite renderers, not the tombstone's; ShowTombstone
-        // enables them again on its first step.
+        // enables them again on its first step, which runs as soon as it is started below.
         var children = GetComponentsInChildren<SpriteRenderer>(true).ToArray();
 
         for (int i = 0; i < children.Length; i++) {
             children[i].enabled = false;
         }
+        StartCoroutine(ShowTombstone(tombstone));
     }
 
     /// <summary>
