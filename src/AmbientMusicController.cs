@@ -279,9 +279,9 @@ public class AmbientMusicController : MonoBehaviour
 
         if (timeValue < sunRise && timeValue > sunRise - minTimeBeforeSunChange)
         {
-            // Delay measured from now to sunset plus a random spread of up to maxMusicDelay minus
+            // Delay measured from now to sunrise plus a random spread of up to maxMusicDelay minus
             // minMusicDelay.
-            delay = (sunSet - timeValue) * GlobalGameObjects.DayController.dayDuration + (maxMusicDelay - minMusicDelay) * Random.value;
+            delay = (sunRise - timeValue) * GlobalGameObjects.DayController.dayDuration + (maxMusicDelay - minMusicDelay) * Random.value;
         }
         else if (timeValue < sunSet && timeValue > sunSet - minTimeBeforeSunChange)
         {

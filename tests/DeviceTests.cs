@@ -97,6 +97,24 @@ public class DeviceTests
 		}
 	}
 
+	[Fact]
+	public void MusicDueJustBeforeSunriseFollowsSoonAfterTheSunHasRisen()
+	{
+		using (GameSession game = new GameSession())
+		{
+			// Ten seconds of the day before sunrise when the game begins.
+			GlobalGameObjects.DayController.timeValue = GlobalGameObjects.DayController.sunRise - 10f / GlobalGameObjects.DayController.dayDuration;
+			game.Play("ButtonNo");
+			int heard = MasterAudio.PlayedSounds.Count;
+			for (int frame = 0; frame < 1200 && !MasterAudio.PlayedSounds.Skip(heard).Any(s => s.soundGroup.StartsWith("MusicFarm")); frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			Assert.Equal("MusicFarmDay", MasterAudio.PlayedSounds.Skip(heard).Last(s => s.soundGroup.StartsWith("MusicFarm")).soundGroup);
+		}
+	}
+
 	private static SoundGroupVariation Last(string group)
 	{
 		return MasterAudio.PlayedSounds.Last(s => s.soundGroup == group);
