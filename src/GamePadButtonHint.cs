@@ -34,6 +34,11 @@ public class GamePadButtonHint : MonoBehaviour
         {
             GamePadController.GetGamePad(i).becomeActiveCallback += OnGamePadBecameActive;
             GamePadController.GetGamePad(i).becomeInactiveCallback += OnGamePadBecameInactive;
+            // A pad already active when the hint is made is counted as if it had just become so.
+            if (GamePadController.GetGamePad(i).IsActive())
+            {
+                OnGamePadBecameActive();
+            }
         }
     }
 
