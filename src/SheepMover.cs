@@ -721,10 +721,12 @@ public class SheepMover : MonoBehaviour, IAnimationListener, IResetable
 	}
 
 	/// <summary>
-	/// Forces the sprite back into the foreground layer when needed, then clears the in-sky state.
+	/// Brings the sprite back into the foreground layer when it left the sky, then clears the
+	/// in-sky state and sorts it again for where the sheep is now.
 	/// </summary>
 	public void Reset ()
 	{
+		CheckSortingOrder ();
 		mIsInSky = false;
 		CheckSortingOrder ();
 	}
