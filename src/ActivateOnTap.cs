@@ -164,11 +164,15 @@ public class ActivateOnTap : IInputModule
     {
         var pad = GamePadController.GetGamePad(index);
 
-        // The end position is only subtracted while the cursor is off this handler; otherwise
-        // mDelta keeps the start position and the radius check depends on where the press began.
+        // A cursor locked over this handler follows the target, so the press counts as not moved;
+        // otherwise the end position is subtracted from the start position.
         if (pad.GetCursorOver() != this.GetComponent<InputHandler>())
         {
             this.mDelta -= GamePadController.GetGamePad(index).GetCursorScreenPosition();
+        }
+        else
+        {
+            this.mDelta = Vector3.zero;
         }
 
         return this.OnInputEnded(pad.GetCursorScreenPosition(), justCleanUp, ActivatedByInputMethod.kGamePad, false);
