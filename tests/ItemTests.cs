@@ -99,10 +99,7 @@ public class ItemTests
 			// A lamb beside the sheep takes the item and grows up.
 			FlockSheep lamb = GlobalGameObjects.SheepSpawner.SpawnBaby(sheep.transform.position + new Vector3(-2f, 0f, 0f)).GetComponent<FlockSheep>();
 			EngineLoop.RunFrames(30);
-			GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { ItemEnum.ItemPuberty });
-			EngineLoop.RunFrames(10);
-			ShopHudItem hudItem = GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>().First(i => i.GetShopItem().itemIdentifier == ItemEnum.ItemPuberty);
-			ShopTests.Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => Camera.main.WorldToScreenPoint(lamb.transform.position + lamb.GetComponent<InputHandler>().averageColliderCenter), 5);
+			ShopTests.DragToSheep(ItemEnum.ItemPuberty, lamb);
 			SheepTests.RunUntil<StateGrowUpBaby>(lamb, 120);
 			Assert.Equal(stars - 1, ShopTests.Amount(Resource.HappyStars));
 		}

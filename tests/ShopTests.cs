@@ -262,14 +262,16 @@ public class ShopTests
 	}
 
 	// The shop opened at the item (as a tutorial opens it), and, once the sheep is in view and
-	// free to take an item, a finger drags the item out onto it, following it.
-	internal static void DragToSheep(ItemEnum item)
+	// free to take an item, a finger drags the item out onto it (or onto the target given),
+	// following it.
+	internal static void DragToSheep(ItemEnum item, FlockSheep target = null)
 	{
 		GlobalGameObjects.ShopHud.OpenShop(new List<ItemEnum> { item });
 		EngineLoop.RunFrames(5);
 		BringSheepIntoView(() => Sheep().GetComponent<InputHandler>().WantsToClaim());
+		target = target ?? Sheep();
 		ShopHudItem hudItem = GlobalGameObjects.ShopHud.GetComponentsInChildren<ShopHudItem>().First(i => i.GetShopItem().itemIdentifier == item);
-		Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => Camera.main.WorldToScreenPoint(Sheep().transform.position + Sheep().GetComponent<InputHandler>().averageColliderCenter), 5);
+		Touch(GlobalGameObjects.UICamera.WorldToScreenPoint(hudItem.transform.position), () => Camera.main.WorldToScreenPoint(target.transform.position + target.GetComponent<InputHandler>().averageColliderCenter), 5);
 		// The shop slides back in a quarter second.
 		EngineLoop.RunFrames(10);
 	}
